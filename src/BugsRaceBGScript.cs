@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class BugsRaceBGScript : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+
+		tk2dSprite _sprite = gameObject.GetComponent<tk2dSprite> ();
+
+		Vector3 _pos = transform.position;
+
+		// Aligns the sprite's right edge with the screen's right edge.
+		float posX = MainScript.WorldScreenRectangle.xMax - _sprite.GetBounds ().size.x / 2;
+		
+		transform.position = new Vector3 (posX, _pos.y, _pos.z);
+	}
+}

@@ -1,0 +1,12 @@
+public class GetLastPaymentRequest : SignedServerRequest {
+
+    public GetLastPaymentRequest() {
+        _url = "Payment/getLastPayment";
+        InitializeParams();
+    }
+
+    public override ServerResponse GetResponseInstance() {
+        return new GetLastPaymentResponse();
+    }
+
+}

@@ -1,0 +1,10 @@
+namespace Localization
+{
+    /// <summary>
+    /// Implementers redraw their shown content when RefreshContent is invoked.
+    /// </summary>
+    public interface ILocalized
+    {
+        void RefreshContent();
+    }
+}

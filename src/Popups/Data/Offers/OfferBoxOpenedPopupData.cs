@@ -1,0 +1,16 @@
+namespace Popups.Data.Offers
+{
+	public class OfferBoxOpenedPopupData : PopupData
+	{
+		/// <summary>
+		/// Coin count shown by the opened box popup.
+		/// </summary>
+		public long coins;
+
+		public OfferBoxOpenedPopupData()
+		{
+			// Must match OfferPopupCreator.TYPE_OFFER_RANDOM_OPEN.
+			type = "offers/OfferBoxOpened";
+		}
+	}
+}

@@ -1,0 +1,170 @@
+using System.Collections.Generic;
+using UnityEngine;
+namespace Popups.Windows
+{
+	public class OfferFlashSalePopup : BasePersonalOfferPopup
+	{
+		private tk2dUIItem buyBtn;
+
+		private List<Transform> _timerSectors;
+
+		private int _timeLeft;
+
+		/// <summary>
+		/// 30 seconds shown on the countdown; 16 sectors times 1.875 s also equals 30 s, so the
+		/// wheel empties as the count reaches zero.
+		/// </summary>
+		private int _initialTimeLeft = 30;
+
+		private tk2dTextMesh _timeLeftText;
+
+		private TimeTickerUtility _localTimer;
+
+		private float _disableSectorTime;
+
+		private float _secondChangeTime;
+
+		private float _timePerSector;
+
+		/// <summary>
+		/// One colour per sector, in the order sectors are disabled; length must stay 16 to match
+		/// the sector loop.
+		/// </summary>
+		private Color[] _sectorsColor = new Color[16]
+		{
+			new Color(0.4f, 0.4f, 0.4f),
+			new Color(0.6f, 0.6f, 0.6f),
+			new Color(0.8f, 0.8f, 0.8f),
+			new Color(0.13725491f, 0.94509804f, 0.30980393f),
+			new Color(0.35686275f, 0.94509804f, 0.14117648f),
+			new Color(0.65882355f, 0.9411765f, 0.15686275f),
+			new Color(0.8156863f, 0.9490196f, 0.18431373f),
+			new Color(0.8352941f, 0.89411765f, 0.14117648f),
+			new Color(0.92941177f, 0.8f, 0.15686275f),
+			new Color(0.9254902f, 0.68235296f, 0.22352941f),
+			new Color(0.91764706f, 0.5176471f, 0.17254902f),
+			new Color(0.9098039f, 0.46666667f, 0.14901961f),
+			new Color(0.9764706f, 0.22745098f, 0.023529412f),
+			new Color(1f, 0.19607843f, 0.019607844f),
+			new Color(0.80784315f, 0.1254902f, 0.15294118f),
+			new Color(0.7254902f, 0.011764706f, 0.03529412f)
+		};
+
+		public OfferFlashSalePopup()
+		{
+		}
+
+		public override void InitPopupContent(Popups.Data.PopupData popupData)
+		{
+			base.InitPopupContent(popupData);
+			GetTf("Offer1/Texts/textPrice").text = "$" + _currentPaymentItems[0].price;
+			SetPriceTextField(GetTf("Offer1/Texts/textResultAmount"), _currentPaymentItems[0].totalAmount);
+			tk2dTextMesh tf = GetTf("Offer1/Texts/textBaseAmount");
+			tk2dSlicedSprite component = base.transform.Find("Offer1/Static/CrossTextLine").GetComponent<tk2dSlicedSprite>();
+			SetPriceTextField(tf, _currentPaymentItems[0].baseAmount);
+			CrossOutText(tf, component);
+			GetTf("Offer1/PromoLabel/PromoDiscount/discountValue").text = _currentPaymentItems[0].giftString;
+			buyBtn = base.transform.Find("Offer1/BuyButton").GetComponent<tk2dUIItem>();
+			buyBtn.OnClick += BuyButtonClick;
+			_timerSectors = new List<Transform>();
+			// Sector0 is the template; the other 15 are clones of it placed under the same parent.
+			Transform transform = base.transform.Find("Offer1/Static/TimerBackUp/TimerSectors/Sector0");
+			tk2dSprite[] componentsInChildren = transform.GetComponentsInChildren<tk2dSprite>();
+			foreach (tk2dSprite tk2dSprite in componentsInChildren)
+			{
+				tk2dSprite.color = _sectorsColor[0];
+			}
+			_timerSectors.Add(transform);
+			for (int j = 1; j < 16; j++)
+			{
+				Transform transform2 = GOUtils.CloneGameObject(transform.gameObject, transform.position.x, transform.position.y, transform.position.z, false).transform;
+				transform2.parent = transform.parent;
+				Quaternion rotation = transform2.rotation;
+				Vector3 eulerAngles = rotation.eulerAngles;
+				// 360 / 16 = 22.5 degrees per sector, stepping clockwise; sector 3 sits at
+				// template angle minus 67.5.
+				eulerAngles.z = transform.rotation.eulerAngles.z - 22.5f * (float)j;
+				rotation.eulerAngles = eulerAngles;
+				transform2.rotation = rotation;
+				componentsInChildren = transform2.GetComponentsInChildren<tk2dSprite>();
+				foreach (tk2dSprite tk2dSprite2 in componentsInChildren)
+				{
+					tk2dSprite2.color = _sectorsColor[j];
+				}
+				_timerSectors.Add(transform2);
+			}
+			_timeLeftText = GetTf("Offer1/Texts/textTimer");
+			_timeLeftText.color = _sectorsColor[0];
+			_timeLeftText.text = _initialTimeLeft.ToString();
+			_timeLeft = _initialTimeLeft;
+			// 30 s / 16 sectors = 1.875 s per sector; change together with _initialTimeLeft and
+			// the colour count.
+			_timePerSector = 1.875f;
+			// Real time is used so the countdown keeps running when Time.timeScale is changed.
+			_disableSectorTime = Time.realtimeSinceStartup + _timePerSector;
+			_secondChangeTime = Time.realtimeSinceStartup + 1f;
+			_localTimer = base.gameObject.AddComponent<TimeTickerUtility>();
+			_localTimer.InitTicker();
+			_localTimer.AddTickCallback(TickTimeHandler);
+			// Ticks every 0.3 s; each tick compares real time against deadlines, so tick jitter
+			// does not drift the count.
+			_localTimer.StartTick(0.3f);
+		}
+
+		private void TickTimeHandler(int count)
+		{
+			// At most one sector and one second are consumed per tick; the deadlines advance by
+			// fixed steps, so lag is caught up over following ticks.
+			if (Time.realtimeSinceStartup > _disableSectorTime)
+			{
+				_timerSectors[0].Find("SectorGlow").gameObject.SetActive(false);
+				tk2dSprite component = _timerSectors[0].Find("SectorSprite").GetComponent<tk2dSprite>();
+				Color color = component.color;
+				Color color2 = _timeLeftText.color;
+				color2.r = color.r;
+				color2.g = color.g;
+				color2.b = color.b;
+				// Countdown text takes the colour of the sector just dimmed, keeping its own
+				// alpha.
+				_timeLeftText.color = color2;
+				color.a = 0.4f;
+				component.color = color;
+				// The front of the list is always the next sector to dim.
+				_timerSectors.RemoveAt(0);
+				_disableSectorTime += _timePerSector;
+			}
+			if (Time.realtimeSinceStartup > _secondChangeTime)
+			{
+				_secondChangeTime += 1f;
+				_timeLeft--;
+				_timeLeftText.text = _timeLeft.ToString();
+				// Closing only at exactly zero; ticking stops first so the handler does not run
+				// again.
+				if (_timeLeft == 0)
+				{
+					_localTimer.StopTick();
+					CloseItemClickHandler();
+				}
+			}
+		}
+
+		private void BuyButtonClick()
+		{
+			BuyItem(_currentPaymentItems[0]);
+		}
+
+		protected override void OnDestroy()
+		{
+			if (_currentPromo != null)
+			{
+				// Marks the flash offer as shown whenever the popup is destroyed, bought or not.
+				_currentPromo.FlashOfferDisplayed();
+			}
+			if (buyBtn != null)
+			{
+				buyBtn.OnClick -= BuyButtonClick;
+			}
+			base.OnDestroy();
+		}
+	}
+}

@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using UnityEngine;
+namespace Popups.Windows
+{
+	public class OfferUserChoicePopup : BasePersonalOfferPopup
+	{
+		private List<tk2dUIItem> _buyButtons;
+
+		public OfferUserChoicePopup()
+		{
+		}
+
+		public override void InitPopupContent(Popups.Data.PopupData popupData)
+		{
+			base.InitPopupContent(popupData);
+			_buyButtons = new List<tk2dUIItem>();
+			// Coin sprites for the first three offers; later offers keep their default sprite.
+			string[] array = new string[3] { "gold-1", "gold-2", "gold-3" };
+			for (int i = 0; i < _currentPaymentItems.Count; i++)
+			{
+				// Offer objects are named from index 0; a missing child is skipped but its item
+				// stays in the list.
+				Transform transform = base.transform.Find("Offer" + i);
+				if (transform != null)
+				{
+					if (i < array.Length)
+					{
+						transform.Find("Static/coins").GetComponent<tk2dSprite>().SetSprite(array[i]);
+					}
+					tk2dTextMesh tf = GetTf("Offer" + i + "/Texts/textBaseAmount");
+					SetPriceTextField(tf, _currentPaymentItems[i].baseAmount);
+					CrossOutText(tf, transform.Find("Texts/CrossTextLine").GetComponent<tk2dSlicedSprite>());
+					SetPriceTextField(GetTf("Offer" + i + "/Texts/textResultAmount"), _currentPaymentItems[i].totalAmount);
+					GetTf("Offer" + i + "/Texts/textPrice").text = "$" + _currentPaymentItems[i].price;
+					GetTf("Offer" + i + "/PromoLabel/PromoDiscount/discountValue").text = _currentPaymentItems[i].giftString;
+					tk2dUIItem component = transform.Find("BuyButton").GetComponent<tk2dUIItem>();
+					// OnClickUIItem passes the clicked item so one handler serves all buttons.
+					component.OnClickUIItem += BuyButtonClick;
+					_buyButtons.Add(component);
+				}
+			}
+		}
+
+		private void BuyButtonClick(tk2dUIItem uiItem)
+		{
+			// Button list index maps to item index only while no Offer child was skipped; a skip
+			// shifts later items.
+			BuyItem(_currentPaymentItems[_buyButtons.IndexOf(uiItem)]);
+		}
+
+		protected override void OnDestroy()
+		{
+			if (_buyButtons != null)
+			{
+				foreach (tk2dUIItem buyButton in _buyButtons)
+				{
+					buyButton.OnClickUIItem -= BuyButtonClick;
+				}
+			}
+			base.OnDestroy();
+		}
+	}
+}

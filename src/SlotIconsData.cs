@@ -1,0 +1,10 @@
+public class SlotIconsData {
+	public int id;
+	public bool iconInCache;
+	
+	
+	public SlotIconsData (int id) {
+		this.id = id;
+		iconInCache = false;
+	}
+}

@@ -29,7 +29,7 @@ public class AliceBonusGameView : JackpotBonusGameView, IDynamicTextContainer {
 		base.Init (result, bet);
 		
 		// A count of 0 creates no items here, so _items stays empty.
-		initItems (string.Empty, 0);
+		initItems (string.Empty, 0, "items");
 
         _hint.AddedTexts(new List<string>() {
             GetText(CHOOSE_CUP_HINT)

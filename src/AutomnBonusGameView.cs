@@ -33,7 +33,7 @@ public class AutomnBonusGameView : JackpotBonusGameView, IDynamicTextContainer {
 		base.Init (result, bet);
 		
 		// A count of 0 creates no items here.
-		initItems (string.Empty, 0);
+		initItems (string.Empty, 0, "items");
 
         _hint.AddedTexts(new List<string> {
             GetText(PICK_MUSHROOMS_HINT), 

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-public class GOUtils {
+public static class GOUtils {
 	private static Vector3 _W_vector;
 	
 	/**
@@ -9,7 +9,7 @@ public class GOUtils {
 	 * Object cloning
 	 */
 	
-	public static GameObject CloneGameObject (GameObject sourceObject, float x=0f, float y=0f, float z=0f, bool localCoords=false) {
+	public static GameObject CloneGameObject (this GameObject sourceObject, float x=0f, float y=0f, float z=0f, bool localCoords=false) {
 		GameObject clonedGameObject = UnityEngine.Object.Instantiate(sourceObject, new Vector3(x, y, z), Quaternion.identity) as GameObject;
 		_W_vector = localCoords ? clonedGameObject.transform.localPosition : clonedGameObject.transform.position;
 		
@@ -33,7 +33,7 @@ public class GOUtils {
 	 * Object position methods
 	 */
 	
-	public static void SetGlobalPosTo (GameObject targetGameObject, float x=0, float y=0, float z=0, byte FLAGS=7) {
+	public static void SetGlobalPosTo (this GameObject targetGameObject, float x=0, float y=0, float z=0, byte FLAGS=7) {
 		_W_vector = targetGameObject.transform.position;
 		
 		if ((FLAGS & ModifyConstants.Z) > 0) {
@@ -51,23 +51,23 @@ public class GOUtils {
 		targetGameObject.transform.position = _W_vector;
 	}
 
-	public static void SetGlobalPosTo (GameObject targetGameObject, GameObject destinationGameObject, byte FLAGS=7) {
+	public static void SetGlobalPosTo (this GameObject targetGameObject, GameObject destinationGameObject, byte FLAGS=7) {
 		SetGlobalPosTo(targetGameObject, destinationGameObject.transform.position.x, destinationGameObject.transform.position.y, destinationGameObject.transform.position.z, FLAGS);
 	}
 
-	public static void SetGlobalX (Transform targetTransform, float x) {
+	public static void SetGlobalX (this Transform targetTransform, float x) {
 		_W_vector = targetTransform.position;
 		_W_vector.x = x;
 		targetTransform.position = _W_vector;
 	}
 	
-	public static void SetGlobalY (Transform targetTransform, float y) {
+	public static void SetGlobalY (this Transform targetTransform, float y) {
 		_W_vector = targetTransform.position;
 		_W_vector.y = y;
 		targetTransform.position = _W_vector;
 	}
 	
-	public static void SetLocalPosTo (GameObject targetGameObject, float x=0, float y=0, float z=0, byte FLAGS=7) {
+	public static void SetLocalPosTo (this GameObject targetGameObject, float x=0, float y=0, float z=0, byte FLAGS=7) {
 		_W_vector = targetGameObject.transform.localPosition;
 		
 		if ((FLAGS & ModifyConstants.Z) > 0) {
@@ -90,7 +90,7 @@ public class GOUtils {
 	 * Object clone methods 
 	 */
 	 
-	public static void CloneGlobalPos (GameObject targetGameObject, GameObject sourceGameObject, float dx=0, float dy=0, float dz=0) {
+	public static void CloneGlobalPos (this GameObject targetGameObject, GameObject sourceGameObject, float dx=0, float dy=0, float dz=0) {
 		_W_vector = targetGameObject.transform.position;
 		Vector3 domainCoords = sourceGameObject.transform.position;
 		
@@ -172,7 +172,7 @@ public class GOUtils {
 	}	
 	
 	
-	public static void AddObjectPosition (Transform targetObject, float addX=0.0f, float addY=0.0f, float addZ=0.0f) {
+	public static void AddObjectPosition (this Transform targetObject, float addX=0.0f, float addY=0.0f, float addZ=0.0f) {
 		_W_vector = targetObject.localPosition;
 		
 		_W_vector.x += addX;
@@ -189,7 +189,7 @@ public class GOUtils {
 	 *
 	 */
 	 
-	 public static void SetObjectScale (Transform targetObject, float scaleX=1.0f, float scaleY=1.0f, float scaleZ=1.0f, byte FLAGS=7) {
+	 public static void SetObjectScale (this Transform targetObject, float scaleX=1.0f, float scaleY=1.0f, float scaleZ=1.0f, byte FLAGS=7) {
 	 	_W_vector = targetObject.localScale;
 	 	
 		if ((FLAGS & ModifyConstants.Z) > 0) {
@@ -207,7 +207,7 @@ public class GOUtils {
 		targetObject.localScale = _W_vector;
 	 }
 	 
-	 public static void SetObjectScale (Transform targetObject, Transform destObject, byte FLAGS=7) {
+	 public static void SetObjectScale (this Transform targetObject, Transform destObject, byte FLAGS=7) {
 	 	SetObjectScale(targetObject, destObject.transform.localScale.x, destObject.transform.localScale.y, destObject.transform.localScale.z, FLAGS);
 	 }
 	 

@@ -259,7 +259,7 @@ public class LobbyScript : GameScreenScript {
 		pageMarks 								= new PageMarkScript[totalPages];
 		
 		pageMarks[0] 							= transform.Find("PageButtons/PageMark_0").gameObject.GetComponent<PageMarkScript>();
-		pageMarks[0].Init(0, new PageMarkScript.ClickPageMarkHandler(PageButtonClick));
+		pageMarks[0].Init(0, new PageMarkScript.ClickPageMarkHandler(p => PageButtonClick(p)));
 		
 		for (int i=1; i<totalPages; i++) {
 			GameObject newMark					= GOUtils.CloneGameObject(pageMarks[i-1].gameObject, 0, 0, 0, true);
@@ -271,7 +271,7 @@ public class LobbyScript : GameScreenScript {
 			
 			newMark.name						= "pageMark_" + i;
 			pageMarks[i] 						= newMark.GetComponent<PageMarkScript>();
-			pageMarks[i].Init(i, new PageMarkScript.ClickPageMarkHandler(PageButtonClick));
+			pageMarks[i].Init(i, new PageMarkScript.ClickPageMarkHandler(p => PageButtonClick(p)));
 		}
 		
 		// Centres the row of marks in the free space, taking 0.3 per mark.

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Holoville.HOTween;
+using Holoville.HOTween.Core;
 
 public class ProgressBarComponent : TweenedValueComponent
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Popups.Data;
-using HoloUICore.Interfaces;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using Localization;

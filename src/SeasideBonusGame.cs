@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Holoville.HOTween;
 using Localization;
 using SimpleJSON;
-using tk2dUnityExtensions;
 using UnityEngine;
 
 /// <summary>

@@ -204,7 +204,7 @@ public class SlotMachineScript : GameScreenScript
 	
 	private void AllReelsInOneStateHandler(ReelState state)
 	{
-		if(state == ReelState.STOPPED)
+		if(state == ReelState.IDLE)
 		{
 			ProcessPostSpinActions();
 			DisplayCurrentPayout();
@@ -222,7 +222,7 @@ public class SlotMachineScript : GameScreenScript
 	
 	private void LinesContainerStateChangedHandler(LinesDisplayState state)
 	{
-		if(state == LinesDisplayState.NONE_DISPLAYED)
+		if(state == LinesDisplayState.IDLE)
 		{
 			ProcessPostDisplayActions();
 		}
@@ -479,7 +479,7 @@ public class SlotMachineScript : GameScreenScript
 	{
 		if(!_customGameRunning)
 		{
-			if(_reels.state == ReelState.STOPPED)
+			if(_reels.state == ReelState.IDLE)
 			{
 				// While this is set, a spin press only cuts the preview short and starts no new
 				// spin. ProcessCurrentReels sets it and SlotMachineIdle clears it.

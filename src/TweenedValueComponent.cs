@@ -17,7 +17,7 @@ public abstract class TweenedValueComponent: AdvancedMonoBehaviour {
 	
 	protected float _pTweenedValue;
 	
-	private ModifyConstants _currentModifyConstants;
+	private byte _currentModifyConstants;
 	
 	private bool _check_once = false;
 

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Localization;
 
-public delegate void WheelEventHandler(WheelActionType type);
-
 /// <summary>
 /// Coordinates two SingleWheel rings: a spin is requested from the server, the rings start only
 /// when the reply arrives, and they stop by button, downward swipe or a 5 second timeout.

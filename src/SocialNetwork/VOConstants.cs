@@ -20,6 +20,14 @@ public struct DefaultPrefabs
 	public GameObject bonusGame;
 }
 
+/// <summary>
+/// GOUtils flags for placing the reels and their icons: X, Y and Z.
+/// </summary>
+public enum DisplayLayers
+{
+	MainSlotIcons = ModifyConstants.ALL,
+}
+
 public enum LinesDisplayState
 {
 	IDLE,

@@ -104,7 +104,7 @@ namespace Popups.Windows
 			_disableSectorTime = Time.realtimeSinceStartup + _timePerSector;
 			_secondChangeTime = Time.realtimeSinceStartup + 1f;
 			_localTimer = base.gameObject.AddComponent<TimeTickerUtility>();
-			_localTimer.InitTicker();
+			_localTimer.InitTicker(false);
 			_localTimer.AddTickCallback(TickTimeHandler);
 			// Ticks every 0.3 s; each tick compares real time against deadlines, so tick jitter
 			// does not drift the count.

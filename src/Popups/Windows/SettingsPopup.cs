@@ -3,7 +3,6 @@ using System.Collections;
 using Localization;
 using SocialNetwork;
 using Popups.Data;
-using ServerCommands;
 using UnityEngine;
 
 namespace Popups.Windows

@@ -1,0 +1,16 @@
+namespace SimpleJSON
+{
+	/// <summary>
+	/// First byte of each node written by Serialize: says what follows.
+	/// </summary>
+	public enum JSONBinaryTag
+	{
+		Array = 1,
+		Class = 2,
+		Value = 3,
+		IntValue = 4,
+		DoubleValue = 5,
+		BoolValue = 6,
+		FloatValue = 7
+	}
+}

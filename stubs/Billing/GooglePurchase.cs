@@ -1,0 +1,14 @@
+// Stand-in for the Google Play billing plugin (a billing service): a purchase and a store product.
+public class GooglePurchase
+{
+    public string productId;
+    public string orderId;
+    public string originalJson;
+    public string signature;
+    public string purchaseToken;
+}
+
+public class GoogleSkuInfo
+{
+    public string productId;
+}

@@ -1,0 +1,72 @@
+// Stand-in for the Facebook Unity SDK's FB: no network, one local user who is logged in only after Login.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+using Facebook;
+
+public static class FB
+{
+    public const string AccessToken = "local-access-token";
+
+    public static readonly FBUser LocalUser = new FBUser("100000000000001", "Local", "Player", "male");
+
+    // Friends who also play, answered by "me/friends" and the user query; empty unless a test adds some.
+    public static readonly List<FBUser> Friends = new List<FBUser>();
+
+    public static bool isInitCalled { get; private set; }
+
+    public static bool IsLoggedIn { get; private set; }
+
+    public static string UserId
+    {
+        get { return IsLoggedIn ? LocalUser.Id : string.Empty; }
+    }
+
+    public static void Init(InitDelegate onInitComplete)
+    {
+        isInitCalled = true;
+        onInitComplete();
+    }
+
+    public static void Login(string scope, FacebookDelegate callback)
+    {
+        IsLoggedIn = true;
+        callback(new FBResult(JsonSerializer.Serialize(new { user_id = LocalUser.Id, access_token = AccessToken })));
+    }
+
+    public static void Logout()
+    {
+        IsLoggedIn = false;
+    }
+
+    // Answers "me", "me/friends..." ({"data": [friends]}) and "fql?q=..." ({"data": [the users whose quoted id is in the query]}).
+    public static void API(string query, HttpMethod method, FacebookDelegate callback)
+    {
+        query = query.TrimStart('/');
+        object reply = null;
+        string error = null;
+        if (!IsLoggedIn)
+            error = "Not logged in";
+        else if (query.StartsWith("me/friends"))
+            reply = new { data = Friends.Select(u => new { id = u.Id, first_name = u.FirstName, last_name = u.LastName, gender = u.Gender }) };
+        else if (query.StartsWith("fql"))
+        {
+            string fql = Uri.UnescapeDataString(query.Replace('+', ' '));
+            var users = new[] { LocalUser }.Concat(Friends).Where(u => fql.Contains("'" + u.Id + "'"));
+            reply = new { data = users.Select(u => new { uid = u.Id, first_name = u.FirstName, last_name = u.LastName, sex = u.Gender }) };
+        }
+        else if (query == "me" || query.StartsWith("me?"))
+            reply = new { id = LocalUser.Id, name = LocalUser.FirstName + " " + LocalUser.LastName, first_name = LocalUser.FirstName, last_name = LocalUser.LastName, gender = LocalUser.Gender };
+        else
+            error = "Unsupported query: " + query;
+        callback(error != null ? new FBResult(null, error) : new FBResult(JsonSerializer.Serialize(reply)));
+    }
+
+    // No dialog: every listed friend counts as invited.
+    public static void AppRequest(string message, string[] to = null, string filters = "", string[] excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate callback = null)
+    {
+        if (callback != null)
+            callback(new FBResult(JsonSerializer.Serialize(new { request = "1", to = Friends.Select(u => u.Id) })));
+    }
+}

@@ -1,0 +1,29 @@
+// Stand-in for the engine's player: the host's part of a start, and no more.
+// Usage: Player --data <persistentDataPath> [--assets <streamingAssetsPath>] [--seconds N]
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Player
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            string data = Path.Combine(Path.GetTempPath(), "slots-player");
+            string assets = "StreamingAssets";
+            float seconds = 0f;
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                if (args[i] == "--data") data = args[i + 1];
+                else if (args[i] == "--assets") assets = args[i + 1];
+                else if (args[i] == "--seconds") seconds = float.Parse(args[i + 1], System.Globalization.CultureInfo.InvariantCulture);
+            }
+            Directory.CreateDirectory(data);
+            EngineHost.Configure(Path.GetFullPath(data), Path.GetFullPath(assets));
+            Scenes.Register();
+            Application.LoadLevel("StartupScene");
+            EngineHost.RunRealTime(seconds);
+        }
+    }
+}

@@ -1,0 +1,149 @@
+// Stand-in for the Unity engine API (UnityEngine): Application, Time, Debug, Input, Screen, SystemInfo and Resources.
+using System;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform
+    {
+        OSXEditor,
+        WindowsEditor,
+        Android,
+        IPhonePlayer
+    }
+
+    public enum SystemLanguage
+    {
+        English,
+        Russian
+    }
+
+    public enum ThreadPriority
+    {
+        Low,
+        BelowNormal,
+        Normal,
+        High
+    }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        public bool isDone { get; internal set; }
+        public float progress { get { return isDone ? 1f : 0f; } }
+    }
+
+    public static class Application
+    {
+        public static string loadedLevelName { get; internal set; } = "";
+        public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
+        public static string streamingAssetsPath { get { return EngineHost.StreamingAssetsPath; } }
+
+        // An editor value: file URLs keep their "file:///" prefix and no native plugin is asked for device data.
+        public static RuntimePlatform platform { get { return RuntimePlatform.WindowsEditor; } }
+        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+        public static int targetFrameRate { get; set; } = -1;
+        public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
+
+        // The switch happens at the end of the current frame.
+        public static void LoadLevel(string name)
+        {
+            EngineHost.RequestLevel(name);
+        }
+
+        public static AsyncOperation LoadLevelAsync(string name)
+        {
+            return EngineHost.RequestLevel(name);
+        }
+
+        public static void OpenURL(string url)
+        {
+            Console.WriteLine("OpenURL: " + url);
+        }
+    }
+
+    // All clocks follow the engine's frame clock.
+    public static class Time
+    {
+        public static float deltaTime { get { return EngineHost.deltaTime; } }
+        public static float time { get { return (float)EngineHost.time; } }
+        public static float realtimeSinceStartup { get { return (float)EngineHost.time; } }
+    }
+
+    public static class Debug
+    {
+        public static void Log(object message)
+        {
+            Console.WriteLine(message);
+        }
+
+        public static void LogWarning(object message)
+        {
+            Console.WriteLine("Warning: " + message);
+        }
+
+        public static void LogError(object message)
+        {
+            Console.WriteLine("Error: " + message);
+        }
+
+        public static void LogException(Exception exception)
+        {
+            Console.WriteLine("Exception: " + exception);
+        }
+    }
+
+    // Plain state that a host may set; button-up flags last one frame.
+    public static class Input
+    {
+        static readonly bool[] buttonUp = new bool[3];
+
+        public static Vector3 mousePosition { get; set; }
+        public static bool multiTouchEnabled { get; set; }
+
+        public static bool GetMouseButtonUp(int button)
+        {
+            return buttonUp[button];
+        }
+
+        public static void SetMouseButtonUp(int button)
+        {
+            buttonUp[button] = true;
+        }
+
+        internal static void EndFrame()
+        {
+            Array.Clear(buttonUp);
+        }
+    }
+
+    public static class Screen
+    {
+        public static int width { get; private set; } = 1280;
+        public static int height { get; private set; } = 720;
+
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            Screen.width = width;
+            Screen.height = height;
+        }
+    }
+
+    public static class SystemInfo
+    {
+        public static string deviceModel { get { return "PC"; } }
+        public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
+    }
+
+    // Only objects the host registered with EngineHost.RegisterResource are found.
+    public static class Resources
+    {
+        public static Object Load(string path)
+        {
+            return EngineHost.resources.TryGetValue(path, out Object obj) ? obj : null;
+        }
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            return new AsyncOperation { isDone = true };
+        }
+    }
+}

@@ -1,0 +1,206 @@
+// Stand-in for the Unity engine API (UnityEngine): the host side that builds scenes, registers resources and runs frames.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+
+namespace UnityEngine
+{
+    public static class EngineHost
+    {
+        internal static readonly List<GameObject> objects = new List<GameObject>();
+        internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        internal static readonly List<Object> pendingDestroy = new List<Object>();
+        static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+        internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
+        internal static double time;
+        internal static float deltaTime;
+        internal static int frameCount;
+        static string pendingLevel;
+        static AsyncOperation pendingLevelOp;
+        static string persistentPath, streamingPath;
+
+        public static void Configure(string persistentDataPath, string streamingAssetsPath)
+        {
+            persistentPath = persistentDataPath;
+            streamingPath = streamingAssetsPath;
+            Directory.CreateDirectory(persistentPath);
+            PlayerPrefs.Load();
+        }
+
+        internal static string PersistentDataPath
+        {
+            get
+            {
+                if (persistentPath == null)
+                {
+                    persistentPath = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH")
+                        ?? Path.Combine(Path.GetTempPath(), "unity-standin", "persistent");
+                    Directory.CreateDirectory(persistentPath);
+                }
+                return persistentPath;
+            }
+        }
+
+        internal static string StreamingAssetsPath
+        {
+            get
+            {
+                return streamingPath ??= Environment.GetEnvironmentVariable("UNITY_STREAMING_ASSETS_PATH")
+                    ?? Path.Combine(Path.GetTempPath(), "unity-standin", "streaming");
+            }
+        }
+
+        // The builder runs at the end of the frame that asked for the scene, after the old scene is torn down.
+        public static void RegisterScene(string sceneName, Action build)
+        {
+            scenes[sceneName] = build;
+        }
+
+        // A registered GameObject becomes an asset: it gets no more messages and is not part of any scene.
+        public static void RegisterResource(string path, Object obj)
+        {
+            resources[path] = obj;
+            if (obj is GameObject go)
+                go.isAsset = true;
+        }
+
+        public static void SendMessage(GameObject go, string method, object arg = null)
+        {
+            foreach (Component c in go.components.ToArray())
+                if (c is MonoBehaviour mb && !mb.destroyed)
+                    Messages.Call(mb, method, arg);
+        }
+
+        public static void RunFrames(int count, float step = 1f / 60f)
+        {
+            for (int i = 0; i < count; i++)
+                Frame(step, true);
+        }
+
+        public static void RunSeconds(float seconds, float step = 1f / 60f)
+        {
+            double end = time + seconds - 1e-6;
+            while (time < end)
+                Frame(step, true);
+        }
+
+        public static bool RunUntil(Func<bool> done, float maxSeconds, float step = 1f / 60f)
+        {
+            double end = time + maxSeconds - 1e-6;
+            while (!done())
+            {
+                if (time >= end)
+                    return false;
+                Frame(step, true);
+            }
+            return true;
+        }
+
+        // Frames paced by the wall clock; seconds <= 0 runs until the process is stopped.
+        public static void RunRealTime(float seconds)
+        {
+            var clock = Stopwatch.StartNew();
+            double last = 0;
+            while (seconds <= 0 || last < seconds)
+            {
+                int fps = Application.targetFrameRate > 0 ? Application.targetFrameRate : 60;
+                double wait = last + 1.0 / fps - clock.Elapsed.TotalSeconds;
+                if (wait > 0)
+                    Thread.Sleep(TimeSpan.FromSeconds(wait));
+                double now = clock.Elapsed.TotalSeconds;
+                Frame((float)(now - last), false);
+                last = now;
+            }
+        }
+
+        public static void Reset()
+        {
+            foreach (GameObject go in objects.ToArray())
+                if (!go.destroyed && go.transform.parentT == null)
+                    go.DestroyTree();
+            objects.Clear();
+            behaviours.Clear();
+            Coroutines.running.Clear();
+            pendingDestroy.Clear();
+            scenes.Clear();
+            resources.Clear();
+            pendingLevel = null;
+            pendingLevelOp = null;
+            time = 0;
+            deltaTime = 0;
+            frameCount = 0;
+            Application.loadedLevelName = "";
+            Input.mousePosition = new Vector3();
+            PlayerPrefs.Load();
+        }
+
+        internal static AsyncOperation RequestLevel(string name)
+        {
+            pendingLevel = name;
+            pendingLevelOp = new AsyncOperation();
+            return pendingLevelOp;
+        }
+
+        // Start for new components, Update, coroutines, deferred destroys, then a pending level load.
+        static void Frame(float step, bool fixedStep)
+        {
+            WWW.Settle(fixedStep);
+            frameCount++;
+            time += step;
+            deltaTime = step;
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+                if (!mb.started && mb.awoken && Runnable(mb))
+                {
+                    mb.started = true;
+                    Messages.Call(mb, "Start");
+                }
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+                if (mb.started && Runnable(mb))
+                    Messages.Call(mb, "Update");
+            Coroutines.ResumeAll();
+            while (pendingDestroy.Count > 0)
+            {
+                Object[] list = pendingDestroy.ToArray();
+                pendingDestroy.Clear();
+                foreach (Object obj in list)
+                    Object.DestroyNow(obj);
+            }
+            if (pendingLevel != null)
+                LoadPendingLevel();
+            Input.EndFrame();
+        }
+
+        static bool Runnable(MonoBehaviour mb)
+        {
+            return !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy;
+        }
+
+        static void LoadPendingLevel()
+        {
+            string name = pendingLevel;
+            AsyncOperation op = pendingLevelOp;
+            pendingLevel = null;
+            pendingLevelOp = null;
+            foreach (GameObject go in objects.ToArray())
+                if (!go.destroyed && go.transform.parentT == null && !go.keepOnLoad && !go.isAsset)
+                    go.DestroyTree();
+            Application.loadedLevelName = name;
+            if (scenes.TryGetValue(name, out Action build))
+            {
+                try
+                {
+                    build();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+            else
+                Debug.LogWarning("No builder registered for scene " + name);
+            op.isDone = true;
+        }
+    }
+}

@@ -11,6 +11,31 @@ namespace Player
         {
             EngineHost.RegisterScene("StartupScene", BuildStartupScene);
             EngineHost.RegisterScene("InitScene", BuildInitScene);
+            RegisterStartPopup();
+        }
+
+        // Blank placeholder of the popup prefab a returning guest's start shows (Resources "popups/...").
+        static void RegisterStartPopup()
+        {
+            GameObject popup = Node(null, "BeforeAppConnectPopup", typeof(Popups.Windows.BeforeAppConnectPopup));
+            Node(popup, "CloseButton", typeof(BoxCollider), typeof(tk2dUIItem));
+            Node(popup, "LoginButtons/LoginButtonFB", typeof(BoxCollider), typeof(tk2dUIItem));
+            Node(popup, "LoginButtons/LoginButtonOK", typeof(BoxCollider), typeof(tk2dUIItem));
+            Node(popup, "DontShowTick/TickUI", typeof(BoxCollider), typeof(tk2dUIItem), typeof(tk2dUIToggleButton));
+            EngineHost.RegisterResource("popups/BeforeAppConnectPopup", popup);
+            popup.SetActive(true);
+        }
+
+        // Clicks the UI item at "Object/child/path" once that object is active (the user's tap).
+        public static bool Click(string path)
+        {
+            int slash = path.IndexOf('/');
+            GameObject root = GameObject.Find(slash < 0 ? path : path.Substring(0, slash));
+            Transform target = root == null || slash < 0 ? root?.transform : root.transform.Find(path.Substring(slash + 1));
+            tk2dUIItem item = target != null && target.gameObject.activeInHierarchy ? target.GetComponent<tk2dUIItem>() : null;
+            if (item != null)
+                item.SimulateClick();
+            return item != null;
         }
 
         static void BuildStartupScene()

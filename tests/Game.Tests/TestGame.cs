@@ -41,6 +41,20 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "LobbyScene", 30f), "the lobby was not loaded");
         }
 
+        // Sends a request through the game's ServerConnector and runs frames until its reply of type T
+        // has reached the connector's listeners (the game's processors have run by then).
+        public static T Send<T>(ServerRequest request) where T : ServerResponse
+        {
+            T reply = null;
+            ServerConnector.ServerEventHandler listen = r => { if (r is T t) reply = t; };
+            ServerConnector.instance.ServerReply += listen;
+            ServerConnector.instance.SendRequest(request);
+            bool done = EngineHost.RunUntil(() => reply != null, 20f);
+            ServerConnector.instance.ServerReply -= listen;
+            Assert.True(done, "no " + typeof(T).Name + " came back");
+            return reply;
+        }
+
         static string FindStreamingAssets()
         {
             string dir = AppContext.BaseDirectory;

@@ -55,12 +55,14 @@ namespace Game.Tests
             return reply;
         }
 
-        static string FindStreamingAssets()
+        static string FindStreamingAssets([System.Runtime.CompilerServices.CallerFilePath] string source = "")
         {
-            string dir = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "StreamingAssets")))
-                dir = Path.GetDirectoryName(dir);
-            return Path.Combine(dir, "StreamingAssets");
+            string dir = Path.GetDirectoryName(source);
+            if (!Directory.Exists(Path.Combine(dir, "../../StreamingAssets")))
+                for (dir = AppContext.BaseDirectory; !Directory.Exists(Path.Combine(dir, "StreamingAssets")); dir = Path.GetDirectoryName(dir)) { }
+            else
+                dir = Path.Combine(dir, "../..");
+            return Path.GetFullPath(Path.Combine(dir, "StreamingAssets"));
         }
     }
 }

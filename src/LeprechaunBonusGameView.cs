@@ -72,8 +72,7 @@ public class LeprechaunBonusGameView : BaseBonusGameView, IDynamicTextContainer
 			_multPos[i] = multPositions[i].AsFloat;
 		}
 		
-		// Both position arrays are read from the first result entry.
-		JSONArray gotPositions = _result[0]["positions"].AsArray;
+		JSONArray gotPositions = _result[1]["positions"].AsArray;
 		_gotPos = new float[gotPositions.Count];
 		for (int i = 0; i < gotPositions.Count; i++)
 		{

@@ -39,6 +39,7 @@ public abstract class TweenedValueComponent: AdvancedMonoBehaviour {
 				break;
 			}
 		}
+		PostComponentInited();
 	}
 
 	/*

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 
 namespace SimpleJSON
 {
@@ -148,10 +149,12 @@ namespace SimpleJSON
 		
 		/// <summary>
 		/// Objects become JSONClass and arrays JSONArray; every other value becomes a JSONData
-		/// holding the string, or the number/true/false/null as written. Invalid text throws.
+		/// holding the string, or the number/true/false/null as written. Bare words are read as
+		/// text (OKPlugin writes {replyOn:login, success:false}). Invalid text throws.
 		/// </summary>
 		public static JSONNode Parse (string aJSON)
 		{
+			aJSON = Regex.Replace (aJSON, "\"(?:[^\"\\\\]|\\\\.)*\"|([^\\s{}\\[\\],:\"]+)", m => m.Groups [1].Success ? "\"" + m.Value + "\"" : m.Value);
 			using (JsonDocument doc = JsonDocument.Parse (aJSON))
 				return FromElement (doc.RootElement);
 		}

@@ -63,6 +63,11 @@ namespace GameServer
             [BonusIcon] = new[] {0, 0, 0, 0, 0}, [Scatter] = new[] {20, 10, 5, 0, 0},
         };
 
+        /// <summary>Slot missions: type, target and award at slot level 1 (both grow with the level), icon for getIcons.</summary>
+        public static readonly (string Type, long Target, long Award, int Icon)[] Missions = {
+            ("spinNormal", 20, 1000, 0), ("getCoins", 5000, 2000, 0), ("getIcons", 15, 1500, 1),
+        };
+
         /// <summary>Icons drawn for each reel position, equally likely.</summary>
         public static readonly int[] Strip = {
             1, 1, 2, 2, 2, 3, 3, 3, 4, 4, 4, 5, 5, 5, 5, 6, 6, 6, 6, 7, 7, 7, 7, 8, 8, 8, 8, Wild, BonusIcon, Scatter,
@@ -158,11 +163,11 @@ namespace GameServer
             return new JsonObject { ["default"] = new JsonArray(Menu.Select(i => (JsonNode)i.Hash()).ToArray()) };
         }
 
-        public static JsonObject PromoHash(long startedAt)
+        public static JsonObject PromoHash(long startedAt, string saleType)
         {
             return new JsonObject {
-                ["id"] = PromoId, ["name"] = "x5", ["price_list"] = "default", ["date_from"] = startedAt,
-                ["date_to"] = startedAt + PromoTime, ["saleType"] = "x5", ["promoTime"] = PromoTime,
+                ["id"] = PromoId, ["name"] = saleType, ["price_list"] = "default", ["date_from"] = startedAt,
+                ["date_to"] = startedAt + PromoTime, ["saleType"] = saleType, ["promoTime"] = PromoTime,
                 ["buyCount"] = PromoBuyCount, ["hasFlash"] = true,
             };
         }

@@ -7,6 +7,9 @@ namespace GameServer
 {
     public partial class Server
     {
+        /// <summary>Test switch: the sector index both rings take on the next Wheel/spin (11 = key and lock).</summary>
+        public int? NextWheelSector;
+
         /// <summary>User/login: guest userId ("" = new user) or socId + sn; a new session key each time.</summary>
         JsonObject Login(Call c)
         {
@@ -23,8 +26,11 @@ namespace GameServer
             u.SessionKey = Guid.NewGuid().ToString("N");
             u.WheelLevel = u.Level;
             RefillWheel(u, c.Now);
+            bool known = u.Slots.Count > 0;
             foreach (SlotInfo s in Catalog.Slots.Where(s => s.UnlockLevel <= u.Level)) {
-                if (!u.Slots.ContainsKey(s.Id)) OpenSlot(u, s, c.Now);
+                if (u.Slots.ContainsKey(s.Id)) continue;
+                OpenSlot(u, s, c.Now);
+                if (known) c.Commands.Add(SlotOpenCommand(s, u));
             }
 
             JsonObject user = UserHash(u);
@@ -45,6 +51,16 @@ namespace GameServer
             };
             if (u.OfferStartedAt > 0) AddOffer(u, response, c.Now);
             return response;
+        }
+
+        /// <summary>User/updateDeviceIos (not signed): keeps the device and tracking info of the user userId names.</summary>
+        JsonObject UpdateDevice(Call c)
+        {
+            if (Store.Users.TryGetValue(Text(c.Params["userId"]), out User u)) {
+                u.DeviceInfo = Text(c.Params["deviceInfo"]);
+                u.TrackingInfo = Text(c.Params["trackingInfo"]);
+            }
+            return new JsonObject();
         }
 
         /// <summary>Lobby: refills the wheel once its timer has passed.</summary>
@@ -83,16 +99,22 @@ namespace GameServer
             if (--u.WheelSpins == 0) u.WheelReadyAt = c.Now + Catalog.WheelPeriod;
             var small = Catalog.WheelSmall(u.WheelLevel);
             var big = Catalog.WheelBig(u.WheelLevel);
-            var (inType, inAmount) = small[rnd.Next(small.Length)];
-            var (outType, outAmount) = big[rnd.Next(big.Length)];
+            var (inType, inAmount) = small[NextWheelSector ?? rnd.Next(small.Length)];
+            var (outType, outAmount) = big[NextWheelSector ?? rnd.Next(big.Length)];
+            NextWheelSector = null;
             if (inType == "coins" && outType == "coins") u.Coins += inAmount * outAmount;
             if (inType == "coins" && outType == "spin") u.WheelSpins += (int)outAmount;
             SlotInfo next = Catalog.Slots.Where(s => !u.Slots.ContainsKey(s.Id)).OrderBy(s => s.UnlockLevel).FirstOrDefault();
             if (inType == "open" && outType == "open" && next != null) {
                 OpenSlot(u, next, c.Now);
-                c.Commands.Add(new JsonObject { ["type"] = "slot_open", ["prop"] = new JsonObject { ["slotData"] = SlotHash(next, u.Slots[next.Id]) } });
+                c.Commands.Add(SlotOpenCommand(next, u));
             }
             return new JsonObject { ["small"] = Pair(inType, inAmount), ["big"] = Pair(outType, outAmount), ["user"] = UserHash(u) };
+        }
+
+        static JsonObject SlotOpenCommand(SlotInfo info, User u)
+        {
+            return new JsonObject { ["type"] = "slot_open", ["prop"] = new JsonObject { ["slotData"] = SlotHash(info, u.Slots[info.Id]) } };
         }
 
         static void RefillWheel(User u, long now)

@@ -38,7 +38,7 @@ namespace GameServer
                 ["flashBuyed"] = u.FlashBuyed, ["flashClose"] = u.FlashClosed,
             };
             response["user"] = user;
-            response["regularPromos"] = new JsonObject { [Catalog.PromoId.ToString()] = Catalog.PromoHash(u.OfferStartedAt) };
+            response["regularPromos"] = new JsonObject { [Catalog.PromoId.ToString()] = Catalog.PromoHash(u.OfferStartedAt, u.OfferType) };
         }
 
         /// <summary>Payment/Android/googlePlayVerifyPurchaseV2: purchase_data is the store's purchase JSON;
@@ -60,7 +60,7 @@ namespace GameServer
                 u.OfferBuyCount++;
                 if (item.Flash) u.FlashBuyed = true;
             }
-            u.LastPayment = new Payment { Amount = item.Price, Type = item.PromoId > 0 ? "x5" : item.Type, Coins = item.Total };
+            u.LastPayment = new Payment { Amount = item.Price, Type = item.PromoId > 0 ? u.OfferType : item.Type, Coins = item.Total };
             c.Root["money"] = item.Price;
             return new JsonObject { ["user"] = UserHash(u) };
         }

@@ -14,6 +14,7 @@ namespace GameServer
             return new JsonObject {
                 ["bets"] = Ints(Catalog.Bets(c.User.Level).Select(b => (long)b)), ["state"] = StateHash(c.State, true),
                 ["level"] = Catalog.SlotLevels(c.State.Level), ["paytable"] = Catalog.PaytableHash(), ["user"] = UserHash(c.User),
+                ["miniGame"] = MissionProgress(c.State), ["miniGameBalance"] = MissionObjectives(c.State),
             };
         }
 
@@ -65,6 +66,12 @@ namespace GameServer
             if (all(Catalog.BonusIcon) >= 3) s.HasBonus = true;
             int scatters = all(Catalog.Scatter);
             if (scatters >= 3) s.FreeSpins += Catalog.Paytable[Catalog.Scatter][5 - Math.Min(scatters, 5)];
+            for (int i = 0; i < s.Missions.Length; i++) {
+                var m = Catalog.Missions[i];
+                s.Missions[i] += m.Type == "spinNormal" ? (free ? 0 : 1) : m.Type == "getCoins" ? payout : all(m.Icon);
+            }
+            JsonObject missions = MissionProgress(s);
+            MissionsDone(c);
 
             u.Coins += payout;
             s.LastPayout = payout;
@@ -82,8 +89,39 @@ namespace GameServer
             };
             return new JsonObject {
                 ["result"] = new JsonArray(step), ["state"] = StateHash(s, false), ["user"] = UserHash(u),
-                ["bets"] = Ints(Catalog.Bets(u.Level).Select(b => (long)b)),
+                ["bets"] = Ints(Catalog.Bets(u.Level).Select(b => (long)b)), ["miniGame"] = missions,
             };
+        }
+
+        /// <summary>miniGameBalance: the missions at the slot's level, {"n": {type, target, award, icon}}.</summary>
+        static JsonObject MissionObjectives(SlotState s)
+        {
+            var objectives = new JsonObject();
+            for (int i = 0; i < Catalog.Missions.Length; i++) {
+                var m = Catalog.Missions[i];
+                objectives[(i + 1).ToString()] = new JsonObject { ["type"] = m.Type, ["target"] = m.Target * s.Level, ["award"] = m.Award * s.Level, ["icon"] = m.Icon };
+            }
+            return objectives;
+        }
+
+        /// <summary>miniGame: each mission's progress, {"n": value}.</summary>
+        static JsonObject MissionProgress(SlotState s)
+        {
+            var progress = new JsonObject();
+            for (int i = 0; i < s.Missions.Length; i++) progress[(i + 1).ToString()] = s.Missions[i];
+            return progress;
+        }
+
+        /// <summary>Once every mission has reached its target: pays all their awards and starts the next round from 0,
+        /// sent as a miniGameLevel command (the reply's miniGame still shows the finished round).</summary>
+        static void MissionsDone(Call c)
+        {
+            SlotState s = c.State;
+            if (Catalog.Missions.Where((m, i) => s.Missions[i] < m.Target * s.Level).Any()) return;
+            c.User.Coins += Catalog.Missions.Sum(m => m.Award) * s.Level;
+            Array.Clear(s.Missions);
+            c.Commands.Add(new JsonObject { ["type"] = "miniGameLevel", ["prop"] = new JsonObject { ["new"] = new JsonObject {
+                ["progress"] = MissionProgress(s), ["objective"] = MissionObjectives(s) } } });
         }
 
         int Draw()
@@ -148,27 +186,32 @@ namespace GameServer
             JsonObject One(string key, JsonNode value) => new JsonObject { [key] = value };
             JsonArray got;
             switch (theme) {
-            case "alice": case "autumnwoods": case "dragoneggs": case "squirrels": case "jail":
-                // Prizes in pick order, then a breaker (0) that ends the game.
+            case "alice": case "autumnwoods": case "dragoneggs": case "squirrels":
+                // Prizes in pick order, then a breaker (0) that ends the game; positions fill the unpicked items (11 at most).
                 got = Values(rnd.Next(1, 6));
                 units = Sum(got);
                 got.Add(0);
                 var jackpot = One("got", got);
-                if (theme != "squirrels" && theme != "jail") jackpot["positions"] = Values(5);
+                if (theme != "squirrels") jackpot["positions"] = Values(11 - got.Count);
                 return new JsonArray(jackpot);
+            case "jail":
+                // One entry per dynamite, one for each of the 3 wall spots; 0 = miss.
+                got = Ints(Enumerable.Range(0, 3).Select(_ => (long)rnd.Next(0, 11)));
+                units = Sum(got);
+                return new JsonArray(One("got", got));
             case "pippiscircus":
-                // Keys won, then one chest reward per key.
+                // Keys won (the 3 other cages shown), then one chest reward per key (the 4 - keys other beds shown).
                 int keys = rnd.Next(1, 4);
                 got = Values(keys);
                 units = Sum(got);
-                return new JsonArray(new JsonObject { ["win"] = keys, ["positions"] = Values(2) }, new JsonObject { ["got"] = got, ["positions"] = Values(3) });
+                return new JsonArray(new JsonObject { ["win"] = keys, ["positions"] = Values(3) }, new JsonObject { ["got"] = got, ["positions"] = Values(4 - keys) });
             case "bugsrace": case "grannies": case "leprechaun": case "stampcollector":
-                // A multiplier pick, then a prize pick; win = prize x multiplier.
+                // A multiplier pick among 5, then a prize pick (4 other items, 3 other racers); win = prize x multiplier,
+                // sent as got (the stamp collector multiplies got itself).
                 int mult = rnd.Next(1, 6), prize = rnd.Next(1, 11);
                 units = (long)mult * prize;
-                int others = theme == "bugsrace" ? 4 : 2;
-                return new JsonArray(new JsonObject { ["mult"] = mult, ["positions"] = Values(others) },
-                    new JsonObject { ["got"] = new JsonArray(prize), ["positions"] = Values(others) });
+                return new JsonArray(new JsonObject { ["mult"] = mult, ["positions"] = Values(4) },
+                    new JsonObject { ["got"] = new JsonArray(theme == "stampcollector" ? prize : units), ["positions"] = Values(theme == "bugsrace" ? 3 : 4) });
             case "houseofwonders":
                 var rounds = Enumerable.Range(0, 3).Select(_ => new JsonObject { ["got"] = rnd.Next(1, 11), ["positions"] = Values(3) }).ToArray();
                 units = rounds.Sum(r => Num(r["got"]));
@@ -176,6 +219,8 @@ namespace GameServer
             case "icecreamtruck": case "seaside": case "geishasgarden": case "worms":
                 got = Picks(rnd.Next(1, 6), 3);
                 units = Sum(got);
+                // Geisha's game ends on the first empty shell.
+                if (theme == "geishasgarden") got.Add(new JsonObject { ["win"] = 0, ["mult"] = 1 });
                 return new JsonArray(One("got", got));
             case "skyguardians":
                 // A weapon multiplier, then one result per shot (0 = miss), already multiplied.
@@ -188,8 +233,8 @@ namespace GameServer
                 units = steps.Sum(x => Num(x["payout"]));
                 return new JsonArray(steps);
             case "submarines":
-                // Only win:false entries become torpedo hits; their payouts are the prizes.
-                var hits = Enumerable.Range(0, rnd.Next(3, 6)).Select(_ => new JsonObject { ["win"] = false, ["payout"] = rnd.Next(0, 11) }).ToArray();
+                // Only win:false entries become torpedo hits; their payouts are the prizes (4 ships: at most 4 hits).
+                var hits = Enumerable.Range(0, rnd.Next(3, 5)).Select(_ => new JsonObject { ["win"] = false, ["payout"] = rnd.Next(0, 11) }).ToArray();
                 units = hits.Sum(x => Num(x["payout"]));
                 return new JsonArray(hits);
             default:

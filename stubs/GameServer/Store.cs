@@ -22,7 +22,11 @@ namespace GameServer
         public long OfferStartedAt;
         public int OfferBuyCount;
         public bool FlashBuyed, FlashClosed;
+        /// <summary>The personal offer's saleType (x5, random_package, user_choice, single_position).</summary>
+        public string OfferType = "x5";
         public Payment LastPayment;
+        /// <summary>The JSON strings the last User/updateDeviceIos sent.</summary>
+        public string DeviceInfo, TrackingInfo;
     }
 
     public class SlotState
@@ -31,6 +35,8 @@ namespace GameServer
         public long Points, Bonus, NextBonusAt, RiskAmount, LastPayout;
         public bool HasBonus, HasRisk;
         public List<long> RiskCards = new List<long>();
+        /// <summary>Progress of each of Catalog.Missions.</summary>
+        public long[] Missions = new long[Catalog.Missions.Length];
     }
 
     public class Gift

@@ -1,0 +1,223 @@
+using System;
+using System.Linq;
+using ContainerUtils;
+using Friends;
+using GameServer;
+using Popups.Data;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SocialTests : IDisposable
+    {
+        const string Popups = "PopupManager/ContentContainer/";
+
+        static Store Store => TestGame.Server.Store;
+
+        public void Dispose()
+        {
+            FB.Logout();
+            FB.Friends.Clear();
+        }
+
+        [Fact]
+        public void SocialLoginRelaunchesAsTheFbUserAndLogoutReturnsToTheGuest()
+        {
+            OKPlugin.isInitCalled = false; // a fresh app process: the OK gate hears the plugin only after its own init
+            TestGame.Start(TestGame.NewDataDir());
+            string guest = MainScript.gameData.user.serverId;
+            bool? loginResult = null;
+            MainScript.instance.loginFailedEvent += ok => loginResult = ok;
+            MainScript.instance.SocialLogin("ok");
+            Assert.False(loginResult);
+
+            MainScript.instance.SocialLogin("fb");
+            Relaunched();
+            Assert.Equal("fb", MainScript.instance.activeSocialGate.SNCode);
+            lock (Store.Lock)
+                Assert.Equal(Me().Id, MainScript.gameData.user.serverId);
+
+            MainScript.instance.SocialLogout();
+            Relaunched();
+            Assert.Null(MainScript.instance.activeSocialGate);
+            Assert.Equal(guest, MainScript.gameData.user.serverId);
+        }
+
+        [Fact]
+        public void ReturningGuestPicksGuestAtTheConnectChoiceAndKeepsItsId()
+        {
+            string data = TestGame.NewDataDir();
+            TestGame.Start(data);
+            string guest = MainScript.gameData.user.serverId;
+
+            EngineHost.Reset();
+            EngineHost.Configure(data, data); // the assets were copied by the first start
+            Player.Scenes.Register();
+            Application.LoadLevel("StartupScene");
+            string popup = Popups + "BeforeAppConnectPopup(Clone)/";
+            Assert.True(EngineHost.RunUntil(() => Find(popup + "CloseButton") != null, 30f), "no connect choice");
+            EngineHost.RunFrames(1);
+            Assert.True(Player.Scenes.Click(popup + "DontShowTick/TickUI"));
+            Player.Scenes.Click(popup + "CloseButton");
+            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "LobbyScene", 30f));
+            Assert.Equal(guest, MainScript.gameData.user.serverId);
+
+            TestGame.Start(data);
+            Assert.Equal(guest, MainScript.gameData.user.serverId);
+        }
+
+        [Fact]
+        public void FriendListTakesTheGiftTimesFromTheServer()
+        {
+            string friend = Friend();
+            long sent = Server.Now() - 100;
+            lock (Store.Lock)
+                Me().GiftSentAt[friend] = sent;
+            StartAsFb();
+            FriendsManager friends = MainScript.instance.friendsManager;
+            Assert.True(EngineHost.RunUntil(() => friends.appFriends.Any(f => f.sentGiftTime != 0), 10f));
+            FriendItemData item = Assert.Single(friends.appFriends);
+            Assert.Equal(friend, item.userInfo.userId);
+            Assert.Equal(sent, item.sentGiftTime);
+        }
+
+        [Fact]
+        public void GiftsAreAddedByIdAndCollectedOneAndAll()
+        {
+            string friend = Friend();
+            StartAsFb();
+            string[] ids;
+            lock (Store.Lock)
+            {
+                var inbox = Store.Inbox(FB.LocalUser.Id);
+                inbox.Clear();
+                for (int i = 0; i < 3; i++)
+                    inbox.Add(new Gift { Id = Store.NewGiftId(), From = friend, SentTime = Server.Now(), ExpireTime = Server.Now() + 600, Coins = 1000 });
+                ids = inbox.Select(g => g.Id).ToArray();
+            }
+            GameObject popup = Register(typeof(Popups.Windows.FriendsGiftsPopup), "NoGifts", "HasFriendsButtons/InviteFriendsButton", "HasFriendsButtons/SendGiftsButton", "CollectAllButton");
+            Node(popup, "CollectAllButton/Title", typeof(tk2dTextMesh));
+            Scroll(popup, "ScrollableContainerV", typeof(ScrollItemsContainerV));
+            var gifts = MainScript.instance.friendsManager.receivedGifts;
+            PopupManager.instance.AddPopup(new FriendsGiftsPopupData());
+            Assert.True(EngineHost.RunUntil(() => gifts.Count == 3, 10f));
+            TestGame.Send<GetGiftsResponse>(new GetGiftsRequest());
+            Assert.Equal(ids, gifts.Select(g => g.id));
+            Assert.All(gifts, g => Assert.Equal(("coins", 1000, friend), (g.type, g.amount, g.friend.userId)));
+
+            double coins = MainScript.gameData.user.coins;
+            gifts[0].Collect();
+            Assert.True(EngineHost.RunUntil(() => MainScript.gameData.user.coins == coins + 1000, 10f));
+            Assert.Equal(ids.Skip(1), gifts.Select(g => g.id));
+            Assert.True(Player.Scenes.Click(Popups + "FriendsGiftsPopup(Clone)/CollectAllButton"));
+            Assert.True(EngineHost.RunUntil(() => MainScript.gameData.user.coins == coins + 3000, 10f));
+            Assert.Empty(gifts);
+            lock (Store.Lock)
+                Assert.Empty(Store.Inbox(FB.LocalUser.Id));
+        }
+
+        [Fact]
+        public void GiftsGoOnlyToFriendsWhoseLastGiftIsOverADayOld()
+        {
+            string due = Friend(), recent = Friend();
+            lock (Store.Lock)
+            {
+                Me().GiftSentAt[due] = Server.Now() - 86500;
+                Me().GiftSentAt[recent] = Server.Now() - 100;
+            }
+            StartAsFb();
+            var friends = MainScript.instance.friendsManager.appFriends;
+            Assert.True(EngineHost.RunUntil(() => friends.Count == 2 && friends.All(f => f.sentGiftTime != 0), 10f));
+            GameObject popup = Register(typeof(Popups.Windows.SendGiftsPopup), "NoMoreFriends/InviteMoreFriends", "Hint", "SendGiftsButton", "SelectAllButton");
+            Scroll(popup, "LeftScrollableContainer", typeof(ScrollItemsContainerV));
+            Scroll(popup, "RightScrollableContainer", typeof(SendGiftListScrollableV));
+            PopupManager.instance.AddPopup(new SendGiftsPopupData());
+            string path = Popups + "SendGiftsPopup(Clone)/";
+            Assert.Equal(1, Find(path + "LeftScrollableContainer").GetComponent<ScrollItemsContainerV>().ItemsAmount);
+
+            Assert.True(Player.Scenes.Click(path + "SelectAllButton"));
+            Assert.True(Player.Scenes.Click(path + "SendGiftsButton"));
+            FriendItemData sentTo = friends.Single(f => f.userInfo.userId == due);
+            Assert.True(EngineHost.RunUntil(() => { lock (Store.Lock) return Store.Inbox(due).Count == 1 && Me().GiftSentAt[due] == sentTo.sentGiftTime; }, 10f));
+            lock (Store.Lock)
+            {
+                Assert.Equal(FB.LocalUser.Id, Store.Inbox(due)[0].From);
+                Assert.Empty(Store.Inbox(recent));
+            }
+            Assert.True(Find(path + "NoMoreFriends").activeSelf);
+        }
+
+        static void StartAsFb()
+        {
+            FB.Login(string.Empty, r => { });
+            TestGame.Start(TestGame.NewDataDir());
+            EngineHost.RunSeconds(1f);
+        }
+
+        static void Relaunched()
+        {
+            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "InitScene", 10f), "no relaunch");
+            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "LobbyScene", 30f), "the lobby was not loaded");
+        }
+
+        // The server user of the FB stand-in's local user; call under Store.Lock.
+        static GameServer.User Me()
+        {
+            return Store.FindSocial(FB.LocalUser.Id, "fb") ?? Store.Create("fb", FB.LocalUser.Id);
+        }
+
+        // A new FB friend who also plays (has a server user).
+        static string Friend()
+        {
+            string id = "2" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            FB.Friends.Add(new FBUser(id, "Friend", id, "female"));
+            lock (Store.Lock)
+                Store.Create("fb", id);
+            return id;
+        }
+
+        static GameObject Find(string path)
+        {
+            int slash = path.IndexOf('/');
+            return GameObject.Find(path.Substring(0, slash))?.transform.Find(path.Substring(slash + 1).TrimEnd('/'))?.gameObject;
+        }
+
+        // A bare placeholder of Resources "popups/<type>" with the named buttons.
+        static GameObject Register(Type type, params string[] buttons)
+        {
+            GameObject popup = Node(null, type.Name, type);
+            foreach (string button in buttons)
+                Node(popup, button, typeof(BoxCollider), typeof(tk2dUIItem));
+            EngineHost.RegisterResource("popups/" + type.Name, popup);
+            popup.SetActive(true);
+            return popup;
+        }
+
+        static void Scroll(GameObject popup, string path, Type container)
+        {
+            GameObject c = Node(popup, path, typeof(BoxCollider), container);
+            Node(c, "MinMaskObject", typeof(Renderer), typeof(tk2dUIMask));
+            Node(c, "MaxMaskObject", typeof(Renderer), typeof(tk2dUIMask)).transform.localPosition = new Vector3(0, 3, 0);
+            Node(c, "ItemsContainer/Item", typeof(ScrollItem));
+        }
+
+        static GameObject Node(GameObject parent, string path, params Type[] components)
+        {
+            GameObject go = parent;
+            foreach (string name in path.Split('/'))
+            {
+                Transform found = go?.transform.Find(name);
+                GameObject child = found != null ? found.gameObject : new GameObject(name);
+                if (found == null && go != null)
+                    child.transform.parent = go.transform;
+                else if (go == null)
+                    child.SetActive(false);
+                go = child;
+            }
+            foreach (Type type in components)
+                go.AddComponent(type);
+            return go;
+        }
+    }
+}

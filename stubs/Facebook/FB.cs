@@ -14,6 +14,9 @@ public static class FB
     // Friends who also play, answered by "me/friends" and the user query; empty unless a test adds some.
     public static readonly List<FBUser> Friends = new List<FBUser>();
 
+    // The messages of the app requests sent, for a test to read.
+    public static readonly List<string> SentRequests = new List<string>();
+
     public static bool isInitCalled { get; private set; }
 
     public static bool IsLoggedIn { get; private set; }
@@ -66,6 +69,7 @@ public static class FB
     // No dialog: every listed friend counts as invited.
     public static void AppRequest(string message, string[] to = null, string filters = "", string[] excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate callback = null)
     {
+        SentRequests.Add(message);
         if (callback != null)
             callback(new FBResult(JsonSerializer.Serialize(new { request = "1", to = Friends.Select(u => u.Id) })));
     }

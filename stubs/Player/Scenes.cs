@@ -33,9 +33,10 @@ namespace Player
             GameObject root = GameObject.Find(slash < 0 ? path : path.Substring(0, slash));
             Transform target = root == null || slash < 0 ? root?.transform : root.transform.Find(path.Substring(slash + 1));
             tk2dUIItem item = target != null && target.gameObject.activeInHierarchy ? target.GetComponent<tk2dUIItem>() : null;
-            if (item != null)
-                item.SimulateClick();
-            return item != null;
+            if (item == null)
+                return false;
+            item.SimulateClick();
+            return true;
         }
 
         static void BuildStartupScene()

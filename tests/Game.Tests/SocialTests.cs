@@ -19,6 +19,15 @@ namespace Game.Tests
         {
             FB.Logout();
             FB.Friends.Clear();
+            FB.SentRequests.Clear();
+        }
+
+        [Fact]
+        public void InviteGoesThroughTheActiveGate()
+        {
+            StartAsFb();
+            MainScript.instance.friendsManager.InviteFriendsRequest();
+            Assert.Single(FB.SentRequests);
         }
 
         [Fact]

@@ -168,7 +168,6 @@ namespace Game.Tests
 
         static void Start()
         {
-            AppStarter.instance = null;
             TestGame.Start(TestGame.NewDataDir());
         }
 

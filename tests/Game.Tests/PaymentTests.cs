@@ -55,7 +55,7 @@ namespace Game.Tests
             Click(row, "BuyButton");
             Assert.True(EngineHost.RunUntil(() => replies.OfType<GetLastPaymentResponse>().Any(), 5f));
 
-            Assert.IsType<ConfirmPaymentResponseAndroid>(replies[0]);
+            Assert.Single(replies.OfType<ConfirmPaymentResponseAndroid>());
             Assert.Equal(coins + 80000, (long)MainScript.gameData.user.coins);
             lock (TestGame.Server.Store.Lock)
             {
@@ -74,8 +74,7 @@ namespace Game.Tests
             RegisterPopup("offers/OfferBoxInvite", typeof(OfferBoxInvitePopup), OfferNodes);
             RegisterPopup("offers/OfferBoxOpened", typeof(OfferBoxOpenedPopup), "u:Offer1/CollectButton", "c:Offer1/Texts/textCoinsAmountValue");
             TestGame.Send<CheckOffersResponse>(new CheckOffersRequest());
-            Assert.True(Player.Scenes.Click("TopPanel/BalanceField/SaleButton"));
-            EngineHost.RunFrames(2);
+            ClickSale();
             Assert.IsType<OfferBoxInvitePopup>(Shown());
 
             SetPaid("offer_x5");
@@ -148,20 +147,19 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData("single_position", typeof(OfferSinglePopup), "Offer1/Texts/textPrice")]
-        [InlineData("user_choice", typeof(OfferUserChoicePopup), "Offer0/Texts/textPrice")]
-        public void OfferPopupIsPickedBySaleType(string saleType, Type popup, string price)
+        [InlineData("single_position", "offers/OfferSingle", typeof(OfferSinglePopup), "Offer1")]
+        [InlineData("user_choice", "offers/OfferChoice_1_of_3", typeof(OfferUserChoicePopup), "Offer0")]
+        public void OfferPopupIsPickedBySaleType(string saleType, string type, Type popup, string offer)
         {
             TestGame.Start(TestGame.NewDataDir());
             lock (TestGame.Server.Store.Lock)
                 ServerUser().OfferType = saleType;
-            RegisterPopup(saleType == "user_choice" ? "offers/OfferChoice_1_of_3" : "offers/OfferSingle", popup, OfferNodes);
+            RegisterPopup(type, popup, OfferNodes);
             TestGame.Send<CheckOffersResponse>(new CheckOffersRequest());
-            Assert.True(Player.Scenes.Click("TopPanel/BalanceField/SaleButton"));
-            EngineHost.RunFrames(2);
+            ClickSale();
 
             Assert.IsType(popup, Shown());
-            Assert.Equal("50,000", Shown().transform.Find(price.Replace("textPrice", "textResultAmount")).GetComponent<tk2dTextMesh>().text);
+            Assert.Equal("50,000", Text(Shown(), offer + "/Texts/textResultAmount"));
         }
 
         [Fact]
@@ -171,8 +169,7 @@ namespace Game.Tests
             RegisterPopup("offers/OfferX5", typeof(OfferX5Popup), OfferNodes);
             RegisterPopup("offers/OfferFlash", typeof(OfferFlashSalePopup), OfferNodes);
             TestGame.Send<CheckOffersResponse>(new CheckOffersRequest());
-            Assert.True(Player.Scenes.Click("TopPanel/BalanceField/SaleButton"));
-            EngineHost.RunFrames(2);
+            ClickSale();
             Assert.Equal("50,000", Text(Shown(), "Offer1/Texts/textResultAmount"));
 
             Click(Shown(), "CloseButton");
@@ -185,8 +182,7 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => { lock (TestGame.Server.Store.Lock) return ServerUser().FlashClosed; }, 5f));
             TestGame.Send<CheckOffersResponse>(new CheckOffersRequest());
             Assert.False(PaymentManager.instance.personalPromo.hasFlashSale);
-            Assert.True(Player.Scenes.Click("TopPanel/BalanceField/SaleButton"));
-            EngineHost.RunFrames(2);
+            ClickSale();
             Click(Shown(), "CloseButton");
             Assert.Null(Shown());
         }
@@ -201,6 +197,12 @@ namespace Game.Tests
             Assert.True(Player.Scenes.Click("TopPanel/BalanceField/BuyButton"));
             EngineHost.RunFrames(2);
             return Shown().GetComponentsInChildren<QuickBuyItem>();
+        }
+
+        static void ClickSale()
+        {
+            Assert.True(Player.Scenes.Click("TopPanel/BalanceField/SaleButton"));
+            EngineHost.RunFrames(2);
         }
 
         static string SetPaid(string sku)

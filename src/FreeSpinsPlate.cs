@@ -18,8 +18,8 @@ public class FreeSpinsPlate : TweenedValueComponent
 		// По умолчанию - скрыт
 		GOUtils.SetGlobalPosTo(this.gameObject, 0f, _closedYCoord, 0f, ModifyConstants.Y);
 		// Keeps the tweened value in step with the placement made just above, so the first Show
-		// starts from the hidden spot.
-		_pTweenedValue = _closedYCoord;
+		// starts from the hidden spot, and starts passing it on.
+		InitTweenedValue(_closedYCoord);
 	}
 
 	public void SetAmount(int freeSpinsAmount)

@@ -78,6 +78,12 @@ namespace Game.Tests
         public void FreeSpinsPlayWithoutABetUntilNoneRemain()
         {
             OpenSlot((u, s) => { s.FreeSpins = 3; s.LastBet = 2; });
+            TopPanelScript.instance.GameModeEnable();
+            FreeSpinsPlate plate = TopPanelScript.instance.FreeSpinsPlate;
+            float hidden = plate.transform.position.y;
+            plate.Show();
+            EngineHost.RunSeconds(1f);
+            Assert.Equal(hidden - 1f, plate.transform.position.y, 3);
             double before = Guest.coins;
             long won = 0;
             for (int i = 0; i < 50 && Slot.freeSpins > 0; i++) {

@@ -22,7 +22,13 @@ namespace Player
             Node(popup, "LoginButtons/LoginButtonFB", typeof(BoxCollider), typeof(tk2dUIItem));
             Node(popup, "LoginButtons/LoginButtonOK", typeof(BoxCollider), typeof(tk2dUIItem));
             Node(popup, "DontShowTick/TickUI", typeof(BoxCollider), typeof(tk2dUIItem), typeof(tk2dUIToggleButton));
-            EngineHost.RegisterResource("popups/BeforeAppConnectPopup", popup);
+            RegisterPopup("BeforeAppConnectPopup", popup);
+        }
+
+        // Registers a placeholder built with Node as the prefab Resources "popups/<type>".
+        public static void RegisterPopup(string type, GameObject popup)
+        {
+            EngineHost.RegisterResource("popups/" + type, popup);
             popup.SetActive(true);
         }
 
@@ -128,7 +134,7 @@ namespace Player
 
         // The object at path ("a/b") under parent, made where missing; a new root starts inactive,
         // so that its components' public fields can be set before Awake, as the editor does.
-        static GameObject Node(GameObject parent, string path, params Type[] components)
+        public static GameObject Node(GameObject parent, string path, params Type[] components)
         {
             GameObject go = parent;
             foreach (string name in path.Split('/'))

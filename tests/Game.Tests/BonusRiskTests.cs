@@ -8,6 +8,7 @@ using RiskGame;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
+using static Player.Scenes;
 
 namespace Game.Tests
 {
@@ -37,8 +38,7 @@ namespace Game.Tests
             GameObject popup = Node(null, "BonusGameWinPopup", typeof(Popups.Windows.BonusGameWinPopup));
             Node(popup, "WonAmount", typeof(tk2dTextMesh));
             Node(popup, "PopupActionButton", typeof(tk2dUIItem));
-            EngineHost.RegisterResource("popups/BonusGameWinPopup", popup);
-            popup.SetActive(true);
+            RegisterPopup("BonusGameWinPopup", popup);
 
             CustomBonusGameStandalone bonus = go.AddComponent<CustomBonusGameStandalone>();
             BonusGameSetter.SetCustomBonusGame(go);
@@ -287,24 +287,5 @@ namespace Game.Tests
             throw new MissingFieldException(o.GetType().Name, name);
         }
 
-        // A child at `path` under parent (a new inactive root when parent is null), with the given components.
-        static GameObject Node(GameObject parent, string path, params Type[] components)
-        {
-            GameObject go = parent;
-            foreach (string name in path.Split('/')) {
-                Transform found = go != null ? go.transform.Find(name) : null;
-                if (found == null) {
-                    found = new GameObject(name).transform;
-                    if (go == null)
-                        found.gameObject.SetActive(false);
-                    else
-                        found.parent = go.transform;
-                }
-                go = found.gameObject;
-            }
-            foreach (Type type in components)
-                go.AddComponent(type);
-            return go;
-        }
     }
 }

@@ -7,6 +7,7 @@ using Popups.Data;
 using Popups.Windows;
 using UnityEngine;
 using Xunit;
+using static Player.Scenes;
 
 namespace Game.Tests
 {
@@ -91,7 +92,6 @@ namespace Game.Tests
             GameObject popup = Popup("SlotUnlockedPopup", typeof(SlotUnlockedPopup), "CloseButton", "PlayButton");
             Node(popup, "PlayButton/Title", typeof(tk2dTextMesh));
             Node(popup, "IconSprite", typeof(SpriteRenderer));
-            Register(popup);
             Server.NextWheelSector = 11;
             SlotOpenCommand open = TestGame.Send<WheelSpinResponse>(new WheelSpinRequest()).slotOpenCommand;
             SlotDescriptionData santa = Game.GetSlotDescription(open.slotId);
@@ -112,11 +112,10 @@ namespace Game.Tests
         public void VersionCheckAsksForUpdatesAndKeepsTheSkippedVersion()
         {
             Start();
-            Register(Popup("NeedUpdateVersionPopup", typeof(NeedUpdateVersionPopup), "UpdateButton"));
+            Popup("NeedUpdateVersionPopup", typeof(NeedUpdateVersionPopup), "UpdateButton");
             GameObject better = Popup("BetterUpdateVersionPopup", typeof(BetterUpdateVersionPopup), "UpdateButton", "LaterButton", "DontShowTick/TickUI");
             Node(better, "DontShowTick/TickUI", typeof(tk2dUIToggleButton));
             Node(better, "DontShowTick/DontShowAgainText", typeof(tk2dTextMesh));
-            Register(better);
             try
             {
                 Server.UpdateParams = new[] { "ANDROID_UPDATE:RECOMMENDED", "ANDROID_VERSION:2.1.0" };
@@ -144,7 +143,7 @@ namespace Game.Tests
         public void FailedRequestShutsTheConnectionAndTheResetLogsInAgain(int code, string body, int attempts)
         {
             Start();
-            Register(Popup("NoConnectionPopup", typeof(NoConnectionPopup), "PopupActionButton"));
+            Popup("NoConnectionPopup", typeof(NoConnectionPopup), "PopupActionButton");
             string id = Game.user.serverId, session = Game.user.sessionKey;
             int heard = 0;
             ServerConnector.instance.ServerReply += r => heard++;
@@ -240,30 +239,10 @@ namespace Game.Tests
             GameObject popup = Node(null, type, script);
             foreach (string button in buttons)
                 Node(popup, button, typeof(BoxCollider), typeof(tk2dUIItem));
+            RegisterPopup(type, popup);
             return popup;
         }
 
-        static void Register(GameObject popup)
-        {
-            EngineHost.RegisterResource("popups/" + popup.name, popup);
-            popup.SetActive(true);
-        }
 
-        static GameObject Node(GameObject parent, string path, params Type[] components)
-        {
-            foreach (string name in path.Split('/'))
-            {
-                Transform found = parent != null ? parent.transform.Find(name) : null;
-                GameObject go = found != null ? found.gameObject : new GameObject(name);
-                if (parent == null)
-                    go.SetActive(false);
-                else if (found == null)
-                    go.transform.parent = parent.transform;
-                parent = go;
-            }
-            foreach (Type type in components)
-                parent.AddComponent(type);
-            return parent;
-        }
     }
 }

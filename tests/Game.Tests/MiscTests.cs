@@ -6,6 +6,7 @@ using Localization;
 using Popups.Windows;
 using UnityEngine;
 using Xunit;
+using static Player.Scenes;
 
 namespace Game.Tests
 {
@@ -179,25 +180,8 @@ namespace Game.Tests
             GameObject lang = Node(popup, "Language/LangToggleButtons", typeof(tk2dUIToggleButtonGroup));
             lang.GetComponent<tk2dUIToggleButtonGroup>().toggleBtns = new[] { "LangToggleButtonEn", "LangToggleButtonRu" }
                 .Select(n => Node(lang, n, typeof(tk2dUIItem), typeof(tk2dUIToggleButton)).GetComponent<tk2dUIToggleButton>()).ToArray();
-            EngineHost.RegisterResource("popups/SettingsPopup", popup);
-            popup.SetActive(true);
+            RegisterPopup("SettingsPopup", popup);
         }
 
-        static GameObject Node(GameObject parent, string path, params Type[] components)
-        {
-            foreach (string name in path.Split('/'))
-            {
-                Transform found = parent.transform.Find(name);
-                if (found == null)
-                {
-                    found = new GameObject(name).transform;
-                    found.parent = parent.transform;
-                }
-                parent = found.gameObject;
-            }
-            foreach (Type type in components)
-                parent.AddComponent(type);
-            return parent;
-        }
     }
 }

@@ -6,6 +6,7 @@ using Popups.Items;
 using Popups.Windows;
 using UnityEngine;
 using Xunit;
+using static Player.Scenes;
 
 namespace Game.Tests
 {
@@ -257,26 +258,8 @@ namespace Game.Tests
                     'q' => new[] { typeof(QuickBuyItem) },
                     _ => new Type[0],
                 });
-            EngineHost.RegisterResource("popups/" + type, root);
-            root.SetActive(true);
+            Player.Scenes.RegisterPopup(type, root);
         }
 
-        static GameObject Node(GameObject parent, string path, params Type[] components)
-        {
-            GameObject go = parent;
-            foreach (string name in path.Split('/'))
-            {
-                Transform found = go != null ? go.transform.Find(name) : null;
-                GameObject child = found != null ? found.gameObject : new GameObject(name);
-                if (go == null)
-                    child.SetActive(false);
-                else if (found == null)
-                    child.transform.parent = go.transform;
-                go = child;
-            }
-            foreach (Type type in components)
-                go.AddComponent(type);
-            return go;
-        }
     }
 }

@@ -6,6 +6,7 @@ using GameServer;
 using Popups.Data;
 using UnityEngine;
 using Xunit;
+using static Player.Scenes;
 
 namespace Game.Tests
 {
@@ -198,8 +199,7 @@ namespace Game.Tests
             GameObject popup = Node(null, type.Name, type);
             foreach (string button in buttons)
                 Node(popup, button, typeof(BoxCollider), typeof(tk2dUIItem));
-            EngineHost.RegisterResource("popups/" + type.Name, popup);
-            popup.SetActive(true);
+            RegisterPopup(type.Name, popup);
             return popup;
         }
 
@@ -211,22 +211,5 @@ namespace Game.Tests
             Node(c, "ItemsContainer/Item", typeof(ScrollItem));
         }
 
-        static GameObject Node(GameObject parent, string path, params Type[] components)
-        {
-            GameObject go = parent;
-            foreach (string name in path.Split('/'))
-            {
-                Transform found = go?.transform.Find(name);
-                GameObject child = found != null ? found.gameObject : new GameObject(name);
-                if (found == null && go != null)
-                    child.transform.parent = go.transform;
-                else if (go == null)
-                    child.SetActive(false);
-                go = child;
-            }
-            foreach (Type type in components)
-                go.AddComponent(type);
-            return go;
-        }
     }
 }

@@ -11,18 +11,7 @@ namespace Player
         {
             EngineHost.RegisterScene("StartupScene", BuildStartupScene);
             EngineHost.RegisterScene("InitScene", BuildInitScene);
-            RegisterStartPopup();
-        }
-
-        // Blank placeholder of the popup prefab a returning guest's start shows (Resources "popups/...").
-        static void RegisterStartPopup()
-        {
-            GameObject popup = Node(null, "BeforeAppConnectPopup", typeof(Popups.Windows.BeforeAppConnectPopup));
-            Node(popup, "CloseButton", typeof(BoxCollider), typeof(tk2dUIItem));
-            Node(popup, "LoginButtons/LoginButtonFB", typeof(BoxCollider), typeof(tk2dUIItem));
-            Node(popup, "LoginButtons/LoginButtonOK", typeof(BoxCollider), typeof(tk2dUIItem));
-            Node(popup, "DontShowTick/TickUI", typeof(BoxCollider), typeof(tk2dUIItem), typeof(tk2dUIToggleButton));
-            RegisterPopup("BeforeAppConnectPopup", popup);
+            Prefabs.Register();
         }
 
         // Registers a placeholder built with Node as the prefab Resources "popups/<type>".

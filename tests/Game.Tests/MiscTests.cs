@@ -6,7 +6,6 @@ using Localization;
 using Popups.Windows;
 using UnityEngine;
 using Xunit;
-using static Player.Scenes;
 
 namespace Game.Tests
 {
@@ -99,7 +98,6 @@ namespace Game.Tests
         {
             string data = TestGame.NewDataDir();
             TestGame.Start(data);
-            RegisterSettingsPopup();
             Assert.True(Player.Scenes.Click("TopPanel/SettingsMenu"));
             Assert.True(Player.Scenes.Click("TopPanel/SettingsDropDown/SettingsButton"));
             EngineHost.RunFrames(2);
@@ -160,27 +158,6 @@ namespace Game.Tests
         static string BuyTitle()
         {
             return GameObject.Find("TopPanel").transform.Find("BalanceField/BuyButton/_0_title").GetComponent<tk2dTextMesh>().text;
-        }
-
-        // Blank placeholder of the settings popup prefab, with the children SettingsPopup finds.
-        static void RegisterSettingsPopup()
-        {
-            GameObject popup = new GameObject("SettingsPopup");
-            popup.SetActive(false);
-            popup.AddComponent<SettingsPopup>();
-            Node(popup, "CloseButton", typeof(tk2dUIItem));
-            Node(popup, "LoginButtons/LoginButtonFB/Title", typeof(tk2dTextMesh)).transform.parent.gameObject.AddComponent<tk2dUIItem>();
-            Node(popup, "LoginButtons/LoginButtonOK/Title", typeof(tk2dTextMesh)).transform.parent.gameObject.AddComponent<tk2dUIItem>();
-            Node(popup, "PlayerName", typeof(tk2dTextMesh));
-            Node(popup, "RateUs", typeof(tk2dUIItem));
-            GameObject switcher = Node(popup, "Swtichers/SoundSettingField/SwitcherComponent", typeof(BoxCollider), typeof(SwticherController));
-            Node(switcher, "3_dragger", typeof(tk2dSlicedSprite));
-            Node(switcher, "on");
-            Node(switcher, "off");
-            GameObject lang = Node(popup, "Language/LangToggleButtons", typeof(tk2dUIToggleButtonGroup));
-            lang.GetComponent<tk2dUIToggleButtonGroup>().toggleBtns = new[] { "LangToggleButtonEn", "LangToggleButtonRu" }
-                .Select(n => Node(lang, n, typeof(tk2dUIItem), typeof(tk2dUIToggleButton)).GetComponent<tk2dUIToggleButton>()).ToArray();
-            RegisterPopup("SettingsPopup", popup);
         }
 
     }

@@ -6,21 +6,11 @@ using Popups.Items;
 using Popups.Windows;
 using UnityEngine;
 using Xunit;
-using static Player.Scenes;
 
 namespace Game.Tests
 {
     public class PaymentTests
     {
-        static readonly string[] OfferNodes = {
-            "u:CloseButton", "u:Offer1/BuyButton", "t:Offer1/BuyButton/_0_title", "t:Offer1/Texts/textResultAmount",
-            "t:Offer1/Texts/textBaseAmount", "t:Offer1/Texts/textPrice", "t:Offer1/Texts/textTimer", "l:Offer1/Static/CrossTextLine",
-            "t:Offer1/PromoLabel/PromoDiscount/discountValue", "t:Offer1/TimerObject/textTimeLeftValue",
-            "n:Offer1/Static/TimerBackUp/TimerSectors/Sector0/SectorGlow", "s:Offer1/Static/TimerBackUp/TimerSectors/Sector0/SectorSprite",
-            "s:Offer0/Static/coins", "t:Offer0/Texts/textBaseAmount", "l:Offer0/Texts/CrossTextLine", "t:Offer0/Texts/textResultAmount",
-            "t:Offer0/Texts/textPrice", "t:Offer0/PromoLabel/PromoDiscount/discountValue", "u:Offer0/BuyButton",
-        };
-
         [Fact]
         public void UnpaidPurchaseFromTheStoreConfirmsNothing()
         {
@@ -72,8 +62,6 @@ namespace Game.Tests
             long coins = (long)MainScript.gameData.user.coins;
             lock (TestGame.Server.Store.Lock)
                 ServerUser().OfferType = "random_package";
-            RegisterPopup("offers/OfferBoxInvite", typeof(OfferBoxInvitePopup), OfferNodes);
-            RegisterPopup("offers/OfferBoxOpened", typeof(OfferBoxOpenedPopup), "u:Offer1/CollectButton", "c:Offer1/Texts/textCoinsAmountValue");
             TestGame.Send<CheckOffersResponse>(new CheckOffersRequest());
             ClickSale();
             Assert.IsType<OfferBoxInvitePopup>(Shown());
@@ -148,14 +136,13 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData("single_position", "offers/OfferSingle", typeof(OfferSinglePopup), "Offer1")]
-        [InlineData("user_choice", "offers/OfferChoice_1_of_3", typeof(OfferUserChoicePopup), "Offer0")]
-        public void OfferPopupIsPickedBySaleType(string saleType, string type, Type popup, string offer)
+        [InlineData("single_position", typeof(OfferSinglePopup), "Offer1")]
+        [InlineData("user_choice", typeof(OfferUserChoicePopup), "Offer0")]
+        public void OfferPopupIsPickedBySaleType(string saleType, Type popup, string offer)
         {
             TestGame.Start(TestGame.NewDataDir());
             lock (TestGame.Server.Store.Lock)
                 ServerUser().OfferType = saleType;
-            RegisterPopup(type, popup, OfferNodes);
             TestGame.Send<CheckOffersResponse>(new CheckOffersRequest());
             ClickSale();
 
@@ -167,8 +154,6 @@ namespace Game.Tests
         public void OfferClosedUnboughtTurnsIntoAFlashSaleWhoseCloseTheServerHears()
         {
             TestGame.Start(TestGame.NewDataDir());
-            RegisterPopup("offers/OfferX5", typeof(OfferX5Popup), OfferNodes);
-            RegisterPopup("offers/OfferFlash", typeof(OfferFlashSalePopup), OfferNodes);
             TestGame.Send<CheckOffersResponse>(new CheckOffersRequest());
             ClickSale();
             Assert.Equal("50,000", Text(Shown(), "Offer1/Texts/textResultAmount"));
@@ -190,11 +175,6 @@ namespace Game.Tests
 
         static QuickBuyItem[] OpenStore()
         {
-            RegisterPopup("PaymentMenuPopup", typeof(PaymentMenuPopup), "u:CloseButton", "n:Title/ArtPromoLeft", "n:Title/ArtPromoRight",
-                "n:Title/TextTitle", "t:Timer/Text", "q:QuickBuyItem", "t:QuickBuyItem/PriceAdditional", "t:QuickBuyItem/PriceResult",
-                "t:QuickBuyItem/OldPrice", "t:QuickBuyItem/PriceMoney", "s:QuickBuyItem/CoinsAmount", "s:QuickBuyItem/DoubleBuyMark",
-                "l:QuickBuyItem/OldPriceLine", "u:QuickBuyItem/BuyButton", "n:QuickBuyItem/LineBg", "n:QuickBuyItem/bestPrice",
-                "n:QuickBuyItem/mostPopular");
             Assert.True(Player.Scenes.Click("TopPanel/BalanceField/BuyButton"));
             EngineHost.RunFrames(2);
             return Shown().GetComponentsInChildren<QuickBuyItem>();
@@ -241,24 +221,6 @@ namespace Game.Tests
         {
             popup.transform.Find(path).GetComponent<tk2dUIItem>().SimulateClick();
             EngineHost.RunFrames(2);
-        }
-
-        // A bare placeholder of the prefab Resources "popups/<type>": the script and the named children it looks up,
-        // each "k:path" with k the kind of node (u button, t text, c scaling text, s sprite, l sliced sprite, q store row, n plain).
-        static void RegisterPopup(string type, Type script, params string[] nodes)
-        {
-            GameObject root = Node(null, "Popup", script);
-            foreach (string node in nodes)
-                Node(root, node.Substring(2), node[0] switch {
-                    'u' => new[] { typeof(BoxCollider), typeof(tk2dUIItem) },
-                    't' => new[] { typeof(tk2dTextMesh), typeof(Renderer) },
-                    'c' => new[] { typeof(tk2dTextMesh), typeof(Renderer), typeof(ScalingTextMesh) },
-                    's' => new[] { typeof(tk2dSprite), typeof(Renderer) },
-                    'l' => new[] { typeof(tk2dSlicedSprite), typeof(Renderer) },
-                    'q' => new[] { typeof(QuickBuyItem) },
-                    _ => new Type[0],
-                });
-            Player.Scenes.RegisterPopup(type, root);
         }
 
     }

@@ -6,7 +6,6 @@ using GameServer;
 using Popups.Data;
 using UnityEngine;
 using Xunit;
-using static Player.Scenes;
 
 namespace Game.Tests
 {
@@ -106,9 +105,6 @@ namespace Game.Tests
                     inbox.Add(new Gift { Id = Store.NewGiftId(), From = friend, SentTime = Server.Now(), ExpireTime = Server.Now() + 600, Coins = 1000 });
                 ids = inbox.Select(g => g.Id).ToArray();
             }
-            GameObject popup = Register(typeof(Popups.Windows.FriendsGiftsPopup), "NoGifts", "HasFriendsButtons/InviteFriendsButton", "HasFriendsButtons/SendGiftsButton", "CollectAllButton");
-            Node(popup, "CollectAllButton/Title", typeof(tk2dTextMesh));
-            Scroll(popup, "ScrollableContainerV", typeof(ScrollItemsContainerV));
             var gifts = MainScript.instance.friendsManager.receivedGifts;
             PopupManager.instance.AddPopup(new FriendsGiftsPopupData());
             Assert.True(EngineHost.RunUntil(() => gifts.Count == 3, 10f));
@@ -139,9 +135,6 @@ namespace Game.Tests
             StartAsFb();
             var friends = MainScript.instance.friendsManager.appFriends;
             Assert.True(EngineHost.RunUntil(() => friends.Count == 2 && friends.All(f => f.sentGiftTime != 0), 10f));
-            GameObject popup = Register(typeof(Popups.Windows.SendGiftsPopup), "NoMoreFriends/InviteMoreFriends", "Hint", "SendGiftsButton", "SelectAllButton");
-            Scroll(popup, "LeftScrollableContainer", typeof(ScrollItemsContainerV));
-            Scroll(popup, "RightScrollableContainer", typeof(SendGiftListScrollableV));
             PopupManager.instance.AddPopup(new SendGiftsPopupData());
             string path = Popups + "SendGiftsPopup(Clone)/";
             Assert.Equal(1, Find(path + "LeftScrollableContainer").GetComponent<ScrollItemsContainerV>().ItemsAmount);
@@ -191,24 +184,6 @@ namespace Game.Tests
         {
             int slash = path.IndexOf('/');
             return GameObject.Find(path.Substring(0, slash))?.transform.Find(path.Substring(slash + 1).TrimEnd('/'))?.gameObject;
-        }
-
-        // A bare placeholder of Resources "popups/<type>" with the named buttons.
-        static GameObject Register(Type type, params string[] buttons)
-        {
-            GameObject popup = Node(null, type.Name, type);
-            foreach (string button in buttons)
-                Node(popup, button, typeof(BoxCollider), typeof(tk2dUIItem));
-            RegisterPopup(type.Name, popup);
-            return popup;
-        }
-
-        static void Scroll(GameObject popup, string path, Type container)
-        {
-            GameObject c = Node(popup, path, typeof(BoxCollider), container);
-            Node(c, "MinMaskObject", typeof(Renderer), typeof(tk2dUIMask));
-            Node(c, "MaxMaskObject", typeof(Renderer), typeof(tk2dUIMask)).transform.localPosition = new Vector3(0, 3, 0);
-            Node(c, "ItemsContainer/Item", typeof(ScrollItem));
         }
 
     }

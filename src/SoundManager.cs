@@ -32,11 +32,6 @@ public class SoundManager : MonoBehaviour
 		_music.loop = true;
 	}
 
-	void OnDestroy()
-	{
-		if (Instance == this) Instance = null;
-	}
-
 	/// <summary>
 	/// The player's setting, stored in both keys; it silences music and effects whatever the
 	/// other two flags say.

@@ -100,10 +100,16 @@ namespace Player
             RegisterPopup("NeedSocialLoginPopup", Add(null, "NeedSocialLoginPopup", [typeof(NeedSocialLoginPopup), .. LoginButtons]));
             RegisterPopup("SlotUnlockedPopup", Add(null, "SlotUnlockedPopup", typeof(SlotUnlockedPopup), "u:CloseButton",
                 "u:PlayButton", "t:PlayButton/Title", "i:IconSprite"));
-            // The rows of pages 0 and 1 are found by the slot's icon ids (IconPayment_<id>, Icon_<id>); a blank has none.
-            RegisterPopup("PaytablePopup", Add(null, "PaytablePopup", typeof(PaytablePopup), "u:CloseButton", "u:NextPageButton",
+            // The rows are found by the icon ids of the blank slot art (Scenes.SlotBundle): the paying icons on page 0, the
+            // bonus and scatter icons on page 1.
+            GameObject paytable = Add(null, "PaytablePopup", typeof(PaytablePopup), "u:CloseButton", "u:NextPageButton",
                 "u:PrevPageButton", "n:Page_0", "n:Page_1", "t:Page_2/GameObject/CombinationPrefab/LineNumber", "n:Page_2/CellOff",
-                "n:Page_2/CellOn"));
+                "n:Page_2/CellOn");
+            for (int icon = 0; icon <= 8; icon++)
+                Add(paytable, "Page_0/IconPayment_" + icon, "s:IconSprite", "t:Payment_0/AmountField", "t:Payment_0/ValueField");
+            foreach (int icon in new[] { 100, 110 })
+                Add(paytable, "Page_1/Content", "s:Icon_" + icon, "t:Payment_" + icon + "/AmountField", "t:Payment_" + icon + "/ValueField");
+            RegisterPopup("PaytablePopup", paytable);
             RegisterPopup("LogOutPopup", Add(null, "LogOutPopup", typeof(LogOutPopup), "u:CloseButton", "u:Cancel",
                 "u:LogOutButtons/LoginButtonFB", "u:LogOutButtons/LoginButtonOK"));
             RegisterPopup("RateUsPopup", Add(null, "RateUsPopup", typeof(RateUsPopup), "u:CloseButton", "u:LaterButton", "u:RateButton"));

@@ -1,5 +1,5 @@
-// Stand-in for the engine's player: the host's part of a start, and no more.
-// Usage: Player --data <persistentDataPath> [--assets <streamingAssetsPath>] [--seconds N] [--click Object/child]...
+// Stand-in for the engine's player: the host's part of a run, and no more.
+// Usage: Player --data <persistentDataPath> [--assets <streamingAssetsPath>] [--seconds N] [--click Object/child] [--wait S]...
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,8 +19,8 @@ namespace Player
             {
                 if (args[i] == "--data") data = args[i + 1];
                 else if (args[i] == "--assets") assets = args[i + 1];
-                else if (args[i] == "--click") clicks.Add(args[i + 1]);
-                else if (args[i] == "--seconds") seconds = float.Parse(args[i + 1], System.Globalization.CultureInfo.InvariantCulture);
+                else if (args[i] == "--click" || args[i] == "--wait") clicks.Add(args[i] == "--wait" ? "=" + args[i + 1] : args[i + 1]);
+                else if (args[i] == "--seconds") seconds = Number(args[i + 1]);
             }
             Directory.CreateDirectory(data);
             EngineHost.Configure(Path.GetFullPath(data), Path.GetFullPath(assets));
@@ -29,13 +29,36 @@ namespace Player
             if (clicks.Count > 0)
                 new GameObject("Clicks").AddComponent<Clicker>().paths = clicks;
             EngineHost.RunRealTime(seconds);
+            PrintScreen();
+        }
+
+        internal static float Number(string text)
+        {
+            return float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        // What the screen shows: each active text mesh with its path and text.
+        static void PrintScreen()
+        {
+            Console.WriteLine("Screen:");
+            foreach (GameObject go in EngineHost.ActiveObjects())
+            {
+                tk2dTextMesh text = go.GetComponent<tk2dTextMesh>();
+                if (text == null || text.text == "")
+                    continue;
+                string path = go.name;
+                for (Transform t = go.transform.parent; t != null; t = t.parent)
+                    path = t.name + "/" + path;
+                Console.WriteLine("  " + path + ": " + text.text.Replace("\n", " "));
+            }
         }
     }
 
-    // The user's taps from the command line, each made once its item is on screen.
+    // The user's taps from the command line, each made once its item is on screen; "=S" waits S seconds.
     public class Clicker : MonoBehaviour
     {
         public List<string> paths;
+        float waitUntil;
 
         void Awake()
         {
@@ -44,8 +67,15 @@ namespace Player
 
         void Update()
         {
-            if (paths.Count > 0 && Scenes.Click(paths[0]))
-                paths.RemoveAt(0);
+            if (paths.Count == 0 || Time.realtimeSinceStartup < waitUntil)
+                return;
+            if (paths[0].StartsWith("="))
+                waitUntil = Time.realtimeSinceStartup + Program.Number(paths[0].Substring(1));
+            else if (Scenes.Click(paths[0]))
+                Console.WriteLine("Player: tapped " + paths[0]);
+            else
+                return;
+            paths.RemoveAt(0);
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the Unity editor's scenes: builds in code the objects that StartupScene and InitScene
-// hold, as the game finds them (by name, by singleton, by public field), with blank placeholders.
+// Stand-in for the Unity editor's scenes: builds in code the objects that each scene the game loads
+// holds, as the game finds them (by name, by type, by singleton, by public field), with blank placeholders.
 using System;
 using UnityEngine;
 
@@ -11,6 +11,9 @@ namespace Player
         {
             EngineHost.RegisterScene("StartupScene", BuildStartupScene);
             EngineHost.RegisterScene("InitScene", BuildInitScene);
+            EngineHost.RegisterScene("LobbyScene", BuildLobbyScene);
+            EngineHost.RegisterScene("PreloadSlotScene", BuildPreloadSlotScene);
+            EngineHost.RegisterScene("SlotScene", BuildSlotScene);
             Prefabs.Register();
         }
 
@@ -21,17 +24,21 @@ namespace Player
             popup.SetActive(true);
         }
 
-        // Clicks the UI item at "Object/child/path" once that object is active (the user's tap).
-        public static bool Click(string path)
+        // Taps the object at "Object/child/path" once it is active (the user's tap), with the pointer over
+        // it or over the object at path `over`; false while it is not there or has no collider on.
+        public static bool Click(string path, string over = null)
+        {
+            GameObject target = Find(path), pointer = over == null ? target : Find(over);
+            return target != null && pointer != null && EngineHost.Tap(target, pointer.transform.position);
+        }
+
+        // The active object at "Object/child/path".
+        public static GameObject Find(string path)
         {
             int slash = path.IndexOf('/');
             GameObject root = GameObject.Find(slash < 0 ? path : path.Substring(0, slash));
-            Transform target = root == null || slash < 0 ? root?.transform : root.transform.Find(path.Substring(slash + 1));
-            tk2dUIItem item = target != null && target.gameObject.activeInHierarchy ? target.GetComponent<tk2dUIItem>() : null;
-            if (item == null)
-                return false;
-            item.SimulateClick();
-            return true;
+            Transform found = root == null || slash < 0 ? root?.transform : root.transform.Find(path.Substring(slash + 1));
+            return found != null && found.gameObject.activeInHierarchy ? found.gameObject : null;
         }
 
         static void BuildStartupScene()
@@ -59,7 +66,9 @@ namespace Player
             popups.SetActive(true);
 
             Node(null, "TrackersModel", typeof(TrackersModel)).SetActive(true);
-            Node(null, "CoinsParticleController", typeof(CoinsParticleController)).SetActive(true);
+            GameObject coins = Node(null, "CoinsParticleController", typeof(CoinsParticleController));
+            coins.GetComponent<CoinsParticleController>().Particle = Asset("prefabs/Coin", Node(null, "Coin", typeof(tk2dSprite)));
+            coins.SetActive(true);
             Node(null, "PaymentManager", typeof(Payments.PaymentManager)).SetActive(true);
         }
 
@@ -71,6 +80,12 @@ namespace Player
             res.spritePrefab.SetActive(false);
             res.SlotsUIAtlas = Atlas(global, "SlotsUIAtlas");
             res.LinesAtlas = Atlas(global, "LinesAtlas");
+            res.SlotsUIAtlas.GetComponent<tk2dSpriteCollectionData>().spriteDefinitions = Sprites("", "_0000_coins", "_0001_maxbet", "_0003_spin", "_0005_icon");
+            GameObject hint = Node(null, "BonusGameHint", typeof(HintController));
+            Node(hint, "text", typeof(tk2dTextMesh));
+            Node(hint, "bg", typeof(tk2dSlicedSprite));
+            res.BonusGameHintPrefab = Asset("prefabs/BonusGameHint", hint);
+            res.defaultPrefabs = SlotBundle();
             global.SetActive(true);
 
             BuildTopPanel();
@@ -86,10 +101,7 @@ namespace Player
             Node(top, "BalanceField/BalanceText", typeof(tk2dTextMesh), typeof(Renderer));
             Node(top, "BalanceField/FieldGraphic/CoinLogo", typeof(Renderer));
             Node(top, "BalanceField/FieldGraphic/BalanceBg", typeof(tk2dSlicedSprite), typeof(Renderer));
-            GameObject buy = Node(top, "BalanceField/BuyButton", typeof(BoxCollider), typeof(tk2dUIItem));
-            tk2dUIUpDownButton buyButton = buy.AddComponent<tk2dUIUpDownButton>();
-            buyButton.upStateGO = Node(buy, "Up", typeof(tk2dSlicedSprite));
-            buyButton.downStateGO = Node(buy, "Down", typeof(tk2dSlicedSprite));
+            GameObject buy = UpDown(top, "BalanceField/BuyButton");
             Node(buy, "BuyButtonLight", typeof(tk2dSprite), typeof(tk2dSpriteAnimator));
             Node(buy, "_0_title", typeof(tk2dTextMesh), typeof(Localization.LocalizedTextMesh))
                 .GetComponent<Localization.LocalizedTextMesh>().LOCALIZATION_ID = "BUY_TOP_PANEL_BUTTON";
@@ -112,6 +124,195 @@ namespace Player
             freeSpins.AddComponent<FreeSpinsPlate>();
             top.AddComponent<TopPanelScript>();
             top.SetActive(true);
+        }
+
+        // A slot's art, as each bundle holds it and as GlobalResScript's defaults: a blank Graphic, the
+        // Icons the reels show (x_<icon id>) and Alice's bonus game (the slot a new player starts with).
+        static DefaultPrefabs SlotBundle()
+        {
+            var bundle = new DefaultPrefabs { graphic = Node(null, "Graphic"), icons = Node(null, "Icons", typeof(tk2dSpriteCollectionData)) };
+            var atlas = bundle.icons.GetComponent<tk2dSpriteCollectionData>();
+            int[] ids = { 0, 1, 2, 3, 4, 5, 6, 7, 8, 100, 110 };
+            atlas.spriteDefinitions = Sprites(Array.ConvertAll(ids, id => "x_" + id));
+            for (int i = 0; i < ids.Length; i++)
+                Node(bundle.icons, "x_" + ids[i], typeof(tk2dSprite)).GetComponent<tk2dSprite>().SetSprite(atlas, i);
+            bundle.bonusGame = Node(null, "BonusGame");
+            Node(bundle.bonusGame, "bg", typeof(tk2dSprite));
+            Node(bundle.bonusGame, "jackpot");
+            Node(bundle.bonusGame, "breaker");
+            for (int i = 0; i < 11; i++)
+            {
+                GameObject cup = Node(bundle.bonusGame, "cup" + i, typeof(BoxCollider2D));
+                Node(cup, "reward/text", typeof(tk2dTextMesh));
+                Node(cup, "reward/area", typeof(tk2dSprite));
+                Node(cup, "reward", typeof(AutoScaleTextMesh));
+                cup.AddComponent<AliceBonusGameItem>();
+            }
+            foreach (var (name, asset) in new[] { ("Graphic", bundle.graphic), ("Icons", bundle.icons), ("BonusGame", bundle.bonusGame) })
+            {
+                EngineHost.RegisterBundleAsset(name, asset);
+                asset.SetActive(true);
+            }
+            return bundle;
+        }
+
+        static void BuildLobbyScene()
+        {
+            GameObject lobby = Node(null, "Lobby");
+            Button(lobby, "BottomButtons/CollectAllBonuses");
+            Node(Button(lobby, "BottomButtons/SocialButtons/GiftsButton"), "NewGifts", typeof(tk2dTextMesh));
+            Node(lobby, "IconsMaskLeft", typeof(tk2dUIMask)).GetComponent<tk2dUIMask>().size = new Vector2(5f, 4f);
+            Node(lobby, "IconsMaskRight", typeof(tk2dUIMask)).GetComponent<tk2dUIMask>().size = new Vector2(1f, 4f);
+            GameObject tile = Button(Node(lobby, "ButtonsContainer", typeof(BoxCollider)), "SlotButton");
+            Node(tile, "BonusInfo", typeof(BoxCollider), typeof(tk2dUIItem), typeof(tk2dTextMesh));
+            Node(tile, "NoBonusMark");
+            Node(tile, "SlotTitle", typeof(tk2dTextMesh));
+            Node(tile, "IconSprite", typeof(SpriteRenderer));
+            Node(tile, "Lock");
+            Node(tile, "NotAvailable", typeof(tk2dTextMesh));
+            Node(Button(tile, "LoaderProgress/ActionButton"), "Title", typeof(tk2dTextMesh));
+            Node(tile, "LoaderProgress/ProgressBar/LevelLine", typeof(tk2dSlicedSprite));
+            Node(tile, "LoaderProgress/ProgressBar/DigitProgress", typeof(tk2dTextMesh));
+            Node(tile, "LoaderProgress/ProgressBar", typeof(ProgressBarSliced));
+            Node(tile, "LoaderProgress", typeof(LoaderProgressScript));
+            Node(tile, "SlotLevel/level", typeof(tk2dTextMesh), typeof(Renderer), typeof(ScalingTextMeshRealy));
+            Node(tile, "Pad", typeof(Renderer));
+            tile.AddComponent<LobbyElementNormalScript>();
+            Node(lobby, "PageButtons/PageMark_0", typeof(BoxCollider), typeof(tk2dSprite), typeof(PageMarkScript));
+
+            // The wheel half off the screen's left edge; its left half is the hidden part that a
+            // sector's trigger leaves on its way back into view.
+            GameObject wheel = Node(lobby, "Wheel");
+            Node(wheel, "InnerWheel");
+            Node(wheel, "OuterWheel");
+            Node(wheel, "Hidden", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(6f, 8f);
+            wheel.transform.Find("Hidden").localPosition = new Vector3(-3f, 0f, 0f);
+            Node(wheel, "FreeSpinsTimer/TimerField", typeof(tk2dTextMesh));
+            Node(Button(wheel, "FreeSpinsButton/SpinWheelButton"), "Title", typeof(tk2dTextMesh));
+            Node(wheel, "FreeSpinsButton/SpinDisableButton/_0_title", typeof(tk2dTextMesh));
+            Node(wheel, "FreeSpinsButton/SpinsDisplay/WheelSpinsAmount", typeof(tk2dTextMesh));
+            Node(wheel, "FreeSpinsButton/SpinsDisplay/WheelSpinsTitle");
+            Node(wheel, "SwipeHint");
+            WheelScript wheelScript = wheel.AddComponent<WheelScript>();
+            wheelScript.innerSectorPrefab = Sector("Inner");
+            wheelScript.outerSectorPrefab = Sector("Outer");
+            lobby.AddComponent<LobbyScript>();
+            lobby.SetActive(true);
+        }
+
+        static GameObject Sector(string ring)
+        {
+            GameObject sector = Node(null, ring + "Sector");
+            Node(sector, "IconText", typeof(tk2dTextMesh));
+            Node(sector, "IconSprite", typeof(tk2dSprite));
+            return Asset("prefabs/" + ring + "Sector", sector);
+        }
+
+        static void BuildPreloadSlotScene()
+        {
+            GameObject preloader = Node(null, "SlotPreloader");
+            Node(preloader, "LoadingBar/Bar", typeof(tk2dSlicedSprite));
+            Node(preloader, "LoadingBar/DigitProgress", typeof(tk2dTextMesh));
+            Node(preloader, "LoadingBar", typeof(ProgressBarSliced));
+            Node(preloader, "SlotTitle", typeof(tk2dTextMesh));
+            Node(preloader, "IconSprite", typeof(SpriteRenderer));
+            preloader.AddComponent<SlotPreloader>();
+            preloader.SetActive(true);
+        }
+
+        // SlotMachineScript is added before BetPanel, whose Start needs the bet selector it sets up.
+        static void BuildSlotScene()
+        {
+            GameObject slot = Node(null, "SlotMachine", typeof(SlotMachineScript));
+            GameObject reels = Node(slot, "Reels");
+            Node(reels, "LinesContainer/BorderDisplay/BorderSample", typeof(tk2dSlicedSprite), typeof(Renderer));
+            Node(reels, "LinesContainer/BorderDisplay", typeof(BorderDisplayScript));
+            Node(reels, "LinesContainer/LineDisplay/LineSample", typeof(tk2dSlicedSprite), typeof(Renderer));
+            Node(reels, "LinesContainer/LineDisplay", typeof(LineDisplayScript));
+            Node(reels, "LinesContainer", typeof(LinesContainerScript));
+            reels.AddComponent<ReelsScript>().IntriueAnim = Asset("prefabs/Intrigue", Node(null, "Intrigue", typeof(tk2dSprite)));
+
+            GameObject missions = Node(slot, "Missions");
+            for (int i = 1; i <= 3; i++)
+                Button(missions, "mission_" + i).AddComponent<tk2dSprite>();
+            GameObject details = Node(missions, "Details");
+            Node(details, "IconSprite", typeof(tk2dSprite));
+            foreach (string text in new[] { "MissionTitle", "MissionProgress", "MissionReward" })
+            {
+                Node(details, text + "/text", typeof(tk2dTextMesh));
+                Node(details, text + "/area", typeof(tk2dSprite));
+                Node(details, text, typeof(AutoScaleTextMesh));
+            }
+            Node(details, "completeContainer/completeReward", typeof(tk2dTextMesh));
+            Node(details, "reward");
+            details.AddComponent<HoverDetailsPanel>();
+            missions.AddComponent<MissionsPanel>();
+
+            GameObject panel = Node(slot, "SlotMachineComposedUI/SlotControlPanel");
+            Node(panel, "Background/SlotProgressAnchorMark");
+            Node(panel, "Background", typeof(tk2dSlicedSprite));
+            foreach (string button in new[] { "SpinButton", "RiskButton", "MaxBetButton", "PaymentsButton" })
+                UpDown(panel, button);
+            Button(panel, "AutoSpinButton");
+            GameObject openBet = Button(panel, "OpenBetButton");
+            foreach (string icon in new[] { "_1_upState/iconOpen", "_1_upState/iconClose", "_2_downState/iconOpen", "_2_downState/iconClose" })
+                Node(openBet, icon);
+            Node(panel, "BetPanel/BetBg", typeof(tk2dSlicedSprite));
+            Node(panel, "BetPanel/BetText", typeof(tk2dTextMesh));
+            Node(panel, "BetPanel/BetTitle");
+            GameObject selector = Node(panel, "BetSelector");
+            foreach (string line in new[] { "SelectorBg", "SelectorBg/TopHideLine", "SelectorBg/BottomHideLine" })
+                Node(selector, line, typeof(tk2dSlicedSprite), typeof(Renderer));
+            GameObject scroll = Node(selector, "SelectorScroll", typeof(BoxCollider));
+            Node(scroll, "MinMaskObject", typeof(tk2dUIMask), typeof(Renderer));
+            Node(scroll, "MaxMaskObject", typeof(tk2dUIMask), typeof(Renderer)).transform.localPosition = new Vector3(0f, 3f, 0f);
+            GameObject item = Node(scroll, "ItemsContainer/Item", typeof(BoxCollider));
+            Node(item, "BetText", typeof(tk2dTextMesh), typeof(Renderer));
+            Node(item, "Lock", typeof(Renderer));
+            Node(item, "ActiveBet", typeof(tk2dSlicedSprite));
+            Node(item, "BottomLine", typeof(tk2dSlicedSprite));
+            item.AddComponent<BetScrollItem>();
+            scroll.AddComponent<BetScrollContainer>();
+            selector.AddComponent<BetSelector>();
+            Node(panel, "WinPanel/WinBg", typeof(tk2dSlicedSprite));
+            Node(panel, "WinPanel/WinText", typeof(tk2dTextMesh));
+            Node(panel, "WinPanel/WinTitle");
+            Node(panel, "SlotProgress/ProgressBar/ProgressBg", typeof(tk2dSlicedSprite));
+            Node(panel, "SlotProgress/ProgressBar/ProgressLine", typeof(tk2dClippedSprite), typeof(Renderer));
+            Node(panel, "SlotProgress/LevelDisplay/LevelValue", typeof(tk2dTextMesh), typeof(Renderer));
+            Node(panel, "SlotProgress/LevelDisplay/LevelTitle", typeof(tk2dTextMesh), typeof(Renderer));
+            Node(panel, "SlotProgress/LevelDisplay/LevelBg", typeof(tk2dSlicedSprite));
+            panel.AddComponent<BetPanel>();
+            slot.SetActive(true);
+        }
+
+        // A button: an item with the collider that takes its taps.
+        static GameObject Button(GameObject parent, string path)
+        {
+            return Node(parent, path, typeof(BoxCollider), typeof(tk2dUIItem));
+        }
+
+        // A button that swaps its up and down states while pressed.
+        static GameObject UpDown(GameObject parent, string path)
+        {
+            GameObject go = Button(parent, path);
+            tk2dUIUpDownButton button = go.AddComponent<tk2dUIUpDownButton>();
+            button.upStateGO = Node(go, "Up", typeof(tk2dSlicedSprite));
+            button.downStateGO = Node(go, "Down", typeof(tk2dSlicedSprite));
+            return go;
+        }
+
+        // A prefab the scene's objects point at: an asset, found under path by no one but the host.
+        static GameObject Asset(string path, GameObject prefab)
+        {
+            EngineHost.RegisterResource(path, prefab);
+            prefab.SetActive(true);
+            return prefab;
+        }
+
+        static tk2dSpriteDefinition[] Sprites(params string[] names)
+        {
+            return Array.ConvertAll(names, name => new tk2dSpriteDefinition { name = name });
         }
 
         static GameObject Atlas(GameObject parent, string name)

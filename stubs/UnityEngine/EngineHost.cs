@@ -14,6 +14,7 @@ namespace UnityEngine
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
+        internal static readonly Dictionary<string, Object> bundleAssets = new Dictionary<string, Object>();
         internal static double time;
         internal static float deltaTime;
         internal static int frameCount;
@@ -66,11 +67,41 @@ namespace UnityEngine
                 go.isAsset = true;
         }
 
+        // What every asset bundle holds under that name; a load gives a new copy of it.
+        public static void RegisterBundleAsset(string name, GameObject asset)
+        {
+            bundleAssets[name] = asset;
+            asset.isAsset = true;
+        }
+
         public static void SendMessage(GameObject go, string method, object arg = null)
         {
             foreach (Component c in go.components.ToArray())
                 if (c is MonoBehaviour mb && !mb.destroyed)
                     Messages.Call(mb, method, arg);
+        }
+
+        // A tap as the engine makes it: the pointer over the point, then the object's scripts get OnMouseDown and
+        // OnMouseUp if it has an enabled collider to take them.
+        public static bool Tap(GameObject go, Vector3 point)
+        {
+            Collider box = go.GetComponent<Collider>();
+            Collider2D box2D = go.GetComponent<Collider2D>();
+            if (!(box != null && box.enabled || box2D != null && box2D.enabled))
+                return false;
+            Camera cam = Camera.main;
+            Vector3 offset = Quaternion.Inverse(cam.transform.rotation) * (point - cam.transform.position);
+            float height = 2 * cam.orthographicSize, width = height * cam.pixelWidth / cam.pixelHeight;
+            Input.mousePosition = new Vector3((offset.x / width + 0.5f) * cam.pixelWidth, (offset.y / height + 0.5f) * cam.pixelHeight, 0);
+            SendMessage(go, "OnMouseDown");
+            SendMessage(go, "OnMouseUp");
+            return true;
+        }
+
+        // The objects of the loaded scenes that are active, in creation order.
+        public static List<GameObject> ActiveObjects()
+        {
+            return objects.FindAll(go => go.activeInHierarchy);
         }
 
         public static void RunFrames(int count, float step = 1f / 60f)
@@ -123,9 +154,11 @@ namespace UnityEngine
             objects.Clear();
             behaviours.Clear();
             Coroutines.running.Clear();
+            Triggers.touching.Clear();
             pendingDestroy.Clear();
             scenes.Clear();
             resources.Clear();
+            bundleAssets.Clear();
             pendingLevel = null;
             pendingLevelOp = null;
             time = 0;
@@ -143,7 +176,7 @@ namespace UnityEngine
             return pendingLevelOp;
         }
 
-        // Start for new components, Update, coroutines, deferred destroys, then a pending level load.
+        // Start for new components, Update, coroutines, 2D triggers, deferred destroys, then a pending level load.
         static void Frame(float step, bool fixedStep)
         {
             WWW.Settle(fixedStep);
@@ -160,6 +193,7 @@ namespace UnityEngine
                 if (mb.started && Runnable(mb))
                     Messages.Call(mb, "Update");
             Coroutines.ResumeAll();
+            Triggers.Step();
             while (pendingDestroy.Count > 0)
             {
                 Object[] list = pendingDestroy.ToArray();

@@ -109,8 +109,13 @@ namespace UnityEngine
             return Clone(original, t => { t.position = position; t.rotation = rotation; });
         }
 
+        internal static Object CloneAsset(Object original)
+        {
+            return Clone(original, null, true);
+        }
+
         // Deep copy of the object tree; references inside the tree point at the copies.
-        static Object Clone(Object original, Action<Transform> place)
+        static Object Clone(Object original, Action<Transform> place, bool asset = false)
         {
             GameObject source = original as GameObject;
             if (source == null && original is Component comp)
@@ -124,6 +129,7 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject clone = CopyTree(source, null, map);
             clone.name = source.name + "(Clone)";
+            clone.isAsset = asset;
             foreach (var pair in map)
                 if (pair.Key is Component && !(pair.Key is Transform))
                     CopyFields(pair.Key, pair.Value, map);

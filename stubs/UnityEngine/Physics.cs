@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine API (UnityEngine): colliders with world bounds, rays and a physics query that hits nothing.
+// Stand-in for the Unity engine API (UnityEngine): colliders with world bounds, 2D trigger messages from box overlaps, and rays against the colliders.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -28,6 +29,61 @@ namespace UnityEngine
         public Vector2 size { get; set; } = new Vector2(1, 1);
     }
 
+    // After each frame's updates, box colliders that begin or stop overlapping, one of them a trigger,
+    // get OnTriggerEnter2D or OnTriggerExit2D on both objects, each with the other's collider.
+    internal static class Triggers
+    {
+        internal static HashSet<(BoxCollider2D, BoxCollider2D)> touching = new HashSet<(BoxCollider2D, BoxCollider2D)>();
+
+        internal static void Step()
+        {
+            var boxes = new List<BoxCollider2D>();
+            foreach (GameObject go in EngineHost.objects)
+                if (go.activeInHierarchy)
+                    foreach (Component c in go.components)
+                        if (c is BoxCollider2D box && box.enabled && !box.destroyed)
+                            boxes.Add(box);
+            var now = new HashSet<(BoxCollider2D, BoxCollider2D)>();
+            for (int i = 0; i < boxes.Count; i++)
+                for (int j = i + 1; j < boxes.Count; j++)
+                    if ((boxes[i].isTrigger || boxes[j].isTrigger) && Overlap(Area(boxes[i]), Area(boxes[j])))
+                        now.Add((boxes[i], boxes[j]));
+            foreach (var pair in now)
+                if (!touching.Contains(pair))
+                    Send(pair, "OnTriggerEnter2D");
+            foreach (var pair in touching)
+                if (!now.Contains(pair) && boxes.Contains(pair.Item1) && boxes.Contains(pair.Item2))
+                    Send(pair, "OnTriggerExit2D");
+            touching = now;
+        }
+
+        static void Send((BoxCollider2D a, BoxCollider2D b) pair, string message)
+        {
+            EngineHost.SendMessage(pair.a.gameObject, message, pair.b);
+            EngineHost.SendMessage(pair.b.gameObject, message, pair.a);
+        }
+
+        // The world-space rectangle around the turned box.
+        static Rect Area(BoxCollider2D box)
+        {
+            float minX = float.MaxValue, minY = float.MaxValue, maxX = float.MinValue, maxY = float.MinValue;
+            foreach (var (sx, sy) in new[] { (-1, -1), (-1, 1), (1, -1), (1, 1) })
+            {
+                Vector3 p = box.transform.TransformPoint(new Vector3(box.center.x + sx * box.size.x / 2, box.center.y + sy * box.size.y / 2, 0));
+                minX = Math.Min(minX, p.x);
+                minY = Math.Min(minY, p.y);
+                maxX = Math.Max(maxX, p.x);
+                maxY = Math.Max(maxY, p.y);
+            }
+            return new Rect(minX, minY, maxX - minX, maxY - minY);
+        }
+
+        static bool Overlap(Rect a, Rect b)
+        {
+            return a.xMin < b.xMax && b.xMin < a.xMax && a.yMin < b.yMax && b.yMin < a.yMax;
+        }
+    }
+
     public struct Ray
     {
         public Vector3 origin;
@@ -42,20 +98,49 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Collider collider { get { return null; } }
+        internal Collider hit;
+
+        public Collider collider { get { return hit; } }
     }
 
-    // No physics scene exists: rays hit nothing.
+    // Rays hit the enabled colliders of active objects whose world box they cross within the distance.
     public static class Physics
     {
         public static RaycastHit[] RaycastAll(Ray ray, float distance)
         {
-            return new RaycastHit[0];
+            return RaycastAll(ray.origin, ray.direction, distance);
         }
 
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance)
         {
-            return new RaycastHit[0];
+            var hits = new List<RaycastHit>();
+            foreach (GameObject go in EngineHost.objects)
+                if (go.activeInHierarchy)
+                    foreach (Component c in go.components)
+                        if (c is Collider col && col.enabled && !col.destroyed && Crosses(col.bounds, origin, direction, distance))
+                            hits.Add(new RaycastHit { hit = col });
+            return hits.ToArray();
+        }
+
+        // The slab test: the ray's stretch inside the box along each axis must overlap on all three.
+        static bool Crosses(Bounds box, Vector3 origin, Vector3 direction, float distance)
+        {
+            float near = 0, far = distance;
+            float[] o = { origin.x, origin.y, origin.z }, d = { direction.x, direction.y, direction.z };
+            float[] min = { box.min.x, box.min.y, box.min.z }, max = { box.max.x, box.max.y, box.max.z };
+            for (int i = 0; i < 3; i++)
+            {
+                if (d[i] == 0)
+                {
+                    if (o[i] < min[i] || o[i] > max[i])
+                        return false;
+                    continue;
+                }
+                float t1 = (min[i] - o[i]) / d[i], t2 = (max[i] - o[i]) / d[i];
+                near = Math.Max(near, Math.Min(t1, t2));
+                far = Math.Min(far, Math.Max(t1, t2));
+            }
+            return near <= far;
         }
     }
 }

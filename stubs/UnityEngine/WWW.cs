@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine API (UnityEngine): WWW (file:// reads, http(s) through HttpClient), WWWForm and empty asset bundles.
+// Stand-in for the Unity engine API (UnityEngine): WWW (file:// reads, http(s) through HttpClient), WWWForm and asset bundles holding the host's assets.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,7 +49,7 @@ namespace UnityEngine
             get { return new StreamReader(new MemoryStream(bytes), Encoding.UTF8).ReadToEnd(); }
         }
 
-        // Real bundle data cannot be read here: the bundle holds no assets.
+        // Real bundle data cannot be read here: every bundle holds the assets the host registered for bundles.
         public AssetBundle assetBundle
         {
             get
@@ -155,9 +155,11 @@ namespace UnityEngine
 
     public class AssetBundle : Object
     {
+        // A new copy of the asset for each load, as a bundle loaded again gives new objects.
         public AssetBundleRequest LoadAsync(string name, Type type)
         {
-            return new AssetBundleRequest { isDone = true };
+            EngineHost.bundleAssets.TryGetValue(name, out Object asset);
+            return new AssetBundleRequest { isDone = true, asset = asset == null ? null : Object.CloneAsset(asset) };
         }
 
         public void Unload(bool unloadAllLoadedObjects)
@@ -167,6 +169,6 @@ namespace UnityEngine
 
     public class AssetBundleRequest : AsyncOperation
     {
-        public Object asset { get { return null; } }
+        public Object asset { get; internal set; }
     }
 }

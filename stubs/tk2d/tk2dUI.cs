@@ -34,6 +34,17 @@ public class tk2dUIItem : MonoBehaviour
             OnClickUIItem(this);
     }
 
+    // A tap the engine sends to the item's object presses and releases it.
+    void OnMouseDown()
+    {
+        SimulateDown();
+    }
+
+    void OnMouseUp()
+    {
+        SimulateUp();
+    }
+
     public void SimulateClick()
     {
         if (!CanPress)

@@ -1,13 +1,11 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Popups.Data;
 using Popups.Windows;
 using UnityEngine;
 using Xunit;
-using static Player.Scenes;
+using static Game.Tests.TestGame;
 
 namespace Game.Tests
 {
@@ -15,120 +13,122 @@ namespace Game.Tests
     {
         static GameServer.Server Server => TestGame.Server;
         static GameData Game => MainScript.gameData;
-        static GlobalResScript Res => GlobalResScript.instance;
 
+        // J4: a returning level-2 player's tiles: opened slots first (the higher slot level first), those still
+        // to download with their loader, closed ones locked; the second page mark shows the rest.
         [Fact]
-        public void LoginSlotListIsSortedAndReadForTheTiles()
+        public void TilesShowTheSortedSlotsInTheirStatesPageByPage()
         {
             StartAtLevel2();
-            Game.SortSlotList();
-            int[] closed = { 2, 4, 5, 6, 7, 8, 10, 11, 13, 14, 15, 16, 17, 18 };
-            Assert.Equal(new[] { 9, 3, 12, 1 }.Concat(closed), Game.slotList.Select(s => s.id));
-            Assert.Equal(closed, Game.slotList.Where(s => !s.opened).Select(s => s.id));
-            Assert.DoesNotContain(Game.slotList, s => !s.hasMobileResources || s.availableAfterUpdate);
-            Assert.Equal(new[] { 12, 1 }, Game.slotList.Where(s => s.opened && !Res.IsSlotDownloaded(s.id)).Select(s => s.id));
-            Assert.Equal(new[] { 3 }, Game.slotList.Where(s => s.opened && Res.IsSlotDownloaded(s.id) && s.BonusReady()).Select(s => s.id));
-            Assert.Equal(12, Game.openSlotOnLobby.slotId);
+            Assert.Equal(new[] { 9, 3, 12, 1 }, Tiles().Take(4).Select(t => t.slotData.id));
+            Assert.Equal("2", Text(Tile(9) + "/SlotLevel/level"));
+            Assert.NotNull(Player.Scenes.Find(Tile(9) + "/NoBonusMark"));
+            Assert.Equal(Game.GetSlotDescription(3).bonusAmount.ToString(), Text(Tile(3) + "/BonusInfo"));
+            Assert.NotNull(Player.Scenes.Find(Tile(12) + "/LoaderProgress/ActionButton"));
+            Assert.All(Tiles().Skip(4), t => Assert.NotNull(Player.Scenes.Find("Lobby/ButtonsContainer/" + t.name + "/Lock")));
+            int[] first = Tiles().Select(t => t.slotData.id).ToArray();
+            Click("Lobby/PageButtons/pageMark_1");
+            EngineHost.RunSeconds(1f);
+            int[] second = Tiles().Select(t => t.slotData.id).ToArray();
+            Assert.Equal(Game.slotList.Select(s => s.id), first.Concat(second));
         }
 
+        // J5: tapping a tile whose slot is not on the device downloads it (a second tap queues another), a
+        // stale cached copy counts as not downloaded, and each tile becomes playable when its bundle is saved.
         [Fact]
-        public void BackgroundDownloadsReplaceAStaleCacheAndRunInTurn()
+        public void TappingATileToDownloadReplacesAStaleCacheAndQueuesTheNext()
         {
             StartAtLevel2(staleSlot: 9);
-            Assert.False(Res.HasSlotInCache(9) || Res.IsSlotDownloaded(9));
-            int updates = 0;
-            Game.GetSlotDescription(9).updateEvent += d => updates++;
-            Res.LoadSlotResourcesInBackground(9);
-            Res.LoadSlotResourcesInBackground(12);
-            Assert.True(Res.GetSlotProgressData(12).inQuery);
-            Assert.True(EngineHost.RunUntil(() => Res.GetSlotProgressData(12) == null, 10f));
+            Assert.NotNull(Player.Scenes.Find(Tile(9) + "/LoaderProgress/ActionButton"));
+            Assert.True(Player.Scenes.Click(Tile(9)) && Player.Scenes.Click(Tile(12)));
+            Assert.Equal("In queue", Text(Tile(12) + "/LoaderProgress/ProgressBar/DigitProgress"));
+            Assert.True(EngineHost.RunUntil(() => Player.Scenes.Find(Tile(12) + "/LoaderProgress") == null, 10f), "slot 12 was not downloaded");
             using (var version = new BinaryReader(File.OpenRead(AppInitializer.SLOTS_CACHE_PATH + "/9/version")))
                 Assert.Equal(GameServer.Catalog.AssetVersion, version.ReadString());
-            Assert.True(Res.HasSlotInCache(9) && Res.IsSlotDownloaded(9) && Res.IsSlotDownloaded(12));
-            Assert.Equal(1, updates);
+            Assert.Null(Player.Scenes.Find(Tile(9) + "/LoaderProgress"));
+            Assert.Equal("2", Text(Tile(9) + "/SlotLevel/level"));
         }
 
+        // J6: a tap on a tile whose bonus is ready collects it (the tile then waits for the server's next bonus
+        // time), and the collect-all button takes every other ready bonus.
         [Fact]
-        public void CollectingSlotBonusesAddsTheCoinsAndMovesTheNextBonusTime()
+        public void TappingABonusTileCollectsItAndCollectAllTakesTheRest()
         {
-            Start();
-            double expected = Game.user.coins + Game.GetSlotDescription(3).bonusAmount + Game.GetSlotDescription(9).bonusAmount;
-            SlotBonusResponse reply = TestGame.Send<SlotBonusResponse>(new SlotBonusRequest(new ArrayList { 3, 9 }));
-            Assert.Equal(expected, Game.user.coins);
-            Assert.Equal(2, reply.updatedOpenedSlotsData.Count);
-            foreach (Hashtable slot in reply.updatedOpenedSlotsData)
-            {
-                slot.Add("opened", true);
-                var read = new SlotDescriptionData();
-                read.ReadFromHash(slot);
-                Assert.False(read.BonusReady());
-            }
+            Start(NewDataDir());
+            EngineHost.RunFrames(2);
+            double coins = Game.user.coins;
+            Send(() => Click(Tile(3)), r => r is SlotBonusResponse);
+            EngineHost.RunFrames(1);
+            Assert.Equal(coins + 500, Game.user.coins);
+            Assert.NotNull(Player.Scenes.Find(Tile(3) + "/NoBonusMark"));
+            ServerState((u, s) => Assert.Equal(s.NextBonusAt, Game.GetSlotDescription(3).nextBonusTime));
+            Send(() => Click("Lobby/BottomButtons/CollectAllBonuses"), r => r is SlotBonusResponse);
+            EngineHost.RunFrames(1);
+            Assert.Equal(coins + 1000, Game.user.coins);
+            Assert.Null(Player.Scenes.Find("Lobby/BottomButtons/CollectAllBonuses"));
+            Assert.NotNull(Player.Scenes.Find("Lobby/BottomButtons/SocialButtons"));
+            ServerState((u, s) => Assert.Equal(u.Coins, (long)Game.user.coins));
         }
 
+        // J16: the spin button's request turns both rings, which stop with the sectors of the server's reply
+        // in front and pay the coins.
         [Fact]
-        public void WheelSpinLandsOnTheLevelSectorsAndRefillsWhenTheTimerEnds()
+        public void WheelSpinStopsOnTheSectorsOfTheReply()
         {
-            Start();
+            Start(NewDataDir());
+            EngineHost.RunFrames(2);
             double coins = Game.user.coins;
             Server.NextWheelSector = 0;
-            WheelSpinResponse spin = TestGame.Send<WheelSpinResponse>(new WheelSpinRequest());
-            WheelElement inner = WinSector(spin.innerData, true), outer = WinSector(spin.outerData, false);
-            Assert.Equal((WheelElementType.COIN, 100), (inner.type, inner.amount));
-            Assert.Equal((WheelElementType.COIN, 1), (outer.type, outer.amount));
+            var reply = (WheelSpinResponse)Send(() => Click("Lobby/Wheel/FreeSpinsButton/SpinWheelButton"), r => r is WheelSpinResponse);
+            SingleWheel[] rings = GameObject.Find("Lobby").GetComponentsInChildren<SingleWheel>();
+            Assert.True(EngineHost.RunUntil(() => rings.All(r => r.currentAction == WheelActionType.STOPPED), 60f), "the wheel did not stop");
+            for (int i = 0; i < 2; i++)
+            {
+                ArrayList sector = i == 0 ? reply.innerData : reply.outerData;
+                Assert.Equal((WheelElement.GetElementType((string)sector[0], i == 0), Convert.ToInt32(sector[1])), (rings[i].WinSector.type, rings[i].WinSector.amount));
+                float angle = rings[i].WinSector.transform.rotation.eulerAngles.z;
+                Assert.Equal(0f, Math.Min(angle, 360f - angle), 2);
+            }
             Assert.Equal(coins + 100, Game.user.coins);
-            Assert.Equal(0, Game.user.wheelSpins);
-            EditUser(u => {
-                Assert.Equal(u.WheelReadyAt, Game.user.wheelReadyTime);
-                u.WheelReadyAt = GameServer.Server.Now() - 1;
-            });
-            Assert.Equal(1, TestGame.Send<LobbyRefreshResponse>(new LobbyRerfreshRequest()).newWheelSpins);
-            Assert.Equal(1, Game.user.wheelSpins);
+            Assert.Null(Player.Scenes.Find("Lobby/Wheel/FreeSpinsButton"));
+            Assert.NotNull(Player.Scenes.Find("Lobby/Wheel/FreeSpinsTimer"));
         }
 
+        // J17: a key and a lock open the next slot when the wheel stops; its popup's button downloads it.
         [Fact]
-        public void WheelKeyAndLockOpensTheNextSlotThroughTheUnlockedPopup()
+        public void WheelKeyAndLockOpenTheNextSlotThroughItsPopup()
         {
-            Start();
-            GameObject popup = Popup("SlotUnlockedPopup", typeof(SlotUnlockedPopup), "CloseButton", "PlayButton");
-            Node(popup, "PlayButton/Title", typeof(tk2dTextMesh));
-            Node(popup, "IconSprite", typeof(SpriteRenderer));
+            Start(NewDataDir());
+            EngineHost.RunFrames(2);
             Server.NextWheelSector = 11;
-            SlotOpenCommand open = TestGame.Send<WheelSpinResponse>(new WheelSpinRequest()).slotOpenCommand;
-            SlotDescriptionData santa = Game.GetSlotDescription(open.slotId);
-            Assert.False(santa.opened);
-            var status = new List<bool>();
-            PopupManager.instance.PopupStatusEvent += (data, opened) => status.Add(opened && data is SlotUnlockedPopupData);
-            PopupManager.instance.AddPopup(new SlotUnlockedPopupData(open));
-            EditUser(u => Assert.Equal((12, u.Slots[12].Bonus, (int)u.Slots[12].NextBonusAt, 1),
-                (santa.id, santa.bonusAmount, santa.nextBonusTime, santa.level)));
+            Click("Lobby/Wheel/FreeSpinsButton/SpinWheelButton");
+            Assert.True(EngineHost.RunUntil(() => Shown() is SlotUnlockedPopup, 60f), "no unlocked popup");
+            SlotDescriptionData santa = Game.GetSlotDescription(12);
+            ServerState((u, s) => Assert.Equal((u.Slots[12].Bonus, (int)u.Slots[12].NextBonusAt, 1), (santa.bonusAmount, santa.nextBonusTime, santa.level)));
             Assert.True(santa.opened);
-            EngineHost.RunFrames(1);
-            Click("PlayButton");
-            Assert.NotNull(Res.GetSlotProgressData(12));
-            Assert.Equal(new[] { true, false }, status);
+            Click(InPopup("PlayButton"));
+            Assert.Null(Shown());
+            Assert.True(EngineHost.RunUntil(() => GlobalResScript.instance.IsSlotDownloaded(12), 10f), "slot 12 was not downloaded");
         }
 
+        // J24: after ten minutes of play the version is checked again as a slot opens; a recommended update
+        // can be skipped for good, a required one cannot.
         [Fact]
         public void VersionCheckAsksForUpdatesAndKeepsTheSkippedVersion()
         {
-            Start();
-            Popup("NeedUpdateVersionPopup", typeof(NeedUpdateVersionPopup), "UpdateButton");
-            GameObject better = Popup("BetterUpdateVersionPopup", typeof(BetterUpdateVersionPopup), "UpdateButton", "LaterButton", "DontShowTick/TickUI");
-            Node(better, "DontShowTick/TickUI", typeof(tk2dUIToggleButton));
-            Node(better, "DontShowTick/DontShowAgainText", typeof(tk2dTextMesh));
+            Start(NewDataDir());
+            EngineHost.RunFrames(2);
+            Send(() => Click(Tile(3)), r => r is SlotBonusResponse);
             try
             {
                 Server.UpdateParams = new[] { "ANDROID_UPDATE:RECOMMENDED", "ANDROID_VERSION:2.1.0" };
-                Assert.IsType<BetterUpdateVersionPopup>(CheckVersion());
-                EngineHost.RunFrames(1);
-                Click("DontShowTick/TickUI");
-                Click("LaterButton");
+                Assert.IsType<BetterUpdateVersionPopup>(OpenSlotAfterTenMinutes());
+                Click(InPopup("DontShowTick/TickUI"));
+                Click(InPopup("LaterButton"));
                 Assert.Equal("2.1.0", PlayerPrefs.GetString("IGNORE_VERSION_UPDATE"));
-                Assert.Null(CheckVersion());
-                AppInitializer.instance.ResetApplication();
-                WaitForLobbyAgain();
+                Assert.Null(OpenSlotAfterTenMinutes());
                 Server.UpdateParams = new[] { "ANDROID_UPDATE:REQUIRED", "ANDROID_VERSION:2.1.0" };
-                Assert.IsType<NeedUpdateVersionPopup>(CheckVersion());
+                Assert.IsType<NeedUpdateVersionPopup>(OpenSlotAfterTenMinutes());
             }
             finally
             {
@@ -136,113 +136,103 @@ namespace Game.Tests
             }
         }
 
+        // From the lobby or a slot: back to the lobby (closing what it offers), ten minutes on, then slot 3's
+        // tile; the popup its version check shows.
+        static BasePopup OpenSlotAfterTenMinutes()
+        {
+            if (GameObject.Find("SlotMachine") != null)
+            {
+                Click("TopPanel/LobbyButton");
+                EngineHost.RunFrames(3);
+                CloseAll();
+            }
+            EngineHost.RunSeconds(601, 1f);
+            Send(() => Click(Tile(3)), r => r is CheckVersionResponse);
+            return Shown();
+        }
+
+        // J30: a request whose reply keeps failing (server errors are tried three times, a bad reply once) shuts
+        // the connection and shows the no-connection popup, whose button logs in again to the server's state.
         [Theory]
         [InlineData(500, "", 3)]
         [InlineData(200, "", 1)]
         [InlineData(200, "{\"status\":5}", 1)]
-        public void FailedRequestShutsTheConnectionAndTheResetLogsInAgain(int code, string body, int attempts)
+        public void FailedRequestShowsNoConnectionAndItsButtonLogsInAgain(int code, string body, int attempts)
         {
-            Start();
-            Popup("NoConnectionPopup", typeof(NoConnectionPopup), "PopupActionButton");
+            Start(NewDataDir());
+            EngineHost.RunFrames(2);
             string id = Game.user.serverId, session = Game.user.sessionKey;
-            int heard = 0;
-            ServerConnector.instance.ServerReply += r => heard++;
             Server.FaultCode = code;
             Server.FaultBody = body;
             Server.Faults = attempts + 1;
-            ServerConnector.instance.CollectSlotBonus(new ArrayList { 3 });
+            Click(Tile(3));
             bool shown = EngineHost.RunUntil(() => Shown() is NoConnectionPopup, 10f);
             int left = Server.Faults;
             Server.Faults = 0;
             Assert.True(shown);
             Assert.Equal(1, left);
-            TestGame.Send<LobbyRefreshResponse>(new LobbyRerfreshRequest());
-            Assert.Equal(0, heard);
-            Click("PopupActionButton");
-            WaitForLobbyAgain();
+            Click(InPopup("PopupActionButton"));
+            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "InitScene", 20f));
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("Lobby") != null, 20f));
             Assert.Equal(id, Game.user.serverId);
             Assert.NotEqual(session, Game.user.sessionKey);
-            TestGame.Send<SlotBonusResponse>(new SlotBonusRequest(new ArrayList { 3 }));
+            EngineHost.RunFrames(2);
+            ServerState((u, s) => Assert.Equal(u.Coins, (long)Game.user.coins));
+            Send(() => Click(Tile(3)), r => r is SlotStateResponse);
         }
 
-        static void Start()
+        // J23: back in the lobby from a slot, the rate-us popup shows once the level reaches the trigger that the
+        // first lobby stored three levels on; the next trigger is seven levels further.
+        [Fact]
+        public void RateUsShowsBackFromASlotOnceTheLevelReachesItsTrigger()
         {
-            TestGame.Start(TestGame.NewDataDir());
+            string data = NewDataDir();
+            Start(data);
+            EngineHost.RunFrames(2);
+            ServerState((u, s) => u.Level = 4);
+            PlayerPrefs.SetInt("DontShowConnectOnStart", 1);
+            PlayerPrefs.Save();
+            Start(data);
+            EngineHost.RunFrames(2);
+            CloseAll();
+            Send(() => Click(Tile(3)), r => r is SlotBonusResponse);
+            Click(Tile(3));
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("SlotMachine") != null, 20f));
+            Click("TopPanel/LobbyButton");
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("Lobby") != null, 5f));
+            EngineHost.RunFrames(3);
+            while (Shown() != null && !(Shown() is RateUsPopup))
+                Click(InPopup("CloseButton"));
+            Assert.IsType<RateUsPopup>(Shown());
+            using (var rates = new BinaryReader(File.OpenRead(data + "/ratelog")))
+                Assert.Equal((11, 7), (rates.ReadInt32(), rates.ReadInt32()));
         }
 
-        // A returning user who reached level 2: slots 12 and 1 open at this login, slot 9 (level 2) has its bonus pending.
+        // A returning guest who reached level 2: slots 12 and 1 open at this login, slot 9 (level 2) has its
+        // bonus pending; staleSlot's cached copy has an old version.
         static void StartAtLevel2(int staleSlot = 0)
         {
-            Start();
+            string data = NewDataDir();
+            Start(data);
             if (staleSlot > 0)
                 using (var version = new BinaryWriter(File.Create(AppInitializer.SLOTS_CACHE_PATH + "/" + staleSlot + "/version")))
                     version.Write("20130101");
-            EditUser(u => {
+            lock (Server.Store.Lock)
+            {
+                GameServer.User u = Server.Store.Users[Game.user.serverId];
                 u.Level = 2;
                 u.Slots[9].Level = 2;
                 u.Slots[9].NextBonusAt = GameServer.Server.Now() + 3600;
-            });
-            AppInitializer.instance.ResetApplication();
-            WaitForLobbyAgain();
+            }
+            PlayerPrefs.SetInt("DontShowConnectOnStart", 1);
+            PlayerPrefs.Save();
+            Start(data);
+            EngineHost.RunFrames(2);
         }
 
-        static void WaitForLobbyAgain()
+        static LobbyElementNormalScript[] Tiles()
         {
-            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "InitScene", 20f));
-            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "LobbyScene", 20f));
+            return GameObject.Find("Lobby").GetComponentsInChildren<LobbyElementNormalScript>();
         }
-
-        static void EditUser(Action<GameServer.User> edit)
-        {
-            lock (Server.Store.Lock)
-                edit(Server.Store.Users[Game.user.serverId]);
-        }
-
-        // The sector a ring of the level's wheel_data stops on for the reply's [type, amount].
-        static WheelElement WinSector(ArrayList reply, bool inner)
-        {
-            GameObject sector = Node(null, "Sector");
-            Node(sector, "IconText", typeof(tk2dTextMesh));
-            Node(sector, "IconSprite", typeof(tk2dSprite));
-            EngineHost.RegisterResource("lobby-tests/sector", sector);
-            sector.SetActive(true);
-            SingleWheel ring = new GameObject("Ring").AddComponent<SingleWheel>();
-            ring.InitWheel(sector, new Vector2(), new Vector2(), 12, 1f, 1f);
-            ring.RefillSectors((Game.user.level.wheelData[inner ? "small" : "big"] as Hashtable)["icons"] as ArrayList, inner);
-            ring.ProcessResponseData(reply, inner);
-            return ring.WinSector;
-        }
-
-        static BasePopup CheckVersion()
-        {
-            bool replied = false;
-            ServerConnector.instance.ServerReply += r => replied |= r is CheckVersionResponse;
-            EngineHost.RunSeconds(601, 1f);
-            AppStarter.instance.CheckRunningVersion("lobby");
-            Assert.True(EngineHost.RunUntil(() => replied, 10f));
-            return Shown();
-        }
-
-        static BasePopup Shown()
-        {
-            return PopupManager.instance.currentlyOpened ? PopupManager.instance.GetComponentInChildren<BasePopup>() : null;
-        }
-
-        static void Click(string path)
-        {
-            Shown().transform.Find(path).GetComponent<tk2dUIItem>().SimulateClick();
-        }
-
-        // A bare popup prefab for Resources "popups/<type>" with its script and buttons; Register makes it an asset.
-        static GameObject Popup(string type, Type script, params string[] buttons)
-        {
-            GameObject popup = Node(null, type, script);
-            foreach (string button in buttons)
-                Node(popup, button, typeof(BoxCollider), typeof(tk2dUIItem));
-            RegisterPopup(type, popup);
-            return popup;
-        }
-
-
     }
 }

@@ -11,38 +11,34 @@ namespace Game.Tests
 {
     public class MiscTests
     {
-        // The boards are for social players (a guest gets NeedSocialLoginPopup); the second reply replaces the first.
-        [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void LeaderboardRepliesFillTheRatingLists(bool missions)
+        // J25: the top panel's rating button asks a guest to log in, and shows a social player the game board,
+        // asked for each time it opens: the server's best scores, the player first.
+        [Fact]
+        public void RatingButtonAsksAGuestToLogInAndShowsAPlayerTheBoard()
         {
+            TestGame.Start(TestGame.NewDataDir());
+            TestGame.Click("TopPanel/RatingButton");
+            Assert.IsType<NeedSocialLoginPopup>(TestGame.Shown());
             FB.Login("", _ => { });
             try
             {
                 TestGame.Start(TestGame.NewDataDir());
-                MainScript.gameData.slotData.slotDescription = MainScript.gameData.GetSlotDescription(3);
+                EngineHost.RunSeconds(1f);
+                TestGame.CloseAll();
                 long[] scores;
                 lock (TestGame.Server.Store.Lock)
                 {
-                    var users = TestGame.Server.Store.Users.Values.Where(u => !missions || u.Slots.ContainsKey(3)).ToList();
-                    Func<GameServer.User, long> score = u => missions ? u.Slots[3].Points : u.Xp;
-                    GameServer.User me = TestGame.Server.Store.Users[MainScript.gameData.user.serverId];
-                    if (missions)
-                        me.Slots[3].Points = users.Max(score) + 1;
-                    else
-                        me.Xp = users.Max(score) + 1;
-                    scores = users.Select(score).OrderByDescending(x => x).Take(20).ToArray();
+                    var users = TestGame.Server.Store.Users.Values.ToList();
+                    TestGame.Server.Store.Users[MainScript.gameData.user.serverId].Xp = users.Max(u => u.Xp) + 1;
+                    scores = users.Select(u => u.Xp).OrderByDescending(x => x).Take(20).ToArray();
                 }
                 for (int i = 0; i < 2; i++)
                 {
-                    if (missions)
-                        TestGame.Send<MissionsRatingResponse>(new MissionsRatingRequest());
-                    else
-                        TestGame.Send<GameRatingResponse>(new GameRatingRequest());
+                    TestGame.CloseAll();
+                    TestGame.Send(() => TestGame.Click("TopPanel/RatingButton"), r => r is GameRatingResponse);
                 }
-                Ratings.RatingManager ratings = MainScript.instance.ratingManager;
-                List<Ratings.RatingItem> list = missions ? ratings.missionRating : ratings.globalRating;
+                Assert.IsType<GameLeadersPopup>(TestGame.Shown());
+                List<Ratings.RatingItem> list = MainScript.instance.ratingManager.globalRating;
                 Assert.Equal(scores, list.Select(r => r.rateValue));
                 Assert.Equal(Enumerable.Range(1, scores.Length), list.Select(r => r.place));
                 Assert.Equal(FB.UserId, list[0].userInfo.userId);
@@ -51,45 +47,6 @@ namespace Game.Tests
             {
                 FB.Logout();
             }
-        }
-
-        // Spin missions show with the spin, the others once the reels stop (SlotMachineScript); a finished round
-        // comes with a miniGameLevel command that SlotMachineScript hands on and applies at idle (LevelUpMiniGames).
-        [Fact]
-        public void MissionsShowProgressThenCompletionAndTheNextRoundStartsAtIdle()
-        {
-            TestGame.Start(TestGame.NewDataDir());
-            MainScript.gameData.slotData.slotDescription = MainScript.gameData.GetSlotDescription(3);
-            long[] targets;
-            lock (TestGame.Server.Store.Lock)
-            {
-                GameServer.SlotState state = TestGame.Server.Store.Users[MainScript.gameData.user.serverId].Slots[3];
-                targets = GameServer.Catalog.Missions.Select(m => m.Target * state.Level).ToArray();
-                state.Missions = targets.Select((t, i) => i == 0 ? t - 1 : t).ToArray();
-            }
-            TestGame.Send<SlotStateResponse>(new SlotStateRequest());
-            MiniGameGroup group = MainScript.minigames.currentMiniGame;
-            Assert.Equal(GameServer.Catalog.Missions.Select((m, i) => (m.Type, targets[i])), group.minigames.Select(m => (m.type, m.targetValue)));
-            Assert.Equal((targets[0] - 1, false, "Spin"), (group.minigames[0].currentValue, group.minigames[0].completed, group.minigames[0].description));
-
-            var shown = new List<string>();
-            group.minigames.ForEach(m => m.updateEvent += (type, data) => shown.Add(type + " " + data.id));
-            MiniGameGroupUpdateType? reset = null;
-            group.updateEvent += type => reset = type;
-            SpinResponse reply = TestGame.Send<SpinResponse>(new SpinRequest(MainScript.gameData.slotData.Bets.CurrentBet));
-            Assert.Equal(new[] { "COMPLETE 1" }, shown);
-            Assert.True(group.minigames[0].completed);
-
-            MiniGameLevelUpCommand next = reply.Commands.OfType<MiniGameLevelUpCommand>().Single();
-            MainScript.minigames.SetNewMiniGameData(next.miniGameObj, next.balanceObj);
-            Assert.Null(reset);
-            MainScript.minigames.LevelUpMiniGames();
-            Assert.Equal(MiniGameGroupUpdateType.RESET_LEVEL, reset);
-            Assert.Equal(targets, group.minigames.Select(m => m.targetValue));
-            Assert.All(group.minigames, m => Assert.Equal((0L, false), (m.currentValue, m.completed)));
-            reset = null;
-            MainScript.minigames.LevelUpMiniGames();
-            Assert.Null(reset);
         }
 
         // The sound switch is dragged left (mute); its tween must carry the dragger to the off end.

@@ -62,8 +62,7 @@ namespace Game.Tests
             long coins = (long)MainScript.gameData.user.coins;
             lock (TestGame.Server.Store.Lock)
                 ServerUser().OfferType = "random_package";
-            TestGame.Send<CheckOffersResponse>(new CheckOffersRequest());
-            ClickSale();
+            OpenOffer();
             Assert.IsType<OfferBoxInvitePopup>(Shown());
 
             SetPaid("offer_x5");
@@ -143,8 +142,7 @@ namespace Game.Tests
             TestGame.Start(TestGame.NewDataDir());
             lock (TestGame.Server.Store.Lock)
                 ServerUser().OfferType = saleType;
-            TestGame.Send<CheckOffersResponse>(new CheckOffersRequest());
-            ClickSale();
+            OpenOffer();
 
             Assert.IsType(popup, Shown());
             Assert.Equal("50,000", Text(Shown(), offer + "/Texts/textResultAmount"));
@@ -154,19 +152,17 @@ namespace Game.Tests
         public void OfferClosedUnboughtTurnsIntoAFlashSaleWhoseCloseTheServerHears()
         {
             TestGame.Start(TestGame.NewDataDir());
-            TestGame.Send<CheckOffersResponse>(new CheckOffersRequest());
-            ClickSale();
+            OpenOffer();
             Assert.Equal("50,000", Text(Shown(), "Offer1/Texts/textResultAmount"));
 
             Click(Shown(), "CloseButton");
             Assert.IsType<OfferFlashSalePopup>(Shown());
             Assert.Equal("80,000", Text(Shown(), "Offer1/Texts/textResultAmount"));
-            TestGame.Send<CheckOffersResponse>(new CheckOffersRequest());
             Assert.True(PaymentManager.instance.personalPromo.inFlashState);
 
             Click(Shown(), "CloseButton");
             Assert.True(EngineHost.RunUntil(() => { lock (TestGame.Server.Store.Lock) return ServerUser().FlashClosed; }, 5f));
-            TestGame.Send<CheckOffersResponse>(new CheckOffersRequest());
+            EngineHost.RunSeconds(10);
             Assert.False(PaymentManager.instance.personalPromo.hasFlashSale);
             ClickSale();
             Click(Shown(), "CloseButton");
@@ -178,6 +174,14 @@ namespace Game.Tests
             Assert.True(Player.Scenes.Click("TopPanel/BalanceField/BuyButton"));
             EngineHost.RunFrames(2);
             return Shown().GetComponentsInChildren<QuickBuyItem>();
+        }
+
+        // Closing the store the first time checks the offers, and the lobby opens the personal offer.
+        static void OpenOffer()
+        {
+            OpenStore();
+            Click(Shown(), "CloseButton");
+            Assert.True(EngineHost.RunUntil(() => Shown() is BasePersonalOfferPopup, 5f), "no offer opened");
         }
 
         static void ClickSale()

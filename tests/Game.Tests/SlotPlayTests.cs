@@ -1,9 +1,9 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using GameServer;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestGame;
 
 namespace Game.Tests
 {
@@ -12,210 +12,199 @@ namespace Game.Tests
         static RuntimeSlotData Slot => MainScript.gameData.slotData;
         static RuntimeUserData Guest => MainScript.gameData.user;
 
+        // J7: the tile opens slot 3 through its preloader, which loads the slot's art and state.
         [Fact]
-        public void OpeningASlotLoadsItsResourcesAndItsState()
+        public void TappingASlotTileOpensItsSlotScreen()
         {
-            TestGame.Start(TestGame.NewDataDir());
-            ServerState((u, s) => { s.Level = 2; s.Points = 9000; s.FreeSpins = 4; s.Missions[0] = 7; });
-            SlotDescriptionData alice = MainScript.gameData.GetSlotDescription(3);
-            MainScript.instance.StartPlaySlot(alice);
-            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "PreloadSlotScene", 5f));
-            Assert.False(TopPanelScript.instance.gameObject.activeSelf);
-            Assert.Same(alice, Slot.slotDescription);
-
-            GlobalResScript res = GlobalResScript.instance;
-            bool loaded = false;
-            res.progressEvent += (p, part, total) => loaded |= p == 1 && part == res.totalParts;
-            res.LoadSlotResources(alice.id);
-            Await<SlotStateResponse>(ServerConnector.instance.GetSlotState);
-            Assert.True(EngineHost.RunUntil(() => loaded, 10f), "the slot's resources did not load");
-            Assert.Equal(3, res.currentSlotRes.slotId);
-
-            Assert.Equal(Catalog.Bets(1), Slot.Bets.BetList);
-            Assert.Equal((4, 9000L), (Slot.freeSpins, Slot.currSlotPoints));
+            OpenSlot((u, s) => { s.Level = 2; s.Points = 9000; });
+            Assert.Equal("SlotScene", Application.loadedLevelName);
+            Assert.Equal(3, GlobalResScript.instance.currentSlotRes.slotId);
+            Assert.Equal(5, GameObject.Find("SlotMachine").GetComponentsInChildren<SingleReelScript>().Length);
+            Assert.Equal((Catalog.Bets(1).Last() * 25).ToString(), Text(Panel + "BetPanel/BetText"));
+            Assert.Equal("2", Text(Panel + "SlotProgress/LevelDisplay/LevelValue"));
             Assert.Equal((2, Catalog.SlotTarget(1), Catalog.SlotTarget(2)), (Slot.levelData.id, Slot.levelData.startPoints, Slot.levelData.targetPoints));
-            List<MiniGameData> missions = MainScript.minigames.currentMiniGame.minigames;
-            Assert.Equal(Catalog.Missions.Select(m => (m.Type, m.Target * 2)), missions.Select(m => (m.type, m.targetValue)));
-            Assert.Equal(7, missions[0].currentValue);
+            Assert.True(Player.Scenes.Find("TopPanel/LobbyButton") != null);
+            Assert.Equal("world_Alice", MainScript.gameData.CurrentState);
         }
 
+        // J8: a spin debits the total bet at once; the payout counts up in WinText and the balance ends at the server's.
         [Fact]
-        public void PaytableIsRefilledFromTheStateReply()
+        public void SpinDebitsTheBetAndShowsThePayoutAndTheBalance()
         {
             OpenSlot();
-            Dictionary<int, int[]> table = Payments.PaymentManager.instance.currentPaytable;
-            table[999] = new[] { 1 };
-            Await<SlotStateResponse>(ServerConnector.instance.GetSlotState);
-            Assert.Same(table, Payments.PaymentManager.instance.currentPaytable);
-            Assert.Equivalent(Catalog.Paytable, table, true);
-        }
-
-        [Fact]
-        public void SpinsDebitTheTotalBetLocallyAndShowTheServersResult()
-        {
-            OpenSlot();
-            Slot.Bets.SetBet(1);
-            bool won = false;
-            int spins = 0;
-            while (spins < 30 && !won) {
+            for (int spins = 0; spins < 30 && Slot.Result?.totalPayout > 0 != true; spins++)
+            {
+                CloseAll();
                 double before = Guest.coins;
-                Spin();
-                spins++;
-                ServerState((u, s) => {
-                    Assert.Equal((1, u.Coins, s.LastPayout), (s.LastBet, (long)Guest.coins, (long)Slot.Result.totalPayout));
-                    Assert.Equal(u.Coins - s.LastPayout, (long)before - 25);
-                });
-                Assert.Equal(Slot.Result.resultsPool.busyInstances.Sum(r => r.payout), Slot.Result.totalPayout);
-                Assert.Equal(Slot.Result.totalPayout > 125, Slot.HasBigWin);
-                Assert.Equal(Slot.Result.totalPayout > 0, Slot.hasRisk);
-                won = Slot.Result.totalPayout > 0;
+                Spin(afterTap: () => Assert.Equal(before - Slot.Bets.TotalBet, Guest.coins));
+                long payout = Slot.Result.totalPayout;
+                Assert.Equal(payout > 0 ? "$ " + StringUtils.GetStringWithSeparator(payout, 3, " ") : "", Text(Panel + "WinPanel/WinText"));
+                ServerState((u, s) => Assert.Equal(u.Coins, (long)Guest.coins));
+                Assert.Equal("$ " + StringUtils.GetStringWithSeparator(Guest.coins, 3, " "), Text("TopPanel/BalanceField/BalanceText"));
             }
-            Assert.True(won, "no spin won");
-            Assert.Equal(spins, MainScript.minigames.currentMiniGame.minigames[0].currentValue);
+            Assert.True(Slot.Result.totalPayout > 0, "no spin won");
         }
 
+        // J8: holding the spin button for a second starts auto-spin, which spins again at each idle until
+        // the auto-spin button stops it.
         [Fact]
-        public void FreeSpinsPlayWithoutABetUntilNoneRemain()
+        public void HoldingSpinAutoSpinsUntilTheAutoSpinButtonStopsIt()
         {
-            OpenSlot((u, s) => { s.FreeSpins = 3; s.LastBet = 2; });
-            TopPanelScript.instance.GameModeEnable();
-            FreeSpinsPlate plate = TopPanelScript.instance.FreeSpinsPlate;
-            float hidden = plate.transform.position.y;
-            plate.Show();
-            EngineHost.RunSeconds(1f);
-            Assert.Equal(hidden - 1f, plate.transform.position.y, 3);
-            double before = Guest.coins;
+            OpenSlot();
+            int spins = 0;
+            ServerConnector.instance.ServerReply += r => spins += r is SpinResponse ? 1 : 0;
+            EngineHost.SendMessage(Player.Scenes.Find(Panel + "SpinButton"), "OnMouseDown");
+            EngineHost.RunSeconds(1.1f);
+            Assert.Null(Player.Scenes.Find(Panel + "SpinButton"));
+            Assert.True(EngineHost.RunUntil(() => spins >= 3, 120f), "auto-spin did not go on");
+            Click(Panel + "AutoSpinButton");
+            Assert.NotNull(Player.Scenes.Find(Panel + "SpinButton"));
+            int stopped = spins;
+            EngineHost.RunSeconds(30f);
+            Assert.InRange(spins, stopped, stopped + 1);
+        }
+
+        // J9: free spins from a spin's reply run by themselves after their popup, charge nothing, offer no
+        // risk, and end with the popup of what they won.
+        [Fact]
+        public void FreeSpinsPlayOutWithoutChargingAndShowTheirWin()
+        {
+            OpenSlot();
+            ServerState((u, s) => s.FreeSpins = 3);
+            Spin();
+            Assert.IsType<Popups.Windows.FreeSpinsPopup>(Shown());
+            double start = Guest.coins, lowest = start;
             long won = 0;
-            for (int i = 0; i < 50 && Slot.freeSpins > 0; i++) {
-                int left = Slot.freeSpins;
-                Spin();
-                Assert.True(Slot.freeSpins >= left - 1);
-                Assert.False(Slot.hasRisk);
-                won += Slot.Result.totalPayout;
+            bool risk = false;
+            ServerConnector.instance.ServerReply += r => {
+                won += r is SpinResponse ? Slot.Result.totalPayout : 0;
+                risk |= r is SpinResponse && Slot.hasRisk;
+            };
+            var machine = GameObject.Find("SlotMachine").GetComponent<SlotMachineScript>();
+            bool free = false;
+            Assert.True(EngineHost.RunUntil(() => {
+                lowest = System.Math.Min(lowest, Guest.coins);
+                free |= machine.mode == SlotMachineScript.SlotMachineMode.FREE_SPINS;
+                return free && machine.mode == SlotMachineScript.SlotMachineMode.NORMAL_SPINS;
+            }, 200f), "the free spins did not end");
+            EngineHost.RunSeconds(3f);
+            if (won > 0)
+            {
+                Assert.Equal(StringUtils.GetStringWithSeparator(won, 3, " "), Text(InPopup("WonAmount")).Replace("$ ", ""));
+                Click(InPopup("PopupActionButton"));
             }
-            Assert.Equal(0, Slot.freeSpins);
-            Assert.Equal(before + won, Guest.coins);
+            Assert.Null(Shown());
+            Assert.Equal(start, lowest);
+            Assert.False(risk);
+            Assert.Null(Player.Scenes.Find(Panel + "RiskButton"));
+            Assert.Equal(start + won, Guest.coins);
             ServerState((u, s) => Assert.Equal(u.Coins, (long)Guest.coins));
         }
 
+        // J12: a spin the balance cannot pay opens the no-money popup and sends nothing; its reduce button
+        // lowers the bet to the largest that fits.
         [Fact]
-        public void AShortBalanceFailsTheSpinCheckAndTheBetIsReducedToFit()
+        public void ShortBalanceOpensTheNoMoneyPopupWhoseReduceButtonFitsTheBet()
         {
             OpenSlot((u, s) => u.Coins = 130);
-            Bets bets = Slot.Bets;
-            bets.SetMaxBet();
-            Assert.False(Guest.EnoughMoney(bets.TotalBet));
-            Assert.True(bets.CanReduceBet(Guest.coins));
-            Assert.True(bets.SetReducedBet(Guest.coins));
-            Assert.Equal(5, bets.CurrentBet);
-            Assert.True(Guest.EnoughMoney(bets.TotalBet));
-
-            Assert.False(bets.CanReduceBet(24));
-            Assert.False(bets.SetReducedBet(24));
-            Assert.Equal(5, bets.CurrentBet);
+            int spins = 0;
+            ServerConnector.instance.ServerReply += r => spins += r is SpinResponse ? 1 : 0;
+            Click(Panel + "SpinButton");
+            EngineHost.RunSeconds(2f);
+            Assert.IsType<Popups.Windows.NotEnoughMoneyPopup>(Shown());
+            Assert.Equal((0, 130.0), (spins, Guest.coins));
+            Click(InPopup("ReduceRateButton"));
+            Assert.Null(Shown());
+            Assert.Equal("125", Text(Panel + "BetPanel/BetText"));
+            Spin();
+            ServerState((u, s) => Assert.Equal(5, s.LastBet));
         }
 
+        // J13: a spin that ends both levels shows the slot's then the user's level-up popup; each switches
+        // its level as it opens, and the grown bet list moves the bet to the new maximum.
         [Fact]
-        public void LevelUpCommandsAreReadAndAppliedAndTheBetListGrows()
+        public void LevelUpPopupsShowAndSwitchTheNewLevels()
         {
             OpenSlot((u, s) => { u.Xp = Catalog.UserTarget(1) - 1; s.Points = Catalog.SlotTarget(1) - 1; });
-            int betCount = Slot.Bets.BetList.Count;
-            SpinResponse reply = Spin();
-            SlotLevelUpCommand slotUp = reply.blockerCommands.OfType<SlotLevelUpCommand>().Single();
-            UserLevelUpCommand userUp = reply.blockerCommands.OfType<UserLevelUpCommand>().Single();
-            Assert.Equal(2, Slot.slotDescription.level);
-            Assert.Equal((2, Catalog.SlotTarget(2), 1000L, Catalog.SlotBonus(2)), (slotUp.newLevelId, slotUp.newLevelPoints, slotUp.award, slotUp.hourlyBonus));
-            Assert.Equal((2, Catalog.UserTarget(2), 2000L, 1), (userUp.newLevelId, userUp.newLevelPoints, userUp.award, userUp.wheelSpins));
-
-            Assert.Equal(betCount + 1, Slot.Bets.BetList.Count);
-            Assert.True(Slot.Bets.BetWasIncreased);
-            Assert.Equal((Slot.Bets.GetMaxBet(), Slot.Bets.GetMaxBet()), (Slot.Bets.CurrentBet, userUp.maxBet));
-
-            Guest.SwitchToNextLevel(userUp);
-            Slot.levelData.SwitchToNextLevel(slotUp);
-            Assert.Equal((2, Catalog.UserTarget(1), Catalog.UserTarget(2)), (Guest.level.id, Guest.level.startPoints, Guest.level.targetPoints));
-            Assert.Equal((2, Catalog.SlotTarget(1), Catalog.SlotTarget(2)), (Slot.levelData.id, Slot.levelData.startPoints, Slot.levelData.targetPoints));
-        }
-
-        [Fact]
-        public void BetButtonsStepThroughTheListAndTheChosenBetIsSent()
-        {
-            OpenSlot();
-            Bets bets = Slot.Bets;
-            Assert.Equal(10, bets.SetMaxBet());
-            var changes = new List<int>();
-            bets.BetChanged += changes.Add;
-            Assert.Equal(10, bets.IncreaseBet());
-            Assert.Equal(5, bets.DecreaseBet());
-            Assert.Equal(5, bets.SetBet(7));
-            Assert.Equal(1, bets.SetBet(1));
-            Assert.Equal(1, bets.DecreaseBet());
-            Assert.Equal(2, bets.IncreaseBet());
-            bets.BetChanged -= changes.Add;
-            Assert.Equal(new[] { 5, 1, 2 }, changes);
-            Assert.Equal(50, bets.TotalBet);
             Spin();
-            ServerState((u, s) => Assert.Equal(2, s.LastBet));
+            Assert.IsType<Popups.Windows.SlotLevelUpPopup>(Shown());
+            Assert.Equal("2", Text(InPopup("SlotLevelField")));
+            Assert.Equal((2, Catalog.SlotTarget(1), Catalog.SlotTarget(2)), (Slot.levelData.id, Slot.levelData.startPoints, Slot.levelData.targetPoints));
+            Click(InPopup("CloseButton"));
+            Assert.IsType<Popups.Windows.UserLevelUpPopup>(Shown());
+            Assert.Equal(("2", (Catalog.Bets(2).Last() * 25).ToString()), (Text(InPopup("UserLevelText")), Text(InPopup("AwardsContainer/Awards_2"))));
+            Assert.Equal((2, Catalog.UserTarget(1), Catalog.UserTarget(2)), (Guest.level.id, Guest.level.startPoints, Guest.level.targetPoints));
+            Click(InPopup("CloseButton"));
+            Assert.Null(Shown());
+            Assert.Equal("2", Text(Panel + "SlotProgress/LevelDisplay/LevelValue"));
+            Assert.Equal((Catalog.Bets(2).Last() * 25).ToString(), Text(Panel + "BetPanel/BetText"));
         }
 
+        // J28: the bet list opens from its button and a tapped bet becomes the bet the next spin sends;
+        // the max-bet button sets the largest bet and spins.
         [Fact]
-        public void TheLobbyButtonLeavesTheSlotForTheLobby()
+        public void BetButtonsChooseTheBetTheSpinSends()
         {
             OpenSlot();
-            TopPanelScript.instance.GameModeEnable();
-            Assert.Equal("world_Alice", MainScript.gameData.CurrentState);
-            var updates = new List<UserDataUpdateType>();
-            Guest.dataUpdateEvent += updates.Add;
-            Assert.True(Player.Scenes.Click("TopPanel/LobbyButton"));
-            Guest.dataUpdateEvent -= updates.Add;
-            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "LobbyScene", 5f));
+            Click(Panel + "OpenBetButton");
+            EngineHost.RunSeconds(0.5f);
+            string scroll = Panel + "BetSelector/SelectorScroll";
+            BetScrollItem lower = Player.Scenes.Find(scroll).GetComponentsInChildren<BetScrollItem>().First(i => !i.Locked && i.BetValue < Slot.Bets.CurrentBet);
+            Click(scroll, scroll + "/ItemsContainer/" + lower.name);
+            EngineHost.RunSeconds(1f);
+            Assert.Equal((lower.BetValue * 25).ToString(), Text(Panel + "BetPanel/BetText"));
+            Spin();
+            ServerState((u, s) => Assert.Equal(lower.BetValue, s.LastBet));
+            Spin("MaxBetButton");
+            ServerState((u, s) => Assert.Equal(Catalog.Bets(1).Last(), s.LastBet));
+        }
+
+        // J27: the paytable button shows the slot's pays from its state reply.
+        [Fact]
+        public void PaytableButtonShowsThePaysOfTheStateReply()
+        {
+            OpenSlot();
+            Click(Panel + "PaymentsButton");
+            Assert.IsType<Popups.Windows.PaytablePopup>(Shown());
+            Assert.Equal("- " + Catalog.Paytable[1][0], Text(InPopup("Page_0/IconPayment_1/Payment_0/ValueField")));
+            Assert.Equal("5", Text(InPopup("Page_0/IconPayment_1/Payment_0/AmountField")));
+            Click(InPopup("CloseButton"));
+            Assert.Null(Shown());
+        }
+
+        // J26: a mission button shows its mission's progress, which spins move on; a round whose missions are
+        // all done pays them and starts over at the next idle.
+        [Fact]
+        public void MissionButtonShowsTheProgressAndAFinishedRoundStartsOver()
+        {
+            long target = Catalog.Missions[0].Target;
+            OpenSlot((u, s) => s.Missions = Catalog.Missions.Select((m, i) => i == 0 ? m.Target - 2 : m.Target).ToArray());
+            Spin();
+            Click("SlotMachine/Missions/mission_1");
+            Assert.Equal(target - 1 + " / " + target, Text("SlotMachine/Missions/Details/MissionProgress/text"));
+            Spin();
+            CloseAll();
+            Click("SlotMachine/Missions/mission_1");
+            Assert.Equal("0 / " + target, Text("SlotMachine/Missions/Details/MissionProgress/text"));
+            ServerState((u, s) => Assert.Equal(u.Coins, (long)Guest.coins));
+        }
+
+        // J29: the lobby button leaves the slot for the lobby, and the slot opens again from its tile.
+        [Fact]
+        public void LobbyButtonReturnsToTheLobbyAndTheSlotOpensAgain()
+        {
+            OpenSlot();
+            Spin();
+            Click("TopPanel/LobbyButton");
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("Lobby") != null, 5f));
+            EngineHost.RunFrames(2);
+            Assert.Null(Player.Scenes.Find("TopPanel/LobbyButton"));
             Assert.True(MainScript.firstOfferTriggered);
-            Assert.False(TopPanelScript.instance.transform.Find("LobbyButton").gameObject.activeSelf);
-            Assert.Contains(UserDataUpdateType.COINS, updates);
-        }
-
-        // A new guest opens slot 3 (StartPlaySlot) and gets its state as SlotPreloader asks for it;
-        // setup first changes the server's user and slot state.
-        static void OpenSlot(Action<User, SlotState> setup = null)
-        {
-            TestGame.Start(TestGame.NewDataDir());
-            if (setup != null) ServerState(setup);
-            MainScript.instance.StartPlaySlot(MainScript.gameData.GetSlotDescription(3));
-            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "PreloadSlotScene", 5f));
-            Await<SlotStateResponse>(ServerConnector.instance.GetSlotState);
-        }
-
-        // SlotMachineScript.Spin's data steps: the balance check and local debit (not for free spins), then RequestSpin.
-        static SpinResponse Spin()
-        {
-            Slot.Bets.PrevBet = Slot.Bets.CurrentBet;
-            if (Slot.freeSpins == 0) {
-                double coins = Guest.coins;
-                Assert.True(Guest.EnoughMoney(Slot.Bets.TotalBet));
-                Guest.DecreaseCoinsOn(Slot.Bets.TotalBet);
-                Assert.Equal(coins - Slot.Bets.TotalBet, Guest.coins);
-            }
-            return Await<SpinResponse>(MainScript.instance.RequestSpin);
-        }
-
-        static T Await<T>(Action send) where T : ServerResponse
-        {
-            T reply = null;
-            ServerConnector.ServerEventHandler listen = r => { if (r is T t) reply = t; };
-            ServerConnector.instance.ServerReply += listen;
-            send();
-            bool done = EngineHost.RunUntil(() => reply != null, 20f);
-            ServerConnector.instance.ServerReply -= listen;
-            Assert.True(done, "no " + typeof(T).Name + " came back");
-            return reply;
-        }
-
-        static void ServerState(Action<User, SlotState> use)
-        {
-            lock (TestGame.Server.Store.Lock) {
-                User u = TestGame.Server.Store.Users[MainScript.gameData.user.serverId];
-                use(u, u.Slots[3]);
-            }
+            CloseAll();
+            Click(Tile(3));
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("SlotMachine") != null, 20f));
+            EngineHost.RunFrames(2);
+            Spin();
         }
     }
 }

@@ -26,7 +26,9 @@ namespace Game.Tests
         public void InviteGoesThroughTheActiveGate()
         {
             StartAsFb();
-            MainScript.instance.friendsManager.InviteFriendsRequest();
+            OpenGifts();
+            Assert.True(EngineHost.RunUntil(() => Find(Popups + "FriendsGiftsPopup(Clone)/CollectAllButton")?.activeInHierarchy == true, 10f));
+            TestGame.Click(Popups + "FriendsGiftsPopup(Clone)/CollectAllButton");
             Assert.Single(FB.SentRequests);
         }
 
@@ -106,7 +108,7 @@ namespace Game.Tests
                 ids = inbox.Select(g => g.Id).ToArray();
             }
             var gifts = MainScript.instance.friendsManager.receivedGifts;
-            PopupManager.instance.AddPopup(new FriendsGiftsPopupData());
+            OpenGifts();
             Assert.True(EngineHost.RunUntil(() => gifts.Count == 3, 10f));
             TestGame.Send<GetGiftsResponse>(new GetGiftsRequest());
             Assert.Equal(ids, gifts.Select(g => g.id));
@@ -135,7 +137,9 @@ namespace Game.Tests
             StartAsFb();
             var friends = MainScript.instance.friendsManager.appFriends;
             Assert.True(EngineHost.RunUntil(() => friends.Count == 2 && friends.All(f => f.sentGiftTime != 0), 10f));
-            PopupManager.instance.AddPopup(new SendGiftsPopupData());
+            OpenGifts();
+            Assert.True(EngineHost.RunUntil(() => Find(Popups + "FriendsGiftsPopup(Clone)/HasFriendsButtons")?.activeInHierarchy == true, 10f));
+            TestGame.Click(Popups + "FriendsGiftsPopup(Clone)/HasFriendsButtons/SendGiftsButton");
             string path = Popups + "SendGiftsPopup(Clone)/";
             Assert.Equal(1, Find(path + "LeftScrollableContainer").GetComponent<ScrollItemsContainerV>().ItemsAmount);
 
@@ -151,11 +155,21 @@ namespace Game.Tests
             Assert.True(Find(path + "NoMoreFriends").activeSelf);
         }
 
+        // An FB player's start, closing what the lobby offers.
         static void StartAsFb()
         {
             FB.Login(string.Empty, r => { });
             TestGame.Start(TestGame.NewDataDir());
             EngineHost.RunSeconds(1f);
+            TestGame.CloseAll();
+        }
+
+        // The lobby's gifts button, shown once the ready slot bonuses are collected.
+        static void OpenGifts()
+        {
+            if (Player.Scenes.Find("Lobby/BottomButtons/CollectAllBonuses") != null)
+                TestGame.Send(() => TestGame.Click("Lobby/BottomButtons/CollectAllBonuses"), r => r is SlotBonusResponse);
+            TestGame.Click("Lobby/BottomButtons/SocialButtons/GiftsButton");
         }
 
         static void Relaunched()

@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -34,6 +35,11 @@ namespace Game.Tests
         public static void Start(string dataDir)
         {
             _ = Server;
+            // A fresh app process: the game's statics start over.
+            typeof(MainScript).GetField("_gameData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new GameData());
+            MainScript.minigames = new MiniGameService();
+            MainScript.firstOfferTriggered = false;
+            AppInitializer.slotPlayed = false;
             EngineHost.Reset();
             EngineHost.Configure(dataDir, FindStreamingAssets());
             Player.Scenes.Register();
@@ -53,6 +59,104 @@ namespace Game.Tests
             ServerConnector.instance.ServerReply -= listen;
             Assert.True(done, "no " + typeof(T).Name + " came back");
             return reply;
+        }
+
+        public const string Panel = "SlotMachine/SlotMachineComposedUI/SlotControlPanel/";
+
+        // The user's tap, a frame on, on the object at path (with the pointer over `over`), which must be on screen.
+        public static void Click(string path, string over = null)
+        {
+            EngineHost.RunFrames(1);
+            Assert.True(Player.Scenes.Click(path, over), path + " cannot be tapped");
+            EngineHost.RunFrames(1);
+        }
+
+        // The path of the lobby tile that shows the slot.
+        public static string Tile(int slotId)
+        {
+            foreach (LobbyElementNormalScript tile in GameObject.Find("Lobby").GetComponentsInChildren<LobbyElementNormalScript>())
+                if (tile.slotData?.id == slotId)
+                    return "Lobby/ButtonsContainer/" + tile.name;
+            throw new Xunit.Sdk.XunitException("no tile shows slot " + slotId);
+        }
+
+        // A new guest taps slot 3's tile (its first tap collects the ready bonus), then setup changes the
+        // server's state, and a second tap opens the slot screen.
+        public static void OpenSlot(Action<GameServer.User, GameServer.SlotState> setup = null)
+        {
+            Start(NewDataDir());
+            EngineHost.RunFrames(2);
+            Send(() => Click(Tile(3)), r => r is SlotBonusResponse);
+            if (setup != null)
+                ServerState(setup);
+            Click(Tile(3));
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("SlotMachine") != null, 20f), "the slot screen did not open");
+            EngineHost.RunFrames(2);
+        }
+
+        // Taps the button (afterTap sees the tap's effect before any reply) and runs until the reels have
+        // stopped and the lines are shown; the spin's reply.
+        public static SpinResponse Spin(string button = "SpinButton", Action afterTap = null)
+        {
+            ReelsScript reels = GameObject.Find("SlotMachine").GetComponentInChildren<ReelsScript>();
+            bool shown = false;
+            LinesContainerScript.LinesContainerStateHandler done = state => shown |= state == LinesDisplayState.IDLE;
+            reels.linesContainer.DisplayStateChange += done;
+            SpinResponse reply = (SpinResponse)Send(() => {
+                Assert.True(Player.Scenes.Click(Panel + button));
+                afterTap?.Invoke();
+            }, r => r is SpinResponse);
+            Assert.True(EngineHost.RunUntil(() => shown, 60f), "the spin did not end");
+            reels.linesContainer.DisplayStateChange -= done;
+            EngineHost.RunSeconds(1f);
+            return reply;
+        }
+
+        // Does the action and runs until a reply it asks for (matching `wanted`) has reached the game.
+        public static ServerResponse Send(Action action, Func<ServerResponse, bool> wanted)
+        {
+            ServerResponse reply = null;
+            ServerConnector.ServerEventHandler listen = r => { if (reply == null && wanted(r)) reply = r; };
+            ServerConnector.instance.ServerReply += listen;
+            action();
+            bool done = EngineHost.RunUntil(() => reply != null, 20f);
+            ServerConnector.instance.ServerReply -= listen;
+            Assert.True(done, "the reply did not come");
+            return reply;
+        }
+
+        // The server's state of the user and of their slot 3.
+        public static void ServerState(Action<GameServer.User, GameServer.SlotState> use)
+        {
+            lock (Server.Store.Lock)
+            {
+                GameServer.User u = Server.Store.Users[MainScript.gameData.user.serverId];
+                use(u, u.Slots[3]);
+            }
+        }
+
+        // The popup on screen, or null.
+        public static Popups.Windows.BasePopup Shown()
+        {
+            return PopupManager.instance.currentlyOpened ? PopupManager.instance.GetComponentInChildren<Popups.Windows.BasePopup>() : null;
+        }
+
+        // Closes each popup on screen with its close button (or the popup manager's), as the user would.
+        public static void CloseAll()
+        {
+            while (Shown() != null)
+                Click(Player.Scenes.Find(InPopup("CloseButton")) != null ? InPopup("CloseButton") : "PopupManager/CloseButton");
+        }
+
+        // The path of a child of the popup on screen.
+        public static string InPopup(string child)
+        {
+            return "PopupManager/ContentContainer/" + Shown().name + "/" + child;
+        }
+
+        public static string Text(string path)
+        {
+            return Player.Scenes.Find(path).GetComponent<tk2dTextMesh>().text;
         }
 
         static string FindStreamingAssets([System.Runtime.CompilerServices.CallerFilePath] string source = "")

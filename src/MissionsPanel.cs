@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// Mission buttons of the slot screen. Children mission_1, mission_2, ... (tk2dSprite + tk2dUIItem)
 /// show the current missions' icons in order, buttons without a mission are hidden, and a click
-/// shows that mission on the HoverDetailsPanel child (a second click closes it).
+/// shows that mission on the HoverDetailsPanel child (a second click closes it). The LeadersButton
+/// child opens the slot's mission leaderboard.
 /// </summary>
 public class MissionsPanel : MonoBehaviour {
 
@@ -21,6 +22,7 @@ public class MissionsPanel : MonoBehaviour {
 				_buttons.Add(button.GetComponent<tk2dUIItem>());
 				_buttons[_buttons.Count - 1].OnClickUIItem += MissionClickHandler;
 			}
+			transform.Find("LeadersButton").GetComponent<tk2dUIItem>().OnClick += LeadersClickHandler;
 			MainScript.minigames.currentMiniGame.updateEvent += MiniGameGroupUpdateHandler;
 			StartCoroutine(HideDetails());
 		}
@@ -50,6 +52,10 @@ public class MissionsPanel : MonoBehaviour {
 			_details.UnblockInteractive();
 			_details.ShowMissionDetails(button.GetComponent<tk2dSprite>(), minigame);
 		}
+	}
+
+	private void LeadersClickHandler() {
+		PopupManager.instance.AddPopup(new Popups.Data.MissionLeadersPopupData());
 	}
 
 	/// <summary>

@@ -32,6 +32,7 @@ namespace Payments
         Dictionary<PaymentPromo, int> _promos = new Dictionary<PaymentPromo, int>();
         Dictionary<int, PersonalPaymentPromo> _offers;
         Dictionary<string, GoogleSkuInfo> _skus;
+        HashSet<string> _askedSkus = new HashSet<string>();
         int _openedPromoId = -1;
         int _openedOfferId = -1;
         Action<bool> _purchaseDone;
@@ -64,11 +65,31 @@ namespace Payments
             return _menus[name];
         }
 
+        /// <summary>
+        /// Once the store has been asked about the menus, the products of a menu that it was never
+        /// asked about are asked for first, and its reply links every menu.
+        /// </summary>
         public void UpdatePaymentMenu(string name, ArrayList items)
         {
             PaymentMenu menu = GetMenu(name);
             menu.ReadFromHash(items);
-            if (_skus != null)
+            if (_askedSkus.Count == 0)
+            {
+                return;
+            }
+            List<string> unasked = new List<string>();
+            foreach (string id in menu.GetProductIdentifiers())
+            {
+                if (_askedSkus.Add(id))
+                {
+                    unasked.Add(id);
+                }
+            }
+            if (unasked.Count > 0)
+            {
+                GoogleIAB.queryInventory(unasked.ToArray());
+            }
+            else if (_skus != null)
             {
                 menu.LinkWithGoogleStoreSKU(_skus);
             }
@@ -235,13 +256,17 @@ namespace Payments
             {
                 ids.AddRange(menu.GetProductIdentifiers());
             }
+            _askedSkus.UnionWith(ids);
             GoogleIAB.queryInventory(ids.ToArray());
         }
 
         // Items the store does not know are removed from every menu, now and on later updates.
         void InventoryReceived(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus)
         {
-            _skus = new Dictionary<string, GoogleSkuInfo>();
+            if (_skus == null)
+            {
+                _skus = new Dictionary<string, GoogleSkuInfo>();
+            }
             foreach (GoogleSkuInfo sku in skus)
             {
                 _skus[sku.productId] = sku;

@@ -4,8 +4,6 @@ public class GooglePurchase
     public string productId;
     public string orderId;
     public string originalJson;
-    public string signature;
-    public string purchaseToken;
 }
 
 public class GoogleSkuInfo

@@ -43,7 +43,7 @@ public static class FB
         IsLoggedIn = false;
     }
 
-    // Answers "me", "me/friends..." ({"data": [friends]}) and "fql?q=..." ({"data": [the users whose quoted id is in the query]}).
+    // Answers "me/friends..." ({"data": [friends]}) and "fql?q=..." ({"data": [the users whose quoted id is in the query]}).
     public static void API(string query, HttpMethod method, FacebookDelegate callback)
     {
         query = query.TrimStart('/');
@@ -59,18 +59,14 @@ public static class FB
             var users = new[] { LocalUser }.Concat(Friends).Where(u => fql.Contains("'" + u.Id + "'"));
             reply = new { data = users.Select(u => new { uid = u.Id, first_name = u.FirstName, last_name = u.LastName, sex = u.Gender }) };
         }
-        else if (query == "me" || query.StartsWith("me?"))
-            reply = new { id = LocalUser.Id, name = LocalUser.FirstName + " " + LocalUser.LastName, first_name = LocalUser.FirstName, last_name = LocalUser.LastName, gender = LocalUser.Gender };
         else
             error = "Unsupported query: " + query;
         callback(error != null ? new FBResult(null, error) : new FBResult(JsonSerializer.Serialize(reply)));
     }
 
-    // No dialog: every listed friend counts as invited.
+    // No dialog: the request counts as sent.
     public static void AppRequest(string message, string[] to = null, string filters = "", string[] excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate callback = null)
     {
         SentRequests.Add(message);
-        if (callback != null)
-            callback(new FBResult(JsonSerializer.Serialize(new { request = "1", to = Friends.Select(u => u.Id) })));
     }
 }

@@ -68,11 +68,11 @@ namespace GameServer
         /// <summary>Payment/getLastPayment: lastPayment must be a non-empty array.</summary>
         JsonObject GetLastPayment(Call c)
         {
-            Payment p = c.User.LastPayment ?? new Payment { Type = "none" };
-            return new JsonObject {
-                ["user"] = UserHash(c.User),
-                ["lastPayment"] = new JsonArray(new JsonObject { ["payment_amount"] = p.Amount, ["payment_type"] = p.Type, ["gotCoins"] = p.Coins }),
-            };
+            Payment p = c.User.LastPayment;
+            var reply = new JsonObject { ["user"] = UserHash(c.User) };
+            if (p != null)
+                reply["lastPayment"] = new JsonArray(new JsonObject { ["payment_amount"] = p.Amount, ["payment_type"] = p.Type, ["gotCoins"] = p.Coins });
+            return reply;
         }
     }
 }

@@ -235,6 +235,7 @@ namespace Player
             GameObject missions = Node(slot, "Missions");
             for (int i = 1; i <= 3; i++)
                 Button(missions, "mission_" + i).AddComponent<tk2dSprite>();
+            Button(missions, "LeadersButton");
             GameObject details = Node(missions, "Details");
             Node(details, "IconSprite", typeof(tk2dSprite));
             foreach (string text in new[] { "MissionTitle", "MissionProgress", "MissionReward" })

@@ -4,8 +4,7 @@ namespace UnityEngine.Cloud.Analytics
     public enum SexEnum
     {
         M,
-        F,
-        U
+        F
     }
 
     public static class UnityAnalytics

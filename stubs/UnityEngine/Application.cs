@@ -7,22 +7,18 @@ namespace UnityEngine
     {
         OSXEditor,
         WindowsEditor,
-        Android,
-        IPhonePlayer
+        Android
     }
 
     public enum SystemLanguage
     {
-        English,
-        Russian
+        English
     }
 
     public enum ThreadPriority
     {
         Low,
-        BelowNormal,
-        Normal,
-        High
+        Normal
     }
 
     public class AsyncOperation : YieldInstruction
@@ -64,7 +60,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get { return EngineHost.deltaTime; } }
-        public static float time { get { return (float)EngineHost.time; } }
         public static float realtimeSinceStartup { get { return (float)EngineHost.time; } }
     }
 
@@ -91,40 +86,23 @@ namespace UnityEngine
         }
     }
 
-    // Plain state that a host may set; button-up flags last one frame.
+    // Plain state: the host's taps set the pointer and come to the objects as messages, so no button is
+    // ever seen going up.
     public static class Input
     {
-        static readonly bool[] buttonUp = new bool[3];
-
         public static Vector3 mousePosition { get; set; }
         public static bool multiTouchEnabled { get; set; }
 
         public static bool GetMouseButtonUp(int button)
         {
-            return buttonUp[button];
-        }
-
-        public static void SetMouseButtonUp(int button)
-        {
-            buttonUp[button] = true;
-        }
-
-        internal static void EndFrame()
-        {
-            Array.Clear(buttonUp);
+            return false;
         }
     }
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1280;
-        public static int height { get; private set; } = 720;
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
+        public static int width { get { return 1280; } }
+        public static int height { get { return 720; } }
     }
 
     public static class SystemInfo

@@ -203,7 +203,6 @@ namespace UnityEngine
             }
             if (pendingLevel != null)
                 LoadPendingLevel();
-            Input.EndFrame();
         }
 
         static bool Runnable(MonoBehaviour mb)

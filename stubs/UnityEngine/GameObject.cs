@@ -181,14 +181,6 @@ namespace UnityEngine
                 Collect(child.gameObject, list);
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in components)
-                if (type.IsInstanceOfType(c) && !c.destroyed)
-                    return c;
-            return null;
-        }
-
         public T GetComponent<T>()
         {
             foreach (Component c in components)
@@ -203,11 +195,6 @@ namespace UnityEngine
                 if ((c.GetType().Name == type || c.GetType().FullName == type) && !c.destroyed)
                     return c;
             return null;
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return components.Where(c => !c.destroyed).OfType<T>().ToArray();
         }
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)

@@ -66,11 +66,6 @@ namespace UnityEngine
                 EngineHost.pendingDestroy.Add(obj);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            DestroyNow(obj);
-        }
-
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
         {
             DestroyNow(obj);

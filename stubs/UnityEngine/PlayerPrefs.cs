@@ -10,7 +10,6 @@ namespace UnityEngine
         class Store
         {
             public Dictionary<string, int> Ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> Floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> Strings { get; set; } = new Dictionary<string, string>();
         }
 
@@ -38,32 +37,15 @@ namespace UnityEngine
             File.WriteAllText(FilePath, JsonSerializer.Serialize(Data));
         }
 
-        public static bool HasKey(string key)
-        {
-            return Data.Ints.ContainsKey(key) || Data.Floats.ContainsKey(key) || Data.Strings.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Forget(key);
-            Save();
-        }
-
         static void Forget(string key)
         {
             Data.Ints.Remove(key);
-            Data.Floats.Remove(key);
             Data.Strings.Remove(key);
         }
 
         public static int GetInt(string key, int defaultValue = 0)
         {
             return Data.Ints.TryGetValue(key, out int value) ? value : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Data.Floats.TryGetValue(key, out float value) ? value : defaultValue;
         }
 
         public static string GetString(string key, string defaultValue = "")
@@ -76,13 +58,6 @@ namespace UnityEngine
         {
             Forget(key);
             Data.Ints[key] = value;
-            Save();
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Forget(key);
-            Data.Floats[key] = value;
             Save();
         }
 

@@ -6,21 +6,13 @@ namespace UnityEngine
 {
     public enum TextAnchor
     {
-        UpperLeft,
-        UpperCenter,
-        UpperRight,
-        MiddleLeft,
         MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
+        LowerLeft
     }
 
     public enum TextureFormat
     {
-        ARGB32,
-        RGBA32
+        ARGB32
     }
 
     public class Renderer : Component
@@ -28,7 +20,6 @@ namespace UnityEngine
         Material materialValue;
         int materialOwner;
 
-        public bool enabled { get; set; } = true;
         public string sortingLayerName { get; set; } = "Default";
         public int sortingOrder { get; set; }
 

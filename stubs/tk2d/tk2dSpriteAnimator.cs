@@ -9,7 +9,6 @@ public class tk2dSpriteAnimationFrame
 
 public class tk2dSpriteAnimationClip
 {
-    public string name;
     public tk2dSpriteAnimationFrame[] frames = new tk2dSpriteAnimationFrame[0];
     public float fps = 30f;
 

@@ -1,4 +1,4 @@
-// Stand-in for 2D Toolkit's UI items and buttons: no input system; the host or a test clicks them.
+// Stand-in for 2D Toolkit's UI items and buttons: no input system of its own; the engine's taps press them.
 using System;
 using UnityEngine;
 
@@ -14,15 +14,15 @@ public class tk2dUIItem : MonoBehaviour
         get { return enabled && gameObject.activeInHierarchy; }
     }
 
-    // Press: fires OnDown if the item is enabled and active.
-    public void SimulateDown()
+    // A tap the engine sends to the item's object: the press fires OnDown, the release over the item
+    // OnUp, OnClick and OnClickUIItem, while the item is enabled and active.
+    void OnMouseDown()
     {
         if (CanPress && OnDown != null)
             OnDown();
     }
 
-    // Release over the item: fires OnUp, OnClick and OnClickUIItem if it is enabled and active.
-    public void SimulateUp()
+    void OnMouseUp()
     {
         if (!CanPress)
             return;
@@ -32,25 +32,6 @@ public class tk2dUIItem : MonoBehaviour
             OnClick();
         if (OnClickUIItem != null)
             OnClickUIItem(this);
-    }
-
-    // A tap the engine sends to the item's object presses and releases it.
-    void OnMouseDown()
-    {
-        SimulateDown();
-    }
-
-    void OnMouseUp()
-    {
-        SimulateUp();
-    }
-
-    public void SimulateClick()
-    {
-        if (!CanPress)
-            return;
-        SimulateDown();
-        SimulateUp();
     }
 }
 

@@ -49,6 +49,35 @@ namespace Game.Tests
             }
         }
 
+        // J26: the missions' leaderboard button asks a guest to log in, and shows a social player the slot's
+        // board: the slot's players by their slot points, the player first.
+        [Fact]
+        public void MissionLeadersButtonAsksAGuestToLogInAndShowsAPlayerTheSlotsBoard()
+        {
+            TestGame.OpenSlot();
+            TestGame.Click("SlotMachine/Missions/LeadersButton");
+            Assert.IsType<NeedSocialLoginPopup>(TestGame.Shown());
+            FB.Login("", _ => { });
+            try
+            {
+                long[] scores = null;
+                TestGame.OpenSlot((me, slot) => {
+                    var players = TestGame.Server.Store.Users.Values.Where(u => u.Slots.ContainsKey(3)).ToList();
+                    slot.Points = players.Max(u => u.Slots[3].Points) + 1;
+                    scores = players.Select(u => u.Slots[3].Points).OrderByDescending(x => x).Take(20).ToArray();
+                });
+                TestGame.Send(() => TestGame.Click("SlotMachine/Missions/LeadersButton"), r => r is MissionsRatingResponse);
+                Assert.IsType<MissionLeadersPopup>(TestGame.Shown());
+                List<Ratings.RatingItem> list = MainScript.instance.ratingManager.missionRating;
+                Assert.Equal(scores, list.Select(r => r.rateValue));
+                Assert.Equal(FB.UserId, list[0].userInfo.userId);
+            }
+            finally
+            {
+                FB.Logout();
+            }
+        }
+
         // The sound switch is dragged left (mute); its tween must carry the dragger to the off end.
         [Fact]
         public void SettingsKeepSoundMuteAndLanguageAfterARestart()
@@ -70,7 +99,8 @@ namespace Game.Tests
             Assert.Equal(switcher.GetComponent<SwticherController>()._offPositionX, switcher.transform.Find("3_dragger").position.x, 3);
             Assert.True(SoundManager.Instance.muteAllSound);
 
-            popup.Find("Language/LangToggleButtons/LangToggleButtonRu").GetComponent<tk2dUIItem>().SimulateClick();
+            Transform ru = popup.Find("Language/LangToggleButtons/LangToggleButtonRu");
+            Assert.True(EngineHost.Tap(ru.gameObject, ru.position));
             Assert.Equal("КУПИТЬ", BuyTitle());
 
             PlayerPrefs.SetInt("DontShowConnectOnStart", 1);

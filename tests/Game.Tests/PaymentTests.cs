@@ -104,12 +104,13 @@ namespace Game.Tests
             TestGame.Start(TestGame.NewDataDir());
             int now = MainScript.GetCurrentSeconds();
             new RefreshPaymentMenuResponse().ProcessResponse("{\"response\":{\"paymentMenu\":{\"doubleBuy\":[{\"id\":\"d1\","
-                + "\"googlePlayId\":\"coins_1\",\"mobile\":true,\"total\":24000}]},\"thematicPromos\":[{\"id\":7,"
+                + "\"googlePlayId\":\"coins_double_1\",\"mobile\":true,\"total\":24000}]},\"thematicPromos\":[{\"id\":7,"
                 + "\"price_list\":\"doubleBuy\",\"date_from\":" + (now + from) + ",\"date_to\":" + (now + to) + "}]}}");
 
             PaymentManager payments = PaymentManager.instance;
             Assert.Equal(menu, payments.activeMenu.name);
             Assert.Equal(menu == "doubleBuy", payments.activePromo != null && payments.hasNewPromo);
+            Assert.Equal(menu == "doubleBuy" ? 1 : 4, payments.activeMenu.commonItems.Count);
             payments.MarkPromoAsOpened();
             Assert.False(payments.hasNewPromo);
         }
@@ -223,7 +224,8 @@ namespace Game.Tests
 
         static void Click(Component popup, string path)
         {
-            popup.transform.Find(path).GetComponent<tk2dUIItem>().SimulateClick();
+            Transform button = popup.transform.Find(path);
+            Assert.True(EngineHost.Tap(button.gameObject, button.position));
             EngineHost.RunFrames(2);
         }
 

@@ -108,16 +108,18 @@ namespace Game.Tests
                 ids = inbox.Select(g => g.Id).ToArray();
             }
             var gifts = MainScript.instance.friendsManager.receivedGifts;
+            Assert.True(EngineHost.RunUntil(() => gifts.Count == 3, 10f), "the lobby's poll brought no gifts");
             OpenGifts();
-            Assert.True(EngineHost.RunUntil(() => gifts.Count == 3, 10f));
-            TestGame.Send<GetGiftsResponse>(new GetGiftsRequest());
+            Assert.True(EngineHost.RunUntil(() => Find(Popups + "FriendsGiftsPopup(Clone)/CollectAllButton")?.activeInHierarchy == true, 10f));
             Assert.Equal(ids, gifts.Select(g => g.id));
             Assert.All(gifts, g => Assert.Equal(("coins", 1000, friend), (g.type, g.amount, g.friend.userId)));
 
             double coins = MainScript.gameData.user.coins;
-            gifts[0].Collect();
+            string row = Popups + "FriendsGiftsPopup(Clone)/ScrollableContainerV/ItemsContainer/" + Find(Popups + "FriendsGiftsPopup(Clone)/ScrollableContainerV/ItemsContainer").transform.GetChild(0).name;
+            TestGame.Click(row + "/ItemButton");
             Assert.True(EngineHost.RunUntil(() => MainScript.gameData.user.coins == coins + 1000, 10f));
-            Assert.Equal(ids.Skip(1), gifts.Select(g => g.id));
+            Assert.Equal(2, gifts.Count);
+            Assert.Subset(ids.ToHashSet(), gifts.Select(g => g.id).ToHashSet());
             Assert.True(Player.Scenes.Click(Popups + "FriendsGiftsPopup(Clone)/CollectAllButton"));
             Assert.True(EngineHost.RunUntil(() => MainScript.gameData.user.coins == coins + 3000, 10f));
             Assert.Empty(gifts);

@@ -80,13 +80,15 @@ namespace Game.Tests
             throw new Xunit.Sdk.XunitException("no tile shows slot " + slotId);
         }
 
-        // A new guest taps slot 3's tile (its first tap collects the ready bonus), then setup changes the
-        // server's state, and a second tap opens the slot screen.
+        // A start that taps slot 3's tile (a ready bonus is collected first, as the tap does), then setup
+        // changes the server's state, and a tap opens the slot screen.
         public static void OpenSlot(Action<GameServer.User, GameServer.SlotState> setup = null)
         {
             Start(NewDataDir());
             EngineHost.RunFrames(2);
-            Send(() => Click(Tile(3)), r => r is SlotBonusResponse);
+            CloseAll();
+            if (Player.Scenes.Find(Tile(3) + "/BonusInfo") != null)
+                Send(() => Click(Tile(3)), r => r is SlotBonusResponse);
             if (setup != null)
                 ServerState(setup);
             Click(Tile(3));

@@ -42,38 +42,41 @@ namespace Game.Tests
             ServerState((u, s) => Assert.Equal(u.Coins, (long)Guest.coins));
         }
 
-        // J11: after a won spin the risk button opens the card game on that win; a right colour doubles it
-        // (the card goes into the history), a wrong one loses it and closes the game, and collect closes it
-        // paying the winnings.
+        // J11: after a won spin the risk button opens the card game on that win; a right colour doubles it and
+        // a right suit makes it four times (the card goes into the history), a wrong guess loses it and closes
+        // the game, and collect closes it paying the winnings.
         [Fact]
-        public void RiskButtonsGuessDoublesOrLosesTheWinAndCollectPaysIt()
+        public void RiskButtonsGuessesWinOrLoseTheStakeAndCollectPaysIt()
         {
             OpenSlot();
-            bool won = false, lost = false;
-            for (int rounds = 0; rounds < 40 && !(won && lost); rounds++)
+            bool colourWon = false, suitWon = false, lost = false;
+            for (int rounds = 0; rounds < 60 && !(colourWon && suitWon && lost); rounds++)
             {
                 RiskGameView view = OpenRisk();
                 float stake = view.Balance;
-                var reply = (RiskGameResponse)Send(() => Click(Risk + "plashkaLeft/RedColorGambleButton"), r => r is RiskGameResponse);
+                bool suit = rounds % 2 == 1;
+                string button = suit ? "plashkaRight/ClubsColorGambleButton" : "plashkaLeft/RedColorGambleButton";
+                var reply = (RiskGameResponse)Send(() => Click(Risk + button), r => r is RiskGameResponse);
                 var card = new Card(reply.replyData.resultCard);
-                bool win = card.Color == RiskGameGambleState.COLOR_RED;
+                bool win = suit ? card.Suit == RiskGameGambleState.SUIT_CLUBS : card.Color == RiskGameGambleState.COLOR_RED;
                 Assert.True(EngineHost.RunUntil(() => view.Step == 1 || !view.gameObject.activeSelf, 10f));
                 Assert.Equal(win, view.gameObject.activeSelf);
                 if (win)
                 {
-                    Assert.Equal(stake * 2, view.Balance);
+                    Assert.Equal(stake * (suit ? 4 : 2), view.Balance);
                     Assert.NotNull(view.transform.Find("history/historyCardHolder0").GetComponent<HistoryCardHolder>().CardViewObject);
                     double coins = Guest.coins;
                     Click(Risk + "downText/plashka/collectButton");
-                    Assert.True(EngineHost.RunUntil(() => Guest.coins == coins + stake * 2, 10f), "the winnings were not paid");
+                    Assert.True(EngineHost.RunUntil(() => Guest.coins == coins + view.Balance, 10f), "the winnings were not paid");
                 }
                 Assert.False(view);
                 Assert.NotNull(GameObject.Find("SlotMachine"));
                 ServerState((u, s) => Assert.Equal(u.Coins, (long)Guest.coins));
-                won |= win;
+                colourWon |= win && !suit;
+                suitWon |= win && suit;
                 lost |= !win;
             }
-            Assert.True(won && lost);
+            Assert.True(colourWon && suitWon && lost);
         }
 
         // J11: collect before any guess closes the game and sends nothing; the win stays paid.

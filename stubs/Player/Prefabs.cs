@@ -170,8 +170,7 @@ namespace Player
             CardView view = card.GetComponent<CardView>();
             view.card = card.GetComponent<tk2dSprite>();
             view.SmallCardSpriteCollection = card.GetComponent<tk2dSpriteCollection>();
-            EngineHost.RegisterResource("risk/CardView", card);
-            card.SetActive(true);
+            Asset("risk/CardView", card);
 
             GameObject risk = Add(null, "RiskGameView", typeof(RiskGameView), "b:ui/downText/plashka/collectButton",
                 "b:ui/plashkaLeft/RedColorGambleButton", "b:ui/plashkaLeft/BlackColorGambleButton",
@@ -182,8 +181,7 @@ namespace Player
             for (int i = 0; i < 5; i++)
                 Node(risk, "history/historyCardHolder" + i);
             risk.GetComponent<RiskGameView>().CardPrefab = view;
-            EngineHost.RegisterResource("risk/RiskGameView", risk);
-            risk.SetActive(true);
+            Asset("risk/RiskGameView", risk);
         }
 
         // The object at path under parent (a new root when parent is null) with its parts: each Type a component of

@@ -20,8 +20,7 @@ namespace Player
         // Registers a placeholder built with Node as the prefab Resources "popups/<type>".
         public static void RegisterPopup(string type, GameObject popup)
         {
-            EngineHost.RegisterResource("popups/" + type, popup);
-            popup.SetActive(true);
+            Asset("popups/" + type, popup);
         }
 
         // Taps the object at "Object/child/path" once it is active (the user's tap), with the pointer over
@@ -303,8 +302,8 @@ namespace Player
             return go;
         }
 
-        // A prefab the scene's objects point at: an asset, found under path by no one but the host.
-        static GameObject Asset(string path, GameObject prefab)
+        // A prefab registered as the asset Resources.Load finds under path, and made active as prefabs are.
+        public static GameObject Asset(string path, GameObject prefab)
         {
             EngineHost.RegisterResource(path, prefab);
             prefab.SetActive(true);

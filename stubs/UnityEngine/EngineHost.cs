@@ -104,6 +104,18 @@ namespace UnityEngine
             return objects.FindAll(go => go.activeInHierarchy);
         }
 
+        // The live components of type T on the active objects, in creation order.
+        internal static List<T> ActiveComponents<T>() where T : Component
+        {
+            var list = new List<T>();
+            foreach (GameObject go in objects)
+                if (go.activeInHierarchy)
+                    foreach (Component c in go.components)
+                        if (c is T found && !c.destroyed)
+                            list.Add(found);
+            return list;
+        }
+
         public static void RunFrames(int count, float step = 1f / 60f)
         {
             for (int i = 0; i < count; i++)

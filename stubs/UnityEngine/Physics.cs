@@ -36,16 +36,12 @@ namespace UnityEngine
 
         internal static void Step()
         {
-            var boxes = new List<BoxCollider2D>();
-            foreach (GameObject go in EngineHost.objects)
-                if (go.activeInHierarchy)
-                    foreach (Component c in go.components)
-                        if (c is BoxCollider2D box && box.enabled && !box.destroyed)
-                            boxes.Add(box);
+            List<BoxCollider2D> boxes = EngineHost.ActiveComponents<BoxCollider2D>().FindAll(box => box.enabled);
+            Rect[] areas = boxes.ConvertAll(Area).ToArray();
             var now = new HashSet<(BoxCollider2D, BoxCollider2D)>();
             for (int i = 0; i < boxes.Count; i++)
                 for (int j = i + 1; j < boxes.Count; j++)
-                    if ((boxes[i].isTrigger || boxes[j].isTrigger) && Overlap(Area(boxes[i]), Area(boxes[j])))
+                    if ((boxes[i].isTrigger || boxes[j].isTrigger) && Overlap(areas[i], areas[j]))
                         now.Add((boxes[i], boxes[j]));
             foreach (var pair in now)
                 if (!touching.Contains(pair))
@@ -112,13 +108,8 @@ namespace UnityEngine
 
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance)
         {
-            var hits = new List<RaycastHit>();
-            foreach (GameObject go in EngineHost.objects)
-                if (go.activeInHierarchy)
-                    foreach (Component c in go.components)
-                        if (c is Collider col && col.enabled && !col.destroyed && Crosses(col.bounds, origin, direction, distance))
-                            hits.Add(new RaycastHit { hit = col });
-            return hits.ToArray();
+            return EngineHost.ActiveComponents<Collider>().FindAll(col => col.enabled && Crosses(col.bounds, origin, direction, distance))
+                .ConvertAll(col => new RaycastHit { hit = col }).ToArray();
         }
 
         // The slab test: the ray's stretch inside the box along each axis must overlap on all three.

@@ -152,13 +152,7 @@ namespace UnityEngine
         {
             get
             {
-                var list = new List<Camera>();
-                foreach (GameObject go in EngineHost.objects)
-                    if (go.activeInHierarchy)
-                        foreach (Component c in go.components)
-                            if (c is Camera cam && cam.enabled && !cam.destroyed)
-                                list.Add(cam);
-                return list.ToArray();
+                return EngineHost.ActiveComponents<Camera>().FindAll(cam => cam.enabled).ToArray();
             }
         }
 

@@ -27,8 +27,14 @@ namespace Player
         // it or over the object at path `over`; false while it is not there or has no collider on.
         public static bool Click(string path, string over = null)
         {
+            return Press(path, over) && EngineHost.Release();
+        }
+
+        // Presses it as Click does, and holds it until EngineHost.Release.
+        public static bool Press(string path, string over = null)
+        {
             GameObject target = Find(path), pointer = over == null ? target : Find(over);
-            return target != null && pointer != null && EngineHost.Tap(target, pointer.transform.position);
+            return target != null && pointer != null && EngineHost.Press(target, pointer.transform.position);
         }
 
         // The active object at "Object/child/path".
@@ -113,7 +119,7 @@ namespace Player
             GameObject debugButton = Node(top, "DebugWindowButton", typeof(BoxCollider), typeof(tk2dUIItem));
             Node(debugButton, "Icon", typeof(tk2dSprite));
             Node(top, "DebugPromoTimer", typeof(tk2dTextMesh));
-            Node(top, "DebugInfo", typeof(tk2dTextMesh), typeof(DebugInfoScript));
+            Node(top, "DebugInfo", typeof(BoxCollider), typeof(tk2dTextMesh), typeof(DebugInfoScript));
             Node(top, "UserLevelField/SlotLevel", typeof(tk2dTextMesh));
             Node(top, "UserLevelField/EffectTrail/Particles", typeof(ParticleSystem), typeof(Renderer));
             Node(top, "UserLevelField/LevelProgressPad", typeof(tk2dSlicedSprite), typeof(Renderer));
@@ -181,7 +187,7 @@ namespace Player
 
             // The wheel half off the screen's left edge; its left half is the hidden part that a
             // sector's trigger leaves on its way back into view.
-            GameObject wheel = Node(lobby, "Wheel");
+            GameObject wheel = Node(lobby, "Wheel", typeof(BoxCollider));
             Node(wheel, "InnerWheel");
             Node(wheel, "OuterWheel");
             Node(wheel, "Hidden", typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(6f, 8f);

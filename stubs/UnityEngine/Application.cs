@@ -86,8 +86,7 @@ namespace UnityEngine
         }
     }
 
-    // Plain state: the host's taps set the pointer and come to the objects as messages, so no button is
-    // ever seen going up.
+    // The pointer the host's presses set and move; the button goes up in the frame of EngineHost.Release.
     public static class Input
     {
         public static Vector3 mousePosition { get; set; }
@@ -95,7 +94,7 @@ namespace UnityEngine
 
         public static bool GetMouseButtonUp(int button)
         {
-            return false;
+            return button == 0 && EngineHost.upFrame == EngineHost.frameCount;
         }
     }
 

@@ -21,6 +21,11 @@ namespace UnityEngine
         static string pendingLevel;
         static AsyncOperation pendingLevelOp;
         static string persistentPath, streamingPath;
+        static GameObject held;
+        internal static int upFrame = -1;
+        static int downFrame = -1;
+        static bool updating;
+        static readonly List<(GameObject, string)> mouseMessages = new List<(GameObject, string)>();
 
         public static void Configure(string persistentDataPath, string streamingAssetsPath)
         {
@@ -81,9 +86,12 @@ namespace UnityEngine
                     Messages.Call(mb, method, arg);
         }
 
-        // A tap as the engine makes it: the pointer over the point, then the object's scripts get OnMouseDown and
-        // OnMouseUp if it has an enabled collider to take them.
-        public static bool Tap(GameObject go, Vector3 point)
+        // The user's press as the engine makes it: the pointer over the point, then the object's scripts get
+        // OnMouseDown if it has an enabled collider to take it; while held they get OnMouseDrag each frame, with
+        // the pointer where the host has moved Input.mousePosition, and OnMouseUp on the release. A press or
+        // release made during the frame's updates (the Player's) is seen by Input in that frame and sends its
+        // message after the updates; one made between frames (a test's) sends it at once.
+        public static bool Press(GameObject go, Vector3 point)
         {
             Collider box = go.GetComponent<Collider>();
             Collider2D box2D = go.GetComponent<Collider2D>();
@@ -93,9 +101,33 @@ namespace UnityEngine
             Vector3 offset = Quaternion.Inverse(cam.transform.rotation) * (point - cam.transform.position);
             float height = 2 * cam.orthographicSize, width = height * cam.pixelWidth / cam.pixelHeight;
             Input.mousePosition = new Vector3((offset.x / width + 0.5f) * cam.pixelWidth, (offset.y / height + 0.5f) * cam.pixelHeight, 0);
-            SendMessage(go, "OnMouseDown");
-            SendMessage(go, "OnMouseUp");
+            held = go;
+            downFrame = frameCount;
+            Mouse(go, "OnMouseDown");
             return true;
+        }
+
+        public static bool Release()
+        {
+            if (held == null)
+                return false;
+            upFrame = frameCount;
+            Mouse(held, "OnMouseUp");
+            held = null;
+            return true;
+        }
+
+        public static bool Tap(GameObject go, Vector3 point)
+        {
+            return Press(go, point) && Release();
+        }
+
+        static void Mouse(GameObject go, string message)
+        {
+            if (updating)
+                mouseMessages.Add((go, message));
+            else
+                SendMessage(go, message);
         }
 
         // The objects of the loaded scenes that are active, in creation order.
@@ -178,6 +210,9 @@ namespace UnityEngine
             frameCount = 0;
             Application.loadedLevelName = "";
             Input.mousePosition = new Vector3();
+            held = null;
+            upFrame = downFrame = -1;
+            mouseMessages.Clear();
             PlayerPrefs.Load();
         }
 
@@ -188,13 +223,14 @@ namespace UnityEngine
             return pendingLevelOp;
         }
 
-        // Start for new components, Update, coroutines, 2D triggers, deferred destroys, then a pending level load.
+        // Start for new components, Update, the mouse messages, coroutines, 2D triggers, deferred destroys, then a pending level load.
         static void Frame(float step, bool fixedStep)
         {
             WWW.Settle(fixedStep);
             frameCount++;
             time += step;
             deltaTime = step;
+            updating = true;
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (!mb.started && mb.awoken && Runnable(mb))
                 {
@@ -204,6 +240,12 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (mb.started && Runnable(mb))
                     Messages.Call(mb, "Update");
+            updating = false;
+            foreach (var (go, message) in mouseMessages.ToArray())
+                SendMessage(go, message);
+            mouseMessages.Clear();
+            if (held != null && downFrame != frameCount)
+                SendMessage(held, "OnMouseDrag");
             Coroutines.ResumeAll();
             Triggers.Step();
             while (pendingDestroy.Count > 0)

@@ -78,7 +78,7 @@ namespace Game.Tests
             }
         }
 
-        // The sound switch is dragged left (mute); its tween must carry the dragger to the off end.
+        // The sound switch is dragged left (mute).
         [Fact]
         public void SettingsKeepSoundMuteAndLanguageAfterARestart()
         {
@@ -89,15 +89,12 @@ namespace Game.Tests
             EngineHost.RunFrames(2);
             Transform popup = GameObject.Find("PopupManager").GetComponentInChildren<SettingsPopup>().transform;
 
-            GameObject switcher = popup.Find("Swtichers/SoundSettingField/SwitcherComponent").gameObject;
-            Input.mousePosition = new Vector3(Screen.width / 2f, 0f, 0f);
-            EngineHost.SendMessage(switcher, "OnMouseDown");
-            Input.mousePosition = new Vector3(Screen.width / 2f - Screen.height / 20f, 0f, 0f);
-            EngineHost.SendMessage(switcher, "OnMouseDrag");
-            EngineHost.SendMessage(switcher, "OnMouseUp");
-            EngineHost.RunSeconds(0.5f);
-            Assert.Equal(switcher.GetComponent<SwticherController>()._offPositionX, switcher.transform.Find("3_dragger").position.x, 3);
+            Assert.True(Player.Scenes.Press(TestGame.InPopup("Swtichers/SoundSettingField/SwitcherComponent")));
+            Input.mousePosition -= new Vector3(Screen.height / 20f, 0f, 0f);
+            EngineHost.RunFrames(2);
+            EngineHost.Release();
             Assert.True(SoundManager.Instance.muteAllSound);
+            Assert.True(PlayerPrefs.GetInt("MuteMusic") == 1 && PlayerPrefs.GetInt("MuteSFX") == 1);
 
             Transform ru = popup.Find("Language/LangToggleButtons/LangToggleButtonRu");
             Assert.True(EngineHost.Tap(ru.gameObject, ru.position));

@@ -53,9 +53,10 @@ namespace Game.Tests
             OpenSlot();
             int spins = 0;
             ServerConnector.instance.ServerReply += r => spins += r is SpinResponse ? 1 : 0;
-            EngineHost.SendMessage(Player.Scenes.Find(Panel + "SpinButton"), "OnMouseDown");
+            Assert.True(Player.Scenes.Press(Panel + "SpinButton"));
             EngineHost.RunSeconds(1.1f);
             Assert.Null(Player.Scenes.Find(Panel + "SpinButton"));
+            EngineHost.Release();
             Assert.True(EngineHost.RunUntil(() => spins >= 3, 120f), "auto-spin did not go on");
             Click(Panel + "AutoSpinButton");
             Assert.NotNull(Player.Scenes.Find(Panel + "SpinButton"));

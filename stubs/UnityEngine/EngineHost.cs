@@ -90,7 +90,8 @@ namespace UnityEngine
         // OnMouseDown if it has an enabled collider to take it; while held they get OnMouseDrag each frame, with
         // the pointer where the host has moved Input.mousePosition, and OnMouseUp on the release. A press or
         // release made during the frame's updates (the Player's) is seen by Input in that frame and sends its
-        // message after the updates; one made between frames (a test's) sends it at once.
+        // message after the updates, so that an Update reading Input (TopPanelScript's drop-down) sees the
+        // release before the tap's click; one made between frames (a test's) sends it at once.
         public static bool Press(GameObject go, Vector3 point)
         {
             Collider box = go.GetComponent<Collider>();

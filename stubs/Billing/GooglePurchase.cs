@@ -2,7 +2,6 @@
 public class GooglePurchase
 {
     public string productId;
-    public string orderId;
     public string originalJson;
 }
 

@@ -95,6 +95,10 @@ namespace GameServer
             return 2500L * level * (level + 1);
         }
 
+        /// <summary>Coins a level-up pays on reaching user level n (with one wheel spin), and slot level n.</summary>
+        public static long UserLevelCoins(int level) => 1000L * level;
+        public static long SlotLevelCoins(int level) => 500L * level;
+
         /// <summary>Hourly slot bonus at slot level n.</summary>
         public static long SlotBonus(int level)
         {

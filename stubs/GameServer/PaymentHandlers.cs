@@ -65,7 +65,7 @@ namespace GameServer
             return new JsonObject { ["user"] = UserHash(u) };
         }
 
-        /// <summary>Payment/getLastPayment: lastPayment must be a non-empty array.</summary>
+        /// <summary>Payment/getLastPayment: lastPayment, a one-item array, is sent only once the user has paid.</summary>
         JsonObject GetLastPayment(Call c)
         {
             Payment p = c.User.LastPayment;

@@ -136,7 +136,7 @@ namespace GameServer
             SlotState s = c.State;
             while (u.Xp >= Catalog.UserTarget(u.Level)) {
                 u.Level++;
-                long coins = 1000L * u.Level;
+                long coins = Catalog.UserLevelCoins(u.Level);
                 u.Coins += coins;
                 u.WheelSpins++;
                 c.Commands.Add(new JsonObject { ["type"] = "user.levelUp", ["prop"] = new JsonObject { ["level"] = new JsonObject {
@@ -146,7 +146,7 @@ namespace GameServer
             while (s.Points >= Catalog.SlotTarget(s.Level)) {
                 s.Level++;
                 s.Bonus = Catalog.SlotBonus(s.Level);
-                long coins = 500L * s.Level;
+                long coins = Catalog.SlotLevelCoins(s.Level);
                 u.Coins += coins;
                 c.Commands.Add(new JsonObject { ["type"] = "slot.levelUp", ["prop"] = new JsonObject { ["level"] = new JsonObject {
                     ["level"] = s.Level, ["exp"] = Catalog.SlotTarget(s.Level), ["bonusCoins"] = s.Bonus,

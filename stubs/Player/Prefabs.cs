@@ -161,8 +161,8 @@ namespace Player
             RegisterPopup("offers/OfferChoice_1_of_3", choice);
         }
 
-        // The risk (double-up) screen SlotMachineScript opens, and the card prefab its CardPrefab points at
-        // (registered too, so that it is an asset).
+        // The risk (double-up) screen SlotMachineScript opens, and the card prefab its CardPrefab points at (an
+        // asset without a path).
         static void RegisterRisk()
         {
             GameObject card = Add(null, "CardView", typeof(tk2dSprite), typeof(Renderer), typeof(tk2dSpriteCollection), typeof(CardView),
@@ -170,7 +170,7 @@ namespace Player
             CardView view = card.GetComponent<CardView>();
             view.card = card.GetComponent<tk2dSprite>();
             view.SmallCardSpriteCollection = card.GetComponent<tk2dSpriteCollection>();
-            Asset("risk/CardView", card);
+            Asset(null, card);
 
             GameObject risk = Add(null, "RiskGameView", typeof(RiskGameView), "b:ui/downText/plashka/collectButton",
                 "b:ui/plashkaLeft/RedColorGambleButton", "b:ui/plashkaLeft/BlackColorGambleButton",

@@ -23,12 +23,12 @@ namespace Player
             Asset("popups/" + type, popup);
         }
 
-        // Taps the object at "Object/child/path" once it is active (the user's tap), with the pointer over
-        // it or over the object at path `over`; false while it is not there or has no collider on.
-        public static bool Click(string path, string over = null)
+        // Taps the object at "Object/child/path" once it is active (the user's tap); false while it is not
+        // there or has no collider on.
+        public static bool Click(string path)
         {
-            GameObject target = Find(path), pointer = over == null ? target : Find(over);
-            return target != null && pointer != null && EngineHost.Tap(target, pointer.transform.position);
+            GameObject target = Find(path);
+            return target != null && EngineHost.Tap(target, target.transform.position);
         }
 
         // The active object at "Object/child/path".
@@ -66,7 +66,7 @@ namespace Player
 
             Node(null, "TrackersModel", typeof(TrackersModel)).SetActive(true);
             GameObject coins = Node(null, "CoinsParticleController", typeof(CoinsParticleController));
-            coins.GetComponent<CoinsParticleController>().Particle = Asset("prefabs/Coin", Node(null, "Coin", typeof(tk2dSprite)));
+            coins.GetComponent<CoinsParticleController>().Particle = Asset(null, Node(null, "Coin"));
             coins.SetActive(true);
             Node(null, "PaymentManager", typeof(Payments.PaymentManager)).SetActive(true);
         }
@@ -83,7 +83,7 @@ namespace Player
             GameObject hint = Node(null, "BonusGameHint", typeof(HintController));
             Node(hint, "text", typeof(tk2dTextMesh));
             Node(hint, "bg", typeof(tk2dSlicedSprite));
-            res.BonusGameHintPrefab = Asset("prefabs/BonusGameHint", hint);
+            res.BonusGameHintPrefab = Asset(null, hint);
             res.defaultPrefabs = SlotBundle();
             global.SetActive(true);
 
@@ -204,7 +204,7 @@ namespace Player
             GameObject sector = Node(null, ring + "Sector");
             Node(sector, "IconText", typeof(tk2dTextMesh));
             Node(sector, "IconSprite", typeof(tk2dSprite));
-            return Asset("prefabs/" + ring + "Sector", sector);
+            return Asset(null, sector);
         }
 
         static void BuildPreloadSlotScene()
@@ -229,7 +229,7 @@ namespace Player
             Node(reels, "LinesContainer/LineDisplay/LineSample", typeof(tk2dSlicedSprite), typeof(Renderer));
             Node(reels, "LinesContainer/LineDisplay", typeof(LineDisplayScript));
             Node(reels, "LinesContainer", typeof(LinesContainerScript));
-            reels.AddComponent<ReelsScript>().IntriueAnim = Asset("prefabs/Intrigue", Node(null, "Intrigue", typeof(tk2dSprite)));
+            reels.AddComponent<ReelsScript>().IntriueAnim = Asset(null, Node(null, "Intrigue"));
 
             GameObject missions = Node(slot, "Missions");
             for (int i = 1; i <= 3; i++)
@@ -261,8 +261,9 @@ namespace Player
             Node(panel, "BetPanel/BetText", typeof(tk2dTextMesh));
             Node(panel, "BetPanel/BetTitle");
             GameObject selector = Node(panel, "BetSelector");
-            foreach (string line in new[] { "SelectorBg", "SelectorBg/TopHideLine", "SelectorBg/BottomHideLine" })
-                Node(selector, line, typeof(tk2dSlicedSprite), typeof(Renderer));
+            foreach (string line in new[] { "SelectorBg", "SelectorBg/TopHideLine" })
+                Node(selector, line, typeof(tk2dSlicedSprite));
+            Node(selector, "SelectorBg/BottomHideLine", typeof(tk2dSlicedSprite), typeof(Renderer));
             GameObject scroll = Node(selector, "SelectorScroll", typeof(BoxCollider));
             Node(scroll, "MinMaskObject", typeof(tk2dUIMask), typeof(Renderer));
             Node(scroll, "MaxMaskObject", typeof(tk2dUIMask), typeof(Renderer)).transform.localPosition = new Vector3(0f, 3f, 0f);
@@ -302,10 +303,14 @@ namespace Player
             return go;
         }
 
-        // A prefab registered as the asset Resources.Load finds under path, and made active as prefabs are.
+        // A prefab made active as prefabs are: the asset Resources.Load finds under path, or with a null path an
+        // asset that only the public fields pointing at it reach.
         public static GameObject Asset(string path, GameObject prefab)
         {
-            EngineHost.RegisterResource(path, prefab);
+            if (path == null)
+                EngineHost.RegisterAsset(prefab);
+            else
+                EngineHost.RegisterResource(path, prefab);
             prefab.SetActive(true);
             return prefab;
         }

@@ -64,7 +64,13 @@ namespace UnityEngine
         {
             resources[path] = obj;
             if (obj is GameObject go)
-                go.isAsset = true;
+                RegisterAsset(go);
+        }
+
+        // A GameObject made an asset as a prefab that only public fields point at: as above, without a path.
+        public static void RegisterAsset(GameObject go)
+        {
+            go.isAsset = true;
         }
 
         // What every asset bundle holds under that name; a load gives a new copy of it.

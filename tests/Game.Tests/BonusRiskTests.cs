@@ -14,14 +14,19 @@ namespace Game.Tests
         static RuntimeUserData Guest => MainScript.gameData.user;
         const string Risk = "RiskGameView(Clone)/ui/";
 
-        // J10: a spin whose reply has the bonus opens Alice's bonus game over the slot; cups are picked until
-        // its win popup shows the reply's payout, and closing it brings the slot back with the payout paid.
+        // A spin whose reply has the bonus opens Alice's bonus game over the slot; cups are picked until its win
+        // popup shows the server's payout, and closing it brings the slot back with the payout paid.
         [Fact]
         public void SpinRepliesBonusIsPlayedByPicksToItsWinPopupAndBackToTheSlot()
         {
             OpenSlot();
             ServerState((u, s) => s.HasBonus = true);
-            var bonus = (BonusGameResponse)Send(() => Spin(), r => r is BonusGameResponse);
+            long before = 0;
+            Send(() => Spin(), r => {
+                if (r is SpinResponse)
+                    ServerState((u, s) => before = u.Coins);
+                return r is BonusGameResponse;
+            });
             EngineHost.RunFrames(2);
             GameObject game = EngineHost.ActiveObjects().Single(go => go.GetComponent<CustomBonusGameStandalone>() != null);
             Assert.Null(GameObject.Find("SlotMachine"));
@@ -34,7 +39,7 @@ namespace Game.Tests
             }
             Assert.IsType<BonusGameWinPopup>(Shown());
             EngineHost.RunSeconds(2f);
-            Assert.Equal("$ " + StringUtils.GetStringWithSeparator(bonus.payout, 3, " "), Text(InPopup("WonAmount")));
+            ServerState((u, s) => Assert.Equal("$ " + StringUtils.GetStringWithSeparator(u.Coins - before, 3, " "), Text(InPopup("WonAmount"))));
             Click(InPopup("PopupActionButton"));
             Assert.False(game);
             Assert.NotNull(GameObject.Find("SlotMachine"));
@@ -42,7 +47,7 @@ namespace Game.Tests
             ServerState((u, s) => Assert.Equal(u.Coins, (long)Guest.coins));
         }
 
-        // J11: after a won spin the risk button opens the card game on that win; a right colour doubles it and
+        // After a won spin the risk button opens the card game on that win; a right colour doubles it and
         // a right suit makes it four times (the card goes into the history), a wrong guess loses it and closes
         // the game, and collect closes it paying the winnings.
         [Fact]
@@ -79,18 +84,20 @@ namespace Game.Tests
             Assert.True(colourWon && suitWon && lost);
         }
 
-        // J11: collect before any guess closes the game and sends nothing; the win stays paid.
+        // Collect before any guess closes the game and sends nothing; the win stays paid.
         [Fact]
         public void CollectBeforeAnyGuessSendsNothing()
         {
             OpenSlot();
             OpenRisk();
             double coins = Guest.coins;
-            int sent = 0;
-            ServerConnector.instance.ServerReply += r => sent += r is RiskGameResponse ? 1 : 0;
-            Click(Risk + "downText/plashka/collectButton");
-            EngineHost.RunSeconds(2f);
-            Assert.Equal((0, coins), (sent, Guest.coins));
+            using (var replies = new Replies())
+            {
+                Click(Risk + "downText/plashka/collectButton");
+                EngineHost.RunSeconds(2f);
+                Assert.Empty(replies.OfType<RiskGameResponse>());
+            }
+            Assert.Equal(coins, Guest.coins);
             Assert.NotNull(GameObject.Find("SlotMachine"));
             ServerState((u, s) => Assert.Equal(u.Coins, (long)Guest.coins));
         }

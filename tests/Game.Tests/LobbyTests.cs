@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
 using Popups.Windows;
@@ -14,7 +13,7 @@ namespace Game.Tests
         static GameServer.Server Server => TestGame.Server;
         static GameData Game => MainScript.gameData;
 
-        // J4: a returning level-2 player's tiles: opened slots first (the higher slot level first), those still
+        // A returning level-2 player's tiles: opened slots first (the higher slot level first), those still
         // to download with their loader, closed ones locked; the second page mark shows the rest.
         [Fact]
         public void TilesShowTheSortedSlotsInTheirStatesPageByPage()
@@ -23,7 +22,7 @@ namespace Game.Tests
             Assert.Equal(new[] { 9, 3, 12, 1 }, Tiles().Take(4).Select(t => t.slotData.id));
             Assert.Equal("2", Text(Tile(9) + "/SlotLevel/level"));
             Assert.NotNull(Player.Scenes.Find(Tile(9) + "/NoBonusMark"));
-            Assert.Equal(Game.GetSlotDescription(3).bonusAmount.ToString(), Text(Tile(3) + "/BonusInfo"));
+            ServerState((u, s) => Assert.Equal(s.Bonus.ToString(), Text(Tile(3) + "/BonusInfo")));
             Assert.NotNull(Player.Scenes.Find(Tile(12) + "/LoaderProgress/ActionButton"));
             Assert.All(Tiles().Skip(4), t => Assert.NotNull(Player.Scenes.Find("Lobby/ButtonsContainer/" + t.name + "/Lock")));
             int[] first = Tiles().Select(t => t.slotData.id).ToArray();
@@ -33,7 +32,7 @@ namespace Game.Tests
             Assert.Equal(Game.slotList.Select(s => s.id), first.Concat(second));
         }
 
-        // J5: tapping a tile whose slot is not on the device downloads it (a second tap queues another), a
+        // Tapping a tile whose slot is not on the device downloads it (a second tap queues another), a
         // stale cached copy counts as not downloaded, and each tile becomes playable when its bundle is saved.
         [Fact]
         public void TappingATileToDownloadReplacesAStaleCacheAndQueuesTheNext()
@@ -49,7 +48,7 @@ namespace Game.Tests
             Assert.Equal("2", Text(Tile(9) + "/SlotLevel/level"));
         }
 
-        // J6: a tap on a tile whose bonus is ready collects it (the tile then waits for the server's next bonus
+        // A tap on a tile whose bonus is ready collects it (the tile then waits for the server's next bonus
         // time), and the collect-all button takes every other ready bonus.
         [Fact]
         public void TappingABonusTileCollectsItAndCollectAllTakesTheRest()
@@ -70,31 +69,36 @@ namespace Game.Tests
             ServerState((u, s) => Assert.Equal(u.Coins, (long)Game.user.coins));
         }
 
-        // J16: the spin button's request turns both rings, which stop with the sectors of the server's reply
-        // in front and pay the coins.
+        // The spin button's request turns both rings, which stop with the server's sectors in front and pay the
+        // coins, which the balance then shows.
         [Fact]
         public void WheelSpinStopsOnTheSectorsOfTheReply()
         {
             Start(NewDataDir());
             EngineHost.RunFrames(2);
-            double coins = Game.user.coins;
+            (string type, long amount)[] sectors = null;
+            long coins = 0;
+            ServerState((u, s) => (sectors, coins) = (new[] { GameServer.Catalog.WheelSmall(u.WheelLevel)[0], GameServer.Catalog.WheelBig(u.WheelLevel)[0] }, u.Coins));
             Server.NextWheelSector = 0;
-            var reply = (WheelSpinResponse)Send(() => Click("Lobby/Wheel/FreeSpinsButton/SpinWheelButton"), r => r is WheelSpinResponse);
+            Send(() => Click("Lobby/Wheel/FreeSpinsButton/SpinWheelButton"), r => r is WheelSpinResponse);
             SingleWheel[] rings = GameObject.Find("Lobby").GetComponentsInChildren<SingleWheel>();
             Assert.True(EngineHost.RunUntil(() => rings.All(r => r.currentAction == WheelActionType.STOPPED), 60f), "the wheel did not stop");
+            EngineHost.RunSeconds(1f);
             for (int i = 0; i < 2; i++)
             {
-                ArrayList sector = i == 0 ? reply.innerData : reply.outerData;
-                Assert.Equal((WheelElement.GetElementType((string)sector[0], i == 0), Convert.ToInt32(sector[1])), (rings[i].WinSector.type, rings[i].WinSector.amount));
+                Assert.Equal((WheelElement.GetElementType(sectors[i].type, i == 0), (int)sectors[i].amount), (rings[i].WinSector.type, rings[i].WinSector.amount));
                 float angle = rings[i].WinSector.transform.rotation.eulerAngles.z;
                 Assert.Equal(0f, Math.Min(angle, 360f - angle), 2);
             }
-            Assert.Equal(coins + 100, Game.user.coins);
+            coins += sectors[0].amount * sectors[1].amount;
+            ServerState((u, s) => Assert.Equal(coins, u.Coins));
+            string balance = "$ " + StringUtils.GetStringWithSeparator(coins, 3, " ");
+            Assert.True(EngineHost.RunUntil(() => Text("TopPanel/BalanceField/BalanceText") == balance, 10f), "the balance does not show " + balance);
             Assert.Null(Player.Scenes.Find("Lobby/Wheel/FreeSpinsButton"));
             Assert.NotNull(Player.Scenes.Find("Lobby/Wheel/FreeSpinsTimer"));
         }
 
-        // J17: a key and a lock open the next slot when the wheel stops; its popup's button downloads it.
+        // A key and a lock open the next slot when the wheel stops; its popup's button downloads it.
         [Fact]
         public void WheelKeyAndLockOpenTheNextSlotThroughItsPopup()
         {
@@ -111,7 +115,7 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => GlobalResScript.instance.IsSlotDownloaded(12), 10f), "slot 12 was not downloaded");
         }
 
-        // J24: after ten minutes of play the version is checked again as a slot opens; a recommended update
+        // After ten minutes of play the version is checked again as a slot opens; a recommended update
         // can be skipped for good, a required one cannot.
         [Fact]
         public void VersionCheckAsksForUpdatesAndKeepsTheSkippedVersion()
@@ -151,7 +155,7 @@ namespace Game.Tests
             return Shown();
         }
 
-        // J30: a request whose reply keeps failing (server errors are tried three times, a bad reply once) shuts
+        // A request whose reply keeps failing (server errors are tried three times, a bad reply once) shuts
         // the connection and shows the no-connection popup, whose button logs in again to the server's state.
         [Theory]
         [InlineData(500, "", 3)]
@@ -181,7 +185,7 @@ namespace Game.Tests
             Send(() => Click(Tile(3)), r => r is SlotStateResponse);
         }
 
-        // J23: back in the lobby from a slot, the rate-us popup shows once the level reaches the trigger that the
+        // Back in the lobby from a slot, the rate-us popup shows once the level reaches the trigger that the
         // first lobby stored three levels on; the next trigger is seven levels further.
         [Fact]
         public void RateUsShowsBackFromASlotOnceTheLevelReachesItsTrigger()

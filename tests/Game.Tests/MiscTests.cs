@@ -11,18 +11,18 @@ namespace Game.Tests
 {
     public class MiscTests
     {
-        // J25: the top panel's rating button asks a guest to log in, and shows a social player the game board,
-        // asked for each time it opens: the server's best scores, the player first.
+        // The top panel's rating button asks a guest to log in, whose FB button there relaunches as the FB player;
+        // it then shows the game board, asked for each time it opens: the server's best scores, the player first.
         [Fact]
         public void RatingButtonAsksAGuestToLogInAndShowsAPlayerTheBoard()
         {
             TestGame.Start(TestGame.NewDataDir());
             TestGame.Click("TopPanel/RatingButton");
             Assert.IsType<NeedSocialLoginPopup>(TestGame.Shown());
-            FB.Login("", _ => { });
             try
             {
-                TestGame.Start(TestGame.NewDataDir());
+                TestGame.Click(TestGame.InPopup("LoginButtons/LoginButtonFB"));
+                TestGame.Relaunched();
                 EngineHost.RunSeconds(1f);
                 TestGame.CloseAll();
                 long[] scores;
@@ -49,7 +49,7 @@ namespace Game.Tests
             }
         }
 
-        // J26: the missions' leaderboard button asks a guest to log in, and shows a social player the slot's
+        // The missions' leaderboard button asks a guest to log in, and shows a social player the slot's
         // board: the slot's players by their slot points, the player first.
         [Fact]
         public void MissionLeadersButtonAsksAGuestToLogInAndShowsAPlayerTheSlotsBoard()

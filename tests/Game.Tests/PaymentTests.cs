@@ -20,11 +20,12 @@ namespace Game.Tests
             Assert.Equal(new[] { "coins_4", "coins_3", "coins_2", "coins_1" }, rows.Select(r => r.ItemData.storeId));
             Assert.True(rows[0].ItemData.bestPrice && rows[3].ItemData.mostPopular);
 
-            List<ServerResponse> replies = Record();
-            Click(rows[0], "BuyButton");
-            EngineHost.RunSeconds(2);
-
-            Assert.Empty(replies.OfType<ConfirmPaymentResponseAndroid>());
+            using (var replies = new TestGame.Replies())
+            {
+                Buy(rows[0]);
+                EngineHost.RunSeconds(2);
+                Assert.Empty(replies.OfType<ConfirmPaymentResponseAndroid>());
+            }
             Assert.Equal(coins, (long)MainScript.gameData.user.coins);
             lock (TestGame.Server.Store.Lock)
             {
@@ -42,11 +43,12 @@ namespace Game.Tests
             QuickBuyItem row = OpenStore()[1];
             string order = SetPaid(row.ItemData.storeId);
 
-            List<ServerResponse> replies = Record();
-            Click(row, "BuyButton");
-            Assert.True(EngineHost.RunUntil(() => replies.OfType<GetLastPaymentResponse>().Any(), 5f));
-
-            Assert.Single(replies.OfType<ConfirmPaymentResponseAndroid>());
+            using (var replies = new TestGame.Replies())
+            {
+                Buy(row);
+                Assert.True(EngineHost.RunUntil(() => replies.OfType<GetLastPaymentResponse>().Any(), 5f));
+                Assert.Single(replies.OfType<ConfirmPaymentResponseAndroid>());
+            }
             Assert.Equal(coins + 80000, (long)MainScript.gameData.user.coins);
             lock (TestGame.Server.Store.Lock)
             {
@@ -63,13 +65,13 @@ namespace Game.Tests
             lock (TestGame.Server.Store.Lock)
                 ServerUser().OfferType = "random_package";
             OpenOffer();
-            Assert.IsType<OfferBoxInvitePopup>(Shown());
+            Assert.IsType<OfferBoxInvitePopup>(TestGame.Shown());
 
             SetPaid("offer_x5");
-            Click(Shown(), "Offer1/BuyButton");
-            Assert.True(EngineHost.RunUntil(() => Shown() is OfferBoxOpenedPopup, 5f));
+            TestGame.Click(TestGame.InPopup("Offer1/BuyButton"));
+            Assert.True(EngineHost.RunUntil(() => TestGame.Shown() is OfferBoxOpenedPopup, 5f));
 
-            Assert.Equal(50000, ((Popups.Data.Offers.OfferBoxOpenedPopupData)Shown().popupData).coins);
+            Assert.Equal(50000, ((Popups.Data.Offers.OfferBoxOpenedPopupData)TestGame.Shown().popupData).coins);
             Assert.Equal(coins + 50000, (long)MainScript.gameData.user.coins);
             EngineHost.RunSeconds(1.5f);
             Assert.Null(PaymentManager.instance.personalPromo);
@@ -79,20 +81,20 @@ namespace Game.Tests
         public void StoreRefreshesEveryTenSecondsAndChecksOffersOnceTheStoreIsClosed()
         {
             TestGame.Start(TestGame.NewDataDir());
-            var replies = new List<(ServerResponse reply, float time)>();
-            ServerConnector.instance.ServerReply += r => replies.Add((r, Time.realtimeSinceStartup));
-            EngineHost.RunSeconds(25);
-            float[] menus = replies.Where(r => r.reply is RefreshPaymentMenuResponse).Select(r => r.time).ToArray();
-            Assert.True(menus.Length >= 2);
-            Assert.InRange(menus[1] - menus[0], 9.9f, 10.1f);
-            Assert.DoesNotContain(replies, r => r.reply is CheckOffersResponse);
+            using var replies = new TestGame.Replies();
+            Func<int> menus = () => replies.Count(r => r is RefreshPaymentMenuResponse);
+            Assert.True(EngineHost.RunUntil(() => menus() == 1, 15f));
+            float first = Time.realtimeSinceStartup;
+            Assert.True(EngineHost.RunUntil(() => menus() == 2, 15f));
+            Assert.InRange(Time.realtimeSinceStartup - first, 9.9f, 10.1f);
+            Assert.DoesNotContain(replies, r => r is CheckOffersResponse);
 
             OpenStore();
-            Click(Shown(), "CloseButton");
-            Assert.Single(replies, r => r.reply is CheckOffersResponse);
+            TestGame.Click(TestGame.InPopup("CloseButton"));
+            Assert.Single(replies, r => r is CheckOffersResponse);
             Assert.Equal(1, PaymentManager.instance.personalPromo.id);
             EngineHost.RunSeconds(10);
-            Assert.Equal(2, replies.Count(r => r.reply is CheckOffersResponse));
+            Assert.Equal(2, replies.Count(r => r is CheckOffersResponse));
         }
 
         [Theory]
@@ -145,8 +147,8 @@ namespace Game.Tests
                 ServerUser().OfferType = saleType;
             OpenOffer();
 
-            Assert.IsType(popup, Shown());
-            Assert.Equal("50,000", Text(Shown(), offer + "/Texts/textResultAmount"));
+            Assert.IsType(popup, TestGame.Shown());
+            Assert.Equal("50,000", TestGame.Text(TestGame.InPopup(offer + "/Texts/textResultAmount")));
         }
 
         [Fact]
@@ -154,35 +156,35 @@ namespace Game.Tests
         {
             TestGame.Start(TestGame.NewDataDir());
             OpenOffer();
-            Assert.Equal("50,000", Text(Shown(), "Offer1/Texts/textResultAmount"));
+            Assert.Equal("50,000", TestGame.Text(TestGame.InPopup("Offer1/Texts/textResultAmount")));
 
-            Click(Shown(), "CloseButton");
-            Assert.IsType<OfferFlashSalePopup>(Shown());
-            Assert.Equal("80,000", Text(Shown(), "Offer1/Texts/textResultAmount"));
+            TestGame.Click(TestGame.InPopup("CloseButton"));
+            Assert.IsType<OfferFlashSalePopup>(TestGame.Shown());
+            Assert.Equal("80,000", TestGame.Text(TestGame.InPopup("Offer1/Texts/textResultAmount")));
             Assert.True(PaymentManager.instance.personalPromo.inFlashState);
 
-            Click(Shown(), "CloseButton");
+            TestGame.Click(TestGame.InPopup("CloseButton"));
             Assert.True(EngineHost.RunUntil(() => { lock (TestGame.Server.Store.Lock) return ServerUser().FlashClosed; }, 5f));
             EngineHost.RunSeconds(10);
             Assert.False(PaymentManager.instance.personalPromo.hasFlashSale);
             ClickSale();
-            Click(Shown(), "CloseButton");
-            Assert.Null(Shown());
+            TestGame.Click(TestGame.InPopup("CloseButton"));
+            Assert.Null(TestGame.Shown());
         }
 
         static QuickBuyItem[] OpenStore()
         {
             Assert.True(Player.Scenes.Click("TopPanel/BalanceField/BuyButton"));
             EngineHost.RunFrames(2);
-            return Shown().GetComponentsInChildren<QuickBuyItem>();
+            return TestGame.Shown().GetComponentsInChildren<QuickBuyItem>();
         }
 
         // Closing the store the first time checks the offers, and the lobby opens the personal offer.
         static void OpenOffer()
         {
             OpenStore();
-            Click(Shown(), "CloseButton");
-            Assert.True(EngineHost.RunUntil(() => Shown() is BasePersonalOfferPopup, 5f), "no offer opened");
+            TestGame.Click(TestGame.InPopup("CloseButton"));
+            Assert.True(EngineHost.RunUntil(() => TestGame.Shown() is BasePersonalOfferPopup, 5f), "no offer opened");
         }
 
         static void ClickSale()
@@ -195,16 +197,9 @@ namespace Game.Tests
         {
             string order = "GPA." + Guid.NewGuid().ToString("N");
             GoogleIAB.SetNextPurchasePaid(new GooglePurchase {
-                orderId = order, originalJson = "{\"orderId\":\"" + order + "\",\"productId\":\"" + sku + "\",\"purchaseState\":0}",
+                originalJson = "{\"orderId\":\"" + order + "\",\"productId\":\"" + sku + "\",\"purchaseState\":0}",
             });
             return order;
-        }
-
-        static List<ServerResponse> Record()
-        {
-            var replies = new List<ServerResponse>();
-            ServerConnector.instance.ServerReply += replies.Add;
-            return replies;
         }
 
         static GameServer.User ServerUser()
@@ -212,22 +207,12 @@ namespace Game.Tests
             return TestGame.Server.Store.Users[MainScript.gameData.user.serverId];
         }
 
-        static BasePopup Shown()
+        // The user's tap on a store row's buy button (the rows share one name).
+        static void Buy(QuickBuyItem row)
         {
-            return PopupManager.instance.currentlyOpened ? PopupManager.instance.GetComponentsInChildren<BasePopup>().FirstOrDefault() : null;
-        }
-
-        static string Text(Component popup, string path)
-        {
-            return popup.transform.Find(path).GetComponent<tk2dTextMesh>().text;
-        }
-
-        static void Click(Component popup, string path)
-        {
-            Transform button = popup.transform.Find(path);
+            Transform button = row.transform.Find("BuyButton");
             Assert.True(EngineHost.Tap(button.gameObject, button.position));
             EngineHost.RunFrames(2);
         }
-
     }
 }

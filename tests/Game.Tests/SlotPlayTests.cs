@@ -12,7 +12,7 @@ namespace Game.Tests
         static RuntimeSlotData Slot => MainScript.gameData.slotData;
         static RuntimeUserData Guest => MainScript.gameData.user;
 
-        // J7: the tile opens slot 3 through its preloader, which loads the slot's art and state.
+        // The tile opens slot 3 through its preloader, which loads the slot's art and state.
         [Fact]
         public void TappingASlotTileOpensItsSlotScreen()
         {
@@ -27,101 +27,103 @@ namespace Game.Tests
             Assert.Equal("world_Alice", MainScript.gameData.CurrentState);
         }
 
-        // J8: a spin debits the total bet at once; the payout counts up in WinText and the balance ends at the server's.
+        // A spin debits the total bet the server takes at once; the server's payout counts up in WinText (from zero
+        // at each win) and the balance ends at the server's.
         [Fact]
         public void SpinDebitsTheBetAndShowsThePayoutAndTheBalance()
         {
             OpenSlot();
-            for (int spins = 0; spins < 30 && Slot.Result?.totalPayout > 0 != true; spins++)
+            for (int spins = 0, wins = 0; wins < 2; spins++)
             {
+                Assert.True(spins < 40, "fewer than two spins won");
                 CloseAll();
-                double before = Guest.coins;
-                Spin(afterTap: () => Assert.Equal(before - Slot.Bets.TotalBet, Guest.coins));
-                long payout = Slot.Result.totalPayout;
-                Assert.Equal(payout > 0 ? "$ " + StringUtils.GetStringWithSeparator(payout, 3, " ") : "", Text(Panel + "WinPanel/WinText"));
-                ServerState((u, s) => Assert.Equal(u.Coins, (long)Guest.coins));
-                Assert.Equal("$ " + StringUtils.GetStringWithSeparator(Guest.coins, 3, " "), Text("TopPanel/BalanceField/BalanceText"));
+                double before = Guest.coins, charged = 0;
+                Spin(afterTap: () => charged = before - Guest.coins);
+                ServerState((u, s) => {
+                    Assert.Equal((double)s.LastBet * Catalog.Lines25, charged);
+                    Assert.Equal(s.LastPayout > 0 ? "$ " + StringUtils.GetStringWithSeparator(s.LastPayout, 3, " ") : "", Text(Panel + "WinPanel/WinText"));
+                    Assert.Equal("$ " + StringUtils.GetStringWithSeparator(u.Coins, 3, " "), Text("TopPanel/BalanceField/BalanceText"));
+                    wins += s.LastPayout > 0 ? 1 : 0;
+                });
             }
-            Assert.True(Slot.Result.totalPayout > 0, "no spin won");
         }
 
-        // J8: holding the spin button for a second starts auto-spin, which spins again at each idle until
+        // Holding the spin button for a second starts auto-spin, which spins again at each idle until
         // the auto-spin button stops it.
         [Fact]
         public void HoldingSpinAutoSpinsUntilTheAutoSpinButtonStopsIt()
         {
             OpenSlot();
-            int spins = 0;
-            ServerConnector.instance.ServerReply += r => spins += r is SpinResponse ? 1 : 0;
+            using var replies = new Replies();
+            int Spins() => replies.Count(r => r is SpinResponse);
             EngineHost.SendMessage(Player.Scenes.Find(Panel + "SpinButton"), "OnMouseDown");
             EngineHost.RunSeconds(1.1f);
             Assert.Null(Player.Scenes.Find(Panel + "SpinButton"));
-            Assert.True(EngineHost.RunUntil(() => spins >= 3, 120f), "auto-spin did not go on");
+            Assert.True(EngineHost.RunUntil(() => Spins() >= 3, 120f), "auto-spin did not go on");
             Click(Panel + "AutoSpinButton");
             Assert.NotNull(Player.Scenes.Find(Panel + "SpinButton"));
-            int stopped = spins;
+            int stopped = Spins();
             EngineHost.RunSeconds(30f);
-            Assert.InRange(spins, stopped, stopped + 1);
+            Assert.InRange(Spins(), stopped, stopped + 1);
         }
 
-        // J9: free spins from a spin's reply run by themselves after their popup, charge nothing, offer no
-        // risk, and end with the popup of what they won.
+        // Free spins from a spin's reply run by themselves after their popup, charge nothing, offer no risk, and
+        // end with the popup of what they won (the server's gain; a round that wins nothing is played again).
         [Fact]
         public void FreeSpinsPlayOutWithoutChargingAndShowTheirWin()
         {
             OpenSlot();
-            ServerState((u, s) => s.FreeSpins = 3);
-            Spin();
-            Assert.IsType<Popups.Windows.FreeSpinsPopup>(Shown());
-            double start = Guest.coins, lowest = start;
-            long won = 0;
-            bool risk = false;
-            ServerConnector.instance.ServerReply += r => {
-                won += r is SpinResponse ? Slot.Result.totalPayout : 0;
-                risk |= r is SpinResponse && Slot.hasRisk;
-            };
             var machine = GameObject.Find("SlotMachine").GetComponent<SlotMachineScript>();
-            bool free = false;
-            Assert.True(EngineHost.RunUntil(() => {
-                lowest = System.Math.Min(lowest, Guest.coins);
-                free |= machine.mode == SlotMachineScript.SlotMachineMode.FREE_SPINS;
-                return free && machine.mode == SlotMachineScript.SlotMachineMode.NORMAL_SPINS;
-            }, 200f), "the free spins did not end");
-            EngineHost.RunSeconds(3f);
-            if (won > 0)
+            double start = 0, lowest = 0;
+            long won = 0;
+            for (int round = 0; won == 0; round++)
             {
-                Assert.Equal(StringUtils.GetStringWithSeparator(won, 3, " "), Text(InPopup("WonAmount")).Replace("$ ", ""));
-                Click(InPopup("PopupActionButton"));
+                Assert.True(round < 5, "no free spin won");
+                CloseAll();
+                ServerState((u, s) => s.FreeSpins = 3);
+                Spin();
+                Assert.IsType<Popups.Windows.FreeSpinsPopup>(Shown());
+                start = lowest = Guest.coins;
+                bool free = false;
+                Assert.True(EngineHost.RunUntil(() => {
+                    lowest = System.Math.Min(lowest, Guest.coins);
+                    free |= machine.mode == SlotMachineScript.SlotMachineMode.FREE_SPINS;
+                    return free && machine.mode == SlotMachineScript.SlotMachineMode.NORMAL_SPINS;
+                }, 200f), "the free spins did not end");
+                EngineHost.RunSeconds(3f);
+                ServerState((u, s) => won = u.Coins - (long)start);
             }
+            Assert.Equal("$ " + StringUtils.GetStringWithSeparator(won, 3, " "), Text(InPopup("WonAmount")));
+            Click(InPopup("PopupActionButton"));
             Assert.Null(Shown());
             Assert.Equal(start, lowest);
-            Assert.False(risk);
             Assert.Null(Player.Scenes.Find(Panel + "RiskButton"));
             Assert.Equal(start + won, Guest.coins);
-            ServerState((u, s) => Assert.Equal(u.Coins, (long)Guest.coins));
         }
 
-        // J12: a spin the balance cannot pay opens the no-money popup and sends nothing; its reduce button
-        // lowers the bet to the largest that fits.
+        // A spin the balance cannot pay opens the no-money popup and sends nothing; its reduce button lowers the
+        // bet to the largest that fits, and a balance equal to the total bet spins.
         [Fact]
         public void ShortBalanceOpensTheNoMoneyPopupWhoseReduceButtonFitsTheBet()
         {
-            OpenSlot((u, s) => u.Coins = 130);
-            int spins = 0;
-            ServerConnector.instance.ServerReply += r => spins += r is SpinResponse ? 1 : 0;
-            Click(Panel + "SpinButton");
-            EngineHost.RunSeconds(2f);
+            OpenSlot((u, s) => u.Coins = 125);
+            using (var replies = new Replies())
+            {
+                Click(Panel + "SpinButton");
+                EngineHost.RunSeconds(2f);
+                Assert.Empty(replies.OfType<SpinResponse>());
+            }
             Assert.IsType<Popups.Windows.NotEnoughMoneyPopup>(Shown());
-            Assert.Equal((0, 130.0), (spins, Guest.coins));
+            Assert.Equal(125.0, Guest.coins);
             Click(InPopup("ReduceRateButton"));
             Assert.Null(Shown());
             Assert.Equal("125", Text(Panel + "BetPanel/BetText"));
             Spin();
-            ServerState((u, s) => Assert.Equal(5, s.LastBet));
+            ServerState((u, s) => Assert.Equal((5, s.LastPayout), (s.LastBet, u.Coins)));
         }
 
-        // J13: a spin that ends both levels shows the slot's then the user's level-up popup; each switches
-        // its level as it opens, and the grown bet list moves the bet to the new maximum.
+        // A spin that ends both levels shows the slot's then the user's level-up popup with their awards; each
+        // switches its level as it opens, and the grown bet list moves the bet to the new maximum.
         [Fact]
         public void LevelUpPopupsShowAndSwitchTheNewLevels()
         {
@@ -129,10 +131,12 @@ namespace Game.Tests
             Spin();
             Assert.IsType<Popups.Windows.SlotLevelUpPopup>(Shown());
             Assert.Equal("2", Text(InPopup("SlotLevelField")));
+            Assert.Equal("0 " + Catalog.SlotLevelCoins(2) + " " + Catalog.SlotBonus(2), Awards());
             Assert.Equal((2, Catalog.SlotTarget(1), Catalog.SlotTarget(2)), (Slot.levelData.id, Slot.levelData.startPoints, Slot.levelData.targetPoints));
             Click(InPopup("CloseButton"));
             Assert.IsType<Popups.Windows.UserLevelUpPopup>(Shown());
-            Assert.Equal(("2", (Catalog.Bets(2).Last() * 25).ToString()), (Text(InPopup("UserLevelText")), Text(InPopup("AwardsContainer/Awards_2"))));
+            Assert.Equal("2", Text(InPopup("UserLevelText")));
+            Assert.Equal("1 " + Catalog.UserLevelCoins(2) + " " + Catalog.Bets(2).Last() * 25, Awards());
             Assert.Equal((2, Catalog.UserTarget(1), Catalog.UserTarget(2)), (Guest.level.id, Guest.level.startPoints, Guest.level.targetPoints));
             Click(InPopup("CloseButton"));
             Assert.Null(Shown());
@@ -140,7 +144,9 @@ namespace Game.Tests
             Assert.Equal((Catalog.Bets(2).Last() * 25).ToString(), Text(Panel + "BetPanel/BetText"));
         }
 
-        // J28: the bet list opens from its button and a tapped bet becomes the bet the next spin sends;
+        static string Awards() => string.Join(" ", Enumerable.Range(0, 3).Select(i => Text(InPopup("AwardsContainer/Awards_" + i))));
+
+        // The bet list opens from its button and a tapped bet becomes the bet the next spin sends;
         // the max-bet button sets the largest bet and spins.
         [Fact]
         public void BetButtonsChooseTheBetTheSpinSends()
@@ -150,7 +156,7 @@ namespace Game.Tests
             EngineHost.RunSeconds(0.5f);
             string scroll = Panel + "BetSelector/SelectorScroll";
             BetScrollItem lower = Player.Scenes.Find(scroll).GetComponentsInChildren<BetScrollItem>().First(i => !i.Locked && i.BetValue < Slot.Bets.CurrentBet);
-            Click(scroll, scroll + "/ItemsContainer/" + lower.name);
+            Assert.True(EngineHost.Tap(Player.Scenes.Find(scroll), lower.transform.position));
             EngineHost.RunSeconds(1f);
             Assert.Equal((lower.BetValue * 25).ToString(), Text(Panel + "BetPanel/BetText"));
             Spin();
@@ -159,20 +165,21 @@ namespace Game.Tests
             ServerState((u, s) => Assert.Equal(Catalog.Bets(1).Last(), s.LastBet));
         }
 
-        // J27: the paytable button shows the slot's pays from its state reply.
+        // The paytable button shows the slot's pays from its state reply: each paying icon's row, its counts and pays.
         [Fact]
         public void PaytableButtonShowsThePaysOfTheStateReply()
         {
             OpenSlot();
             Click(Panel + "PaymentsButton");
             Assert.IsType<Popups.Windows.PaytablePopup>(Shown());
-            Assert.Equal("- " + Catalog.Paytable[1][0], Text(InPopup("Page_0/IconPayment_1/Payment_0/ValueField")));
-            Assert.Equal("5", Text(InPopup("Page_0/IconPayment_1/Payment_0/AmountField")));
+            foreach (var (icon, pays) in Catalog.Paytable.Where(p => p.Key != Catalog.BonusIcon && p.Key != Catalog.Scatter))
+                Assert.Equal(pays.SelectMany((pay, i) => pay > 0 ? new[] { (5 - i).ToString(), "- " + pay } : new string[0]),
+                    Player.Scenes.Find(InPopup("Page_0/IconPayment_" + icon)).GetComponentsInChildren<tk2dTextMesh>().Select(t => t.text));
             Click(InPopup("CloseButton"));
             Assert.Null(Shown());
         }
 
-        // J26: a mission button shows its mission's progress, which spins move on; a round whose missions are
+        // A mission button shows its mission's progress, which spins move on; a round whose missions are
         // all done pays them and starts over at the next idle.
         [Fact]
         public void MissionButtonShowsTheProgressAndAFinishedRoundStartsOver()
@@ -189,7 +196,7 @@ namespace Game.Tests
             ServerState((u, s) => Assert.Equal(u.Coins, (long)Guest.coins));
         }
 
-        // J29: the lobby button leaves the slot for the lobby, and the slot opens again from its tile.
+        // The lobby button leaves the slot for the lobby, and the slot opens again from its tile.
         [Fact]
         public void LobbyButtonReturnsToTheLobbyAndTheSlotOpensAgain()
         {

@@ -4,6 +4,7 @@ using ContainerUtils;
 using Friends;
 using GameServer;
 using Popups.Data;
+using Popups.Windows;
 using UnityEngine;
 using Xunit;
 
@@ -27,55 +28,57 @@ namespace Game.Tests
         {
             StartAsFb();
             OpenGifts();
-            Assert.True(EngineHost.RunUntil(() => Find(Popups + "FriendsGiftsPopup(Clone)/CollectAllButton")?.activeInHierarchy == true, 10f));
+            Assert.True(EngineHost.RunUntil(() => Player.Scenes.Find(Popups + "FriendsGiftsPopup(Clone)/CollectAllButton") != null, 10f));
             TestGame.Click(Popups + "FriendsGiftsPopup(Clone)/CollectAllButton");
             Assert.Single(FB.SentRequests);
         }
 
+        // The settings popup's FB button logs in, relaunching as the FB player; there it opens the logout popup,
+        // whose FB button relaunches as the guest.
         [Fact]
-        public void SocialLoginRelaunchesAsTheFbUserAndLogoutReturnsToTheGuest()
+        public void SettingsLogInWithFbAndLogOutBackToTheGuest()
         {
-            OKPlugin.isInitCalled = false; // a fresh app process: the OK gate hears the plugin only after its own init
             TestGame.Start(TestGame.NewDataDir());
             string guest = MainScript.gameData.user.serverId;
-            bool? loginResult = null;
-            MainScript.instance.loginFailedEvent += ok => loginResult = ok;
-            MainScript.instance.SocialLogin("ok");
-            Assert.False(loginResult);
-
-            MainScript.instance.SocialLogin("fb");
-            Relaunched();
+            OpenSettings();
+            TestGame.Click(TestGame.InPopup("LoginButtons/LoginButtonFB"));
+            TestGame.Relaunched();
             Assert.Equal("fb", MainScript.instance.activeSocialGate.SNCode);
             lock (Store.Lock)
                 Assert.Equal(Me().Id, MainScript.gameData.user.serverId);
 
-            MainScript.instance.SocialLogout();
-            Relaunched();
+            EngineHost.RunSeconds(1f);
+            TestGame.CloseAll();
+            OpenSettings();
+            TestGame.Click(TestGame.InPopup("LoginButtons/LoginButtonFB"));
+            Assert.IsType<LogOutPopup>(TestGame.Shown());
+            TestGame.Click(TestGame.InPopup("LogOutButtons/LoginButtonFB"));
+            TestGame.Relaunched();
             Assert.Null(MainScript.instance.activeSocialGate);
             Assert.Equal(guest, MainScript.gameData.user.serverId);
         }
 
-        [Fact]
-        public void ReturningGuestPicksGuestAtTheConnectChoiceAndKeepsItsId()
+        // A returning guest's connect choice: closing it plays on as the guest (its tick skips it at the next start),
+        // its FB button as the FB player.
+        [Theory]
+        [InlineData("CloseButton")]
+        [InlineData("LoginButtons/LoginButtonFB")]
+        public void ReturningGuestsConnectChoiceLogsInAsTheChosenPlayer(string button)
         {
             string data = TestGame.NewDataDir();
             TestGame.Start(data);
             string guest = MainScript.gameData.user.serverId;
-
-            EngineHost.Reset();
-            EngineHost.Configure(data, data); // the assets were copied by the first start
-            Player.Scenes.Register();
-            Application.LoadLevel("StartupScene");
             string popup = Popups + "BeforeAppConnectPopup(Clone)/";
-            Assert.True(EngineHost.RunUntil(() => Find(popup + "CloseButton") != null, 30f), "no connect choice");
-            EngineHost.RunFrames(1);
-            Assert.True(Player.Scenes.Click(popup + "DontShowTick/TickUI"));
-            Player.Scenes.Click(popup + "CloseButton");
+            TestGame.Start(data, () => Player.Scenes.Find(popup + "CloseButton") != null);
+            TestGame.Click(popup + "DontShowTick/TickUI");
+            TestGame.Click(popup + button);
             Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "LobbyScene", 30f));
-            Assert.Equal(guest, MainScript.gameData.user.serverId);
-
+            string id;
+            lock (Store.Lock)
+                id = button == "CloseButton" ? guest : Me().Id;
+            Assert.Equal(id, MainScript.gameData.user.serverId);
             TestGame.Start(data);
-            Assert.Equal(guest, MainScript.gameData.user.serverId);
+            Assert.Equal(id, MainScript.gameData.user.serverId);
         }
 
         [Fact]
@@ -110,12 +113,12 @@ namespace Game.Tests
             var gifts = MainScript.instance.friendsManager.receivedGifts;
             Assert.True(EngineHost.RunUntil(() => gifts.Count == 3, 10f), "the lobby's poll brought no gifts");
             OpenGifts();
-            Assert.True(EngineHost.RunUntil(() => Find(Popups + "FriendsGiftsPopup(Clone)/CollectAllButton")?.activeInHierarchy == true, 10f));
+            Assert.True(EngineHost.RunUntil(() => Player.Scenes.Find(Popups + "FriendsGiftsPopup(Clone)/CollectAllButton") != null, 10f));
             Assert.Equal(ids, gifts.Select(g => g.id));
             Assert.All(gifts, g => Assert.Equal(("coins", 1000, friend), (g.type, g.amount, g.friend.userId)));
 
             double coins = MainScript.gameData.user.coins;
-            string row = Popups + "FriendsGiftsPopup(Clone)/ScrollableContainerV/ItemsContainer/" + Find(Popups + "FriendsGiftsPopup(Clone)/ScrollableContainerV/ItemsContainer").transform.GetChild(0).name;
+            string row = Popups + "FriendsGiftsPopup(Clone)/ScrollableContainerV/ItemsContainer/" + Player.Scenes.Find(Popups + "FriendsGiftsPopup(Clone)/ScrollableContainerV/ItemsContainer").transform.GetChild(0).name;
             TestGame.Click(row + "/ItemButton");
             Assert.True(EngineHost.RunUntil(() => MainScript.gameData.user.coins == coins + 1000, 10f));
             Assert.Equal(2, gifts.Count);
@@ -140,10 +143,10 @@ namespace Game.Tests
             var friends = MainScript.instance.friendsManager.appFriends;
             Assert.True(EngineHost.RunUntil(() => friends.Count == 2 && friends.All(f => f.sentGiftTime != 0), 10f));
             OpenGifts();
-            Assert.True(EngineHost.RunUntil(() => Find(Popups + "FriendsGiftsPopup(Clone)/HasFriendsButtons")?.activeInHierarchy == true, 10f));
+            Assert.True(EngineHost.RunUntil(() => Player.Scenes.Find(Popups + "FriendsGiftsPopup(Clone)/HasFriendsButtons") != null, 10f));
             TestGame.Click(Popups + "FriendsGiftsPopup(Clone)/HasFriendsButtons/SendGiftsButton");
             string path = Popups + "SendGiftsPopup(Clone)/";
-            Assert.Equal(1, Find(path + "LeftScrollableContainer").GetComponent<ScrollItemsContainerV>().ItemsAmount);
+            Assert.Equal(1, Player.Scenes.Find(path + "LeftScrollableContainer").GetComponent<ScrollItemsContainerV>().ItemsAmount);
 
             Assert.True(Player.Scenes.Click(path + "SelectAllButton"));
             Assert.True(Player.Scenes.Click(path + "SendGiftsButton"));
@@ -154,7 +157,7 @@ namespace Game.Tests
                 Assert.Equal(FB.LocalUser.Id, Store.Inbox(due)[0].From);
                 Assert.Empty(Store.Inbox(recent));
             }
-            Assert.True(Find(path + "NoMoreFriends").activeSelf);
+            Assert.NotNull(Player.Scenes.Find(path + "NoMoreFriends"));
         }
 
         // An FB player's start, closing what the lobby offers.
@@ -174,10 +177,10 @@ namespace Game.Tests
             TestGame.Click("Lobby/BottomButtons/SocialButtons/GiftsButton");
         }
 
-        static void Relaunched()
+        static void OpenSettings()
         {
-            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "InitScene", 10f), "no relaunch");
-            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "LobbyScene", 30f), "the lobby was not loaded");
+            TestGame.Click("TopPanel/SettingsMenu");
+            TestGame.Click("TopPanel/SettingsDropDown/SettingsButton");
         }
 
         // The server user of the FB stand-in's local user; call under Store.Lock.
@@ -194,12 +197,6 @@ namespace Game.Tests
             lock (Store.Lock)
                 Store.Create("fb", id);
             return id;
-        }
-
-        static GameObject Find(string path)
-        {
-            int slash = path.IndexOf('/');
-            return GameObject.Find(path.Substring(0, slash))?.transform.Find(path.Substring(slash + 1).TrimEnd('/'))?.gameObject;
         }
 
     }

@@ -31,8 +31,8 @@ namespace Game.Tests
             return dir;
         }
 
-        // Starts the game as the Player does, on dataDir, and runs it until the lobby is loaded.
-        public static void Start(string dataDir)
+        // Starts the game as the Player does, on dataDir, and runs it until the lobby is loaded (or until `until`).
+        public static void Start(string dataDir, Func<bool> until = null)
         {
             _ = Server;
             // A fresh app process: the game's statics start over.
@@ -44,30 +44,23 @@ namespace Game.Tests
             EngineHost.Configure(dataDir, FindStreamingAssets());
             Player.Scenes.Register();
             Application.LoadLevel("StartupScene");
-            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "LobbyScene", 30f), "the lobby was not loaded");
+            Assert.True(EngineHost.RunUntil(until ?? (() => Application.loadedLevelName == "LobbyScene"), 30f), "the start did not end");
         }
 
-        // Sends a request through the game's ServerConnector and runs frames until its reply of type T
-        // has reached the connector's listeners (the game's processors have run by then).
-        public static T Send<T>(ServerRequest request) where T : ServerResponse
+        // Runs until a login has relaunched the game (InitScene) and the lobby is loaded again.
+        public static void Relaunched()
         {
-            T reply = null;
-            ServerConnector.ServerEventHandler listen = r => { if (r is T t) reply = t; };
-            ServerConnector.instance.ServerReply += listen;
-            ServerConnector.instance.SendRequest(request);
-            bool done = EngineHost.RunUntil(() => reply != null, 20f);
-            ServerConnector.instance.ServerReply -= listen;
-            Assert.True(done, "no " + typeof(T).Name + " came back");
-            return reply;
+            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "InitScene", 10f), "no relaunch");
+            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "LobbyScene", 30f), "the lobby was not loaded");
         }
 
         public const string Panel = "SlotMachine/SlotMachineComposedUI/SlotControlPanel/";
 
-        // The user's tap, a frame on, on the object at path (with the pointer over `over`), which must be on screen.
-        public static void Click(string path, string over = null)
+        // The user's tap, a frame on, on the object at path, which must be on screen.
+        public static void Click(string path)
         {
             EngineHost.RunFrames(1);
-            Assert.True(Player.Scenes.Click(path, over), path + " cannot be tapped");
+            Assert.True(Player.Scenes.Click(path), path + " cannot be tapped");
             EngineHost.RunFrames(1);
         }
 
@@ -125,6 +118,14 @@ namespace Game.Tests
             ServerConnector.instance.ServerReply -= listen;
             Assert.True(done, "the reply did not come");
             return reply;
+        }
+
+        // The replies that reach the game from its creation until it is disposed.
+        public sealed class Replies : System.Collections.Generic.List<ServerResponse>, IDisposable
+        {
+            readonly ServerConnector connector = ServerConnector.instance;
+            public Replies() { connector.ServerReply += Add; }
+            public void Dispose() { connector.ServerReply -= Add; }
         }
 
         // The server's state of the user and of their slot 3.

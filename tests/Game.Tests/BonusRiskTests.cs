@@ -58,17 +58,19 @@ namespace Game.Tests
             for (int rounds = 0; rounds < 60 && !(colourWon && suitWon && lost); rounds++)
             {
                 RiskGameView view = OpenRisk();
-                float stake = view.Balance;
+                long stake = 0, card = 0, amount = 0;
+                ServerState((u, s) => stake = s.RiskAmount);
                 bool suit = rounds % 2 == 1;
                 string button = suit ? "plashkaRight/ClubsColorGambleButton" : "plashkaLeft/RedColorGambleButton";
-                var reply = (RiskGameResponse)Send(() => Click(Risk + button), r => r is RiskGameResponse);
-                var card = new Card(reply.replyData.resultCard);
-                bool win = suit ? card.Suit == RiskGameGambleState.SUIT_CLUBS : card.Color == RiskGameGambleState.COLOR_RED;
+                Send(() => Click(Risk + button), r => r is RiskGameResponse);
+                ServerState((u, s) => (card, amount) = (s.RiskCards[0], s.RiskAmount));
+                // The server's card: its hundreds are the suit, hearts (2) and diamonds (4) red.
+                bool win = suit ? card / 100 == (int)RiskGameGambleState.SUIT_CLUBS : card / 100 % 2 == 0;
                 Assert.True(EngineHost.RunUntil(() => view.Step == 1 || !view.gameObject.activeSelf, 10f));
                 Assert.Equal(win, view.gameObject.activeSelf);
                 if (win)
                 {
-                    Assert.Equal(stake * (suit ? 4 : 2), view.Balance);
+                    Assert.Equal((stake * (suit ? 4 : 2), (float)amount), (amount, view.Balance));
                     Assert.NotNull(view.transform.Find("history/historyCardHolder0").GetComponent<HistoryCardHolder>().CardViewObject);
                     double coins = Guest.coins;
                     Click(Risk + "downText/plashka/collectButton");
@@ -111,10 +113,9 @@ namespace Game.Tests
                 Spin();
             }
             CloseAll();
-            long payout = Slot.Result.totalPayout;
             Send(() => Click(Panel + "RiskButton"), r => r is RiskGameResponse);
             RiskGameView view = GameObject.Find("RiskGameView(Clone)").GetComponent<RiskGameView>();
-            Assert.Equal(payout, view.Balance);
+            ServerState((u, s) => Assert.Equal(s.LastPayout, view.Balance));
             EngineHost.RunSeconds(1f);
             return view;
         }

@@ -11,50 +11,29 @@ namespace Game.Tests
 {
     public class PaymentTests
     {
-        [Fact]
-        public void UnpaidPurchaseFromTheStoreConfirmsNothing()
+        // The store lists the price list, the best price first; a purchase that billing reports paid is confirmed
+        // by the server and adds the item's coins, an unpaid one (billing's own answer) confirms nothing.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void PurchaseFromTheStoreAddsTheCoinsOnlyWhenPaid(bool paid)
         {
             TestGame.Start(TestGame.NewDataDir());
-            long coins = (long)MainScript.gameData.user.coins;
+            long coins = (long)MainScript.gameData.user.coins, added = paid ? 80000 : 0;
             QuickBuyItem[] rows = OpenStore();
             Assert.Equal(new[] { "coins_4", "coins_3", "coins_2", "coins_1" }, rows.Select(r => r.ItemData.storeId));
             Assert.True(rows[0].ItemData.bestPrice && rows[3].ItemData.mostPopular);
+            string order = paid ? SetPaid(rows[1].ItemData.storeId) : null;
 
             using (var replies = new TestGame.Replies())
             {
-                Buy(rows[0]);
-                EngineHost.RunSeconds(2);
-                Assert.Empty(replies.OfType<ConfirmPaymentResponseAndroid>());
+                Buy(rows[1]);
+                Assert.Equal(paid, EngineHost.RunUntil(() => replies.OfType<GetLastPaymentResponse>().Any(), 5f));
+                Assert.Equal(paid ? 1 : 0, replies.OfType<ConfirmPaymentResponseAndroid>().Count());
             }
-            Assert.Equal(coins, (long)MainScript.gameData.user.coins);
+            Assert.Equal(coins + added, (long)MainScript.gameData.user.coins);
             lock (TestGame.Server.Store.Lock)
-            {
-                GameServer.User user = ServerUser();
-                Assert.Equal(coins, user.Coins);
-                Assert.Equal(0, user.PayCount);
-            }
-        }
-
-        [Fact]
-        public void PaidPurchaseFromTheStoreIsConfirmedAndAddsTheCoins()
-        {
-            TestGame.Start(TestGame.NewDataDir());
-            long coins = (long)MainScript.gameData.user.coins;
-            QuickBuyItem row = OpenStore()[1];
-            string order = SetPaid(row.ItemData.storeId);
-
-            using (var replies = new TestGame.Replies())
-            {
-                Buy(row);
-                Assert.True(EngineHost.RunUntil(() => replies.OfType<GetLastPaymentResponse>().Any(), 5f));
-                Assert.Single(replies.OfType<ConfirmPaymentResponseAndroid>());
-            }
-            Assert.Equal(coins + 80000, (long)MainScript.gameData.user.coins);
-            lock (TestGame.Server.Store.Lock)
-            {
-                Assert.Contains(order, TestGame.Server.Store.Orders);
-                Assert.Equal(coins + 80000, ServerUser().Coins);
-            }
+                Assert.Equal((coins + added, paid ? 1 : 0, paid), (ServerUser().Coins, ServerUser().PayCount, TestGame.Server.Store.Orders.Contains(order)));
         }
 
         [Fact]

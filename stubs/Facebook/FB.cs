@@ -1,6 +1,8 @@
-// Stand-in for the Facebook Unity SDK's FB: no network, one local user who is logged in only after Login.
+// Stand-in for the Facebook Unity SDK's FB: no network, one local user and their friends (set by the host); a login is kept
+// in the app's data folder until Logout, as the SDK keeps it.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Json;
 using Facebook;
@@ -9,9 +11,20 @@ public static class FB
 {
     public const string AccessToken = "local-access-token";
 
-    public static readonly FBUser LocalUser = new FBUser("100000000000001", "Local", "Player", "male");
+    static FBUser localUser = new FBUser("100000000000001", "Local", "Player", "male");
 
-    // Friends who also play, answered by "me/friends" and the user query; empty unless a test adds some.
+    // The phone's Facebook account; another account's login does not count for it.
+    public static FBUser LocalUser
+    {
+        get { return localUser; }
+        set
+        {
+            IsLoggedIn &= value.Id == localUser.Id;
+            localUser = value;
+        }
+    }
+
+    // Friends who also play, answered by "me/friends" and the user query.
     public static readonly List<FBUser> Friends = new List<FBUser>();
 
     // The messages of the app requests sent, for a test to read.
@@ -26,21 +39,29 @@ public static class FB
         get { return IsLoggedIn ? LocalUser.Id : string.Empty; }
     }
 
+    static string Session
+    {
+        get { return Path.Combine(UnityEngine.Application.persistentDataPath, "fb-session"); }
+    }
+
     public static void Init(InitDelegate onInitComplete)
     {
         isInitCalled = true;
+        IsLoggedIn |= File.Exists(Session) && File.ReadAllText(Session) == LocalUser.Id;
         onInitComplete();
     }
 
     public static void Login(string scope, FacebookDelegate callback)
     {
         IsLoggedIn = true;
+        File.WriteAllText(Session, LocalUser.Id);
         callback(new FBResult(JsonSerializer.Serialize(new { user_id = LocalUser.Id, access_token = AccessToken })));
     }
 
     public static void Logout()
     {
         IsLoggedIn = false;
+        File.Delete(Session);
     }
 
     // Answers "me/friends..." ({"data": [friends]}) and "fql?q=..." ({"data": [the users whose quoted id is in the query]}).

@@ -15,6 +15,7 @@ namespace Player
             EngineHost.RegisterScene("PreloadSlotScene", BuildPreloadSlotScene);
             EngineHost.RegisterScene("SlotScene", BuildSlotScene);
             Prefabs.Register();
+            Phone.RegisterPlugins();
         }
 
         // Registers a placeholder built with Node as the prefab Resources "popups/<type>".
@@ -47,7 +48,8 @@ namespace Player
             cam.GetComponent<Camera>().orthographicSize = 3.2f;
             cam.SetActive(true);
 
-            Node(null, "AppStarter", typeof(AppStarter)).SetActive(true);
+            Node(null, "AppStarter", typeof(AppStarter), typeof(MtmPlugin)).SetActive(true);
+            Node(null, "PushNotifications", typeof(PushNotifications)).SetActive(true);
 
             GameObject background = Node(null, "Background");
             Node(background, "PreinitLogo", typeof(SpriteRenderer));

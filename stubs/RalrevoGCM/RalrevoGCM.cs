@@ -1,13 +1,24 @@
-// Stand-in for the RalrevoGCM push-message plugin: no push service, so never registered and no messages.
+// Stand-in for the RalrevoGCM push-message plugin: no push service; registering gives this install a registration id, kept in
+// the app's data folder, and the push messages the user opened (set by the host) are retrieved once.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
 
 public class RalrevoGCM
 {
     public static RalrevoGCM instance = new RalrevoGCM();
 
-    // Opened push messages (JSON texts); stays empty.
+    // The push messages the user has opened (JSON texts), not yet retrieved.
+    public static readonly List<string> Opened = new List<string>();
+
+    // The opened messages of the last retrieval.
     public List<string> messagesToTrack = new List<string>();
+
+    static string Registration
+    {
+        get { return Path.Combine(Application.persistentDataPath, "gcm-registration"); }
+    }
 
     public static void Initialize()
     {
@@ -15,20 +26,23 @@ public class RalrevoGCM
 
     public static bool IsRegistered()
     {
-        return false;
+        return File.Exists(Registration);
     }
 
     public static string GetRegistrationId()
     {
-        return string.Empty;
+        return IsRegistered() ? File.ReadAllText(Registration) : string.Empty;
     }
 
-    // The callback would get the registration id; without a push service it is never called.
     public static void Register(Action<string> onRegistered)
     {
+        File.WriteAllText(Registration, "local-" + Guid.NewGuid().ToString("N"));
+        onRegistered(GetRegistrationId());
     }
 
     public void RetrieveNotifications()
     {
+        messagesToTrack = new List<string>(Opened);
+        Opened.Clear();
     }
 }

@@ -167,6 +167,7 @@ namespace UnityEngine
             behaviours.Clear();
             Coroutines.running.Clear();
             Triggers.touching.Clear();
+            UnityPlayer.Deliver(true);
             pendingDestroy.Clear();
             scenes.Clear();
             resources.Clear();
@@ -192,6 +193,7 @@ namespace UnityEngine
         static void Frame(float step, bool fixedStep)
         {
             WWW.Settle(fixedStep);
+            UnityPlayer.Deliver();
             frameCount++;
             time += step;
             deltaTime = step;

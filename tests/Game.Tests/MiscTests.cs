@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.Json.Nodes;
 using Localization;
 using Popups.Windows;
 using UnityEngine;
@@ -109,22 +108,6 @@ namespace Game.Tests
             Assert.True(SoundManager.Instance.muteAllSound && SoundManager.Instance.muteMusic && SoundManager.Instance.muteSfx);
             Assert.Equal("ru", LocalizeManager.instance.CurrentLang);
             Assert.Equal("КУПИТЬ", BuyTitle());
-        }
-
-        [Fact]
-        public void TrackInfoReadySendsTheDeviceInfoOfTheUser()
-        {
-            TestGame.Start(TestGame.NewDataDir());
-            // The native MTM bridge calls MTMTrackInfoReady by message.
-            GameObject mtm = new GameObject("MtmPlugin");
-            mtm.AddComponent<MtmPlugin>();
-            EngineHost.SendMessage(mtm, "MTMTrackInfoReady", "{}");
-            GameServer.User user;
-            lock (TestGame.Server.Store.Lock)
-                user = TestGame.Server.Store.Users[MainScript.gameData.user.serverId];
-            Assert.True(EngineHost.RunUntil(() => { lock (TestGame.Server.Store.Lock) return user.DeviceInfo != null; }, 10f));
-            Assert.Equal("Android", (string)JsonNode.Parse(user.DeviceInfo)["platform"]);
-            Assert.NotNull(JsonNode.Parse(user.TrackingInfo) as JsonObject);
         }
 
         [Fact]

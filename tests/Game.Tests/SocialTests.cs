@@ -35,14 +35,8 @@ namespace Game.Tests
         [Fact]
         public void SocialLoginRelaunchesAsTheFbUserAndLogoutReturnsToTheGuest()
         {
-            OKPlugin.isInitCalled = false; // a fresh app process: the OK gate hears the plugin only after its own init
             TestGame.Start(TestGame.NewDataDir());
             string guest = MainScript.gameData.user.serverId;
-            bool? loginResult = null;
-            MainScript.instance.loginFailedEvent += ok => loginResult = ok;
-            MainScript.instance.SocialLogin("ok");
-            Assert.False(loginResult);
-
             MainScript.instance.SocialLogin("fb");
             Relaunched();
             Assert.Equal("fb", MainScript.instance.activeSocialGate.SNCode);

@@ -40,6 +40,10 @@ namespace Game.Tests
             MainScript.minigames = new MiniGameService();
             MainScript.firstOfferTriggered = false;
             AppInitializer.slotPlayed = false;
+            OKPlugin.instance = null;
+            OKPlugin.isInitCalled = OKPlugin.initiated = false;
+            OKPlugin.loggedUserID = "";
+            typeof(FB).GetProperty("isInitCalled").SetValue(null, false);
             EngineHost.Reset();
             EngineHost.Configure(dataDir, FindStreamingAssets());
             Player.Scenes.Register();

@@ -19,6 +19,7 @@ namespace GameServer
             if (path != "track/mobileClick") return null;
             var data = JsonNode.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(form.GetValueOrDefault("data", "").Replace(' ', '+'))));
             MobileClicks.Add((Text(data["userId"]), Text(data["statId"])));
+            Log?.Invoke("CRM: push message " + Text(data["statId"]) + " opened by user " + Text(data["userId"]));
             return new JsonObject { ["status"] = 0 };
         }
     }

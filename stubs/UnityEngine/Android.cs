@@ -10,7 +10,7 @@ namespace UnityEngine
     public class AndroidJavaObject
     {
         static readonly Dictionary<string, Type> classes = new Dictionary<string, Type>();
-        internal Type type;
+        Type type;
         object target;
 
         // The host's side: the type whose public methods (static ones for CallStatic) stand in for the Java class.

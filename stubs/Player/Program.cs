@@ -1,6 +1,7 @@
 // Stand-in for the engine's player: the host's part of a run, and no more.
 // Usage: Player --data <persistentDataPath> [--assets <streamingAssetsPath>] [--seconds N] [--click Object/child] [--wait S]
 //        [--hold Object/child S] [--drag Object/child DX,DY]...
+//        [phone settings (Phone.cs)]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,6 +26,7 @@ namespace Player
                 else if (args[i] == "--click" || args[i] == "--wait") clicks.Add(new[] { args[i], args[i + 1] });
                 else if (args[i] == "--seconds") seconds = Number(args[i + 1]);
             }
+            Phone.Set(args);
             Directory.CreateDirectory(data);
             EngineHost.Configure(Path.GetFullPath(data), Path.GetFullPath(assets));
             Scenes.Register();

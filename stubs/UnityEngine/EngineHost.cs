@@ -206,6 +206,7 @@ namespace UnityEngine
             behaviours.Clear();
             Coroutines.running.Clear();
             Triggers.touching.Clear();
+            UnityPlayer.Deliver(true);
             pendingDestroy.Clear();
             scenes.Clear();
             resources.Clear();
@@ -234,6 +235,7 @@ namespace UnityEngine
         static void Frame(float step, bool fixedStep)
         {
             WWW.Settle(fixedStep);
+            UnityPlayer.Deliver();
             frameCount++;
             time += step;
             deltaTime = step;

@@ -63,9 +63,10 @@ namespace GameServer
             [BonusIcon] = new[] {0, 0, 0, 0, 0}, [Scatter] = new[] {20, 10, 5, 0, 0},
         };
 
-        /// <summary>Slot missions: type, target and award at slot level 1 (both grow with the level), icon for getIcons.</summary>
+        /// <summary>Slot missions: type, target and award at slot level 1 (both grow with the level), icon for getIcons.
+        /// Each paid spin at the top bet moves the first two, and icon 8 shows twice a spin on average.</summary>
         public static readonly (string Type, long Target, long Award, int Icon)[] Missions = {
-            ("spinNormal", 20, 1000, 0), ("getCoins", 5000, 2000, 0), ("getIcons", 15, 1500, 1),
+            ("spinNormal", 3, 1000, 0), ("spinMaxbet", 3, 2000, 0), ("getIcons", 2, 1500, 8),
         };
 
         /// <summary>Icons drawn for each reel position, equally likely.</summary>
@@ -145,31 +146,55 @@ namespace GameServer
             return table;
         }
 
-        /// <summary>The personal offer (id 1) and its items, besides the regular "default" menu.</summary>
-        public const int PromoId = 1, PromoTime = 3600, PromoBuyCount = 1;
+        /// <summary>The personal offers by saleType (id = index + 1), their items besides the regular "default" menu,
+        /// and the thematic promo's id.</summary>
+        public static readonly string[] Offers = { "x5", "random_package", "user_choice", "single_position" };
+        public const int PromoTime = 3600, PromoBuyCount = 1, ThematicId = 7;
 
         public static readonly PaymentItem[] Menu = {
-            new PaymentItem { Id = "p1", Sku = "coins_1", Base = 10000, Total = 12000, Gift = "+20%", Price = 1.99 },
-            new PaymentItem { Id = "p2", Sku = "coins_2", Base = 25000, Total = 35000, Gift = "+40%", Price = 4.99 },
-            new PaymentItem { Id = "p3", Sku = "coins_3", Base = 50000, Total = 80000, Gift = "+60%", Price = 9.99 },
-            new PaymentItem { Id = "p4", Sku = "coins_4", Base = 100000, Total = 200000, Gift = "+100%", Price = 19.99 },
-            new PaymentItem { Id = "s1", Sku = "coins_special", Base = 10000, Total = 15000, Gift = "+50%", Price = 1.99, Special = true },
-            new PaymentItem { Id = "o1", Sku = "offer_x5", Base = 10000, Total = 50000, Price = 1.99, PromoId = PromoId },
-            new PaymentItem { Id = "o2", Sku = "offer_flash", Base = 10000, Total = 80000, Price = 1.99, PromoId = PromoId, Flash = true },
+            new PaymentItem { Id = "p1", Sku = "coins_1", Base = 10000, Total = 12000, Gift = "20%", Price = 1.99 },
+            new PaymentItem { Id = "p2", Sku = "coins_2", Base = 25000, Total = 35000, Gift = "40%", Price = 4.99 },
+            new PaymentItem { Id = "p3", Sku = "coins_3", Base = 50000, Total = 80000, Gift = "60%", Price = 9.99 },
+            new PaymentItem { Id = "p4", Sku = "coins_4", Base = 100000, Total = 200000, Gift = "100%", Price = 19.99 },
+            new PaymentItem { Id = "s1", Sku = "coins_special", Base = 10000, Total = 15000, Gift = "50%", Price = 1.99, Special = true },
+            new PaymentItem { Id = "o1", Sku = "offer_x5", Base = 10000, Total = 50000, Price = 1.99, PromoId = 1 },
+            new PaymentItem { Id = "o2", Sku = "offer_flash", Base = 10000, Total = 80000, Price = 1.99, PromoId = 1, Flash = true },
+            new PaymentItem { Id = "b1", Sku = "offer_box", Base = 10000, Total = 50000, Gift = "400%", Price = 1.99, PromoId = 2 },
+            new PaymentItem { Id = "c1", Sku = "offer_choice_1", Base = 10000, Total = 30000, Gift = "200%", Price = 1.99, PromoId = 3 },
+            new PaymentItem { Id = "c2", Sku = "offer_choice_2", Base = 25000, Total = 100000, Gift = "300%", Price = 4.99, PromoId = 3 },
+            new PaymentItem { Id = "c3", Sku = "offer_choice_3", Base = 50000, Total = 250000, Gift = "400%", Price = 9.99, PromoId = 3 },
+            new PaymentItem { Id = "g1", Sku = "offer_single", Base = 25000, Total = 100000, Gift = "300%", Price = 4.99, PromoId = 4 },
         };
 
-        public static JsonObject MenuHash()
+        /// <summary>The thematic promo's price list: the regular coin items at twice their coins.</summary>
+        public static readonly PaymentItem[] PromoMenu = Menu.Where(i => i.PromoId == 0 && !i.Special).Select(i => new PaymentItem {
+            Id = "d" + i.Id, Sku = i.Sku + "_double", Base = i.Total, Total = 2 * i.Total, Price = i.Price }).ToArray();
+
+        /// <summary>The menus: "default", and promoList (the thematic promo's price list) when given.</summary>
+        public static JsonObject MenuHash(string promoList = null)
         {
-            return new JsonObject { ["default"] = new JsonArray(Menu.Select(i => (JsonNode)i.Hash()).ToArray()) };
+            var menus = new JsonObject { ["default"] = new JsonArray(Menu.Select(i => (JsonNode)i.Hash()).ToArray()) };
+            if (promoList != null) menus[promoList] = new JsonArray(PromoMenu.Select(i => (JsonNode)i.Hash()).ToArray());
+            return menus;
         }
 
-        public static JsonObject PromoHash(long startedAt, string saleType)
+        public static int OfferId(string saleType)
         {
-            return new JsonObject {
-                ["id"] = PromoId, ["name"] = saleType, ["price_list"] = "default", ["date_from"] = startedAt,
-                ["date_to"] = startedAt + PromoTime, ["saleType"] = saleType, ["promoTime"] = PromoTime,
-                ["buyCount"] = PromoBuyCount, ["hasFlash"] = true,
-            };
+            return Array.IndexOf(Offers, saleType) + 1;
+        }
+
+        /// <summary>regularPromos: every personal offer, its timing from the user's start.</summary>
+        public static JsonObject OffersHash(long startedAt)
+        {
+            var offers = new JsonObject();
+            for (int id = 1; id <= Offers.Length; id++) {
+                offers[id.ToString()] = new JsonObject {
+                    ["id"] = id, ["name"] = Offers[id - 1], ["price_list"] = "default", ["date_from"] = startedAt,
+                    ["date_to"] = startedAt + PromoTime, ["saleType"] = Offers[id - 1], ["promoTime"] = PromoTime,
+                    ["buyCount"] = PromoBuyCount, ["hasFlash"] = Menu.Any(i => i.PromoId == id && i.Flash),
+                };
+            }
+            return offers;
         }
     }
 }

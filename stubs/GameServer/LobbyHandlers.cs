@@ -47,7 +47,7 @@ namespace GameServer
                 },
                 ["slotList"] = new JsonArray(Catalog.Slots.Select(s => (JsonNode)new JsonObject {
                     ["id"] = s.Id, ["mobileAndroid"] = true, ["assetVersion"] = Catalog.AssetVersion }).ToArray()),
-                ["paymentMenu"] = Catalog.MenuHash(), ["thematicPromos"] = new JsonArray(),
+                ["paymentMenu"] = Catalog.MenuHash(PromoOn(c.Now) ? PromoList : null), ["thematicPromos"] = ThematicPromos(c.Now),
             };
             if (u.OfferStartedAt > 0) AddOffer(u, response, c.Now);
             return response;

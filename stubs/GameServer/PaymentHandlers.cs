@@ -9,7 +9,7 @@ namespace GameServer
         /// <summary>Payment/getMenu.</summary>
         JsonObject GetMenu(Call c)
         {
-            return new JsonObject { ["paymentMenu"] = Catalog.MenuHash(), ["thematicPromos"] = new JsonArray(), ["user"] = UserHash(c.User) };
+            return new JsonObject { ["paymentMenu"] = Catalog.MenuHash(PromoOn(c.Now) ? PromoList : null), ["thematicPromos"] = ThematicPromos(c.Now), ["user"] = UserHash(c.User) };
         }
 
         /// <summary>RegularPromo/checkPromo: starts the personal offer on the first check.</summary>
@@ -28,17 +28,17 @@ namespace GameServer
             return new JsonObject();
         }
 
-        /// <summary>Adds user.RPromoAndroid and the regularPromos it refers to.</summary>
+        /// <summary>Adds user.RPromoAndroid (the offer of the user's saleType) and regularPromos.</summary>
         static void AddOffer(User u, JsonObject response, long now)
         {
             var user = response["user"] as JsonObject ?? UserHash(u);
             user["RPromoAndroid"] = new JsonObject {
                 ["enabled"] = now < u.OfferStartedAt + Catalog.PromoTime && u.OfferBuyCount < Catalog.PromoBuyCount,
-                ["id"] = Catalog.PromoId, ["startedAt"] = u.OfferStartedAt, ["buyCount"] = u.OfferBuyCount,
+                ["id"] = Catalog.OfferId(u.OfferType), ["startedAt"] = u.OfferStartedAt, ["buyCount"] = u.OfferBuyCount,
                 ["flashBuyed"] = u.FlashBuyed, ["flashClose"] = u.FlashClosed,
             };
             response["user"] = user;
-            response["regularPromos"] = new JsonObject { [Catalog.PromoId.ToString()] = Catalog.PromoHash(u.OfferStartedAt, u.OfferType) };
+            response["regularPromos"] = Catalog.OffersHash(u.OfferStartedAt);
         }
 
         /// <summary>Payment/Android/googlePlayVerifyPurchaseV2: purchase_data is the store's purchase JSON;
@@ -49,7 +49,7 @@ namespace GameServer
             var purchase = JsonNode.Parse(Text(c.Params["purchase_data"])) as JsonObject;
             string order = Text(purchase["orderId"]);
             if (order == "") order = Text(purchase["purchaseToken"]);
-            PaymentItem item = Catalog.Menu.FirstOrDefault(i => i.Sku == Text(purchase["productId"]));
+            PaymentItem item = Catalog.Menu.Concat(Catalog.PromoMenu).FirstOrDefault(i => i.Sku == Text(purchase["productId"]));
             if (item == null || order == "" || Num(purchase["purchaseState"] ?? 0) != 0 || !Store.Orders.Add(order)) {
                 throw new Fail(BadRequest);
             }
@@ -60,7 +60,7 @@ namespace GameServer
                 u.OfferBuyCount++;
                 if (item.Flash) u.FlashBuyed = true;
             }
-            u.LastPayment = new Payment { Amount = item.Price, Type = item.PromoId > 0 ? u.OfferType : item.Type, Coins = item.Total };
+            u.LastPayment = new Payment { Amount = item.Price, Type = item.PromoId > 0 ? Catalog.Offers[item.PromoId - 1] : item.Type, Coins = item.Total };
             c.Root["money"] = item.Price;
             return new JsonObject { ["user"] = UserHash(u) };
         }

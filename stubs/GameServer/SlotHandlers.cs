@@ -68,7 +68,8 @@ namespace GameServer
             if (scatters >= 3) s.FreeSpins += Catalog.Paytable[Catalog.Scatter][5 - Math.Min(scatters, 5)];
             for (int i = 0; i < s.Missions.Length; i++) {
                 var m = Catalog.Missions[i];
-                s.Missions[i] += m.Type == "spinNormal" ? (free ? 0 : 1) : m.Type == "getCoins" ? payout : all(m.Icon);
+                s.Missions[i] += m.Type == "spinNormal" ? (free ? 0 : 1) : m.Type == "spinMaxbet" ? (!free && bet == Catalog.Bets(u.Level).Last() ? 1 : 0)
+                    : m.Type == "getCoins" ? payout : all(m.Icon);
             }
             JsonObject missions = MissionProgress(s);
             MissionsDone(c);

@@ -7,7 +7,7 @@ namespace GameServer
     public class User
     {
         public string Id, SessionKey, Sn, SocId;
-        public long Coins = 250000, Xp, LastLog;
+        public long Coins, Xp, LastLog;
         public int Level = 1, LoginCount;
         /// <summary>The level whose wheel_data the last login reply sent.</summary>
         public int WheelLevel = 1;
@@ -23,7 +23,7 @@ namespace GameServer
         public int OfferBuyCount;
         public bool FlashBuyed, FlashClosed;
         /// <summary>The personal offer's saleType (x5, random_package, user_choice, single_position).</summary>
-        public string OfferType = "x5";
+        public string OfferType;
         public Payment LastPayment;
         /// <summary>The JSON strings the last User/updateDeviceIos sent.</summary>
         public string DeviceInfo, TrackingInfo;
@@ -62,10 +62,13 @@ namespace GameServer
         /// <summary>Order ids of confirmed purchases.</summary>
         public readonly HashSet<string> Orders = new HashSet<string>();
         int lastUserId = 1000, lastGiftId;
+        /// <summary>A new user's coins and personal offer (the COINS and OFFER settings).</summary>
+        public long StartCoins = 250000;
+        public string OfferType = "x5";
 
         public User Create(string sn, string socId)
         {
-            var u = new User { Id = (++lastUserId).ToString(), Sn = sn, SocId = socId };
+            var u = new User { Id = (++lastUserId).ToString(), Sn = sn, SocId = socId, Coins = StartCoins, OfferType = OfferType };
             Users[u.Id] = u;
             return u;
         }

@@ -6,6 +6,7 @@ using Popups.Items;
 using Popups.Windows;
 using UnityEngine;
 using Xunit;
+using Catalog = GameServer.Catalog;
 
 namespace Game.Tests
 {
@@ -55,24 +56,27 @@ namespace Game.Tests
             }
         }
 
+        // J14/J15: the random package offer (the server's OFFER setting) invites to a box whose timer counts the offer's
+        // promoTime; paid, the box opens with the package's coins, and the bought-out offer leaves the top panel.
         [Fact]
         public void PaidRandomPackageOfferOpensItsBox()
         {
-            TestGame.Start(TestGame.NewDataDir());
+            StartWith("random_package");
             long coins = (long)MainScript.gameData.user.coins;
-            lock (TestGame.Server.Store.Lock)
-                ServerUser().OfferType = "random_package";
             OpenOffer();
             Assert.IsType<OfferBoxInvitePopup>(Shown());
+            Assert.InRange(TimeSpan.Parse(Text(Shown(), "Offer1/TimerObject/textTimeLeftValue")).TotalSeconds, Catalog.PromoTime - 10, Catalog.PromoTime + 1);
 
-            SetPaid("offer_x5");
+            GameServer.PaymentItem box = OfferItems("random_package").Single();
+            Assert.Equal("$" + box.Price, Text(Shown(), "Offer1/BuyButton/_0_title"));
+            SetPaid(box.Sku);
             Click(Shown(), "Offer1/BuyButton");
             Assert.True(EngineHost.RunUntil(() => Shown() is OfferBoxOpenedPopup, 5f));
 
-            Assert.Equal(50000, ((Popups.Data.Offers.OfferBoxOpenedPopupData)Shown().popupData).coins);
-            Assert.Equal(coins + 50000, (long)MainScript.gameData.user.coins);
+            Assert.Equal(box.Total, ((Popups.Data.Offers.OfferBoxOpenedPopupData)Shown().popupData).coins);
+            Assert.Equal(coins + box.Total, (long)MainScript.gameData.user.coins);
             EngineHost.RunSeconds(1.5f);
-            Assert.Null(PaymentManager.instance.personalPromo);
+            Assert.Null(Player.Scenes.Find("TopPanel/BalanceField/SaleButton"));
         }
 
         [Fact]
@@ -95,58 +99,55 @@ namespace Game.Tests
             Assert.Equal(2, replies.Count(r => r.reply is CheckOffersResponse));
         }
 
-        [Theory]
-        [InlineData(-10, 100, "doubleBuy")]
-        [InlineData(50, 100, "default")]
-        [InlineData(-100, 0, "default")]
-        public void ThematicPromoHoldsOnlyInsideItsTimeWindow(int from, int to, string menu)
+        // J14/J15: a thematic promo (the server's PROMO setting) inside its time window opens the store by itself in the
+        // lobby, in its price list's double-buy view with its timer, and gives the BUY button its sale look; once the
+        // window is over the server drops it and the store shows the regular list with its gifts.
+        [Fact]
+        public void ThematicPromoHoldsOnlyInsideItsTimeWindow()
         {
-            TestGame.Start(TestGame.NewDataDir());
-            int now = MainScript.GetCurrentSeconds();
-            new RefreshPaymentMenuResponse().ProcessResponse("{\"response\":{\"paymentMenu\":{\"doubleBuy\":[{\"id\":\"d1\","
-                + "\"googlePlayId\":\"coins_double_1\",\"mobile\":true,\"total\":24000}]},\"thematicPromos\":[{\"id\":7,"
-                + "\"price_list\":\"doubleBuy\",\"date_from\":" + (now + from) + ",\"date_to\":" + (now + to) + "}]}}");
+            try
+            {
+                TestGame.Server.Setting("PROMO:doubleBuy:-10:100");
+                TestGame.Start(TestGame.NewDataDir());
+                EngineHost.RunFrames(2);
+                Assert.IsType<PaymentMenuPopup>(Shown());
+                Assert.InRange(TimeSpan.Parse(Text(Shown(), "Timer/Text")).TotalSeconds, 90, 101);
+                Assert.Equal(Catalog.PromoMenu.OrderByDescending(i => i.Total).Select(i => (Amount(i.Base), Amount(i.Total), true)),
+                    Shown().GetComponentsInChildren<QuickBuyItem>().Select(r => (Text(r, "OldPrice"), Text(r, "PriceResult"), r.transform.Find("DoubleBuyMark").gameObject.activeSelf)));
+                Assert.Equal("SALE", TestGame.Text("TopPanel/BalanceField/BuyButton/_0_title"));
 
-            PaymentManager payments = PaymentManager.instance;
-            Assert.Equal(menu, payments.activeMenu.name);
-            Assert.Equal(menu == "doubleBuy", payments.activePromo != null && payments.hasNewPromo);
-            Assert.Equal(menu == "doubleBuy" ? 1 : 4, payments.activeMenu.commonItems.Count);
-            payments.MarkPromoAsOpened();
-            Assert.False(payments.hasNewPromo);
+                TestGame.Server.Setting("PROMO:doubleBuy:-10:-1");
+                EngineHost.RunSeconds(10);
+                TestGame.CloseAll();
+                Assert.Equal("BUY", TestGame.Text("TopPanel/BalanceField/BuyButton/_0_title"));
+                Assert.Equal(Catalog.Menu.Where(i => i.PromoId == 0 && !i.Special).OrderByDescending(i => i.Total).Select(i => ("+" + i.Gift, Amount(i.Total), false)),
+                    OpenStore().Select(r => (Text(r, "PriceAdditional"), Text(r, "PriceResult"), r.transform.Find("DoubleBuyMark").gameObject.activeSelf)));
+                Assert.Null(Player.Scenes.Find(TestGame.InPopup("Timer")));
+            }
+            finally
+            {
+                TestGame.Server.Setting("PROMO:doubleBuy:-10:-1");
+            }
         }
 
+        // J15: the personal offer's popup is picked by the saleType the server gives (OFFER setting) and shows that offer's
+        // items: one for a single position, three to choose from for the user's choice.
         [Theory]
-        [InlineData(true, 100, 0, true)]
-        [InlineData(true, 3600, 0, false)]
-        [InlineData(true, 100, 1, false)]
-        [InlineData(false, 100, 0, false)]
-        public void PersonalOfferLastsPromoTimeFromItsStartUntilBoughtOut(bool enabled, int startedAgo, int bought, bool active)
+        [InlineData("single_position", typeof(OfferSinglePopup))]
+        [InlineData("user_choice", typeof(OfferUserChoicePopup))]
+        public void OfferPopupIsPickedBySaleType(string saleType, Type popup)
         {
-            TestGame.Start(TestGame.NewDataDir());
-            new CheckOffersResponse().ProcessResponse("{\"response\":{\"user\":{\"RPromoAndroid\":{\"enabled\":" + (enabled ? "true" : "false")
-                + ",\"id\":1,\"startedAt\":" + (MainScript.GetCurrentSeconds() - startedAgo) + ",\"buyCount\":" + bought + "}},"
-                + "\"regularPromos\":{\"1\":{\"id\":1,\"saleType\":\"x5\",\"promoTime\":3600,\"buyCount\":1}}}}");
-
-            PersonalPaymentPromo offer = PaymentManager.instance.personalPromo;
-            Assert.Equal(active, offer != null && PaymentManager.instance.hasNewPersonalPromo);
-            if (active)
-                Assert.InRange(offer.GetLeftSeconds(), 3499 - startedAgo, 3600 - startedAgo);
-            new CheckOffersResponse().ProcessResponse("{\"response\":{}}");
-            Assert.Same(offer, PaymentManager.instance.personalPromo);
-        }
-
-        [Theory]
-        [InlineData("single_position", typeof(OfferSinglePopup), "Offer1")]
-        [InlineData("user_choice", typeof(OfferUserChoicePopup), "Offer0")]
-        public void OfferPopupIsPickedBySaleType(string saleType, Type popup, string offer)
-        {
-            TestGame.Start(TestGame.NewDataDir());
-            lock (TestGame.Server.Store.Lock)
-                ServerUser().OfferType = saleType;
+            StartWith(saleType);
             OpenOffer();
 
             Assert.IsType(popup, Shown());
-            Assert.Equal("50,000", Text(Shown(), offer + "/Texts/textResultAmount"));
+            GameServer.PaymentItem[] items = OfferItems(saleType);
+            for (int i = 0; i < items.Length; i++)
+            {
+                string offer = items.Length == 1 ? "Offer1/" : "Offer" + i + "/";
+                Assert.Equal(("$" + items[i].Price, Amount(items[i].Total), items[i].Gift), (Text(Shown(), offer + "Texts/textPrice"),
+                    Text(Shown(), offer + "Texts/textResultAmount"), Text(Shown(), offer + "PromoLabel/PromoDiscount/discountValue")));
+            }
         }
 
         [Fact]
@@ -168,6 +169,31 @@ namespace Game.Tests
             ClickSale();
             Click(Shown(), "CloseButton");
             Assert.Null(Shown());
+        }
+
+        // A new player on a server whose new users get the saleType's offer (OFFER setting; x5 again afterwards).
+        static void StartWith(string saleType)
+        {
+            TestGame.Server.Setting("OFFER:" + saleType);
+            try
+            {
+                TestGame.Start(TestGame.NewDataDir());
+            }
+            finally
+            {
+                TestGame.Server.Setting("OFFER:x5");
+            }
+        }
+
+        // The offer's items (not its flash sale's), in the order the offers show them: the most coins first.
+        static GameServer.PaymentItem[] OfferItems(string saleType)
+        {
+            return Catalog.Menu.Where(i => i.PromoId == Catalog.OfferId(saleType) && !i.Flash).OrderByDescending(i => i.Total).ToArray();
+        }
+
+        static string Amount(long coins)
+        {
+            return coins.ToString("#,0", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         static QuickBuyItem[] OpenStore()

@@ -56,7 +56,7 @@ namespace Game.Tests
             }
         }
 
-        // J14/J15: the random package offer (the server's OFFER setting) invites to a box whose timer counts the offer's
+        // The random package offer (the server's OFFER setting) invites to a box whose timer counts the offer's
         // promoTime; paid, the box opens with the package's coins, and the bought-out offer leaves the top panel.
         [Fact]
         public void PaidRandomPackageOfferOpensItsBox()
@@ -99,7 +99,7 @@ namespace Game.Tests
             Assert.Equal(2, replies.Count(r => r.reply is CheckOffersResponse));
         }
 
-        // J14/J15: a thematic promo (the server's PROMO setting) inside its time window opens the store by itself in the
+        // A thematic promo (the server's PROMO setting) inside its time window opens the store by itself in the
         // lobby, in its price list's double-buy view with its timer, and gives the BUY button its sale look; once the
         // window is over the server drops it and the store shows the regular list with its gifts.
         [Fact]
@@ -130,7 +130,7 @@ namespace Game.Tests
             }
         }
 
-        // J15: the personal offer's popup is picked by the saleType the server gives (OFFER setting) and shows that offer's
+        // The personal offer's popup is picked by the saleType the server gives (OFFER setting) and shows that offer's
         // items: one for a single position, three to choose from for the user's choice.
         [Theory]
         [InlineData("single_position", typeof(OfferSinglePopup))]

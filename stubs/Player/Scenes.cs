@@ -125,8 +125,8 @@ namespace Player
             top.SetActive(true);
         }
 
-        // A slot's art, as each bundle holds it and as GlobalResScript's defaults: a blank Graphic, the
-        // Icons the reels show (x_<icon id>) and Alice's bonus game (the slot a new player starts with).
+        // A slot's art, as each bundle holds it and as GlobalResScript's defaults: a blank Graphic, the Icons the
+        // reels show (x_<icon id>) and each theme's bonus game (Alice's, the slot a new player starts with, by default).
         static DefaultPrefabs SlotBundle()
         {
             var bundle = new DefaultPrefabs { graphic = Node(null, "Graphic"), icons = Node(null, "Icons", typeof(tk2dSpriteCollectionData)) };
@@ -135,19 +135,8 @@ namespace Player
             atlas.spriteDefinitions = Sprites(Array.ConvertAll(ids, id => "x_" + id));
             for (int i = 0; i < ids.Length; i++)
                 Node(bundle.icons, "x_" + ids[i], typeof(tk2dSprite)).GetComponent<tk2dSprite>().SetSprite(atlas, i);
-            bundle.bonusGame = Node(null, "BonusGame");
-            Node(bundle.bonusGame, "bg", typeof(tk2dSprite));
-            Node(bundle.bonusGame, "jackpot");
-            Node(bundle.bonusGame, "breaker");
-            for (int i = 0; i < 11; i++)
-            {
-                GameObject cup = Node(bundle.bonusGame, "cup" + i, typeof(BoxCollider2D));
-                Node(cup, "reward/text", typeof(tk2dTextMesh));
-                Node(cup, "reward/area", typeof(tk2dSprite));
-                Node(cup, "reward", typeof(AutoScaleTextMesh));
-                cup.AddComponent<AliceBonusGameItem>();
-            }
-            foreach (var (name, asset) in new[] { ("Graphic", bundle.graphic), ("Icons", bundle.icons), ("BonusGame", bundle.bonusGame) })
+            bundle.bonusGame = BonusGames.Register();
+            foreach (var (name, asset) in new[] { ("Graphic", bundle.graphic), ("Icons", bundle.icons) })
             {
                 EngineHost.RegisterBundleAsset(name, asset);
                 asset.SetActive(true);

@@ -14,7 +14,7 @@ namespace UnityEngine
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
-        internal static readonly Dictionary<string, Object> bundleAssets = new Dictionary<string, Object>();
+        internal static readonly Dictionary<string, Object> bundleAssets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         internal static double time;
         internal static float deltaTime;
         internal static int frameCount;
@@ -67,10 +67,11 @@ namespace UnityEngine
                 go.isAsset = true;
         }
 
-        // What every asset bundle holds under that name; a load gives a new copy of it.
-        public static void RegisterBundleAsset(string name, GameObject asset)
+        // What the bundle of that name (its data's text, or every bundle when none) holds under that name; a load
+        // gives a new copy of it.
+        public static void RegisterBundleAsset(string name, GameObject asset, string bundle = null)
         {
-            bundleAssets[name] = asset;
+            bundleAssets[bundle == null ? name : bundle + "/" + name] = asset;
             asset.isAsset = true;
         }
 

@@ -177,10 +177,36 @@ namespace UnityEngine
     }
 
     // Mecanim is not run here: calls are accepted and do nothing.
-    public class Animator : Behaviour
+    // A state of an animator's controller as the editor makes it: its clip's length and the animation events
+    // (methods of the object's scripts) the clip calls at its end.
+    public class AnimatorState
     {
+        public string name;
+        public float length = 1f;
+        public string[] events = new string[0];
+    }
+
+    // Plays a state's clip on the engine clock and sends its events when it ends.
+    public class Animator : MonoBehaviour
+    {
+        public AnimatorState[] states = new AnimatorState[0];
+        AnimatorState playing;
+        float left;
+
         public void Play(string stateName)
         {
+            playing = System.Array.Find(states, s => s.name == stateName);
+            left = playing == null ? 0 : playing.length;
+        }
+
+        void Update()
+        {
+            if (playing == null || (left -= Time.deltaTime) > 0)
+                return;
+            AnimatorState ended = playing;
+            playing = null;
+            foreach (string method in ended.events)
+                EngineHost.SendMessage(gameObject, method);
         }
 
         public void SetBool(string name, bool value)

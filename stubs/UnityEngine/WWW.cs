@@ -49,13 +49,14 @@ namespace UnityEngine
             get { return new StreamReader(new MemoryStream(bytes), Encoding.UTF8).ReadToEnd(); }
         }
 
-        // Real bundle data cannot be read here: every bundle holds the assets the host registered for bundles.
+        // Real bundle data cannot be read here: the data's text names the bundle, which holds the assets the host
+        // registered for it and for every bundle.
         public AssetBundle assetBundle
         {
             get
             {
                 if (bundle == null && isDone && failure == null)
-                    bundle = new AssetBundle();
+                    bundle = new AssetBundle { name = text.Trim() };
                 return bundle;
             }
         }
@@ -158,7 +159,8 @@ namespace UnityEngine
         // A new copy of the asset for each load, as a bundle loaded again gives new objects.
         public AssetBundleRequest LoadAsync(string name, Type type)
         {
-            EngineHost.bundleAssets.TryGetValue(name, out Object asset);
+            if (!EngineHost.bundleAssets.TryGetValue(this.name + "/" + name, out Object asset))
+                EngineHost.bundleAssets.TryGetValue(name, out asset);
             return new AssetBundleRequest { isDone = true, asset = asset == null ? null : Object.CloneAsset(asset) };
         }
 

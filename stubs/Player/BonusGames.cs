@@ -1,0 +1,104 @@
+// Player (the engine's host): each slot theme's blank BonusGame placeholder, with the children and components its
+// view, items and their helpers find, registered in the bundle named after the slot.
+using System;
+using UnityEngine;
+using static Player.Scenes;
+
+namespace Player
+{
+    static class BonusGames
+    {
+        // Registers every theme's placeholder; Alice's is also the one a bundle without a BonusGame falls back on.
+        public static GameObject Register()
+        {
+            GameObject alice = Jackpot("Alice", typeof(AliceBonusGameItem), "bg");
+            Jackpot("AutumnWoods", typeof(AutomnWoodsBonusItem), "man", "manSad", "back/backDown");
+            GameObject dragons = Jackpot("DragonEggs", null, "bg/bg_down");
+            for (int i = 1; i <= 11; i++)
+                Reward(Pick(dragons, "items/item" + i), "back", "item");
+
+            GameObject grannies = Game("Grannies", "bg");
+            for (int i = 1; i <= 5; i++)
+            {
+                Reward(Pick(grannies, "grannies/grannie_" + i), "item");
+                Node(grannies, "grannies/grannie_" + i + "/back", typeof(tk2dSprite));
+                Reward(Pick(grannies, "items/item_" + i));
+            }
+
+            GameObject leprechaun = Game("Leprechaun", "bg/Top", "pot/rainbow");
+            Animated(leprechaun, "shovel", "shovel", "Animeted", typeof(shovelScript));
+            for (int i = 1; i <= 5; i++)
+                Reward(Node(leprechaun, "items/item" + i + "/item", typeof(tk2dSprite)), "back", "item");
+
+            GameObject pippi = Game("PippisCircus", "Part1/bg");
+            Node(Animated(pippi, "Part1/pippies", "pippiesAnim", "AnimetingComplete", typeof(PippisBonusGamePippieScript)), "cell");
+            for (int i = 1; i <= 4; i++)
+            {
+                Reward(Node(Pick(pippi, "Part1/item_" + i), "keys"));
+                Animated(Reward(Pick(pippi, "Part2/item_" + i)), "cheast", "cheastAnim", "AnimetingComplete", typeof(PippiesBonusCheast));
+            }
+
+            GameObject bugs = Game("BugsRace", "bg/bg_top", "start");
+            Node(bugs, "popup", typeof(ChoosePopup));
+            for (int i = 1; i <= 5; i++)
+            {
+                Reward(Pick(bugs, "popup/item" + (i - 1), typeof(BugRaceBonusGamePopupItem)));
+                Reward(Node(bugs, "bug_" + i, typeof(BugScript), typeof(Animator)), "body");
+                if (i < 5)
+                    Pick(bugs, "truck_" + i, typeof(BugRaceBonusTruck));
+            }
+            return alice;
+        }
+
+        // The jackpot family: the jackpot and breaker, 11 picks with their reward, and the parts the theme finds.
+        static GameObject Jackpot(string slot, Type item, params string[] parts)
+        {
+            GameObject game = Game(slot, parts);
+            Node(game, "jackpot");
+            Node(game, "breaker");
+            if (item != null)
+                for (int i = 0; i < 11; i++)
+                    Reward(Pick(game, "cup" + i, item));
+            return game;
+        }
+
+        // A theme's root with its sprites at the paths given, registered as the slot's bundle's BonusGame.
+        static GameObject Game(string slot, params string[] sprites)
+        {
+            GameObject game = Node(null, "BonusGame");
+            foreach (string path in sprites)
+                Node(game, path, typeof(tk2dSprite));
+            EngineHost.RegisterBundleAsset("BonusGame", game, slot);
+            game.SetActive(true);
+            return game;
+        }
+
+        // Something to tap, with its sprite.
+        static GameObject Pick(GameObject parent, string path, params Type[] components)
+        {
+            GameObject go = Node(parent, path, typeof(BoxCollider2D), typeof(tk2dSprite));
+            foreach (Type type in components)
+                go.AddComponent(type);
+            return go;
+        }
+
+        // The reward text under go (an AutoScaleTextMesh over its text and area), and go's other sprites.
+        static GameObject Reward(GameObject go, params string[] sprites)
+        {
+            Node(go, "reward/text", typeof(tk2dTextMesh));
+            Node(go, "reward/area", typeof(tk2dSprite));
+            Node(go, "reward", typeof(AutoScaleTextMesh));
+            foreach (string path in sprites)
+                Node(go, path, typeof(tk2dSprite));
+            return go;
+        }
+
+        // An object whose animator's state plays for a second and then calls the script's event.
+        static GameObject Animated(GameObject parent, string path, string state, string method, Type script)
+        {
+            GameObject go = Node(parent, path, typeof(tk2dSprite), script, typeof(Animator));
+            go.GetComponent<Animator>().states = new[] { new AnimatorState { name = state, events = new[] { method } } };
+            return go;
+        }
+    }
+}

@@ -1,0 +1,68 @@
+using System.Linq;
+using Popups.Windows;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.TestGame;
+
+namespace Game.Tests
+{
+    public class BonusThemeTests
+    {
+        // J10 for every other theme: a returning level-9 player downloads and opens the slot, a spin whose reply has
+        // the bonus opens the theme's game from its bundle, taps on what it offers play it to the win popup with the
+        // server's payout, and closing it brings the slot back with the payout on the balance.
+        [Theory]
+        [InlineData(9)] [InlineData(1)] [InlineData(2)] [InlineData(4)] [InlineData(5)] [InlineData(6)]
+        [InlineData(7)] [InlineData(8)] [InlineData(10)] [InlineData(11)] [InlineData(12)] [InlineData(13)]
+        [InlineData(14)] [InlineData(15)] [InlineData(16)] [InlineData(17)] [InlineData(18)]
+        public void ThemesBonusGameIsPlayedByTapsToItsWinPopupAndPaysThePayout(int slot)
+        {
+            string data = NewDataDir();
+            Start(data);
+            ServerState((u, s) => u.Level = 9);
+            PlayerPrefs.SetInt("DontShowConnectOnStart", 1);
+            PlayerPrefs.Save();
+            Start(data);
+            EngineHost.RunFrames(2);
+            CloseAll();
+            if (Player.Scenes.Find(Tile(slot) + "/LoaderProgress/ActionButton") != null)
+            {
+                Click(Tile(slot));
+                Assert.True(EngineHost.RunUntil(() => Player.Scenes.Find(Tile(slot) + "/LoaderProgress") == null, 10f));
+            }
+            if (Player.Scenes.Find(Tile(slot) + "/BonusInfo") != null)
+                Send(() => Click(Tile(slot)), r => r is SlotBonusResponse);
+            Click(Tile(slot));
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("SlotMachine") != null, 20f));
+            EngineHost.RunFrames(2);
+            long before = 0, payout = 0;
+            ServerState((u, s) => u.Slots[slot].HasBonus = true);
+            ServerConnector.ServerEventHandler spun = r => { if (r is SpinResponse) ServerState((u, s) => before = u.Coins); };
+            ServerConnector.instance.ServerReply += spun;
+            Send(() => { Spin(); CloseAll(); }, r => r is BonusGameResponse);
+            ServerConnector.instance.ServerReply -= spun;
+            ServerState((u, s) => payout = u.Coins - before);
+            GameObject game = EngineHost.ActiveObjects().Single(go => go.GetComponent<CustomBonusGameStandalone>() != null);
+            for (int taps = 0; Shown() == null && taps < 40; taps++)
+            {
+                var picks = game.GetComponentsInChildren<Transform>().Where(t => t.GetComponent<Collider2D>()?.enabled == true
+                    || t.GetComponent<Collider>()?.enabled == true).ToArray();
+                if (picks.Length > 0)
+                    Assert.True(Player.Scenes.Click(Path(picks[taps % picks.Length])));
+                EngineHost.RunSeconds(3f);
+            }
+            Assert.IsType<BonusGameWinPopup>(Shown());
+            EngineHost.RunSeconds(2f);
+            Assert.Equal("$ " + StringUtils.GetStringWithSeparator(payout, 3, " "), Text(InPopup("WonAmount")));
+            Click(InPopup("PopupActionButton"));
+            Assert.True(EngineHost.RunUntil(() => GameObject.Find("SlotMachine") != null, 10f));
+            EngineHost.RunSeconds(3f);
+            Assert.Equal("$ " + StringUtils.GetStringWithSeparator(before + payout, 3, " "), Text("TopPanel/BalanceField/BalanceText"));
+        }
+
+        static string Path(Transform t)
+        {
+            return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+        }
+    }
+}

@@ -187,12 +187,19 @@ namespace GameServer
             JsonArray got;
             switch (theme) {
             case "alice": case "autumnwoods": case "dragoneggs": case "squirrels":
-                // Prizes in pick order, then a breaker (0) that ends the game; positions fill the unpicked items (11 at most).
+                // Prizes in pick order, then either a breaker (0) that ends the game, positions filling the unpicked
+                // items (11 in all), or (one time in three) the jackpot, which wins the prizes of the items left.
                 got = Values(rnd.Next(1, 6));
                 units = Sum(got);
-                got.Add(0);
+                JsonArray left = Values(10 - got.Count);
+                bool won = rnd.Next(3) == 0;
+                if (won) {
+                    units += Sum(left);
+                    got.Add("jackpot");
+                    foreach (long p in left.Select(Num).ToList()) got.Add(p);
+                } else got.Add(0);
                 var jackpot = One("got", got);
-                if (theme != "squirrels") jackpot["positions"] = Values(11 - got.Count);
+                if (theme != "squirrels") jackpot["positions"] = won ? new JsonArray() : left;
                 return new JsonArray(jackpot);
             case "jail":
                 // One entry per dynamite, one for each of the 3 wall spots; 0 = miss.

@@ -47,7 +47,53 @@ namespace Player
                 if (i < 5)
                     Pick(bugs, "truck_" + i, typeof(BugRaceBonusTruck));
             }
+
+            GameObject jail = Game("Jail", "Clickable");
+            Text(jail, "WinText");
+            Node(jail, "Dynomite", typeof(tk2dSpriteAnimator));
+            Node(jail, "Explosion", typeof(tk2dSpriteAnimator)).GetComponent<tk2dSpriteAnimator>().DefaultClip = new tk2dSpriteAnimationClip {
+                frames = Array.ConvertAll(new int[8], _ => new tk2dSpriteAnimationFrame()) };
+            for (int i = 0; i < 3; i++)
+            {
+                Tappable(jail, "Clickable/Item" + i);
+                Node(jail, "WallObjects/Wins/Win" + i);
+                Node(jail, "WallObjects/Fails/Fail" + i);
+            }
+
+            GameObject seaside = Game("Seaside", "Crab");
+            Text(seaside, "WinText");
+            GameObject geisha = Game("GeishasGarden", "Bg/GeishaPositive", "Bg/GeishaNegative", "ShellEmpty", "ShellFull");
+            Text(geisha, "WinText");
+            GameObject worms = Game("Worms", "Worm/WormIdle", "Worm/WormWow");
+            Text(worms, "WinText");
+            Node(worms, "Worm/WormAnimated", typeof(tk2dSpriteAnimator));
+            Node(worms, "BadWorm", typeof(tk2dSpriteAnimator), typeof(tk2dSprite));
+            GameObject squirrels = Game("Squirrels", "Jackpot", "Breaker");
+            Text(squirrels, "WinText");
+            for (int i = 0; i < 6; i++)
+            {
+                Tappable(seaside, "BlinkingItems/Spot" + i, "CrabPosition");
+                Node(seaside, "Graphic/SlotBg/ClickableItems/Spot" + i + "/Crab", typeof(tk2dSprite));
+                Tappable(geisha, "Items/Shell" + i, "ShellGlow");
+                Node(Tappable(worms, "Apples/Apple" + i, "Glow"), "Apple", typeof(tk2dSpriteAnimator), typeof(tk2dSprite));
+                Tappable(squirrels, "Items/Item" + i, "SpriteGlow");
+            }
             return alice;
+        }
+
+        // Something to tap through its UI item, with its sprite and its other sprites.
+        static GameObject Tappable(GameObject parent, string path, params string[] sprites)
+        {
+            GameObject go = Node(parent, path, typeof(BoxCollider), typeof(tk2dUIItem), typeof(tk2dSprite));
+            foreach (string sprite in sprites)
+                Node(go, sprite, typeof(tk2dSprite));
+            return go;
+        }
+
+        // A text that scales to its bounds.
+        static GameObject Text(GameObject parent, string path)
+        {
+            return Node(parent, path, typeof(tk2dTextMesh), typeof(Renderer));
         }
 
         // The jackpot family: the jackpot and breaker, 11 picks with their reward, and the parts the theme finds.

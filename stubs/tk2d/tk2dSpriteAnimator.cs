@@ -2,11 +2,13 @@
 using System;
 using UnityEngine;
 
+[Serializable]
 public class tk2dSpriteAnimationFrame
 {
     public bool triggerEvent;
 }
 
+[Serializable]
 public class tk2dSpriteAnimationClip
 {
     public tk2dSpriteAnimationFrame[] frames = new tk2dSpriteAnimationFrame[0];
@@ -26,7 +28,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
     public Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip> AnimationCompleted;
     public Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip, int> AnimationEventTriggered;
 
-    private tk2dSpriteAnimationClip _defaultClip;
+    [SerializeField] private tk2dSpriteAnimationClip _defaultClip;
     private tk2dSpriteAnimationClip _clip;
     private float _time;
     private int _frame;

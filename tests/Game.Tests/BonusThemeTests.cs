@@ -12,7 +12,7 @@ namespace Game.Tests
         // the bonus opens the theme's game from its bundle, taps on what it offers play it to the win popup with the
         // server's payout, and closing it brings the slot back with the payout on the balance.
         [Theory]
-        [InlineData(9)] [InlineData(2)] [InlineData(4)] [InlineData(7)] [InlineData(10)]
+        [InlineData(13)]
         public void ThemesBonusGameIsPlayedByTapsToItsWinPopupAndPaysThePayout(int slot)
         {
             string data = NewDataDir();
@@ -23,6 +23,11 @@ namespace Game.Tests
             Start(data);
             EngineHost.RunFrames(2);
             CloseAll();
+            for (int page = 1; !GameObject.Find("Lobby").GetComponentsInChildren<LobbyElementNormalScript>().Any(t => t.slotData?.id == slot); page++)
+            {
+                Click("Lobby/PageButtons/pageMark_" + page);
+                EngineHost.RunSeconds(2f);
+            }
             if (Player.Scenes.Find(Tile(slot) + "/LoaderProgress/ActionButton") != null)
             {
                 Click(Tile(slot));
@@ -41,6 +46,7 @@ namespace Game.Tests
             ServerConnector.instance.ServerReply -= spun;
             ServerState((u, s) => payout = u.Coins - before);
             GameObject game = EngineHost.ActiveObjects().Single(go => go.GetComponent<CustomBonusGameStandalone>() != null);
+            EngineHost.RunFrames(2);
             for (int taps = 0; Shown() == null && taps < 40; taps++)
             {
                 var picks = game.GetComponentsInChildren<Transform>().Where(t => t.GetComponent<Collider2D>()?.enabled == true

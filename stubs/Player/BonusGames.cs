@@ -78,6 +78,25 @@ namespace Player
                 Node(Tappable(worms, "Apples/Apple" + i, "Glow"), "Apple", typeof(tk2dSpriteAnimator), typeof(tk2dSprite));
                 Tappable(squirrels, "Items/Item" + i, "SpriteGlow");
             }
+
+            GameObject subs = Game("Submarines", "Ocean/Water/Ship/ShipSprite", "Ocean/Water/Torpedo/TorpedoSprite");
+            Text(subs, "WinText");
+            Text(subs, "MissText");
+            Node(subs, "ShipFire/Fire", typeof(tk2dSpriteAnimator));
+            foreach (string button in new[] { "FireButton", "LeftButton", "RightButton" })
+                Tappable(subs, "Controls/" + button);
+            GameObject sky = Game("SkyGuardians", "GlowTemplate");
+            Text(sky, "ShotResultHint").AddComponent<ScalingTextMesh>();
+            Node(sky, "Explosion", typeof(tk2dSpriteAnimator));
+            for (int i = 1; i <= 3; i++)
+            {
+                Text(Tappable(sky, "SelectWeapon/Gun" + i), "Mult");
+                Node(sky, "ForeGround/Weapon/Gun" + i + "/GunFire");
+            }
+            for (int i = 0; i < 6; i++)
+                Tappable(sky, "Targets/Plane" + i, "Clean", "Hitted", "BulletHole").AddComponent<SkyGuardiansTarget>();
+            Node(subs, "Sky/CloudsMoving0", typeof(tk2dSprite), typeof(Renderer));
+            Node(subs, "Sky/CloudsMoving1", typeof(tk2dSprite), typeof(Renderer));
             return alice;
         }
 

@@ -97,6 +97,34 @@ namespace Player
                 Tappable(sky, "Targets/Plane" + i, "Clean", "Hitted", "BulletHole").AddComponent<SkyGuardiansTarget>();
             Node(subs, "Sky/CloudsMoving0", typeof(tk2dSprite), typeof(Renderer));
             Node(subs, "Sky/CloudsMoving1", typeof(tk2dSprite), typeof(Renderer));
+
+            GameObject house = Game("HouseOfWonders", "ForeGround/Selector/PlateGlow", "ForeGround/OpenedBox/Light");
+            Tappable(house, "ForeGround/Selector");
+            foreach (string part in new[] { "Selector/ArrowContainer", "OpenedBox/Girl", "Man/ManInit", "Man/ManSuccess", "Man/ManFail" })
+                Node(house, "ForeGround/" + part);
+            for (int i = 0; i < 4; i++)
+            {
+                Node(house, "ForeGround/Boxes/Box_" + i + "/ResultHint/Breaker");
+                Text(house, "ForeGround/Boxes/Box_" + i + "/ResultHint/Points").AddComponent<ScalingTextMesh>();
+            }
+
+            GameObject ice = Game("IceCreamTruck");
+            Text(ice, "FlyingText").AddComponent<ScalingTextMesh>();
+            for (int i = 0; i < 7; i++)
+            {
+                if (i < 5)
+                    Tappable(ice, "ForeGround/IceCreams/IceCream_" + i, "Glow", "IceCreamTemplate");
+                Tappable(ice, "ForeGround/Kids/Kid_" + i, "Glow", "IceCream", "Kid", "KidHappy");
+            }
+
+            GameObject stamps = Game("StampCollector");
+            Text(stamps, "WinText");
+            for (int i = 0; i < 5; i++)
+            {
+                Tappable(stamps, "Piles/Pile" + i, "Glow");
+                Tappable(stamps, "Stamps/Stamp" + i, "Glow");
+                Node(stamps, "3DStamps/Stamp" + i, typeof(tk2dSprite));
+            }
             return alice;
         }
 

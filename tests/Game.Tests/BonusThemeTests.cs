@@ -12,7 +12,7 @@ namespace Game.Tests
         // the bonus opens the theme's game from its bundle, taps on what it offers play it to the win popup with the
         // server's payout, and closing it brings the slot back with the payout on the balance.
         [Theory]
-        [InlineData(11)] [InlineData(8)]
+        [InlineData(5)] [InlineData(6)] [InlineData(17)]
         public void ThemesBonusGameIsPlayedByTapsToItsWinPopupAndPaysThePayout(int slot)
         {
             string data = NewDataDir();

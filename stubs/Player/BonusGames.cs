@@ -125,6 +125,23 @@ namespace Player
                 Tappable(stamps, "Stamps/Stamp" + i, "Glow");
                 Node(stamps, "3DStamps/Stamp" + i, typeof(tk2dSprite));
             }
+
+            GameObject santa = Game("Santa", "Elf/handleStatic", "Handle/MovedHandle/FingerLeft", "Handle/MovedHandle/FingerRight");
+            Node(santa, "BackgroundObject/Cabin", typeof(tk2dSprite), typeof(Renderer));
+            Node(santa, "RollerLine/Conveyer/LineSample", typeof(tk2dSprite), typeof(Renderer));
+            Tappable(santa, "IntroPopup/PlayGameButton");
+            foreach (string elf in new[] { "in", "out", "waiting", "lamp" })
+                Node(santa, "Elf/" + elf, typeof(tk2dSpriteAnimator));
+            for (int i = 0; i < 9; i++)
+            {
+                Node(santa, "RollerLine/Rollers/Roller" + i);
+                if (i < 3)
+                {
+                    Node(santa, "WinTexts/Text" + i, typeof(tk2dTextMesh));
+                    Tappable(santa, "MovingDollParts/Part" + i).AddComponent<Renderer>();
+                    Node(santa, "BackgroundObject/BgGearRotator" + i);
+                }
+            }
             return alice;
         }
 

@@ -48,7 +48,7 @@ namespace Player
                     Pick(bugs, "truck_" + i, typeof(BugRaceBonusTruck));
             }
 
-            GameObject jail = Game("Jail", "Clickable");
+            GameObject jail = Game("Jail");
             Text(jail, "WinText");
             Node(jail, "Dynomite", typeof(tk2dSpriteAnimator));
             Node(jail, "Explosion", typeof(tk2dSpriteAnimator)).GetComponent<tk2dSpriteAnimator>().DefaultClip = new tk2dSpriteAnimationClip {
@@ -85,6 +85,9 @@ namespace Player
             Node(subs, "ShipFire/Fire", typeof(tk2dSpriteAnimator));
             foreach (string button in new[] { "FireButton", "LeftButton", "RightButton" })
                 Tappable(subs, "Controls/" + button);
+            Node(subs, "Sky/CloudsMoving0", typeof(tk2dSprite), typeof(Renderer));
+            Node(subs, "Sky/CloudsMoving1", typeof(tk2dSprite), typeof(Renderer));
+
             GameObject sky = Game("SkyGuardians", "GlowTemplate");
             Text(sky, "ShotResultHint").AddComponent<ScalingTextMesh>();
             Node(sky, "Explosion", typeof(tk2dSpriteAnimator));
@@ -95,8 +98,6 @@ namespace Player
             }
             for (int i = 0; i < 6; i++)
                 Tappable(sky, "Targets/Plane" + i, "Clean", "Hitted", "BulletHole").AddComponent<SkyGuardiansTarget>();
-            Node(subs, "Sky/CloudsMoving0", typeof(tk2dSprite), typeof(Renderer));
-            Node(subs, "Sky/CloudsMoving1", typeof(tk2dSprite), typeof(Renderer));
 
             GameObject house = Game("HouseOfWonders", "ForeGround/Selector/PlateGlow", "ForeGround/OpenedBox/Light");
             Tappable(house, "ForeGround/Selector");

@@ -176,7 +176,6 @@ namespace UnityEngine
         public Color startColor { get; set; } = new Color(1, 1, 1, 1);
     }
 
-    // Mecanim is not run here: calls are accepted and do nothing.
     // A state of an animator's controller as the editor makes it: its clip's length and the animation events
     // (methods of the object's scripts) the clip calls at its end.
     public class AnimatorState
@@ -186,7 +185,7 @@ namespace UnityEngine
         public string[] events = new string[0];
     }
 
-    // Plays a state's clip on the engine clock and sends its events when it ends.
+    // Mecanim in short: Play runs a state's clip on the engine clock and sends its events when it ends; parameters do nothing.
     public class Animator : MonoBehaviour
     {
         public AnimatorState[] states = new AnimatorState[0];
@@ -195,7 +194,7 @@ namespace UnityEngine
 
         public void Play(string stateName)
         {
-            playing = System.Array.Find(states, s => s.name == stateName);
+            playing = Array.Find(states, s => s.name == stateName);
             left = playing == null ? 0 : playing.length;
         }
 

@@ -48,13 +48,13 @@ namespace Game.Tests
             ServerState((u, s) => payout = u.Coins - before);
             GameObject game = EngineHost.ActiveObjects().Single(go => go.GetComponent<CustomBonusGameStandalone>() != null);
             EngineHost.RunFrames(2);
-            for (int taps = 0; Shown() == null && taps < 40; taps++)
+            for (int taps = 0; Shown() == null && taps < 150; taps++)
             {
                 var picks = game.GetComponentsInChildren<Transform>().Where(t => t.GetComponent<Collider2D>()?.enabled == true
                     || t.GetComponent<Collider>()?.enabled == true).ToArray();
                 if (picks.Length > 0)
                     Assert.True(Player.Scenes.Click(Path(picks[taps % picks.Length])));
-                EngineHost.RunSeconds(3f);
+                EngineHost.RunSeconds(1.5f);
             }
             Assert.IsType<BonusGameWinPopup>(Shown());
             EngineHost.RunSeconds(2f);

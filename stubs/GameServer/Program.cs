@@ -1,6 +1,6 @@
 // Stand-in for the game's server: starts it on 127.0.0.1 and waits until killed.
-// Usage: GameServer [port] [setting]... (Server.Setting: COINS:n, OFFER:saleType, PROMO:list:from:to, SEED:n, or an update
-// param that Mobile/index then asks for, e.g. ANDROID_UPDATE:REQUIRED ANDROID_VERSION:2.1.0)
+// Usage: GameServer [port] [setting]... (Server.Setting: COINS:n, OFFER:saleType, PROMO:list:from:to, SEED:n,
+// BONUS_EVERY:n, or an update param that Mobile/index then asks for, e.g. ANDROID_UPDATE:REQUIRED ANDROID_VERSION:2.1.0)
 using System;
 using System.Linq;
 using System.Threading;

@@ -13,7 +13,8 @@ namespace GameServer
 
         /// <summary>One NAME:VALUE setting. COINS:n a new user's coins; OFFER:saleType a new user's personal offer;
         /// PROMO:list:from:to a thematic promo whose price list is named list, from..to seconds from now;
-        /// SEED:n seeds the server's draws; any other is an update param that Mobile/index sends.</summary>
+        /// SEED:n seeds the server's draws;
+        /// BONUS_EVERY:n every nth spin brings the bonus game; any other is an update param that Mobile/index sends.</summary>
         public void Setting(string arg)
         {
             string[] v = arg.Split(':');
@@ -22,6 +23,7 @@ namespace GameServer
             case "OFFER": Store.OfferType = Catalog.OfferId(v[1]) > 0 ? v[1] : throw new ArgumentException("no offer " + v[1]); break;
             case "PROMO": (PromoList, PromoFrom, PromoTo) = (v[1], Now() + long.Parse(v[2]), Now() + long.Parse(v[3])); break;
             case "SEED": rnd = new Random(int.Parse(v[1])); break;
+            case "BONUS_EVERY": BonusEvery = int.Parse(v[1]); break;
             default: UpdateParams = UpdateParams.Append(arg).ToArray(); break;
             }
         }

@@ -8,7 +8,7 @@ namespace Game.Tests
 {
     public class BonusThemeTests
     {
-        // J10 for every other theme: a returning level-9 player downloads and opens the slot, a spin whose reply has
+        // For every theme but Alice: a returning level-9 player downloads and opens the slot, a spin whose reply has
         // the bonus opens the theme's game from its bundle, taps on what it offers play it to the win popup with the
         // server's payout, and closing it brings the slot back with the payout on the balance.
         [Theory]
@@ -43,8 +43,14 @@ namespace Game.Tests
             ServerState((u, s) => u.Slots[slot].HasBonus = true);
             ServerConnector.ServerEventHandler spun = r => { if (r is SpinResponse) ServerState((u, s) => before = u.Coins); };
             ServerConnector.instance.ServerReply += spun;
-            Send(() => { Spin(); CloseAll(); }, r => r is BonusGameResponse);
-            ServerConnector.instance.ServerReply -= spun;
+            try
+            {
+                Send(() => { Spin(); CloseAll(); }, r => r is BonusGameResponse);
+            }
+            finally
+            {
+                ServerConnector.instance.ServerReply -= spun;
+            }
             ServerState((u, s) => payout = u.Coins - before);
             GameObject game = EngineHost.ActiveObjects().Single(go => go.GetComponent<CustomBonusGameStandalone>() != null);
             EngineHost.RunFrames(2);

@@ -19,7 +19,7 @@ namespace Game.Tests
             Phone.Set(new string[0]);
         }
 
-        // J20 and J18: two Facebook friends who play; one sends a gift, the other, still logged in on the next start of
+        // Two Facebook friends who play; one sends a gift, the other, still logged in on the next start of
         // the same data, collects it.
         [Fact]
         public void OneFbFriendSendsAGiftAndTheOtherCollectsIt()
@@ -53,7 +53,7 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => string.Concat(TestGame.Text("TopPanel/BalanceField/BalanceText").Where(char.IsDigit)) == (coins + gift.Coins).ToString(), 5f));
         }
 
-        // J22 and J21: an OK login relaunches the game as the server's "ok" user, whose invite goes to the friends who do
+        // An OK login relaunches the game as the server's "ok" user, whose invite goes to the friends who do
         // not play.
         [Fact]
         public void OkLoginRelaunchesAsTheOkUserWhoInvitesTheFriendsWhoDoNotPlay()
@@ -71,7 +71,7 @@ namespace Game.Tests
             Assert.StartsWith(friend + ": ", RalrevoUnityOK.Invites.Last());
         }
 
-        // J31: the Player's tracker tells the game it has the user's tracking info, and the game sends the device's.
+        // The Player's tracker tells the game it has the user's tracking info, and the game sends the device's.
         [Fact]
         public void TheTrackerHavingTheUserSendsTheDeviceInfo()
         {
@@ -85,7 +85,7 @@ namespace Game.Tests
             Assert.NotEqual("Android ", (string)info["OS"]);
         }
 
-        // J33: a push message the user opened is reported to the CRM server.
+        // A push message the user opened is reported to the CRM server.
         [Fact]
         public void AnOpenedPushMessageIsReportedToTheCrm()
         {

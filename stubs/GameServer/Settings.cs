@@ -22,7 +22,7 @@ namespace GameServer
             case "COINS": Store.StartCoins = long.Parse(v[1]); break;
             case "OFFER": Store.OfferType = Catalog.OfferId(v[1]) > 0 ? v[1] : throw new ArgumentException("no offer " + v[1]); break;
             case "PROMO": (PromoList, PromoFrom, PromoTo) = (v[1], Now() + long.Parse(v[2]), Now() + long.Parse(v[3])); break;
-            case "SEED": rnd = new Random(int.Parse(v[1])); break;
+            case "SEED": seed = int.Parse(v[1]); break;
             case "BONUS_EVERY": BonusEvery = int.Parse(v[1]); break;
             default: UpdateParams = UpdateParams.Append(arg).ToArray(); break;
             }

@@ -206,8 +206,8 @@ namespace GameServer
                 if (theme != "squirrels") jackpot["positions"] = won ? new JsonArray() : left;
                 return new JsonArray(jackpot);
             case "jail":
-                // One entry per dynamite, one for each of the 3 wall spots; 0 = miss.
-                got = Ints(Enumerable.Range(0, 3).Select(_ => (long)rnd.Next(0, 11)));
+                // One entry per dynamite, one for each of the 3 wall spots; 0 = miss (the first always hits: a bonus pays).
+                got = Ints(Enumerable.Range(0, 3).Select(i => (long)rnd.Next(i == 0 ? 1 : 0, 11)));
                 units = Sum(got);
                 return new JsonArray(One("got", got));
             case "pippiscircus":
@@ -234,9 +234,9 @@ namespace GameServer
                 if (theme == "geishasgarden") got.Add(new JsonObject { ["win"] = 0, ["mult"] = 1 });
                 return new JsonArray(One("got", got));
             case "skyguardians":
-                // A weapon multiplier, then one result per shot (0 = miss), already multiplied.
+                // A weapon multiplier, then one result per shot (0 = miss; the first always hits), already multiplied.
                 int weapon = rnd.Next(1, 4);
-                got = Ints(Enumerable.Range(0, 5).Select(_ => rnd.Next(2) == 0 ? 0L : rnd.Next(1, 6) * weapon));
+                got = Ints(Enumerable.Range(0, 5).Select(i => i > 0 && rnd.Next(2) == 0 ? 0L : rnd.Next(1, 6) * weapon));
                 units = Sum(got);
                 return new JsonArray(One("mult", weapon), One("got", got));
             case "santa":
@@ -245,7 +245,7 @@ namespace GameServer
                 return new JsonArray(steps);
             case "submarines":
                 // Only win:false entries become torpedo hits; their payouts are the prizes (4 ships: at most 4 hits).
-                var hits = Enumerable.Range(0, rnd.Next(3, 5)).Select(_ => new JsonObject { ["win"] = false, ["payout"] = rnd.Next(0, 11) }).ToArray();
+                var hits = Enumerable.Range(0, rnd.Next(3, 5)).Select(_ => new JsonObject { ["win"] = false, ["payout"] = rnd.Next(1, 11) }).ToArray();
                 units = hits.Sum(x => Num(x["payout"]));
                 return new JsonArray(hits);
             default:

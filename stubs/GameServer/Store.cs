@@ -27,6 +27,8 @@ namespace GameServer
         public Payment LastPayment;
         /// <summary>The JSON strings the last User/updateDeviceIos sent.</summary>
         public string DeviceInfo, TrackingInfo;
+        /// <summary>The user's own draws, so that one user's play does not move another's.</summary>
+        public System.Random Draws;
     }
 
     public class SlotState

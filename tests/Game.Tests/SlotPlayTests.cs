@@ -36,15 +36,19 @@ namespace Game.Tests
             for (int spins = 0, wins = 0; wins < 2; spins++)
             {
                 Assert.True(spins < 40, "fewer than two spins won");
-                CloseAll();
                 double before = Guest.coins, charged = 0;
                 Spin(afterTap: () => charged = before - Guest.coins);
                 ServerState((u, s) => {
                     Assert.Equal((double)s.LastBet * Catalog.Lines25, charged);
                     Assert.Equal(s.LastPayout > 0 ? "$ " + StringUtils.GetStringWithSeparator(s.LastPayout, 3, " ") : "", Text(Panel + "WinPanel/WinText"));
-                    Assert.Equal("$ " + StringUtils.GetStringWithSeparator(u.Coins, 3, " "), Text("TopPanel/BalanceField/BalanceText"));
                     wins += s.LastPayout > 0 ? 1 : 0;
                 });
+                // A level-up's award is counted onto the balance once its popup closes.
+                CloseAll();
+                string balance = null;
+                ServerState((u, s) => balance = "$ " + StringUtils.GetStringWithSeparator(u.Coins, 3, " "));
+                EngineHost.RunUntil(() => Text("TopPanel/BalanceField/BalanceText") == balance, 5f);
+                Assert.Equal(balance, Text("TopPanel/BalanceField/BalanceText"));
             }
         }
 

@@ -72,7 +72,7 @@ namespace GameServer
             for (int i = 0; i < s.Missions.Length; i++) {
                 var m = Catalog.Missions[i];
                 s.Missions[i] += m.Type == "spinNormal" ? (free ? 0 : 1) : m.Type == "spinMaxbet" ? (!free && bet == Catalog.Bets(u.Level).Last() ? 1 : 0)
-                    : m.Type == "getCoins" ? payout : all(m.Icon);
+                    : all(m.Icon);
             }
             JsonObject missions = MissionProgress(s);
             MissionsDone(c);

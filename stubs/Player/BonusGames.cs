@@ -155,7 +155,7 @@ namespace Player
             return go;
         }
 
-        // A text that scales to its bounds.
+        // A text mesh with its renderer.
         static GameObject Text(GameObject parent, string path)
         {
             return Node(parent, path, typeof(tk2dTextMesh), typeof(Renderer));

@@ -83,7 +83,7 @@ namespace UnityEngine
         public static void RegisterBundleAsset(string name, GameObject asset, string bundle = null)
         {
             bundleAssets[bundle == null ? name : bundle + "/" + name] = asset;
-            asset.isAsset = true;
+            RegisterAsset(asset);
         }
 
         public static void SendMessage(GameObject go, string method, object arg = null)

@@ -106,8 +106,7 @@ namespace Game.Tests
             TestGame.Start(data);
             OpenGifts("LoginButtons/LoginButton" + network);
             TestGame.Click(TestGame.InPopup("LoginButtons/LoginButton" + network));
-            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "InitScene", 10f), "no relaunch");
-            Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "LobbyScene", 30f), "the lobby was not loaded");
+            TestGame.Relaunched();
         }
 
         // The lobby's gifts button (shown once the ready slot bonuses are collected), with the popups before it closed;
@@ -116,9 +115,7 @@ namespace Game.Tests
         {
             EngineHost.RunSeconds(1f);
             TestGame.CloseAll();
-            if (Player.Scenes.Find("Lobby/BottomButtons/CollectAllBonuses") != null)
-                TestGame.Send(() => TestGame.Click("Lobby/BottomButtons/CollectAllBonuses"), r => r is SlotBonusResponse);
-            TestGame.Click("Lobby/BottomButtons/SocialButtons/GiftsButton");
+            TestGame.OpenGifts();
             Assert.True(EngineHost.RunUntil(() => TestGame.Shown() != null && Player.Scenes.Find(TestGame.InPopup(path)) != null, 10f), path);
         }
     }

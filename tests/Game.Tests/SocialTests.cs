@@ -27,7 +27,7 @@ namespace Game.Tests
         public void InviteGoesThroughTheActiveGate()
         {
             StartAsFb();
-            OpenGifts();
+            TestGame.OpenGifts();
             Assert.True(EngineHost.RunUntil(() => Player.Scenes.Find(Popups + "FriendsGiftsPopup(Clone)/CollectAllButton") != null, 10f));
             TestGame.Click(Popups + "FriendsGiftsPopup(Clone)/CollectAllButton");
             Assert.Single(FB.SentRequests);
@@ -112,7 +112,7 @@ namespace Game.Tests
             }
             var gifts = MainScript.instance.friendsManager.receivedGifts;
             Assert.True(EngineHost.RunUntil(() => gifts.Count == 3, 10f), "the lobby's poll brought no gifts");
-            OpenGifts();
+            TestGame.OpenGifts();
             Assert.True(EngineHost.RunUntil(() => Player.Scenes.Find(Popups + "FriendsGiftsPopup(Clone)/CollectAllButton") != null, 10f));
             Assert.Equal(ids, gifts.Select(g => g.id));
             Assert.All(gifts, g => Assert.Equal(("coins", 1000, friend), (g.type, g.amount, g.friend.userId)));
@@ -142,7 +142,7 @@ namespace Game.Tests
             StartAsFb();
             var friends = MainScript.instance.friendsManager.appFriends;
             Assert.True(EngineHost.RunUntil(() => friends.Count == 2 && friends.All(f => f.sentGiftTime != 0), 10f));
-            OpenGifts();
+            TestGame.OpenGifts();
             Assert.True(EngineHost.RunUntil(() => Player.Scenes.Find(Popups + "FriendsGiftsPopup(Clone)/HasFriendsButtons") != null, 10f));
             TestGame.Click(Popups + "FriendsGiftsPopup(Clone)/HasFriendsButtons/SendGiftsButton");
             string path = Popups + "SendGiftsPopup(Clone)/";
@@ -167,14 +167,6 @@ namespace Game.Tests
             TestGame.Start(TestGame.NewDataDir());
             EngineHost.RunSeconds(1f);
             TestGame.CloseAll();
-        }
-
-        // The lobby's gifts button, shown once the ready slot bonuses are collected.
-        static void OpenGifts()
-        {
-            if (Player.Scenes.Find("Lobby/BottomButtons/CollectAllBonuses") != null)
-                TestGame.Send(() => TestGame.Click("Lobby/BottomButtons/CollectAllBonuses"), r => r is SlotBonusResponse);
-            TestGame.Click("Lobby/BottomButtons/SocialButtons/GiftsButton");
         }
 
         static void OpenSettings()

@@ -58,6 +58,14 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "LobbyScene", 30f), "the lobby was not loaded");
         }
 
+        // The lobby's gifts button, shown once the ready slot bonuses are collected.
+        public static void OpenGifts()
+        {
+            if (Player.Scenes.Find("Lobby/BottomButtons/CollectAllBonuses") != null)
+                Send(() => Click("Lobby/BottomButtons/CollectAllBonuses"), r => r is SlotBonusResponse);
+            Click("Lobby/BottomButtons/SocialButtons/GiftsButton");
+        }
+
         public const string Panel = "SlotMachine/SlotMachineComposedUI/SlotControlPanel/";
 
         // The user's tap, a frame on, on the object at path, which must be on screen.

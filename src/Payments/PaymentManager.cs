@@ -209,8 +209,9 @@ namespace Payments
         }
 
         /// <summary>
-        /// An inactive offer counts as none. Fresh data for the same offer keeps a flash state the
-        /// player has already reached; listeners hear only of another offer or of none.
+        /// An inactive offer counts as none. Fresh data for the same offer waits while it is in its
+        /// flash state, so the flash sale marks as shown the offer kept; listeners hear only of
+        /// another offer or of none.
         /// </summary>
         void SetPersonalPromo(PersonalPaymentPromo promo)
         {
@@ -224,7 +225,7 @@ namespace Payments
             {
                 if (old.inFlashState)
                 {
-                    promo.PromoOfferCancelled();
+                    personalPromo = old;
                 }
                 return;
             }

@@ -170,15 +170,17 @@ namespace GameServer
             new PaymentItem { Id = "g1", Sku = "offer_single", Base = 25000, Total = 100000, Gift = "300%", Price = 4.99, PromoId = 4 },
         };
 
-        /// <summary>The thematic promo's price list: the regular coin items at twice their coins.</summary>
+        /// <summary>The thematic promo's coin items: the regular coin items at twice their coins.</summary>
         public static readonly PaymentItem[] PromoMenu = Menu.Where(i => i.PromoId == 0 && !i.Special).Select(i => new PaymentItem {
             Id = "d" + i.Id, Sku = i.Sku + "_double", Base = i.Total, Total = 2 * i.Total, Price = i.Price }).ToArray();
 
-        /// <summary>The menus: "default", and promoList (the thematic promo's price list) when given.</summary>
+        /// <summary>The menus: "default", and promoList (the thematic promo's price list) when given: the default list's
+        /// items, PromoMenu in place of its regular coin items.</summary>
         public static JsonObject MenuHash(string promoList = null)
         {
             var menus = new JsonObject { ["default"] = new JsonArray(Menu.Select(i => (JsonNode)i.Hash()).ToArray()) };
-            if (promoList != null) menus[promoList] = new JsonArray(PromoMenu.Select(i => (JsonNode)i.Hash()).ToArray());
+            if (promoList != null)
+                menus[promoList] = new JsonArray(PromoMenu.Concat(Menu.Where(i => i.PromoId > 0 || i.Special)).Select(i => (JsonNode)i.Hash()).ToArray());
             return menus;
         }
 

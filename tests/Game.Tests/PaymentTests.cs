@@ -152,6 +152,59 @@ namespace Game.Tests
             Assert.Null(TestGame.Shown());
         }
 
+        // During a thematic promo its price list holds the offers' and the no-money popup's items too: closing the store
+        // the promo opened shows the personal offer with its item, the game's requests go on (the slot bonus, the slot),
+        // and a short balance's no-money popup shows its buy row.
+        [Fact]
+        public void OfferAndNoMoneyPopupDuringAPromoShowTheirItems()
+        {
+            try
+            {
+                TestGame.Server.Setting("PROMO:doubleBuy:-10:100");
+                TestGame.Start(TestGame.NewDataDir());
+                EngineHost.RunFrames(2);
+                TestGame.Click(TestGame.InPopup("CloseButton"));
+                Assert.True(EngineHost.RunUntil(() => TestGame.Shown() is OfferX5Popup, 5f), "no offer opened");
+                Assert.Equal(Amount(OfferItems("x5").Single().Total), TestGame.Text(TestGame.InPopup("Offer1/Texts/textResultAmount")));
+
+                TestGame.CloseAll();
+                TestGame.Send(() => TestGame.Click(TestGame.Tile(3)), r => r is SlotBonusResponse);
+                TestGame.ServerState((u, s) => u.Coins = 0);
+                TestGame.Click(TestGame.Tile(3));
+                Assert.True(EngineHost.RunUntil(() => GameObject.Find("SlotMachine") != null, 20f), "the slot screen did not open");
+                TestGame.Click(TestGame.Panel + "SpinButton");
+                Assert.True(EngineHost.RunUntil(() => TestGame.Shown() is NotEnoughMoneyPopup, 5f));
+                GameServer.PaymentItem special = Catalog.Menu.Single(i => i.Special);
+                Assert.Equal(new[] { (Amount(special.Base), Amount(special.Total), "$" + special.Price) },
+                    TestGame.Shown().GetComponentsInChildren<QuickBuyItem>().Select(r => (RowText(r, "OldPrice"), RowText(r, "PriceResult"), RowText(r, "PriceMoney"))));
+            }
+            finally
+            {
+                TestGame.Server.Setting("PROMO:doubleBuy:-10:-1");
+            }
+        }
+
+        // A menu refresh while the flash sale is open leaves the offer out of its flash state once the sale is closed:
+        // the sale button opens the regular offer, and its close opens no second flash sale.
+        [Fact]
+        public void FlashSaleClosedAfterARefreshIsNotOpenedAgain()
+        {
+            TestGame.Start(TestGame.NewDataDir());
+            OpenOffer();
+            TestGame.Click(TestGame.InPopup("CloseButton"));
+            Assert.IsType<OfferFlashSalePopup>(TestGame.Shown());
+            TestGame.Send(() => { }, r => r is CheckOffersResponse);
+            Assert.IsType<OfferFlashSalePopup>(TestGame.Shown());
+
+            TestGame.Click(TestGame.InPopup("CloseButton"));
+            ClickSale();
+            Assert.IsType<OfferX5Popup>(TestGame.Shown());
+            Assert.Equal(Amount(OfferItems("x5").Single().Total), TestGame.Text(TestGame.InPopup("Offer1/Texts/textResultAmount")));
+            TestGame.Click(TestGame.InPopup("CloseButton"));
+            EngineHost.RunFrames(2);
+            Assert.Null(TestGame.Shown());
+        }
+
         // A new player on a server whose new users get the saleType's offer (OFFER setting; x5 again afterwards).
         static void StartWith(string saleType)
         {

@@ -85,9 +85,11 @@ public static class FB
         callback(error != null ? new FBResult(null, error) : new FBResult(JsonSerializer.Serialize(reply)));
     }
 
-    // No dialog: the request counts as sent.
+    // No dialog: the request counts as sent to the ids in `to`, or else to the friends (up to maxRecipients) the dialog lists.
     public static void AppRequest(string message, string[] to = null, string filters = "", string[] excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate callback = null)
     {
         SentRequests.Add(message);
+        IEnumerable<string> recipients = to ?? Friends.Select(u => u.Id).Take(maxRecipients ?? Friends.Count);
+        UnityEngine.Debug.Log("FB: request \"" + message + "\" sent to " + string.Join(",", recipients));
     }
 }

@@ -14,7 +14,7 @@ namespace GameServer
         /// <summary>One NAME:VALUE setting. COINS:n a new user's coins; OFFER:saleType a new user's personal offer;
         /// PROMO:list:from:to a thematic promo whose price list is named list, from..to seconds from now;
         /// SEED:n seeds each user's draws;
-        /// BONUS_EVERY:n every nth spin brings the bonus game; any other is an update param that Mobile/index sends.</summary>
+        /// BONUS_EVERY:n every nth paid spin of a user brings the bonus game; any other is an update param that Mobile/index sends.</summary>
         public void Setting(string arg)
         {
             string[] v = arg.Split(':');

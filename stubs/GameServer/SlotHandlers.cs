@@ -45,8 +45,8 @@ namespace GameServer
             SlotState s = c.State;
             var reels = new int[5][];
             for (int r = 0; r < 5; r++) reels[r] = new[] { Draw(), Draw(), Draw() };
-            // Every BonusEvery-th spin (a server setting) shows the bonus icon in the middle of the first three reels.
-            if (BonusEvery > 0 && ++spins % BonusEvery == 0)
+            // Every BonusEvery-th paid spin of the user (a server setting) shows the bonus icon in the middle of the first three reels.
+            if (BonusEvery > 0 && !free && ++u.PaidSpins % BonusEvery == 0)
                 for (int r = 0; r < 3; r++) reels[r][1] = Catalog.BonusIcon;
 
             long payout = 0;

@@ -13,7 +13,7 @@ namespace GameServer
         public int WheelLevel = 1;
         public int WheelSpins = 1;
         public long WheelReadyAt;
-        public int PayCount;
+        public int PayCount, PaidSpins;
         public double Money;
         /// <summary>Opened slots by slot id.</summary>
         public Dictionary<int, SlotState> Slots = new Dictionary<int, SlotState>();

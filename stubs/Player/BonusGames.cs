@@ -1,5 +1,6 @@
-// Player (the engine's host): each slot theme's blank BonusGame placeholder, with the children and components its
-// view, items and their helpers find, registered in the bundle named after the slot.
+// Stand-in for the slot bundles' BonusGame prefabs (each slot theme's bonus game): blank placeholders, built in code because
+// the art and prefab files are not part of this code, with the children and components its view, items and their helpers
+// find, each registered in the bundle named after its slot.
 using System;
 using UnityEngine;
 using static Player.Scenes;

@@ -12,7 +12,8 @@ namespace Player
         static readonly FBUser fbDefault = FB.LocalUser;
         static readonly OKUser okDefault = RalrevoUnityOK.LocalUser;
 
-        // The phone as the settings in args say, the rest as on a new phone.
+        // The phone as the settings in args (the Player's arguments, whose --hold and --drag take two values) say, the rest
+        // as on a new phone.
         public static void Set(string[] args)
         {
             FB.LocalUser = fbDefault;
@@ -22,6 +23,11 @@ namespace Player
             RalrevoGCM.Opened.Clear();
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
+                if ((args[i] == "--hold" || args[i] == "--drag") && i + 2 < args.Length)
+                {
+                    i++;
+                    continue;
+                }
                 string[] user = args[i + 1].Split(' ');
                 if (args[i] == "--fb-user") FB.LocalUser = new FBUser(user[0], user[1], user[2], user[3]);
                 else if (args[i] == "--fb-friend") FB.Friends.Add(new FBUser(user[0], user[1], user[2], user[3]));

@@ -33,8 +33,9 @@ namespace UnityEngine
         public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
         public static string streamingAssetsPath { get { return EngineHost.StreamingAssetsPath; } }
 
-        // An editor value: file URLs keep their "file:///" prefix and no native plugin is asked for device data.
-        public static RuntimePlatform platform { get { return RuntimePlatform.WindowsEditor; } }
+        // The Android player the game is built as: the streaming assets are read through WWW by their plain path and the
+        // native plugins are asked for the device's data.
+        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static int targetFrameRate { get; set; } = -1;
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;

@@ -158,9 +158,8 @@ namespace UnityEngine
             return go;
         }
 
-        // Engine types copy all their state. Other types copy value, string and object fields;
-        // collections and other classes only when public (or [SerializeField]) and serializable
-        // as in Unity; delegates never.
+        // Engine types copy all their state. Other types copy what Unity serializes: public or [SerializeField]
+        // fields of serializable types, not [NonSerialized] or readonly; the rest start as a new component's do.
         static void CopyFields(Object from, Object to, Dictionary<Object, Object> map)
         {
             for (Type t = from.GetType(); t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -168,12 +167,10 @@ namespace UnityEngine
                 bool engine = t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    Type ft = f.FieldType;
                     if (f.IsDefined(typeof(NonSerializedAttribute), false))
                         continue;
-                    bool plain = ft.IsValueType || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft);
                     bool shown = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
-                    if (!engine && !plain && (!shown || !Serializable(ft)))
+                    if (!engine && (!shown || f.IsInitOnly || !Serializable(f.FieldType)))
                         continue;
                     f.SetValue(to, Remap(f.GetValue(from), map));
                 }
@@ -182,16 +179,19 @@ namespace UnityEngine
                 ((Behaviour)to).enabledValue = b.enabledValue;
         }
 
+        // Unity's serializable field types: primitives, enums, strings, engine objects and structs, [Serializable]
+        // types of the game's own, and one-dimensional arrays and Lists of these.
         static bool Serializable(Type t)
         {
             if (t.IsArray)
-                return Serializable(t.GetElementType());
+                return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
                 return Serializable(t.GetGenericArguments()[0]);
-            if (t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t))
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+                || t.IsValueType && t.Assembly == typeof(Object).Assembly)
                 return true;
             return t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly
-                && !typeof(Delegate).IsAssignableFrom(t);
+                && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t);
         }
 
         static object Remap(object value, Dictionary<Object, Object> map)

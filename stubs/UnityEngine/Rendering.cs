@@ -176,18 +176,19 @@ namespace UnityEngine
         public Color startColor { get; set; } = new Color(1, 1, 1, 1);
     }
 
-    // A state of an animator's controller as the editor makes it: its clip's length and the animation events
-    // (methods of the object's scripts) the clip calls at its end.
+    // A state of an animator's controller as the editor makes it: the animation events (methods of the object's
+    // scripts) its clip calls at its end.
     public class AnimatorState
     {
         public string name;
-        public float length = 1f;
         public string[] events = new string[0];
     }
 
-    // Mecanim in short: Play runs a state's clip on the engine clock and sends its events when it ends; parameters do nothing.
+    // Mecanim in short: Play runs a state's clip (a second long: there are no clips to measure) on the engine clock and
+    // sends its events when it ends; parameters do nothing.
     public class Animator : MonoBehaviour
     {
+        const float ClipLength = 1f;
         public AnimatorState[] states = new AnimatorState[0];
         AnimatorState playing;
         float left;
@@ -195,7 +196,7 @@ namespace UnityEngine
         public void Play(string stateName)
         {
             playing = Array.Find(states, s => s.name == stateName);
-            left = playing == null ? 0 : playing.length;
+            left = playing == null ? 0 : ClipLength;
         }
 
         void Update()

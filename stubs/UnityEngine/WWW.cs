@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine API (UnityEngine): WWW (file:// reads, http(s) through HttpClient), WWWForm and asset bundles holding the host's assets.
+// Stand-in for the Unity engine API (UnityEngine): WWW (file:// reads, the streaming assets by their plain path as on Android,
+// http(s) through HttpClient), WWWForm and asset bundles holding the host's assets.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,7 +32,10 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
-            task = url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? ReadFile() : Send(postData, headers);
+            if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+                task = ReadFile(url.Substring("file://".Length));
+            else
+                task = url.StartsWith(Application.streamingAssetsPath) ? ReadFile(url) : Send(postData, headers);
             inFlight.Add(this);
         }
 
@@ -70,9 +74,8 @@ namespace UnityEngine
             return WebUtility.UrlEncode(s);
         }
 
-        Task ReadFile()
+        Task ReadFile(string path)
         {
-            string path = url.Substring("file://".Length);
             if (Path.DirectorySeparatorChar == '/')
                 path = "/" + path.TrimStart('/');
             try

@@ -1,6 +1,8 @@
 // Stand-in for 2D Toolkit's sprites and sprite collections: state only, nothing is drawn.
+using System;
 using UnityEngine;
 
+[Serializable]
 public class tk2dSpriteDefinition
 {
     public string name;
@@ -47,12 +49,13 @@ public class tk2dBaseSprite : MonoBehaviour
     // Every sprite reports this local size: there are no textures to measure.
     private static readonly Vector3 PlaceholderSize = new Vector3(1f, 1f, 0f);
 
-    private int _spriteId;
-    private tk2dSpriteDefinition _unknown;
+    // What 2D Toolkit serializes: the collection, sprite (here also a sprite unknown to it), color and order.
+    [SerializeField] private int _spriteId;
+    [SerializeField] private tk2dSpriteDefinition _unknown;
 
-    public tk2dSpriteCollectionData Collection { get; set; }
-    public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
-    public int SortingOrder { get; set; }
+    [field: SerializeField] public tk2dSpriteCollectionData Collection { get; set; }
+    [field: SerializeField] public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
+    [field: SerializeField] public int SortingOrder { get; set; }
 
     public int spriteId
     {
@@ -129,10 +132,10 @@ public class tk2dSlicedSprite : tk2dBaseSprite
     public float borderLeft = 0.2f;
     public float borderRight = 0.2f;
 
-    public Vector2 dimensions { get; set; } = new Vector2(50f, 50f);
+    [field: SerializeField] public Vector2 dimensions { get; set; } = new Vector2(50f, 50f);
 }
 
 public class tk2dClippedSprite : tk2dBaseSprite
 {
-    public Rect ClipRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+    [field: SerializeField] public Rect ClipRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 }

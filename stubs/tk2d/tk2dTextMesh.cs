@@ -12,11 +12,12 @@ public class tk2dTextMesh : MonoBehaviour
     private const float CharWidth = 0.1f;
     private const float LineHeight = 0.15f;
 
-    public string text { get; set; } = "";
-    public int maxChars { get; set; } = 16;
-    public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
-    public Vector3 scale { get; set; } = new Vector3(1f, 1f, 1f);
-    public TextAnchor anchor { get; set; } = TextAnchor.LowerLeft;
+    // Serialized as in 2D Toolkit; the font (never set here) is a new one's.
+    [field: SerializeField] public string text { get; set; } = "";
+    [field: SerializeField] public int maxChars { get; set; } = 16;
+    [field: SerializeField] public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
+    [field: SerializeField] public Vector3 scale { get; set; } = new Vector3(1f, 1f, 1f);
+    [field: SerializeField] public TextAnchor anchor { get; set; } = TextAnchor.LowerLeft;
     public tk2dFontData font { get; set; } = new tk2dFontData();
 
     public void ForceBuild()

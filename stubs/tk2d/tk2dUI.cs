@@ -71,7 +71,7 @@ public class tk2dUIUpDownButton : tk2dUIBaseItemControl
 
 public class tk2dUIToggleButton : tk2dUIBaseItemControl
 {
-    private bool _isOn;
+    [SerializeField] private bool _isOn;
 
     public event Action<tk2dUIToggleButton> OnToggle;
 
@@ -99,7 +99,7 @@ public class tk2dUIToggleButtonGroup : MonoBehaviour
 {
     public tk2dUIToggleButton[] toggleBtns = new tk2dUIToggleButton[0];
 
-    private int _selectedIndex = -1;
+    [SerializeField] private int _selectedIndex = -1;
 
     public event Action<tk2dUIToggleButtonGroup> OnChange;
 

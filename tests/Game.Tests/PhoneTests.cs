@@ -81,8 +81,24 @@ namespace Game.Tests
                 user = Store.Users[MainScript.gameData.user.serverId];
             Assert.True(EngineHost.RunUntil(() => { lock (Store.Lock) return user.DeviceInfo != null; }, 10f));
             JsonNode info = JsonNode.Parse(user.DeviceInfo);
+            RalrevoUnityMTM mtm = RalrevoUnityMTM.getInstance();
             Assert.Equal("Android", (string)info["platform"]);
-            Assert.NotEqual("Android ", (string)info["OS"]);
+            Assert.Equal(("Android " + mtm.getOSVersion(), AppStarter.INSTALL_UID, mtm.getMacAddress()),
+                ((string)info["OS"], (string)info["UID"], (string)info["MAC"]));
+            var tracking = new JsonObject { ["partner"] = mtm.getPartner(), ["publisher"] = mtm.getPublisher(),
+                ["affiliate"] = mtm.getAffiliate(), ["trackId"] = mtm.getTrackId() };
+            Assert.True(JsonNode.DeepEquals(tracking, JsonNode.Parse(user.TrackingInfo)), user.TrackingInfo);
+        }
+
+        // A phone setting after a drag, whose two values the Player's arguments give, still counts.
+        [Fact]
+        public void AnFbUserAfterADragLogsInAsThatUser()
+        {
+            string me = NewId();
+            Phone.Set(["--drag", "Lobby/Wheel", "0,-200", "--fb-user", me + " Hana Hill female"]);
+            StartAndLogIn(TestGame.NewDataDir(), "FB");
+            lock (Store.Lock)
+                Assert.Equal(Store.FindSocial(me, "fb").Id, MainScript.gameData.user.serverId);
         }
 
         // A push message the user opened is reported to the CRM server.

@@ -130,6 +130,37 @@ namespace Game.Tests
                 Assert.Empty(Store.Inbox(FB.LocalUser.Id));
         }
 
+        // Each row of the gifts list after the first is a copy of it; the second row's own button collects the gift it shows.
+        [Fact]
+        public void TheSecondGiftRowCollectsItsGift()
+        {
+            string[] friends = { Friend(), Friend() };
+            StartAsFb();
+            lock (Store.Lock)
+            {
+                var inbox = Store.Inbox(FB.LocalUser.Id);
+                inbox.Clear();
+                for (int i = 0; i < 2; i++)
+                    inbox.Add(new Gift { Id = Store.NewGiftId(), From = friends[i], SentTime = Server.Now(), ExpireTime = Server.Now() + 600, Coins = 1000 * (i + 1) });
+            }
+            Assert.True(EngineHost.RunUntil(() => MainScript.instance.friendsManager.receivedGifts.Count == 2, 10f), "the lobby's poll brought no gifts");
+            TestGame.OpenGifts();
+            string row = Popups + "FriendsGiftsPopup(Clone)/ScrollableContainerV/ItemsContainer/scrollItem_1/";
+            Assert.True(EngineHost.RunUntil(() => Player.Scenes.Find(row + "ItemButton") != null, 10f));
+            long shown = long.Parse(string.Concat(TestGame.Text(row + "ActionHint").Where(char.IsDigit))), coins;
+            Gift gift;
+            lock (Store.Lock)
+            {
+                gift = Store.Inbox(FB.LocalUser.Id).Single(g => g.Coins == shown);
+                coins = Me().Coins;
+            }
+            TestGame.Click(row + "ItemButton");
+            Assert.True(EngineHost.RunUntil(() => { lock (Store.Lock) return !Store.Inbox(FB.LocalUser.Id).Contains(gift); }, 10f), "the row's gift was not collected");
+            lock (Store.Lock)
+                Assert.Single(Store.Inbox(FB.LocalUser.Id));
+            Assert.True(EngineHost.RunUntil(() => string.Concat(TestGame.Text("TopPanel/BalanceField/BalanceText").Where(char.IsDigit)) == (coins + gift.Coins).ToString(), 5f));
+        }
+
         [Fact]
         public void GiftsGoOnlyToFriendsWhoseLastGiftIsOverADayOld()
         {

@@ -27,8 +27,8 @@ public static class FB
     // Friends who also play, answered by "me/friends" and the user query.
     public static readonly List<FBUser> Friends = new List<FBUser>();
 
-    // The messages of the app requests sent, for a test to read.
-    public static readonly List<string> SentRequests = new List<string>();
+    // The app requests sent, their message and recipients, for a test to read.
+    public static readonly List<(string Message, string[] To)> SentRequests = new List<(string, string[])>();
 
     public static bool isInitCalled { get; private set; }
 
@@ -85,9 +85,9 @@ public static class FB
         callback(error != null ? new FBResult(null, error) : new FBResult(JsonSerializer.Serialize(reply)));
     }
 
-    // No dialog: the request counts as sent.
+    // No dialog: the request counts as sent to the ids in `to`, or else to the friends (up to maxRecipients) the dialog lists.
     public static void AppRequest(string message, string[] to = null, string filters = "", string[] excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate callback = null)
     {
-        SentRequests.Add(message);
+        SentRequests.Add((message, to ?? Friends.Select(u => u.Id).Take(maxRecipients ?? Friends.Count).ToArray()));
     }
 }

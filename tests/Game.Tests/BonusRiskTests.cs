@@ -1,6 +1,4 @@
-using System.Collections.Generic;
 using System.Linq;
-using Popups.Windows;
 using RiskGame;
 using UnityEngine;
 using Xunit;
@@ -10,46 +8,12 @@ namespace Game.Tests
 {
     public class BonusRiskTests
     {
-        static RuntimeSlotData Slot => MainScript.gameData.slotData;
         static RuntimeUserData Guest => MainScript.gameData.user;
         const string Risk = "RiskGameView(Clone)/ui/";
 
-        // A spin whose reply has the bonus opens Alice's bonus game over the slot; cups are picked until its win
-        // popup shows the server's payout, and closing it brings the slot back with the payout paid.
-        [Fact]
-        public void SpinRepliesBonusIsPlayedByPicksToItsWinPopupAndBackToTheSlot()
-        {
-            OpenSlot();
-            ServerState((u, s) => s.HasBonus = true);
-            long before = 0;
-            Send(() => Spin(), r => {
-                if (r is SpinResponse)
-                    ServerState((u, s) => before = u.Coins);
-                return r is BonusGameResponse;
-            });
-            EngineHost.RunFrames(2);
-            GameObject game = EngineHost.ActiveObjects().Single(go => go.GetComponent<CustomBonusGameStandalone>() != null);
-            Assert.Null(GameObject.Find("SlotMachine"));
-            Assert.Null(GameObject.Find("TopPanel"));
-            for (int picks = 0; Shown() == null && picks < 11; picks++)
-            {
-                Transform cup = game.GetComponentsInChildren<AliceBonusGameItem>().First(c => c.collider2D.enabled).transform;
-                Click(game.name + "/" + cup.name);
-                EngineHost.RunSeconds(3f);
-            }
-            Assert.IsType<BonusGameWinPopup>(Shown());
-            EngineHost.RunSeconds(2f);
-            ServerState((u, s) => Assert.Equal("$ " + StringUtils.GetStringWithSeparator(u.Coins - before, 3, " "), Text(InPopup("WonAmount"))));
-            Click(InPopup("PopupActionButton"));
-            Assert.False(game);
-            Assert.NotNull(GameObject.Find("SlotMachine"));
-            Assert.False(Slot.hasBonus);
-            ServerState((u, s) => Assert.Equal(u.Coins, (long)Guest.coins));
-        }
-
         // After a won spin the risk button opens the card game on that win; a right colour doubles it and
         // a right suit makes it four times (the card goes into the history), a wrong guess loses it and closes
-        // the game, and collect closes it paying the winnings.
+        // the game, and collect closes it paying the winnings onto the balance shown.
         [Fact]
         public void RiskButtonsGuessesWinOrLoseTheStakeAndCollectPaysIt()
         {
@@ -74,7 +38,7 @@ namespace Game.Tests
                     Assert.NotNull(view.transform.Find("history/historyCardHolder0").GetComponent<HistoryCardHolder>().CardViewObject);
                     double coins = Guest.coins;
                     Click(Risk + "downText/plashka/collectButton");
-                    Assert.True(EngineHost.RunUntil(() => Guest.coins == coins + view.Balance, 10f), "the winnings were not paid");
+                    AssertBalance(coins + view.Balance);
                 }
                 Assert.False(view);
                 Assert.NotNull(GameObject.Find("SlotMachine"));

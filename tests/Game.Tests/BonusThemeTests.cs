@@ -8,11 +8,11 @@ namespace Game.Tests
 {
     public class BonusThemeTests
     {
-        // For every theme but Alice: a returning level-9 player downloads and opens the slot, a spin whose reply has
+        // For every theme: a returning level-9 player downloads and opens the slot, a spin whose reply has
         // the bonus opens the theme's game from its bundle, taps on what it offers play it to the win popup with the
         // server's payout, and closing it brings the slot back with the payout on the balance.
         [Theory]
-        [InlineData(9)] [InlineData(1)] [InlineData(2)] [InlineData(4)] [InlineData(5)] [InlineData(6)] [InlineData(7)] [InlineData(8)] [InlineData(10)]
+        [InlineData(3)] [InlineData(9)] [InlineData(1)] [InlineData(2)] [InlineData(4)] [InlineData(5)] [InlineData(6)] [InlineData(7)] [InlineData(8)] [InlineData(10)]
         [InlineData(11)] [InlineData(12)] [InlineData(13)] [InlineData(14)] [InlineData(15)] [InlineData(16)] [InlineData(17)] [InlineData(18)]
         public void ThemesBonusGameIsPlayedByTapsToItsWinPopupAndPaysThePayout(int slot)
         {
@@ -53,6 +53,7 @@ namespace Game.Tests
             }
             ServerState((u, s) => payout = u.Coins - before);
             GameObject game = EngineHost.ActiveObjects().Single(go => go.GetComponent<CustomBonusGameStandalone>() != null);
+            Assert.Null(GameObject.Find("SlotMachine"));
             EngineHost.RunFrames(2);
             for (int taps = 0; Shown() == null && taps < 150; taps++)
             {

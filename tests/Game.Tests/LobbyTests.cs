@@ -56,14 +56,15 @@ namespace Game.Tests
             Start(NewDataDir());
             EngineHost.RunFrames(2);
             double coins = Game.user.coins;
+            var (bonus, rest) = ServerValue((u, s) => (s.Bonus, u.Slots.Values.Sum(o => o.Bonus) - s.Bonus));
             Send(() => Click(Tile(3)), r => r is SlotBonusResponse);
             EngineHost.RunFrames(1);
-            Assert.Equal(coins + 500, Game.user.coins);
+            Assert.Equal(coins + bonus, Game.user.coins);
             Assert.NotNull(Player.Scenes.Find(Tile(3) + "/NoBonusMark"));
             ServerState((u, s) => Assert.Equal(s.NextBonusAt, Game.GetSlotDescription(3).nextBonusTime));
             Send(() => Click("Lobby/BottomButtons/CollectAllBonuses"), r => r is SlotBonusResponse);
             EngineHost.RunFrames(1);
-            Assert.Equal(coins + 1000, Game.user.coins);
+            Assert.Equal(coins + bonus + rest, Game.user.coins);
             Assert.Null(Player.Scenes.Find("Lobby/BottomButtons/CollectAllBonuses"));
             Assert.NotNull(Player.Scenes.Find("Lobby/BottomButtons/SocialButtons"));
             ServerState((u, s) => Assert.Equal(u.Coins, (long)Game.user.coins));

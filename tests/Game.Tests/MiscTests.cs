@@ -5,47 +5,40 @@ using Localization;
 using Popups.Windows;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestGame;
 
 namespace Game.Tests
 {
     public class MiscTests
     {
-        // The top panel's rating button asks a guest to log in, whose FB button there relaunches as the FB player;
-        // it then shows the game board, asked for each time it opens: the server's best scores, the player first.
+        // The top panel's rating button asks a guest to log in, and shows a player the game board, asked for each time
+        // it opens: the server's best scores, the player first.
         [Fact]
         public void RatingButtonAsksAGuestToLogInAndShowsAPlayerTheBoard()
         {
-            TestGame.Start(TestGame.NewDataDir());
-            TestGame.Click("TopPanel/RatingButton");
-            Assert.IsType<NeedSocialLoginPopup>(TestGame.Shown());
-            try
+            Start(NewDataDir());
+            Click("TopPanel/RatingButton");
+            Assert.IsType<NeedSocialLoginPopup>(Shown());
+            Start(NewDataDir(), fb: true);
+            EngineHost.RunSeconds(1f);
+            CloseAll();
+            long[] scores;
+            lock (Server.Store.Lock)
             {
-                TestGame.Click(TestGame.InPopup("LoginButtons/LoginButtonFB"));
-                TestGame.Relaunched();
-                EngineHost.RunSeconds(1f);
-                TestGame.CloseAll();
-                long[] scores;
-                lock (TestGame.Server.Store.Lock)
-                {
-                    var users = TestGame.Server.Store.Users.Values.ToList();
-                    TestGame.Server.Store.Users[MainScript.gameData.user.serverId].Xp = users.Max(u => u.Xp) + 1;
-                    scores = users.Select(u => u.Xp).OrderByDescending(x => x).Take(20).ToArray();
-                }
-                for (int i = 0; i < 2; i++)
-                {
-                    TestGame.CloseAll();
-                    TestGame.Send(() => TestGame.Click("TopPanel/RatingButton"), r => r is GameRatingResponse);
-                }
-                Assert.IsType<GameLeadersPopup>(TestGame.Shown());
-                List<Ratings.RatingItem> list = MainScript.instance.ratingManager.globalRating;
-                Assert.Equal(scores, list.Select(r => r.rateValue));
-                Assert.Equal(Enumerable.Range(1, scores.Length), list.Select(r => r.place));
-                Assert.Equal(FB.UserId, list[0].userInfo.userId);
+                var users = Server.Store.Users.Values.ToList();
+                Server.Store.Users[MainScript.gameData.user.serverId].Xp = users.Max(u => u.Xp) + 1;
+                scores = users.Select(u => u.Xp).OrderByDescending(x => x).Take(20).ToArray();
             }
-            finally
+            for (int i = 0; i < 2; i++)
             {
-                FB.Logout();
+                CloseAll();
+                Send(() => Click("TopPanel/RatingButton"), r => r is GameRatingResponse);
             }
+            Assert.IsType<GameLeadersPopup>(Shown());
+            List<Ratings.RatingItem> list = MainScript.instance.ratingManager.globalRating;
+            Assert.Equal(scores, list.Select(r => r.rateValue));
+            Assert.Equal(Enumerable.Range(1, scores.Length), list.Select(r => r.place));
+            Assert.Equal(FB.UserId, list[0].userInfo.userId);
         }
 
         // The missions' leaderboard button asks a guest to log in, and shows a social player the slot's
@@ -53,42 +46,34 @@ namespace Game.Tests
         [Fact]
         public void MissionLeadersButtonAsksAGuestToLogInAndShowsAPlayerTheSlotsBoard()
         {
-            TestGame.OpenSlot();
-            TestGame.Click("SlotMachine/Missions/LeadersButton");
-            Assert.IsType<NeedSocialLoginPopup>(TestGame.Shown());
-            FB.Login("", _ => { });
-            try
-            {
-                long[] scores = null;
-                TestGame.OpenSlot((me, slot) => {
-                    var players = TestGame.Server.Store.Users.Values.Where(u => u.Slots.ContainsKey(3)).ToList();
-                    slot.Points = players.Max(u => u.Slots[3].Points) + 1;
-                    scores = players.Select(u => u.Slots[3].Points).OrderByDescending(x => x).Take(20).ToArray();
-                });
-                TestGame.Send(() => TestGame.Click("SlotMachine/Missions/LeadersButton"), r => r is MissionsRatingResponse);
-                Assert.IsType<MissionLeadersPopup>(TestGame.Shown());
-                List<Ratings.RatingItem> list = MainScript.instance.ratingManager.missionRating;
-                Assert.Equal(scores, list.Select(r => r.rateValue));
-                Assert.Equal(FB.UserId, list[0].userInfo.userId);
-            }
-            finally
-            {
-                FB.Logout();
-            }
+            OpenSlot();
+            Click("SlotMachine/Missions/LeadersButton");
+            Assert.IsType<NeedSocialLoginPopup>(Shown());
+            long[] scores = null;
+            OpenSlot((me, slot) => {
+                var players = Server.Store.Users.Values.Where(u => u.Slots.ContainsKey(3)).ToList();
+                slot.Points = players.Max(u => u.Slots[3].Points) + 1;
+                scores = players.Select(u => u.Slots[3].Points).OrderByDescending(x => x).Take(20).ToArray();
+            }, fb: true);
+            Send(() => Click("SlotMachine/Missions/LeadersButton"), r => r is MissionsRatingResponse);
+            Assert.IsType<MissionLeadersPopup>(Shown());
+            List<Ratings.RatingItem> list = MainScript.instance.ratingManager.missionRating;
+            Assert.Equal(scores, list.Select(r => r.rateValue));
+            Assert.Equal(FB.UserId, list[0].userInfo.userId);
         }
 
         // The sound switch is dragged left (mute).
         [Fact]
         public void SettingsKeepSoundMuteAndLanguageAfterARestart()
         {
-            string data = TestGame.NewDataDir();
-            TestGame.Start(data);
+            string data = NewDataDir();
+            Start(data);
             Assert.True(Player.Scenes.Click("TopPanel/SettingsMenu"));
             Assert.True(Player.Scenes.Click("TopPanel/SettingsDropDown/SettingsButton"));
             EngineHost.RunFrames(2);
             Transform popup = GameObject.Find("PopupManager").GetComponentInChildren<SettingsPopup>().transform;
 
-            Assert.True(Player.Scenes.Press(TestGame.InPopup("Swtichers/SoundSettingField/SwitcherComponent")));
+            Assert.True(Player.Scenes.Press(InPopup("Swtichers/SoundSettingField/SwitcherComponent")));
             Input.mousePosition -= new Vector3(Screen.height / 20f, 0f, 0f);
             EngineHost.RunFrames(2);
             EngineHost.Release();
@@ -101,7 +86,7 @@ namespace Game.Tests
 
             PlayerPrefs.SetInt("DontShowConnectOnStart", 1);
             PlayerPrefs.Save();
-            TestGame.Start(data);
+            Start(data);
             Assert.True(SoundManager.Instance.muteAllSound && SoundManager.Instance.muteMusic && SoundManager.Instance.muteSfx);
             Assert.Equal("ru", LocalizeManager.instance.CurrentLang);
             Assert.Equal("КУПИТЬ", BuyTitle());
@@ -110,7 +95,7 @@ namespace Game.Tests
         [Fact]
         public void FifteenQuickTapsOpenTheDebugWindowWithWhatTheGameKnows()
         {
-            TestGame.Start(TestGame.NewDataDir());
+            Start(NewDataDir());
             GameObject info = GameObject.Find("TopPanel").transform.Find("DebugInfo").gameObject;
             for (int i = 0; i < 14; i++)
                 Assert.True(Player.Scenes.Click("TopPanel/DebugWindowButton"));

@@ -6,6 +6,7 @@ using Popups.Items;
 using Popups.Windows;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestGame;
 using Catalog = GameServer.Catalog;
 
 namespace Game.Tests
@@ -19,14 +20,14 @@ namespace Game.Tests
         [InlineData(true)]
         public void PurchaseFromTheStoreAddsTheCoinsOnlyWhenPaid(bool paid)
         {
-            TestGame.Start(TestGame.NewDataDir());
-            long coins = (long)MainScript.gameData.user.coins, added = paid ? 80000 : 0;
+            Start(NewDataDir());
+            long coins = (long)MainScript.gameData.user.coins, added = paid ? Regular()[1].Total : 0;
             QuickBuyItem[] rows = OpenStore();
-            Assert.Equal(new[] { "coins_4", "coins_3", "coins_2", "coins_1" }, rows.Select(r => r.ItemData.storeId));
+            Assert.Equal(Regular().Select(i => i.Sku), rows.Select(r => r.ItemData.storeId));
             Assert.True(rows[0].ItemData.bestPrice && rows[3].ItemData.mostPopular);
             string order = paid ? SetPaid(rows[1].ItemData.storeId) : null;
 
-            using (var replies = new TestGame.Replies())
+            using (var replies = new Replies())
             {
                 Buy(rows[1]);
                 Assert.Equal(paid, EngineHost.RunUntil(() => replies.OfType<GetLastPaymentResponse>().Any(), 5f));
@@ -45,16 +46,16 @@ namespace Game.Tests
             StartWith("random_package");
             long coins = (long)MainScript.gameData.user.coins;
             OpenOffer();
-            Assert.IsType<OfferBoxInvitePopup>(TestGame.Shown());
-            Assert.InRange(TimeSpan.Parse(TestGame.Text(TestGame.InPopup("Offer1/TimerObject/textTimeLeftValue"))).TotalSeconds, Catalog.PromoTime - 10, Catalog.PromoTime + 1);
+            Assert.IsType<OfferBoxInvitePopup>(Shown());
+            Assert.InRange(TimeSpan.Parse(Text(InPopup("Offer1/TimerObject/textTimeLeftValue"))).TotalSeconds, Catalog.PromoTime - 10, Catalog.PromoTime + 1);
 
             GameServer.PaymentItem box = OfferItems("random_package").Single();
-            Assert.Equal("$" + box.Price, TestGame.Text(TestGame.InPopup("Offer1/BuyButton/_0_title")));
+            Assert.Equal("$" + box.Price, Text(InPopup("Offer1/BuyButton/_0_title")));
             SetPaid(box.Sku);
-            TestGame.Click(TestGame.InPopup("Offer1/BuyButton"));
-            Assert.True(EngineHost.RunUntil(() => TestGame.Shown() is OfferBoxOpenedPopup, 5f));
+            Click(InPopup("Offer1/BuyButton"));
+            Assert.True(EngineHost.RunUntil(() => Shown() is OfferBoxOpenedPopup, 5f));
 
-            Assert.Equal(box.Total, ((Popups.Data.Offers.OfferBoxOpenedPopupData)TestGame.Shown().popupData).coins);
+            Assert.Equal(box.Total, ((Popups.Data.Offers.OfferBoxOpenedPopupData)Shown().popupData).coins);
             Assert.Equal(coins + box.Total, (long)MainScript.gameData.user.coins);
             EngineHost.RunSeconds(1.5f);
             Assert.Null(Player.Scenes.Find("TopPanel/BalanceField/SaleButton"));
@@ -63,8 +64,8 @@ namespace Game.Tests
         [Fact]
         public void StoreRefreshesEveryTenSecondsAndChecksOffersOnceTheStoreIsClosed()
         {
-            TestGame.Start(TestGame.NewDataDir());
-            using var replies = new TestGame.Replies();
+            Start(NewDataDir());
+            using var replies = new Replies();
             Func<int> menus = () => replies.Count(r => r is RefreshPaymentMenuResponse);
             Assert.True(EngineHost.RunUntil(() => menus() == 1, 15f));
             float first = Time.realtimeSinceStartup;
@@ -73,37 +74,39 @@ namespace Game.Tests
             Assert.DoesNotContain(replies, r => r is CheckOffersResponse);
 
             OpenStore();
-            TestGame.Click(TestGame.InPopup("CloseButton"));
+            Click(InPopup("CloseButton"));
             Assert.Single(replies, r => r is CheckOffersResponse);
-            Assert.Equal(1, PaymentManager.instance.personalPromo.id);
+            lock (TestGame.Server.Store.Lock)
+                Assert.Equal(Catalog.OfferId(ServerUser().OfferType), PaymentManager.instance.personalPromo.id);
             EngineHost.RunSeconds(10);
             Assert.Equal(2, replies.Count(r => r is CheckOffersResponse));
         }
 
         // A thematic promo (the server's PROMO setting) inside its time window opens the store by itself in the
-        // lobby, in its price list's double-buy view with its timer, and gives the BUY button its sale look; once the
-        // window is over the server drops it and the store shows the regular list with its gifts.
+        // lobby, in its price list's double-buy view (each row's old amount crossed out) with its timer, and gives
+        // the BUY button its sale look; once the window is over the server drops it and the store shows the regular
+        // list with its gifts.
         [Fact]
         public void ThematicPromoHoldsOnlyInsideItsTimeWindow()
         {
             try
             {
                 TestGame.Server.Setting("PROMO:doubleBuy:-10:100");
-                TestGame.Start(TestGame.NewDataDir());
+                Start(NewDataDir());
                 EngineHost.RunFrames(2);
-                Assert.IsType<PaymentMenuPopup>(TestGame.Shown());
-                Assert.InRange(TimeSpan.Parse(TestGame.Text(TestGame.InPopup("Timer/Text"))).TotalSeconds, 90, 101);
-                Assert.Equal(Catalog.PromoMenu.OrderByDescending(i => i.Total).Select(i => (Amount(i.Base), Amount(i.Total), true)),
-                    TestGame.Shown().GetComponentsInChildren<QuickBuyItem>().Select(r => (RowText(r, "OldPrice"), RowText(r, "PriceResult"), r.transform.Find("DoubleBuyMark").gameObject.activeSelf)));
-                Assert.Equal("SALE", TestGame.Text("TopPanel/BalanceField/BuyButton/_0_title"));
+                Assert.IsType<PaymentMenuPopup>(Shown());
+                Assert.InRange(TimeSpan.Parse(Text(InPopup("Timer/Text"))).TotalSeconds, 90, 101);
+                Assert.Equal(Catalog.PromoMenu.OrderByDescending(i => i.Total).Select(i => (Amount(i.Base), Amount(i.Total), "DoubleBuyMark OldPrice OldPriceLine")),
+                    Shown().GetComponentsInChildren<QuickBuyItem>().Select(r => (RowText(r, "OldPrice"), RowText(r, "PriceResult"), DoubleBuyView(r))));
+                Assert.Equal("SALE", Text("TopPanel/BalanceField/BuyButton/_0_title"));
 
                 TestGame.Server.Setting("PROMO:doubleBuy:-10:-1");
                 EngineHost.RunSeconds(10);
-                TestGame.CloseAll();
-                Assert.Equal("BUY", TestGame.Text("TopPanel/BalanceField/BuyButton/_0_title"));
-                Assert.Equal(Catalog.Menu.Where(i => i.PromoId == 0 && !i.Special).OrderByDescending(i => i.Total).Select(i => ("+" + i.Gift, Amount(i.Total), false)),
-                    OpenStore().Select(r => (RowText(r, "PriceAdditional"), RowText(r, "PriceResult"), r.transform.Find("DoubleBuyMark").gameObject.activeSelf)));
-                Assert.Null(Player.Scenes.Find(TestGame.InPopup("Timer")));
+                CloseAll();
+                Assert.Equal("BUY", Text("TopPanel/BalanceField/BuyButton/_0_title"));
+                Assert.Equal(Regular().Select(i => ("+" + i.Gift, Amount(i.Total), "")),
+                    OpenStore().Select(r => (RowText(r, "PriceAdditional"), RowText(r, "PriceResult"), DoubleBuyView(r))));
+                Assert.Null(Player.Scenes.Find(InPopup("Timer")));
             }
             finally
             {
@@ -121,35 +124,36 @@ namespace Game.Tests
             StartWith(saleType);
             OpenOffer();
 
-            Assert.IsType(popup, TestGame.Shown());
+            Assert.IsType(popup, Shown());
             GameServer.PaymentItem[] items = OfferItems(saleType);
             for (int i = 0; i < items.Length; i++)
             {
                 string offer = items.Length == 1 ? "Offer1/" : "Offer" + i + "/";
-                Assert.Equal(("$" + items[i].Price, Amount(items[i].Total), items[i].Gift), (TestGame.Text(TestGame.InPopup(offer + "Texts/textPrice")),
-                    TestGame.Text(TestGame.InPopup(offer + "Texts/textResultAmount")), TestGame.Text(TestGame.InPopup(offer + "PromoLabel/PromoDiscount/discountValue"))));
+                Assert.Equal(("$" + items[i].Price, Amount(items[i].Total), items[i].Gift), (Text(InPopup(offer + "Texts/textPrice")),
+                    Text(InPopup(offer + "Texts/textResultAmount")), Text(InPopup(offer + "PromoLabel/PromoDiscount/discountValue"))));
             }
         }
 
         [Fact]
         public void OfferClosedUnboughtTurnsIntoAFlashSaleWhoseCloseTheServerHears()
         {
-            TestGame.Start(TestGame.NewDataDir());
+            Start(NewDataDir());
             OpenOffer();
-            Assert.Equal("50,000", TestGame.Text(TestGame.InPopup("Offer1/Texts/textResultAmount")));
+            Assert.IsType<OfferX5Popup>(Shown());
+            Assert.Equal("50,000", Text(InPopup("Offer1/Texts/textResultAmount")));
 
-            TestGame.Click(TestGame.InPopup("CloseButton"));
-            Assert.IsType<OfferFlashSalePopup>(TestGame.Shown());
-            Assert.Equal("80,000", TestGame.Text(TestGame.InPopup("Offer1/Texts/textResultAmount")));
+            Click(InPopup("CloseButton"));
+            Assert.IsType<OfferFlashSalePopup>(Shown());
+            Assert.Equal("80,000", Text(InPopup("Offer1/Texts/textResultAmount")));
             Assert.True(PaymentManager.instance.personalPromo.inFlashState);
 
-            TestGame.Click(TestGame.InPopup("CloseButton"));
+            Click(InPopup("CloseButton"));
             Assert.True(EngineHost.RunUntil(() => { lock (TestGame.Server.Store.Lock) return ServerUser().FlashClosed; }, 5f));
             EngineHost.RunSeconds(10);
             Assert.False(PaymentManager.instance.personalPromo.hasFlashSale);
             ClickSale();
-            TestGame.Click(TestGame.InPopup("CloseButton"));
-            Assert.Null(TestGame.Shown());
+            Click(InPopup("CloseButton"));
+            Assert.Null(Shown());
         }
 
         // A new player on a server whose new users get the saleType's offer (OFFER setting; x5 again afterwards).
@@ -158,12 +162,18 @@ namespace Game.Tests
             TestGame.Server.Setting("OFFER:" + saleType);
             try
             {
-                TestGame.Start(TestGame.NewDataDir());
+                Start(NewDataDir());
             }
             finally
             {
                 TestGame.Server.Setting("OFFER:x5");
             }
+        }
+
+        // The store's regular price list, in the order it shows it: the most coins first.
+        static GameServer.PaymentItem[] Regular()
+        {
+            return Catalog.Menu.Where(i => i.PromoId == 0 && !i.Special).OrderByDescending(i => i.Total).ToArray();
         }
 
         // The offer's items (not its flash sale's), in the order the offers show them: the most coins first.
@@ -181,15 +191,15 @@ namespace Game.Tests
         {
             Assert.True(Player.Scenes.Click("TopPanel/BalanceField/BuyButton"));
             EngineHost.RunFrames(2);
-            return TestGame.Shown().GetComponentsInChildren<QuickBuyItem>();
+            return Shown().GetComponentsInChildren<QuickBuyItem>();
         }
 
         // Closing the store the first time checks the offers, and the lobby opens the personal offer.
         static void OpenOffer()
         {
             OpenStore();
-            TestGame.Click(TestGame.InPopup("CloseButton"));
-            Assert.True(EngineHost.RunUntil(() => TestGame.Shown() is BasePersonalOfferPopup, 5f), "no offer opened");
+            Click(InPopup("CloseButton"));
+            Assert.True(EngineHost.RunUntil(() => Shown() is BasePersonalOfferPopup, 5f), "no offer opened");
         }
 
         static void ClickSale()
@@ -210,6 +220,12 @@ namespace Game.Tests
         static GameServer.User ServerUser()
         {
             return TestGame.Server.Store.Users[MainScript.gameData.user.serverId];
+        }
+
+        // Which parts of a store row's double-buy view show: its mark and its old amount with the line through it.
+        static string DoubleBuyView(QuickBuyItem row)
+        {
+            return string.Join(" ", new[] { "DoubleBuyMark", "OldPrice", "OldPriceLine" }.Where(c => row.transform.Find(c).gameObject.activeSelf));
         }
 
         // A text of a store row (the rows share one name).

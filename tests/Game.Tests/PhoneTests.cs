@@ -6,6 +6,7 @@ using Player;
 using Popups.Windows;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestGame;
 
 namespace Game.Tests
 {
@@ -19,40 +20,6 @@ namespace Game.Tests
             Phone.Set(new string[0]);
         }
 
-        // Two Facebook friends who play; one sends a gift, the other, still logged in on the next start of
-        // the same data, collects it.
-        [Fact]
-        public void OneFbFriendSendsAGiftAndTheOtherCollectsIt()
-        {
-            string ann = NewId() + " Ann Lee female", bob = NewId() + " Bob Ray male", bobData = TestGame.NewDataDir();
-            string annId = ann.Split(' ')[0], bobId = bob.Split(' ')[0];
-            Phone.Set(["--fb-user", bob, "--fb-friend", ann]);
-            StartAndLogIn(bobData, "FB");
-            Phone.Set(["--fb-user", ann, "--fb-friend", bob]);
-            StartAndLogIn(TestGame.NewDataDir(), "FB");
-            OpenGifts("HasFriendsButtons/SendGiftsButton");
-            TestGame.Click(TestGame.InPopup("HasFriendsButtons/SendGiftsButton"));
-            TestGame.Click(TestGame.InPopup("SelectAllButton"));
-            TestGame.Click(TestGame.InPopup("SendGiftsButton"));
-            Gift gift = null;
-            Assert.True(EngineHost.RunUntil(() => { lock (Store.Lock) return (gift = Store.Inbox(bobId).SingleOrDefault()) != null; }, 10f));
-            Assert.Equal(annId, gift.From);
-
-            Phone.Set(["--fb-user", bob, "--fb-friend", ann]);
-            TestGame.Start(bobData);
-            OpenGifts("CollectAllButton");
-            User me;
-            long coins;
-            lock (Store.Lock)
-                coins = (me = Store.FindSocial(bobId, "fb")).Coins;
-            Assert.Equal(me.Id, MainScript.gameData.user.serverId);
-            TestGame.Click(TestGame.InPopup("CollectAllButton"));
-            Assert.True(EngineHost.RunUntil(() => { lock (Store.Lock) return Store.Inbox(bobId).Count == 0; }, 10f));
-            lock (Store.Lock)
-                Assert.Equal(coins + gift.Coins, me.Coins);
-            Assert.True(EngineHost.RunUntil(() => string.Concat(TestGame.Text("TopPanel/BalanceField/BalanceText").Where(char.IsDigit)) == (coins + gift.Coins).ToString(), 5f));
-        }
-
         // An OK login relaunches the game as the server's "ok" user, whose invite goes to the friends who do
         // not play.
         [Fact]
@@ -61,13 +28,16 @@ namespace Game.Tests
             string me = NewId(), friend = NewId();
             Phone.Set(["--ok-user", me + " Olga Orlova female", "--ok-friend", friend + " Petr Popov male",
                 "--ok-friend", NewId() + " Anna Belova female app"]);
-            StartAndLogIn(TestGame.NewDataDir(), "OK");
+            Start(NewDataDir());
+            OpenGifts("LoginButtons/LoginButtonOK");
+            Click(InPopup("LoginButtons/LoginButtonOK"));
+            Relaunched();
             lock (Store.Lock)
                 Assert.Equal(Store.FindSocial(me, "ok").Id, MainScript.gameData.user.serverId);
             OpenGifts("HasFriendsButtons/InviteFriendsButton");
-            TestGame.Click(TestGame.InPopup("HasFriendsButtons/InviteFriendsButton"));
-            Assert.IsType<InviteFriendsPopup>(TestGame.Shown());
-            TestGame.Click(TestGame.InPopup("InviteAllButton"));
+            Click(InPopup("HasFriendsButtons/InviteFriendsButton"));
+            Assert.IsType<InviteFriendsPopup>(Shown());
+            Click(InPopup("InviteAllButton"));
             Assert.StartsWith(friend + ": ", RalrevoUnityOK.Invites.Last());
         }
 
@@ -91,32 +61,13 @@ namespace Game.Tests
         {
             string stat = NewId();
             Phone.Set(["--push", "{\"u\": \"1001\", \"s\": \"" + stat + "\"}"]);
-            TestGame.Start(TestGame.NewDataDir());
+            Start(NewDataDir());
             Assert.True(EngineHost.RunUntil(() => { lock (Store.Lock) return TestGame.Server.MobileClicks.Contains(("1001", stat)); }, 10f));
         }
 
         static string NewId()
         {
             return "7" + Guid.NewGuid().ToString("N").Substring(0, 12);
-        }
-
-        // A start that logs in with the network's button of the login prompt that the gifts button opens for a guest.
-        static void StartAndLogIn(string data, string network)
-        {
-            TestGame.Start(data);
-            OpenGifts("LoginButtons/LoginButton" + network);
-            TestGame.Click(TestGame.InPopup("LoginButtons/LoginButton" + network));
-            TestGame.Relaunched();
-        }
-
-        // The lobby's gifts button (shown once the ready slot bonuses are collected), with the popups before it closed;
-        // runs until the popup's item at path is shown.
-        static void OpenGifts(string path)
-        {
-            EngineHost.RunSeconds(1f);
-            TestGame.CloseAll();
-            TestGame.OpenGifts();
-            Assert.True(EngineHost.RunUntil(() => TestGame.Shown() != null && Player.Scenes.Find(TestGame.InPopup(path)) != null, 10f), path);
         }
     }
 }

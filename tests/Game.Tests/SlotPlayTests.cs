@@ -45,15 +45,40 @@ namespace Game.Tests
                 });
                 // A level-up's award is counted onto the balance once its popup closes.
                 CloseAll();
-                string balance = null;
-                ServerState((u, s) => balance = "$ " + StringUtils.GetStringWithSeparator(u.Coins, 3, " "));
-                EngineHost.RunUntil(() => Text("TopPanel/BalanceField/BalanceText") == balance, 5f);
-                Assert.Equal(balance, Text("TopPanel/BalanceField/BalanceText"));
+                AssertBalance(ServerValue((u, s) => u.Coins));
             }
         }
 
+        // A win of five total bets or more shows the big-win popup before the lines, a smaller one does not (on a
+        // server whose draws, SEED:347, give a new user a win of 4.4 total bets, then one of 5.28).
+        [Fact]
+        public void AWinOfFiveTotalBetsShowsTheBigWinPopup()
+        {
+            TestGame.Server.Setting("SEED:347");
+            try
+            {
+                OpenSlot();
+            }
+            finally
+            {
+                TestGame.Server.Setting("SEED:7");
+            }
+            bool big = false, shown = false;
+            PopupManager.PopupStatusEventHandler popups = (data, opened) => shown |= opened && data.type == "BigWinPopup";
+            PopupManager.instance.PopupStatusEvent += popups;
+            for (int spins = 0; !big; spins++)
+            {
+                Assert.True(spins < 10, "no big win");
+                shown = false;
+                Spin();
+                ServerState((u, s) => big = s.LastPayout >= 5 * Catalog.Lines25 * s.LastBet);
+                Assert.Equal(big, shown);
+            }
+            PopupManager.instance.PopupStatusEvent -= popups;
+        }
+
         // Holding the spin button for a second starts auto-spin, which spins again at each idle until
-        // the auto-spin button stops it.
+        // the auto-spin button, tapped while the third spin's reels turn, stops it: no spin follows that one.
         [Fact]
         public void HoldingSpinAutoSpinsUntilTheAutoSpinButtonStopsIt()
         {
@@ -64,16 +89,16 @@ namespace Game.Tests
             EngineHost.RunSeconds(1.1f);
             Assert.Null(Player.Scenes.Find(Panel + "SpinButton"));
             EngineHost.Release();
-            Assert.True(EngineHost.RunUntil(() => Spins() >= 3, 120f), "auto-spin did not go on");
+            Assert.True(EngineHost.RunUntil(() => Spins() == 3, 120f), "auto-spin did not go on");
             Click(Panel + "AutoSpinButton");
             Assert.NotNull(Player.Scenes.Find(Panel + "SpinButton"));
-            int stopped = Spins();
             EngineHost.RunSeconds(30f);
-            Assert.InRange(Spins(), stopped, stopped + 1);
+            Assert.Equal(3, Spins());
         }
 
-        // Free spins from a spin's reply run by themselves after their popup, charge nothing, offer no risk, and
-        // end with the popup of what they won (the server's gain; a round that wins nothing is played again).
+        // Free spins from a spin's reply run by themselves after their popup (the top panel counting those left), charge
+        // nothing, offer no risk, and end with the popup of what they won (the server's gain; a round that wins nothing
+        // is played again).
         [Fact]
         public void FreeSpinsPlayOutWithoutChargingAndShowTheirWin()
         {
@@ -88,6 +113,7 @@ namespace Game.Tests
                 ServerState((u, s) => s.FreeSpins = 3);
                 Spin();
                 Assert.IsType<Popups.Windows.FreeSpinsPopup>(Shown());
+                ServerState((u, s) => Assert.Equal(s.FreeSpins.ToString(), Text("TopPanel/Freespins/AmountText")));
                 start = lowest = Guest.coins;
                 bool free = false;
                 Assert.True(EngineHost.RunUntil(() => {
@@ -170,7 +196,8 @@ namespace Game.Tests
             ServerState((u, s) => Assert.Equal(Catalog.Bets(1).Last(), s.LastBet));
         }
 
-        // The paytable button shows the slot's pays from its state reply: each paying icon's row, its counts and pays.
+        // The paytable button shows the slot's pays from its state reply: each paying icon's row, its counts and pays, on
+        // the first page; the bonus and scatter rows (the scatter's free spins) on the second.
         [Fact]
         public void PaytableButtonShowsThePaysOfTheStateReply()
         {
@@ -178,27 +205,38 @@ namespace Game.Tests
             Click(Panel + "PaymentsButton");
             Assert.IsType<Popups.Windows.PaytablePopup>(Shown());
             foreach (var (icon, pays) in Catalog.Paytable.Where(p => p.Key != Catalog.BonusIcon && p.Key != Catalog.Scatter))
-                Assert.Equal(pays.SelectMany((pay, i) => pay > 0 ? new[] { (5 - i).ToString(), "- " + pay } : new string[0]),
-                    Player.Scenes.Find(InPopup("Page_0/IconPayment_" + icon)).GetComponentsInChildren<tk2dTextMesh>().Select(t => t.text));
+                Assert.Equal(Rows(pays, "- ", ""), Player.Scenes.Find(InPopup("Page_0/IconPayment_" + icon)).GetComponentsInChildren<tk2dTextMesh>().Select(t => t.text));
+            Click(InPopup("NextPageButton"));
+            foreach (int icon in new[] { Catalog.BonusIcon, Catalog.Scatter })
+                Assert.Equal(Rows(Catalog.Paytable[icon], "", icon == Catalog.Scatter ? "\nspins" : ""), Player.Scenes.Find(InPopup("Page_1/Content"))
+                    .GetComponentsInChildren<tk2dTextMesh>().Where(t => t.transform.parent.name.StartsWith("Payment_" + icon) && t.text != "").Select(t => t.text));
             Click(InPopup("CloseButton"));
             Assert.Null(Shown());
         }
 
-        // A mission button shows its mission's progress, which spins move on; a round whose missions are
-        // all done pays them and starts over at the next idle.
+        // The texts of a paytable row's pays: the count of icons, then the pay.
+        static IEnumerable<string> Rows(int[] pays, string before, string after)
+        {
+            return pays.SelectMany((pay, i) => pay > 0 ? new[] { (5 - i).ToString(), before + pay + after } : new string[0]);
+        }
+
+        // A mission button shows its mission's progress, which spins move on, and its award; a round whose missions are
+        // all done pays their awards onto the balance and starts over at the next idle.
         [Fact]
-        public void MissionButtonShowsTheProgressAndAFinishedRoundStartsOver()
+        public void MissionButtonShowsTheProgressAndAFinishedRoundPaysAndStartsOver()
         {
             long target = Catalog.Missions[0].Target;
             OpenSlot((u, s) => s.Missions = Catalog.Missions.Select((m, i) => i == 0 ? m.Target - 2 : m.Target).ToArray());
             Spin();
             Click("SlotMachine/Missions/mission_1");
             Assert.Equal(target - 1 + " / " + target, Text("SlotMachine/Missions/Details/MissionProgress/text"));
+            var (before, level) = ServerValue((u, s) => (u.Coins, s.Level));
+            Assert.Equal((Catalog.Missions[0].Award * level).ToString(), Text("SlotMachine/Missions/Details/MissionReward/text"));
             Spin();
             CloseAll();
             Click("SlotMachine/Missions/mission_1");
             Assert.Equal("0 / " + target, Text("SlotMachine/Missions/Details/MissionProgress/text"));
-            ServerState((u, s) => Assert.Equal(u.Coins, (long)Guest.coins));
+            AssertBalance(ServerValue((u, s) => before - s.LastBet * Catalog.Lines25 + s.LastPayout + Catalog.Missions.Sum(m => m.Award) * level));
         }
 
         // The lobby button leaves the slot for the lobby, and the slot opens again from its tile.

@@ -3,34 +3,35 @@ using System.Linq;
 using ContainerUtils;
 using Friends;
 using GameServer;
-using Popups.Data;
 using Popups.Windows;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestGame;
 
 namespace Game.Tests
 {
     public class SocialTests : IDisposable
     {
-        const string Popups = "PopupManager/ContentContainer/";
-
         static Store Store => TestGame.Server.Store;
 
         public void Dispose()
         {
-            FB.Logout();
             FB.Friends.Clear();
             FB.SentRequests.Clear();
         }
 
-        [Fact]
-        public void InviteGoesThroughTheActiveGate()
+        // The gifts popup's invite (its only button while there are neither gifts nor friends who play) is an app request
+        // through the Facebook gate to the friends who play.
+        [Theory]
+        [InlineData("CollectAllButton", 0)]
+        [InlineData("HasFriendsButtons/InviteFriendsButton", 2)]
+        public void InviteGoesThroughTheActiveGate(string button, int friends)
         {
-            StartAsFb();
-            TestGame.OpenGifts();
-            Assert.True(EngineHost.RunUntil(() => Player.Scenes.Find(Popups + "FriendsGiftsPopup(Clone)/CollectAllButton") != null, 10f));
-            TestGame.Click(Popups + "FriendsGiftsPopup(Clone)/CollectAllButton");
-            Assert.Single(FB.SentRequests);
+            string[] ids = Enumerable.Range(0, friends).Select(_ => Friend()).ToArray();
+            Start(NewDataDir(), fb: true);
+            OpenGifts(button);
+            Click(InPopup(button));
+            Assert.Equal(ids, Assert.Single(FB.SentRequests).To);
         }
 
         // The settings popup's FB button logs in, relaunching as the FB player; there it opens the logout popup,
@@ -38,22 +39,22 @@ namespace Game.Tests
         [Fact]
         public void SettingsLogInWithFbAndLogOutBackToTheGuest()
         {
-            TestGame.Start(TestGame.NewDataDir());
+            Start(NewDataDir());
             string guest = MainScript.gameData.user.serverId;
             OpenSettings();
-            TestGame.Click(TestGame.InPopup("LoginButtons/LoginButtonFB"));
-            TestGame.Relaunched();
+            Click(InPopup("LoginButtons/LoginButtonFB"));
+            Relaunched();
             Assert.Equal("fb", MainScript.instance.activeSocialGate.SNCode);
             lock (Store.Lock)
                 Assert.Equal(Me().Id, MainScript.gameData.user.serverId);
 
             EngineHost.RunSeconds(1f);
-            TestGame.CloseAll();
+            CloseAll();
             OpenSettings();
-            TestGame.Click(TestGame.InPopup("LoginButtons/LoginButtonFB"));
-            Assert.IsType<LogOutPopup>(TestGame.Shown());
-            TestGame.Click(TestGame.InPopup("LogOutButtons/LoginButtonFB"));
-            TestGame.Relaunched();
+            Click(InPopup("LoginButtons/LoginButtonFB"));
+            Assert.IsType<LogOutPopup>(Shown());
+            Click(InPopup("LogOutButtons/LoginButtonFB"));
+            Relaunched();
             Assert.Null(MainScript.instance.activeSocialGate);
             Assert.Equal(guest, MainScript.gameData.user.serverId);
         }
@@ -65,91 +66,74 @@ namespace Game.Tests
         [InlineData("LoginButtons/LoginButtonFB")]
         public void ReturningGuestsConnectChoiceLogsInAsTheChosenPlayer(string button)
         {
-            string data = TestGame.NewDataDir();
-            TestGame.Start(data);
+            string data = NewDataDir();
+            Start(data);
             string guest = MainScript.gameData.user.serverId;
-            string popup = Popups + "BeforeAppConnectPopup(Clone)/";
-            TestGame.Start(data, () => Player.Scenes.Find(popup + "CloseButton") != null);
-            TestGame.Click(popup + "DontShowTick/TickUI");
-            TestGame.Click(popup + button);
+            Start(data, () => PopupManager.instance != null && Shown() is BeforeAppConnectPopup);
+            Click(InPopup("DontShowTick/TickUI"));
+            Click(InPopup(button));
             Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "LobbyScene", 30f));
             string id;
             lock (Store.Lock)
                 id = button == "CloseButton" ? guest : Me().Id;
             Assert.Equal(id, MainScript.gameData.user.serverId);
-            TestGame.Start(data);
+            Start(data);
             Assert.Equal(id, MainScript.gameData.user.serverId);
         }
 
-        [Fact]
-        public void FriendListTakesTheGiftTimesFromTheServer()
-        {
-            string friend = Friend();
-            long sent = Server.Now() - 100;
-            lock (Store.Lock)
-                Me().GiftSentAt[friend] = sent;
-            StartAsFb();
-            FriendsManager friends = MainScript.instance.friendsManager;
-            Assert.True(EngineHost.RunUntil(() => friends.appFriends.Any(f => f.sentGiftTime != 0), 10f));
-            FriendItemData item = Assert.Single(friends.appFriends);
-            Assert.Equal(friend, item.userInfo.userId);
-            Assert.Equal(sent, item.sentGiftTime);
-        }
-
+        // The lobby's poll brings the server's gifts by id; a row's button collects its gift, collect-all the rest, each
+        // adding the gift's coins to the balance shown.
         [Fact]
         public void GiftsAreAddedByIdAndCollectedOneAndAll()
         {
             string friend = Friend();
-            StartAsFb();
-            string[] ids;
+            Start(NewDataDir(), fb: true);
+            Gift[] sent;
             lock (Store.Lock)
             {
                 var inbox = Store.Inbox(FB.LocalUser.Id);
                 inbox.Clear();
-                for (int i = 0; i < 3; i++)
-                    inbox.Add(new Gift { Id = Store.NewGiftId(), From = friend, SentTime = Server.Now(), ExpireTime = Server.Now() + 600, Coins = 1000 });
-                ids = inbox.Select(g => g.Id).ToArray();
+                for (int i = 1; i <= 3; i++)
+                    inbox.Add(new Gift { Id = Store.NewGiftId(), From = friend, SentTime = GameServer.Server.Now(), ExpireTime = GameServer.Server.Now() + 600, Coins = 1000 * i });
+                sent = inbox.ToArray();
             }
             var gifts = MainScript.instance.friendsManager.receivedGifts;
             Assert.True(EngineHost.RunUntil(() => gifts.Count == 3, 10f), "the lobby's poll brought no gifts");
-            TestGame.OpenGifts();
-            Assert.True(EngineHost.RunUntil(() => Player.Scenes.Find(Popups + "FriendsGiftsPopup(Clone)/CollectAllButton") != null, 10f));
-            Assert.Equal(ids, gifts.Select(g => g.id));
-            Assert.All(gifts, g => Assert.Equal(("coins", 1000, friend), (g.type, g.amount, g.friend.userId)));
+            OpenGifts("CollectAllButton");
+            Assert.Equal(sent.Select(g => (g.Id, "coins", g.Coins, friend)), gifts.Select(g => (g.id, g.type, (long)g.amount, g.friend.userId)));
 
-            double coins = MainScript.gameData.user.coins;
-            string row = Popups + "FriendsGiftsPopup(Clone)/ScrollableContainerV/ItemsContainer/" + Player.Scenes.Find(Popups + "FriendsGiftsPopup(Clone)/ScrollableContainerV/ItemsContainer").transform.GetChild(0).name;
-            TestGame.Click(row + "/ItemButton");
-            Assert.True(EngineHost.RunUntil(() => MainScript.gameData.user.coins == coins + 1000, 10f));
+            long coins = ServerValue((u, s) => u.Coins);
+            string rows = InPopup("ScrollableContainerV/ItemsContainer");
+            Click(rows + "/" + Player.Scenes.Find(rows).transform.GetChild(0).name + "/ItemButton");
             Assert.Equal(2, gifts.Count);
-            Assert.Subset(ids.ToHashSet(), gifts.Select(g => g.id).ToHashSet());
-            Assert.True(Player.Scenes.Click(Popups + "FriendsGiftsPopup(Clone)/CollectAllButton"));
-            Assert.True(EngineHost.RunUntil(() => MainScript.gameData.user.coins == coins + 3000, 10f));
+            AssertBalance(coins + sent.Single(g => !gifts.Any(r => r.id == g.Id)).Coins);
+            Click(InPopup("CollectAllButton"));
+            AssertBalance(coins + sent.Sum(g => g.Coins));
             Assert.Empty(gifts);
             lock (Store.Lock)
                 Assert.Empty(Store.Inbox(FB.LocalUser.Id));
         }
 
+        // The friend list's gift times come from the server: gifts go only to the friend whose last one is over a day
+        // old, and the friend's time becomes the server's time of the new gift.
         [Fact]
         public void GiftsGoOnlyToFriendsWhoseLastGiftIsOverADayOld()
         {
             string due = Friend(), recent = Friend();
             lock (Store.Lock)
             {
-                Me().GiftSentAt[due] = Server.Now() - 86500;
-                Me().GiftSentAt[recent] = Server.Now() - 100;
+                Me().GiftSentAt[due] = GameServer.Server.Now() - 86500;
+                Me().GiftSentAt[recent] = GameServer.Server.Now() - 100;
             }
-            StartAsFb();
+            Start(NewDataDir(), fb: true);
             var friends = MainScript.instance.friendsManager.appFriends;
             Assert.True(EngineHost.RunUntil(() => friends.Count == 2 && friends.All(f => f.sentGiftTime != 0), 10f));
-            TestGame.OpenGifts();
-            Assert.True(EngineHost.RunUntil(() => Player.Scenes.Find(Popups + "FriendsGiftsPopup(Clone)/HasFriendsButtons") != null, 10f));
-            TestGame.Click(Popups + "FriendsGiftsPopup(Clone)/HasFriendsButtons/SendGiftsButton");
-            string path = Popups + "SendGiftsPopup(Clone)/";
-            Assert.Equal(1, Player.Scenes.Find(path + "LeftScrollableContainer").GetComponent<ScrollItemsContainerV>().ItemsAmount);
+            OpenGifts("HasFriendsButtons/SendGiftsButton");
+            Click(InPopup("HasFriendsButtons/SendGiftsButton"));
+            Assert.Equal(1, Player.Scenes.Find(InPopup("LeftScrollableContainer")).GetComponent<ScrollItemsContainerV>().ItemsAmount);
 
-            Assert.True(Player.Scenes.Click(path + "SelectAllButton"));
-            Assert.True(Player.Scenes.Click(path + "SendGiftsButton"));
+            Click(InPopup("SelectAllButton"));
+            Click(InPopup("SendGiftsButton"));
             FriendItemData sentTo = friends.Single(f => f.userInfo.userId == due);
             Assert.True(EngineHost.RunUntil(() => { lock (Store.Lock) return Store.Inbox(due).Count == 1 && Me().GiftSentAt[due] == sentTo.sentGiftTime; }, 10f));
             lock (Store.Lock)
@@ -157,22 +141,13 @@ namespace Game.Tests
                 Assert.Equal(FB.LocalUser.Id, Store.Inbox(due)[0].From);
                 Assert.Empty(Store.Inbox(recent));
             }
-            Assert.NotNull(Player.Scenes.Find(path + "NoMoreFriends"));
-        }
-
-        // An FB player's start, closing what the lobby offers.
-        static void StartAsFb()
-        {
-            FB.Login(string.Empty, r => { });
-            TestGame.Start(TestGame.NewDataDir());
-            EngineHost.RunSeconds(1f);
-            TestGame.CloseAll();
+            Assert.NotNull(Player.Scenes.Find(InPopup("NoMoreFriends")));
         }
 
         static void OpenSettings()
         {
-            TestGame.Click("TopPanel/SettingsMenu");
-            TestGame.Click("TopPanel/SettingsDropDown/SettingsButton");
+            Click("TopPanel/SettingsMenu");
+            Click("TopPanel/SettingsDropDown/SettingsButton");
         }
 
         // The server user of the FB stand-in's local user; call under Store.Lock.
@@ -190,6 +165,5 @@ namespace Game.Tests
                 Store.Create("fb", id);
             return id;
         }
-
     }
 }

@@ -1,6 +1,7 @@
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestGame;
 
 namespace Game.Tests
 {
@@ -9,8 +10,8 @@ namespace Game.Tests
         [Fact]
         public void FirstStartCopiesAssetsAndLogsInAsANewGuest()
         {
-            string data = TestGame.NewDataDir();
-            TestGame.Start(data);
+            string data = NewDataDir();
+            Start(data);
 
             Assert.True(File.Exists(Path.Combine(data, "streamingCache/lang/en.xml")));
             Assert.True(File.Exists(Path.Combine(data, "slots/3/resources.unity3d")));

@@ -31,8 +31,9 @@ namespace Game.Tests
             return dir;
         }
 
-        // Starts the game as the Player does, on dataDir, and runs it until the lobby is loaded (or until `until`).
-        public static void Start(string dataDir, Func<bool> until = null)
+        // Starts the game as the Player does, on dataDir, and runs it until the lobby is loaded (or until `until`); with fb,
+        // the phone's Facebook user has logged in there before (the SDK keeps that login in the data folder).
+        public static void Start(string dataDir, Func<bool> until = null, bool fb = false)
         {
             _ = Server;
             // A fresh app process: the game's statics start over.
@@ -44,8 +45,11 @@ namespace Game.Tests
             OKPlugin.isInitCalled = OKPlugin.initiated = false;
             OKPlugin.loggedUserID = "";
             typeof(FB).GetProperty("isInitCalled").SetValue(null, false);
+            typeof(FB).GetProperty("IsLoggedIn").SetValue(null, false);
             EngineHost.Reset();
             EngineHost.Configure(dataDir, FindStreamingAssets());
+            if (fb)
+                FB.Login("", r => { });
             Player.Scenes.Register();
             Application.LoadLevel("StartupScene");
             Assert.True(EngineHost.RunUntil(until ?? (() => Application.loadedLevelName == "LobbyScene"), 30f), "the start did not end");
@@ -58,12 +62,16 @@ namespace Game.Tests
             Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "LobbyScene", 30f), "the lobby was not loaded");
         }
 
-        // The lobby's gifts button, shown once the ready slot bonuses are collected.
-        public static void OpenGifts()
+        // The lobby's gifts button (shown once the ready slot bonuses are collected), with the popups before it closed;
+        // runs until the child of the popup it opens is shown.
+        public static void OpenGifts(string child)
         {
+            EngineHost.RunSeconds(1f);
+            CloseAll();
             if (Player.Scenes.Find("Lobby/BottomButtons/CollectAllBonuses") != null)
                 Send(() => Click("Lobby/BottomButtons/CollectAllBonuses"), r => r is SlotBonusResponse);
             Click("Lobby/BottomButtons/SocialButtons/GiftsButton");
+            Assert.True(EngineHost.RunUntil(() => Shown() != null && Player.Scenes.Find(InPopup(child)) != null, 10f), child);
         }
 
         public const string Panel = "SlotMachine/SlotMachineComposedUI/SlotControlPanel/";
@@ -87,9 +95,9 @@ namespace Game.Tests
 
         // A start that taps slot 3's tile (a ready bonus is collected first, as the tap does), then setup
         // changes the server's state, and a tap opens the slot screen.
-        public static void OpenSlot(Action<GameServer.User, GameServer.SlotState> setup = null)
+        public static void OpenSlot(Action<GameServer.User, GameServer.SlotState> setup = null, bool fb = false)
         {
-            Start(NewDataDir());
+            Start(NewDataDir(), fb: fb);
             EngineHost.RunFrames(2);
             CloseAll();
             if (Player.Scenes.Find(Tile(3) + "/BonusInfo") != null)
@@ -150,6 +158,14 @@ namespace Game.Tests
             }
         }
 
+        // A value read from the server's state of the user and of their slot 3.
+        public static T ServerValue<T>(Func<GameServer.User, GameServer.SlotState, T> read)
+        {
+            T value = default;
+            ServerState((u, s) => value = read(u, s));
+            return value;
+        }
+
         // The popup on screen, or null.
         public static Popups.Windows.BasePopup Shown()
         {
@@ -172,6 +188,14 @@ namespace Game.Tests
         public static string Text(string path)
         {
             return Player.Scenes.Find(path).GetComponent<tk2dTextMesh>().text;
+        }
+
+        // Runs until the top panel's balance shows coins (it counts up to a new balance).
+        public static void AssertBalance(double coins)
+        {
+            string balance = "$ " + StringUtils.GetStringWithSeparator(coins, 3, " ");
+            EngineHost.RunUntil(() => Text("TopPanel/BalanceField/BalanceText") == balance, 10f);
+            Assert.Equal(balance, Text("TopPanel/BalanceField/BalanceText"));
         }
 
         static string FindStreamingAssets([System.Runtime.CompilerServices.CallerFilePath] string source = "")

@@ -83,8 +83,10 @@ namespace Player
         {
             GameObject global = Node(null, "GlobalResources");
             GlobalResScript res = global.AddComponent<GlobalResScript>();
-            res.spritePrefab = Node(global, "SpritePrefab", typeof(tk2dSprite), typeof(Renderer));
-            res.spritePrefab.SetActive(false);
+            res.spritePrefab = Asset(null, Node(null, "SpritePrefab", typeof(tk2dSprite), typeof(Renderer)));
+            // The reel icons' size: with the 0.15 gap, a reel's band of 4.3 (ReelsScript) takes the four sprites its
+            // code is written for, a spare and three rows.
+            res.spritePrefab.GetComponent<tk2dSprite>().PlaceholderSize = new Vector3(1.5f, 1.5f, 0f);
             res.SlotsUIAtlas = Atlas(global, "SlotsUIAtlas");
             res.LinesAtlas = Atlas(global, "LinesAtlas");
             res.SlotsUIAtlas.GetComponent<tk2dSpriteCollectionData>().spriteDefinitions = Sprites("", "_0000_coins", "_0001_maxbet", "_0003_spin", "_0005_icon");

@@ -46,8 +46,8 @@ public class tk2dSystem
 
 public class tk2dBaseSprite : MonoBehaviour
 {
-    // Every sprite reports this local size: there are no textures to measure.
-    private static readonly Vector3 PlaceholderSize = new Vector3(1f, 1f, 0f);
+    // The local size the sprite reports, 1x1 unless its host sets another: there are no textures to measure.
+    [field: SerializeField] public Vector3 PlaceholderSize { get; set; } = new Vector3(1f, 1f, 0f);
 
     // What 2D Toolkit serializes: the collection, sprite (here also a sprite unknown to it), color and order.
     [SerializeField] private int _spriteId;

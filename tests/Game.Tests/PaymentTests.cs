@@ -158,7 +158,7 @@ namespace Game.Tests
 
         // During a thematic promo its price list holds the offers' and the no-money popup's items too: closing the store
         // the promo opened shows the personal offer with its item, the game's requests go on (the slot bonus, the slot),
-        // and a short balance's no-money popup shows its buy row.
+        // and a short balance's no-money popup shows its buy row in the double-buy view.
         [Fact]
         public void OfferAndNoMoneyPopupDuringAPromoShowTheirItems()
         {
@@ -179,8 +179,8 @@ namespace Game.Tests
                 Click(Panel + "SpinButton");
                 Assert.True(EngineHost.RunUntil(() => Shown() is NotEnoughMoneyPopup, 5f));
                 GameServer.PaymentItem special = Catalog.Menu.Single(i => i.Special);
-                Assert.Equal(new[] { (Amount(special.Base), Amount(special.Total), "$" + special.Price) },
-                    Shown().GetComponentsInChildren<QuickBuyItem>().Select(r => (RowText(r, "OldPrice"), RowText(r, "PriceResult"), RowText(r, "PriceMoney"))));
+                Assert.Equal(new[] { (Amount(special.Base), Amount(special.Total), "$" + special.Price, "DoubleBuyMark OldPrice OldPriceLine") },
+                    Shown().GetComponentsInChildren<QuickBuyItem>().Select(r => (RowText(r, "OldPrice"), RowText(r, "PriceResult"), RowText(r, "PriceMoney"), DoubleBuyView(r))));
             }
             finally
             {

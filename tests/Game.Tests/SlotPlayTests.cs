@@ -49,6 +49,41 @@ namespace Game.Tests
             }
         }
 
+        // The reels stop on the reply's icons: each reel's three rows, bottom to top one icon height apart from zero (the
+        // reply's rows top first, which the game's Reels keeps bottom first), with its spare above them; the first win
+        // line shown has a border on each icon of its run, at the rows the reply's line gives.
+        [Fact]
+        public void ReelsStopOnTheReplysRowsAndBordersFrameTheWinLine()
+        {
+            OpenSlot();
+            GameObject machine = GameObject.Find("SlotMachine");
+            SingleReelScript[] reels = machine.GetComponentsInChildren<SingleReelScript>();
+            Transform borders = machine.GetComponentInChildren<BorderDisplayScript>().transform;
+            float h = GlobalResScript.instance.IconSize.y;
+            Vector3[] framed = null;
+            for (int spins = 0; framed == null; spins++)
+            {
+                Assert.True(spins < 40, "no spin won");
+                Spin(eachFrame: () => framed ??= Active(borders).Select(b => b.position).ToArray() is { Length: > 0 } f ? f : null);
+                ResultStep step = Slot.Result.resultsPool.busyInstances[0];
+                tk2dSprite[][] rows = reels.Select(r => r.GetComponentsInChildren<tk2dSprite>().Where(s => s.name.StartsWith("icon_"))
+                    .OrderBy(s => s.transform.localPosition.y).ToArray()).ToArray();
+                for (int r = 0; r < reels.Length; r++)
+                {
+                    Assert.Equal(step.reels.state[r].Select((icon, j) => ("x_" + icon, System.Math.Round(j * h, 4))),
+                        rows[r].Take(3).Select(s => (s.CurrentSprite.name, System.Math.Round(s.transform.localPosition.y, 4))));
+                    Assert.All(rows[r].Skip(3), s => Assert.True(s.transform.localPosition.y > 2.5f * h));
+                }
+                if (framed != null)
+                {
+                    PayLine line = step.payLinesPool.busyInstances[0];
+                    Assert.Equal(Enumerable.Range(0, line.iconCount).Select(r => rows[r][2 - line.iconIndexes[r]].transform.position), framed);
+                }
+            }
+        }
+
+        static IEnumerable<Transform> Active(Transform parent) => parent.Cast<Transform>().Where(c => c.gameObject.activeSelf);
+
         // A win of five total bets or more shows the big-win popup before the lines, a smaller one does not (on a
         // server whose draws, SEED:347, give a new user a win of 4.4 total bets, then one of 5.28).
         [Fact]

@@ -109,9 +109,9 @@ namespace Game.Tests
             EngineHost.RunFrames(2);
         }
 
-        // Taps the button (afterTap sees the tap's effect before any reply) and runs until the reels have
-        // stopped and the lines are shown; the spin's reply.
-        public static SpinResponse Spin(string button = "SpinButton", Action afterTap = null)
+        // Taps the button (afterTap sees the tap's effect before any reply, eachFrame each frame until the end) and runs
+        // until the reels have stopped and the lines are shown; the spin's reply.
+        public static SpinResponse Spin(string button = "SpinButton", Action afterTap = null, Action eachFrame = null)
         {
             ReelsScript reels = GameObject.Find("SlotMachine").GetComponentInChildren<ReelsScript>();
             bool shown = false;
@@ -121,7 +121,7 @@ namespace Game.Tests
                 Assert.True(Player.Scenes.Click(Panel + button));
                 afterTap?.Invoke();
             }, r => r is SpinResponse);
-            Assert.True(EngineHost.RunUntil(() => shown, 60f), "the spin did not end");
+            Assert.True(EngineHost.RunUntil(() => { eachFrame?.Invoke(); return shown; }, 60f), "the spin did not end");
             reels.linesContainer.DisplayStateChange -= done;
             EngineHost.RunSeconds(1f);
             return reply;

@@ -64,7 +64,11 @@ namespace Game.Tests
             for (int spins = 0; framed == null; spins++)
             {
                 Assert.True(spins < 40, "no spin won");
-                Spin(eachFrame: () => framed ??= Active(borders).Select(b => b.position).ToArray() is { Length: > 0 } f ? f : null);
+                Spin(eachFrame: () => {
+                    Vector3[] shown = borders.Cast<Transform>().Where(b => b.gameObject.activeSelf).Select(b => b.position).ToArray();
+                    if (framed == null && shown.Length > 0)
+                        framed = shown;
+                });
                 ResultStep step = Slot.Result.resultsPool.busyInstances[0];
                 tk2dSprite[][] rows = reels.Select(r => r.GetComponentsInChildren<tk2dSprite>().Where(s => s.name.StartsWith("icon_"))
                     .OrderBy(s => s.transform.localPosition.y).ToArray()).ToArray();
@@ -81,8 +85,6 @@ namespace Game.Tests
                 }
             }
         }
-
-        static IEnumerable<Transform> Active(Transform parent) => parent.Cast<Transform>().Where(c => c.gameObject.activeSelf);
 
         // A win of five total bets or more shows the big-win popup before the lines, a smaller one does not (on a
         // server whose draws, SEED:347, give a new user a win of 4.4 total bets, then one of 5.28).

@@ -35,7 +35,7 @@ public class ScalingTextMesh : MonoBehaviour {
 		Update();
 	}
 	
-	void Update() {
+	protected virtual void Update() {
 		if(_needUpdate) {
 			Vector3 boundsToChek = renderer.bounds.size;
 			

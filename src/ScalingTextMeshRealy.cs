@@ -5,7 +5,7 @@ using UnityEngine;
 /// scale.
 /// </summary>
 public class ScalingTextMeshRealy : ScalingTextMesh {
-	void Update() {
+	protected override void Update() {
 		if(_needUpdate) {
 			var boundsToChek = _sourceTextMesh.GetEstimatedMeshBoundsForString(_sourceTextMesh.text).size;
 

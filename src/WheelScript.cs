@@ -85,7 +85,7 @@ public class WheelScript : AdvancedMonoBehaviour, IDynamicTextContainer {
 		_timerText = _spinTimer.transform.Find("TimerField").gameObject.GetComponent<tk2dTextMesh>();
 
 		// Starts one above the stored count so the first spins update below always passes its
-		// "fewer than before" check and refreshes the display.
+		// "changed" check and refreshes the display.
 		_currentWheelSpins = MainScript.gameData.user.wheelSpins + 1;
 
 		SetSpinButtonText(SPIN_BTN_TITLE);
@@ -200,10 +200,10 @@ public class WheelScript : AdvancedMonoBehaviour, IDynamicTextContainer {
 	}
 
 	private void UserSpinsUpdateHandler(UserDataUpdateType type){
-		// Only decreases are applied here, so a local decrement made by a click is not overwritten
-		// by an equal or larger stored value.
+		// Any change of the stored count is shown, a click's local decrement as well as the spins
+		// a lobby refresh brings back after the countdown.
 		if(type == UserDataUpdateType.WHEEL_SPINS
-		   && MainScript.gameData.user.wheelSpins < _currentWheelSpins){
+		   && MainScript.gameData.user.wheelSpins != _currentWheelSpins){
 			UpdateFreeSpins(MainScript.gameData.user.wheelSpins);
 			_currentWheelSpins = MainScript.gameData.user.wheelSpins;
 		}
@@ -327,6 +327,9 @@ public class WheelScript : AdvancedMonoBehaviour, IDynamicTextContainer {
 		} else if(responseInstance is LobbyRefreshResponse){
 			LobbyRefreshResponse response = responseInstance as LobbyRefreshResponse;
 			MainScript.gameData.user.UpdateWheelSpins(response.newWheelSpins);
+			MainScript.gameData.user.DispatchUpdateData(UserDataUpdateType.WHEEL_SPINS);
+			// The last spin's stop left the button hidden; no spin runs while the countdown does.
+			UpdateSpinButtonStatus(true);
 		}
 	}
 

@@ -70,8 +70,8 @@ namespace ContainerUtils
         /// set new items list to scrollable container
         public virtual void SetItemsData(List<object> itemsData)
         {
-            //clear old data in any case
-            if (_itemsData != null)
+            //clear old data in any case, unless it is the list being applied
+            if (_itemsData != null && _itemsData != itemsData)
                 while (_itemsData.Count > 0)
                     RemoveItemData(_itemsData[0]);
             //applying new data
@@ -95,6 +95,9 @@ namespace ContainerUtils
                     _scrollItems[j].SetData(_itemsData[i++]);
                 }
             }
+            // Rows the shorter data no longer fills are removed.
+            if(_scrollItems.Count > _itemsData.Count)
+                RemoveScrollItemsFrom(_itemsData.Count);
             //after this check the "scroll is enabled" value
             UpdateScrollEnabledValue();
         }
@@ -180,7 +183,7 @@ namespace ContainerUtils
                 {
                     var item = GetMinItem();
                     if(item.GetCurrentValue() < _minBorderValue)
-                        MoveItemsOn(_itemSize * (_scrollItems.Count), false);
+                        MoveItemsOn(_minBorderValue - item.GetCurrentValue(), false);
                 }
                 else
                 {
@@ -242,6 +245,9 @@ namespace ContainerUtils
             if(_scrollItems.Count > 0)
 			{
             	_lastItemIndex = _scrollItems.Count - 1;
+				// The first remaining row becomes the template, since the old one may have been
+				// destroyed above.
+				_itemTemplate = _scrollItems[0];
 				// A zero delta takes MoveOn's non-positive branch, which pulls the last row back
 				// against the max border.
 				MoveOn(0);

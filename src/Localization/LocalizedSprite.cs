@@ -11,7 +11,8 @@ namespace Localization{
 
 
 		/// <summary>
-		/// Registration happens when at least one of the two objects is assigned.
+		/// Registration happens when at least one of the two objects is assigned; a missing one is
+		/// skipped on refresh.
 		/// </summary>
 		public override bool HasLocalizedComponent ()
 		{
@@ -23,17 +24,17 @@ namespace Localization{
 			if (LocalizeManager.instance != null){
 				switch(LocalizeManager.instance.CurrentLang){
 				case LocalizeManager.LANG_RU:
-					english.SetActive(false);
-					russian.SetActive(true);
+					if (english != null) english.SetActive(false);
+					if (russian != null) russian.SetActive(true);
 					break;
 				case LocalizeManager.LANG_EN:
-					english.SetActive(true);
-					russian.SetActive(false);
+					if (english != null) english.SetActive(true);
+					if (russian != null) russian.SetActive(false);
 					break;
 				// Any language other than "ru" shows the English object.
 				default:
-					english.SetActive(true);
-					russian.SetActive(false);
+					if (english != null) english.SetActive(true);
+					if (russian != null) russian.SetActive(false);
 					break;
 				}
 			}

@@ -99,6 +99,22 @@ namespace Game.Tests
             Assert.NotNull(Player.Scenes.Find("Lobby/Wheel/FreeSpinsTimer"));
         }
 
+        // Once the countdown after the last spin ends, the lobby refresh brings a spin back: its count and
+        // button show again.
+        [Fact]
+        public void WheelSpinComesBackWhenTheCountdownEnds()
+        {
+            Start(NewDataDir());
+            EngineHost.RunFrames(2);
+            Server.NextWheelSector = 0;
+            Click("Lobby/Wheel/FreeSpinsButton/SpinWheelButton");
+            Assert.True(EngineHost.RunUntil(() => Player.Scenes.Find("Lobby/Wheel/FreeSpinsTimer") != null, 60f), "no countdown");
+            ServerState((u, s) => u.WheelReadyAt = GameServer.Server.Now());
+            Assert.True(EngineHost.RunUntil(() => Player.Scenes.Find("Lobby/Wheel/FreeSpinsButton/SpinWheelButton") != null, 30f), "the spin did not come back");
+            Assert.Equal("1", Text("Lobby/Wheel/FreeSpinsButton/SpinsDisplay/WheelSpinsAmount"));
+            Assert.Null(Player.Scenes.Find("Lobby/Wheel/FreeSpinsTimer"));
+        }
+
         // A key and a lock open the next slot when the wheel stops; its popup's button downloads it.
         [Fact]
         public void WheelKeyAndLockOpenTheNextSlotThroughItsPopup()

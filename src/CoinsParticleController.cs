@@ -56,7 +56,7 @@ public class CoinsParticleController : MonoBehaviour
             while(_particles.Count > 0)
             {
                 GameObject coin = _particles[0];
-                HOTween.Kill(coin);
+                HOTween.Kill(coin.transform);
                 _particles.RemoveAt(0);
                 Destroy(coin);
             }

@@ -45,8 +45,10 @@ public class HoverDetailsPanel : HoverPanel
 
 	public void ShowMissionDetails(tk2dSprite missionIcon, MiniGameData sourceMiniGame)
 	{
-		// The subscription added here is removed only by SwitchPanelStatus; ResetMiniGame and
-		// OnDestroy clear the reference without unsubscribing.
+		// The mission shown before stops being followed.
+		if (_minigame != null) {
+			_minigame.updateEvent -= UpdateDisplayMinigame;
+		}
 		_minigame = sourceMiniGame;
 		
 		_minigame.updateEvent += UpdateDisplayMinigame;
@@ -86,6 +88,9 @@ public class HoverDetailsPanel : HoverPanel
 
 	public void ResetMiniGame()
 	{
+		if (_minigame != null) {
+			_minigame.updateEvent -= UpdateDisplayMinigame;
+		}
 		_minigame = null;
 		_completedContainer.SetActive (false);
 		_title.gameObject.SetActive (true);
@@ -93,6 +98,9 @@ public class HoverDetailsPanel : HoverPanel
 	}
 
 	protected override void OnDestroy() {
+		if (_minigame != null) {
+			_minigame.updateEvent -= UpdateDisplayMinigame;
+		}
 		_minigame = null;
 		base.OnDestroy ();
 	}

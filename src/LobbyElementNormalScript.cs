@@ -232,6 +232,8 @@ public class LobbyElementNormalScript : AdvancedMonoBehaviour, Localization.ILoc
 			_slotTitle.gameObject.SetActive(false);
 		}
 		else {
+			// Removed first, so repeated updates before the icon is cached keep one subscription.
+			UnsubscribeFromUpdateIcon();
 			GlobalResScript.instance.iconRes.iconLoadedEvent += SlotIconLoadedHandler;
 			HideIconImage();
 		}

@@ -515,6 +515,12 @@ public class LobbyScript : GameScreenScript {
 
 	void OnEnable() {
 		StartPeriodicalCoroutines();
+		// Back from a disable, the handlers OnDisable removed are added again; the first time
+		// InitScreen adds them.
+		if (_initiated) {
+			ServerConnector.instance.ServerReply		+=	ServerEventHandler;
+			PopupManager.instance.PopupStatusEvent		+=	PopupsStatusHandler;
+		}
 	}
 	
 	/// <summary>

@@ -33,6 +33,8 @@ public class ProgressBarComponent : TweenedValueComponent
 
 		
 		// Tweens the value over 0.4 s; each step calls ProcessUpdatedValue, which resizes the bar.
+		// A tween still running from an earlier update is killed first.
+		HOTween.Kill(this);
 		HOTween.To(this, 0.4f, new TweenParms()
 			.NewProp(TWEEN_VAL_NAME, targetValue)
 			.OnComplete(new TweenDelegate.TweenCallback(TweenCompleted)));

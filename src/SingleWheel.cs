@@ -257,7 +257,7 @@ public class SingleWheel : AdvancedMonoBehaviour {
 			if (!_forcedStop) {
 				// A normal stop eases down to 0.4 degrees per frame in the same direction. A
 				// forced stop keeps its speed.
-				HOTween.To(this, _stopForcedSpinTime, new TweenParms().Prop("rotationSpeed", 0.4f * (rotationSpeed / Mathf.Abs(rotationSpeed))));
+				HOTween.To(this, _stopNormalSpinTime, new TweenParms().Prop("rotationSpeed", 0.4f * (rotationSpeed / Mathf.Abs(rotationSpeed))));
 			}
 			
 			_checkRotationAfterSpin			= true;

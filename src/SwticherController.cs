@@ -53,13 +53,14 @@ public class SwticherController : TweenedValueComponent
 	/// </summary>
 	void OnMouseDown() {
 		_tochPosX = Camera.main.ScreenToWorldPoint(Input.mousePosition).x;
+		_direction = 0f;
 		
 		_currentPos = _currentStatus ? _offPositionX : _onPositionX;
 	}
 	
 	void OnMouseUp() {		
-		// A press with no drag leaves the state unchanged; _direction keeps the last drag's value
-		// between presses.
+		// A press with no drag leaves the state unchanged; OnMouseDown clears the last drag's
+		// _direction.
 		if(_direction == 0f)
 			return;
 		

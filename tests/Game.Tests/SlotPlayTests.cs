@@ -214,8 +214,8 @@ namespace Game.Tests
 
         static string Awards() => string.Join(" ", Enumerable.Range(0, 3).Select(i => Text(InPopup("AwardsContainer/Awards_" + i))));
 
-        // The bet list opens from its button and a tapped bet becomes the bet the next spin sends;
-        // the max-bet button sets the largest bet and spins.
+        // The bet list opens from its button and a tapped bet becomes the bet the next spin sends, and
+        // reopened the list shows that bet at its bottom; the max-bet button sets the largest bet and spins.
         [Fact]
         public void BetButtonsChooseTheBetTheSpinSends()
         {
@@ -227,6 +227,12 @@ namespace Game.Tests
             Assert.True(EngineHost.Tap(Player.Scenes.Find(scroll), lower.transform.position));
             EngineHost.RunSeconds(1f);
             Assert.Equal((lower.BetValue * 25).ToString(), Text(Panel + "BetPanel/BetText"));
+            Click(Panel + "OpenBetButton");
+            EngineHost.RunSeconds(0.5f);
+            float bottom = Player.Scenes.Find(scroll + "/MinMaskObject").renderer.bounds.max.y;
+            Assert.Equal(bottom, Player.Scenes.Find(scroll).GetComponentsInChildren<BetScrollItem>().Single(i => i.BetValue == lower.BetValue).transform.position.y, 3);
+            Click(Panel + "OpenBetButton");
+            EngineHost.RunSeconds(0.5f);
             Spin();
             ServerState((u, s) => Assert.Equal(lower.BetValue, s.LastBet));
             Spin("MaxBetButton");

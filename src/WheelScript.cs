@@ -328,8 +328,9 @@ public class WheelScript : AdvancedMonoBehaviour, IDynamicTextContainer {
 			LobbyRefreshResponse response = responseInstance as LobbyRefreshResponse;
 			MainScript.gameData.user.UpdateWheelSpins(response.newWheelSpins);
 			MainScript.gameData.user.DispatchUpdateData(UserDataUpdateType.WHEEL_SPINS);
-			// The last spin's stop left the button hidden; no spin runs while the countdown does.
-			UpdateSpinButtonStatus(true);
+			// The last spin's stop left the button hidden; a spin waiting for its reply keeps it hidden.
+			if(!_spining)
+				UpdateSpinButtonStatus(true);
 		}
 	}
 

@@ -19,9 +19,12 @@ namespace Game.Tests
             Start(NewDataDir());
             Click("TopPanel/RatingButton");
             Assert.IsType<NeedSocialLoginPopup>(Shown());
+            Assert.True(Player.Scenes.Click(InPopup("LoginButtons/LoginButtonOK")));
+            Assert.False(Player.Scenes.Click(InPopup("LoginButtons/LoginButtonOK")), "a second tap before the login's result");
             Start(NewDataDir(), fb: true);
             EngineHost.RunSeconds(1f);
             CloseAll();
+            Assert.DoesNotContain("Exception", Logged(() => { Click("TopPanel/RatingButton"); CloseAll(); }));
             long[] scores;
             lock (Server.Store.Lock)
             {
@@ -92,6 +95,18 @@ namespace Game.Tests
             Assert.Equal("КУПИТЬ", BuyTitle());
         }
 
+        // The About popup's support link opens the support form over https; the log keeps its user details out.
+        [Fact]
+        public void SupportLinkGoesOverHttpsAndKeepsItsDetailsOutOfTheLog()
+        {
+            Start(NewDataDir());
+            Click("TopPanel/SettingsMenu");
+            Click("TopPanel/SettingsDropDown/AboutButton");
+            string[] log = Logged(() => Click(InPopup("Buttons/SupportLinkButton"))).Split('\n');
+            string field = "ticket_fields_22273991=" + MainScript.gameData.user.serverId + "&";
+            Assert.StartsWith("OpenURL: https://", Assert.Single(log, l => l.Contains(field)));
+        }
+
         [Fact]
         public void FifteenQuickTapsOpenTheDebugWindowWithWhatTheGameKnows()
         {
@@ -105,6 +120,23 @@ namespace Game.Tests
             string text = info.GetComponent<tk2dTextMesh>().text;
             Assert.Contains("user: " + MainScript.gameData.user.serverId, text);
             Assert.Contains("balance: " + MainScript.gameData.user.coins, text);
+        }
+
+        // What the game logs while it does the action.
+        static string Logged(Action action)
+        {
+            var log = new System.IO.StringWriter();
+            System.IO.TextWriter console = Console.Out;
+            Console.SetOut(log);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return log.ToString();
         }
 
         static string BuyTitle()

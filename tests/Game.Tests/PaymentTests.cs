@@ -156,6 +156,18 @@ namespace Game.Tests
             Assert.Null(Shown());
         }
 
+        // A pause of the app (one 25 s frame) while the flash sale counts down: the sale still closes when its count ends.
+        [Fact]
+        public void FlashSaleClosesAtTheEndOfItsCountAfterAPause()
+        {
+            Start(NewDataDir());
+            OpenOffer();
+            Click(InPopup("CloseButton"));
+            Assert.IsType<OfferFlashSalePopup>(Shown());
+            EngineHost.RunFrames(1, 25f);
+            Assert.True(EngineHost.RunUntil(() => !(Shown() is OfferFlashSalePopup), 15f), "the flash sale did not close");
+        }
+
         // During a thematic promo its price list holds the offers' and the no-money popup's items too: closing the store
         // the promo opened shows the personal offer with its item, the game's requests go on (the slot bonus, the slot),
         // and a short balance's no-money popup shows its buy row in the double-buy view.

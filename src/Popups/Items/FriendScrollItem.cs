@@ -100,6 +100,7 @@ namespace Popups.Items {
             if (_itemButton != null) {
                 _itemButton.OnClick -= CollectItemClick;
             }
+            Destroy(_customTexture);
             base.OnDestroy ();
         }
     }

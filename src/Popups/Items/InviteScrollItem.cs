@@ -92,6 +92,7 @@ namespace Popups.Items {
             if (_itemButton != null) {
                 _itemButton.OnClick -= InviteItemClick;
             }
+            Destroy(_customTexture);
             base.OnDestroy ();
         }
     }

@@ -37,6 +37,9 @@ namespace Popups.Items
 		}
 
 		public override void SetData(object data) {
+			if (pRatingItem != null) {
+				pRatingItem.userInfo.ItemUpdatedEvent -= AvatarHandler;
+			}
 			base.SetData(data);
 			_avatar.renderer.material.SetTexture("_MainTex", _defaultTexture);
 			_starsField.text = pRatingItem.rateValue.ToString();
@@ -59,13 +62,14 @@ namespace Popups.Items
 				if (MainScript.instance.userManager.LoadAvatarToTexture(_customTexture, pRatingItem.userInfo.userId)) {
 					_avatar.renderer.material.SetTexture("_MainTex", _customTexture);
 				} else {
+					pRatingItem.userInfo.ItemUpdatedEvent -= AvatarHandler;
 					pRatingItem.userInfo.ItemUpdatedEvent += AvatarHandler;
 				}
 			}
 		}
 
 		private void AvatarHandler(UserData.UserInfo userInfo) {
-			if (userInfo == pRatingItem.userInfo) {
+			if (userInfo == pRatingItem.userInfo && userInfo.avatarInCache) {
 				MainScript.instance.userManager.LoadAvatarToTexture(_customTexture, pRatingItem.userInfo.userId);
 				_avatar.renderer.material.SetTexture("_MainTex", _customTexture);
 				pRatingItem.userInfo.ItemUpdatedEvent -= AvatarHandler;
@@ -78,7 +82,10 @@ namespace Popups.Items
 		}
 
 		protected override void OnDestroy() {
-			pRatingItem.userInfo.ItemUpdatedEvent -= AvatarHandler;
+			if (pRatingItem != null) {
+				pRatingItem.userInfo.ItemUpdatedEvent -= AvatarHandler;
+			}
+			Destroy(_customTexture);
 			base.OnDestroy();
 		}
 

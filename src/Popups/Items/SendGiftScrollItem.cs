@@ -120,10 +120,11 @@ namespace Popups.Items
 
 		protected override void OnDestroy() {
 			OnDisable();
-			// The button fields exist only after InitContent has run.
+			// The button fields and the texture exist only after InitContent has run.
 			if (ContentInitiated) {
 				_selectButton.OnClick -= SelectButtonClick;
 				_removeButton.OnClick -= RemoveButtonClick;
+				Destroy(_customTexture);
 			}
 			base.OnDestroy();
 		}

@@ -49,8 +49,8 @@ namespace Popups.Windows
 			switch (uiItem.gameObject.name) {
 				case "SupportLinkButton":
 					// The support form is opened prefilled through query parameters that carry
-					// client and user details.
-					url = "http://support.ralrevo.com/anonymous_requests/new/?";
+					// client and user details, so it goes over https.
+					url = "https://support.ralrevo.com/anonymous_requests/new/?";
 					string fieldAlias1 = "ticket_fields_22255872";
 					string fieldAlias2 = "ticket_fields_22273981";
 					string fieldAlias3 = "ticket_fields_22273991";
@@ -74,7 +74,8 @@ namespace Popups.Windows
 					url += "&" + fieldAlias9 + "=" + MainScript.gameData.user.money;
 					url += "&" + fieldAlias10 + "=" + MainScript.gameData.user.socialId;
 					url += "&" + fieldAlias11 + "=mobile";
-					Debug.Log("SUPPORT URL:\n" + url);
+					// Only the page is logged, not the user details in its query.
+					Debug.Log("SUPPORT URL:\n" + url.Split('?')[0]);
 					type = "support";
 					break;
 				case "TermsButton":

@@ -128,8 +128,8 @@ namespace Popups.Windows {
         }
 
         /// <summary>
-        /// This stays subscribed after it runs, so every later ListReadyEvent rebuilds the list and
-        /// subscribes collectEvent again.
+        /// This stays subscribed after it runs, so every later ListReadyEvent rebuilds the list; each
+        /// gift's collectEvent keeps a single subscription.
         /// </summary>
         private void GiftsListReadyHandler(bool appFriends) {
             if (appFriends) {
@@ -140,6 +140,7 @@ namespace Popups.Windows {
 
                     for (int i = 0; i < _gifts.Count; i++) {
                         dataList.Add(_gifts[i]);
+                        _gifts[i].collectEvent -= CollectItemHandler;
                         _gifts[i].collectEvent += CollectItemHandler;
                     }
 

@@ -58,9 +58,9 @@ namespace Popups.Windows {
 
         protected override void OnDestroy() {
             if (_logOutButtonFB != null) {
-                // Only the FB button is unsubscribed here, even when the OK button was the one
-                // subscribed.
+                // Both buttons are unsubscribed, whichever was the one subscribed.
                 _logOutButtonFB.OnClick -= LogOutBtnClickHandler;
+                _logOutButtonOK.OnClick -= LogOutBtnClickHandler;
             }
             if (_cancelButton != null) {
                 _cancelButton.OnClick -= ClosedByCancel;

@@ -52,20 +52,21 @@ namespace Popups.Windows {
 
         private void LoginFacebookClick() {
             TrackersModel.Instance.DoSimpleTrack("besocial:popup:fb_connect", new Hashtable() { { "instead_of", _castedData.requestedPopupData.type } }, "lobby");
-            // This subscribes again on every click. Each login result removes one subscription.
+            // The buttons stay off until the login result, so each login subscribes once.
+            SetButtonsEnabled(false);
             MainScript.instance.loginFailedEvent += SocialLoginHandler;
             MainScript.instance.SocialLogin("fb");
         }
 
         private void LoginOKClick() {
             TrackersModel.Instance.DoSimpleTrack("besocial:popup:ok_connect", new Hashtable() { { "instead_of", _castedData.requestedPopupData.type } }, "lobby");
+            SetButtonsEnabled(false);
             MainScript.instance.loginFailedEvent += SocialLoginHandler;
             MainScript.instance.SocialLogin("ok");
         }
 
         /// <summary>
-        /// On a failed login the buttons are turned back on. SetButtonsEnabled(false) is never
-        /// called in this code.
+        /// On a failed login the buttons, turned off by the click, are turned back on.
         /// </summary>
         private void SocialLoginHandler(bool authorized) {
             MainScript.instance.loginFailedEvent -= SocialLoginHandler;

@@ -114,8 +114,9 @@ namespace Popups.Windows
 		private void TickTimeHandler(int count)
 		{
 			// At most one sector and one second are consumed per tick; the deadlines advance by
-			// fixed steps, so lag is caught up over following ticks.
-			if (Time.realtimeSinceStartup > _disableSectorTime)
+			// fixed steps, so lag is caught up over following ticks. Once every sector is dimmed
+			// only the seconds go on.
+			if (_timerSectors.Count > 0 && Time.realtimeSinceStartup > _disableSectorTime)
 			{
 				_timerSectors[0].Find("SectorGlow").gameObject.SetActive(false);
 				tk2dSprite component = _timerSectors[0].Find("SectorSprite").GetComponent<tk2dSprite>();

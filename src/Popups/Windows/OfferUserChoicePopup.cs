@@ -18,8 +18,8 @@ namespace Popups.Windows
 			string[] array = new string[3] { "gold-1", "gold-2", "gold-3" };
 			for (int i = 0; i < _currentPaymentItems.Count; i++)
 			{
-				// Offer objects are named from index 0; a missing child is skipped but its item
-				// stays in the list.
+				// Offer objects are named from index 0; a missing child is skipped, and a null in its
+				// place keeps each button at its item's index.
 				Transform transform = base.transform.Find("Offer" + i);
 				if (transform != null)
 				{
@@ -38,13 +38,16 @@ namespace Popups.Windows
 					component.OnClickUIItem += BuyButtonClick;
 					_buyButtons.Add(component);
 				}
+				else
+				{
+					_buyButtons.Add(null);
+				}
 			}
 		}
 
 		private void BuyButtonClick(tk2dUIItem uiItem)
 		{
-			// Button list index maps to item index only while no Offer child was skipped; a skip
-			// shifts later items.
+			// Button list index is the item index; a skipped Offer child holds a null there.
 			BuyItem(_currentPaymentItems[_buyButtons.IndexOf(uiItem)]);
 		}
 
@@ -54,7 +57,10 @@ namespace Popups.Windows
 			{
 				foreach (tk2dUIItem buyButton in _buyButtons)
 				{
-					buyButton.OnClickUIItem -= BuyButtonClick;
+					if (buyButton != null)
+					{
+						buyButton.OnClickUIItem -= BuyButtonClick;
+					}
 				}
 			}
 			base.OnDestroy();

@@ -55,9 +55,9 @@ namespace Popups.Windows
 			if ( activeMenu.commonItems.Count > 0 ) {
 				_items[0] = _buyItemTemplate;
 				
-				// Always fills two rows, so the menu needs at least two common items or indexing
-				// throws; with none, both rows stay null.
-				for( int i = 0; i < 2; i++ ) {
+				// Fills up to two rows, one per common item; with one item the second row stays null,
+				// with none both do.
+				for( int i = 0; i < 2 && i < activeMenu.commonItems.Count; i++ ) {
 					if ( _items[i] == null ) {
 						_items[i] = GOUtils.CloneGameObject( _buyItemTemplate.gameObject, _buyItemTemplate.transform.position.x, _buyItemTemplate.transform.position.y - i * 0.9f, _buyItemTemplate.transform.position.z, false).GetComponent<Popups.Items.QuickBuyItem>();
 						_items[i].gameObject.SetActive( true );
@@ -139,7 +139,7 @@ namespace Popups.Windows
 			System.Collections.Hashtable hash = new System.Collections.Hashtable();
 			
 			for( int i = 0; i < _items.Length; i++ ) {
-				if ( _items[i].ItemData == itemToBuy ) {
+				if ( _items[i] != null && _items[i].ItemData == itemToBuy ) {
 					hash.Add( "position", i );
 				}
 			}

@@ -29,6 +29,7 @@ namespace Popups.Windows
 		private tk2dUIItem _rateUsButton;
 
 		private tk2dUIToggleButtonGroup _langButtons;
+		private UserData.UserInfo _playerInfo;
 
 
 		#region IDynamicTextContainer implementation
@@ -195,6 +196,7 @@ namespace Popups.Windows
 			else
 			{
                 Debug.Log("Player not ready: waiting for event");
+				_playerInfo = playerInfo;
 				playerInfo.ItemUpdatedEvent += PlayerInfoLoadedHandler;
 			}
 		}
@@ -239,6 +241,10 @@ namespace Popups.Windows
 			if (_okLoginButton != null)
 			{
 				_okLoginButton.OnClick -= LoginOKClick;
+			}
+			if (_playerInfo != null)
+			{
+				_playerInfo.ItemUpdatedEvent -= PlayerInfoLoadedHandler;
 			}
 
 			if (_dynTextManager != null)

@@ -71,5 +71,12 @@ namespace Popups.Windows
             SpriteRenderer sr = transform.Find ("Circles/SlotIconMaskedSprite").GetComponent<SpriteRenderer> ();
             sr.material.SetTexture("_MainTex",_customTextureForIcon);
         }
+
+        protected override void OnDestroy()
+        {
+            // Removing a handler that was never added does nothing, so this is fine on every path.
+            GlobalResScript.instance.iconRes.iconLoadedEvent -= IconLoadedHandler;
+            base.OnDestroy();
+        }
     }
 }

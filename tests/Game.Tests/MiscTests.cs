@@ -11,8 +11,9 @@ namespace Game.Tests
 {
     public class MiscTests
     {
-        // The top panel's rating button asks a guest to log in, and shows a player the game board, asked for each time
-        // it opens: the server's best scores, the player first.
+        // The top panel's rating button asks a guest to log in (a login button takes one tap until the result), and shows a
+        // player the game board, asked for each time it opens (closed before the reply, with no exception): the server's
+        // best scores, the player first.
         [Fact]
         public void RatingButtonAsksAGuestToLogInAndShowsAPlayerTheBoard()
         {

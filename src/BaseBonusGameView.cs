@@ -11,7 +11,7 @@ public class BaseBonusGameView : MonoBehaviour {
 	protected float _bet;
 	protected HintController _hint;
 	protected HintController _totalWinHint;
-	protected float _totalWin = 0f;
+	protected double _totalWin = 0f;
 
     private string _winText;
 

@@ -250,9 +250,16 @@ public class HouseOfWondersBonusGame : BaseBonusGameView, IDynamicTextContainer
 	}
 	
 	private void DisplayOtherResults() {
-		// "positions" lists the other three boxes in order, skipping the selected one, so
-		// resultIndex advances only for shown boxes.
+		// "positions" holds all four box values, the won one among them: its first match is taken
+		// out, and the other three fill the other boxes in order, so resultIndex advances only for
+		// shown boxes.
 		JSONArray resultPack = reply[0].AsObject["positions"].AsArray;
+		for (int j = 0; j < resultPack.Count; j++) {
+			if (resultPack[j].AsInt == reply[0].AsObject["got"].AsInt) {
+				resultPack.Remove(j);
+				break;
+			}
+		}
 		int resultIndex = 0;
 		
 		for(int i = 0; i < 4; i++) {

@@ -99,7 +99,7 @@ public class PippiesBonusGameView : BaseBonusGameView, IDynamicTextContainer
         _chestPositions = new float[a.Count];
         for (int k = 0; k < a.Count; k++)
         {
-            _chestPositions[k] = a[k].AsInt;
+            _chestPositions[k] = a[k].AsFloat;
         }
 
 

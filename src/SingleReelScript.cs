@@ -141,12 +141,12 @@ public class SingleReelScript : AdvancedMonoBehaviour
                 this._spritesInReel[i].transform.localPosition.x, 
                 iconMatrixY, this._spritesInReel[i].transform.localPosition.z, (int)DisplayLayers.MainSlotIcons);
 
-            // The upper bound of the int Random.Range is exclusive, so the last entry of the list
-            // is never picked.
-            addedIndex = Random.Range(0, shuffledIcons.Count-1);
+            // The upper bound of the int Random.Range is exclusive, so any entry of the list can be
+            // picked.
+            addedIndex = Random.Range(0, shuffledIcons.Count);
             currentIndex = shuffledIcons[addedIndex];
             // Removing the chosen value keeps icons in one reel distinct when fullIconsArray holds
-            // no repeats, so it needs at least one more entry than the reel has sprites.
+            // no repeats, so it needs at least as many entries as the reel has sprites.
             shuffledIcons.Remove(currentIndex);
 
             iconMatrixY += this._iconHeightUnits;
@@ -347,8 +347,7 @@ public class SingleReelScript : AdvancedMonoBehaviour
         this._currentReelUpdateHandler = null;
         float startPos = 0;
         Vector3 posit;
-        // The last sprite in the array is never repositioned.
-        for (int i = 0; i < this._spritesInReel.Length - 1; i++)
+        for (int i = 0; i < this._spritesInReel.Length; i++)
         {
             posit = this._spritesInReel[i].transform.localPosition;
             posit.y = startPos + i * this._iconHeightUnits;

@@ -196,7 +196,9 @@ public class SkyGuardiansBonusGame : BaseBonusGameView, IDynamicTextContainer
 
 		shotResultText.gameObject.SetActive(false);
 		_shotInProgress = false;
-		// Restarts the pulsing glow that a hit stopped; after a miss it is already running.
+		// Restarts the pulsing glow that a hit stopped; after a miss the running pulse is killed
+		// first, so only one loop goes on.
+		HOTween.Kill(this);
 		EnableTargetGlows();
 	}
 
@@ -204,6 +206,12 @@ public class SkyGuardiansBonusGame : BaseBonusGameView, IDynamicTextContainer
 	{
 		yield return new WaitForSeconds(2f);
 		transform.Find("SelectWeapon").gameObject.SetActive(false);
+		// Zero ammo leaves nothing to shoot: the round ends here and the targets keep ignoring clicks.
+		if(_targetResults.Count == 0)
+		{
+			endGame();
+			yield break;
+		}
 		InitTargets();
 	}
 	

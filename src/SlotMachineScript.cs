@@ -930,6 +930,8 @@ public class SlotMachineScript : GameScreenScript
 			}
 			ServerConnector.instance.ServerReply -= ServerEventHandler;
 			PopupManager.instance.PopupStatusEvent -= PopupStatusEventHandler;
+			PopupManager.instance.NoMorePopupsEvent -= NoMorePopupsEventHandler;
+			PopupManager.instance.NoMorePopupsEvent -= RequestBonusGame;
 			if(_bonusGame != null)
 			{
 				_bonusGame.OutgoingEvent -= FinishBonusGame;

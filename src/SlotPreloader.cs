@@ -127,6 +127,8 @@ public class SlotPreloader : AdvancedMonoBehaviour
 	{
 		// Removing a handler that was never added does nothing, so this is fine on every path.
 		GlobalResScript.instance.iconRes.iconLoadedEvent -= IconLoadedHandler;
+		GlobalResScript.instance.progressEvent -= ProgressHandler;
+		ServerConnector.instance.ServerReply -= SlotStateResponse;
 		base.OnDestroy ();
 	}
 }

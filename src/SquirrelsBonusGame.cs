@@ -165,10 +165,10 @@ public class SquirrelsBonusGame : BaseBonusGameView, IDynamicTextContainer{
 			int remindedWin = 0;
 			// Runs before the queue is drained so the remaining items show the real values still
 			// queued.
-			HighlightOtherItems();
+			HighlightOtherItems(clickedItem.transform);
 			while (_nuts.Count>0) {
-				// A jackpot left later in the queue still holds -1 here and lowers the sum.
-				remindedWin += Convert.ToInt32(_nuts[0]);
+				// A jackpot left later in the queue holds -1 here and adds nothing.
+				remindedWin += Math.Max(0, Convert.ToInt32(_nuts[0]));
 				_nuts.RemoveAt(0);
 			}
 			_totalWin += remindedWin*_bet;
@@ -182,7 +182,7 @@ public class SquirrelsBonusGame : BaseBonusGameView, IDynamicTextContainer{
 			}else {
 				SoundManager.Instance.playSfx("bonusLose");
 				flyObject = _breakerObject;
-				HighlightOtherItems();
+				HighlightOtherItems(clickedItem.transform);
 			}
 		}
 
@@ -194,12 +194,14 @@ public class SquirrelsBonusGame : BaseBonusGameView, IDynamicTextContainer{
 		Destroy(clickedItem.gameObject);
 	}
 
-	void HighlightOtherItems() {
+	void HighlightOtherItems(Transform pickedItem) {
 		Transform itemsTransform = transform.Find("Items");
 		int index = 0;
 		string amount = String.Empty;
 		float tempWin = 0f;
 		for (int i=0; i<itemsTransform.childCount; i++) {
+			// The picked item stays a child until it is destroyed; it takes no queued value.
+			if (itemsTransform.GetChild(i) == pickedItem) continue;
 			GameObject nut = _winTextMesh.gameObject.CloneGameObject(0f, 0f, 0f, true);
 			nut.SetActive(true);
 			nut.transform.parent = itemsTransform.GetChild(i);

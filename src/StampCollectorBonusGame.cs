@@ -279,7 +279,6 @@ public class StampCollectorBonusGame : BaseBonusGameView, IDynamicTextContainer 
             _hint.SetTextByIndex (1);
             _clickAvailable = true;
             SwitchToStampSelect ();
-            StartBlinkItems ();
         } else {
             endGame ();
         }

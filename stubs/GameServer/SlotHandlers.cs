@@ -224,7 +224,13 @@ namespace GameServer
                 return new JsonArray(new JsonObject { ["mult"] = mult, ["positions"] = Values(4) },
                     new JsonObject { ["got"] = new JsonArray(theme == "stampcollector" ? prize : units), ["positions"] = Values(theme == "bugsrace" ? 3 : 4) });
             case "houseofwonders":
-                var rounds = Enumerable.Range(0, 3).Select(_ => new JsonObject { ["got"] = rnd.Next(1, 11), ["positions"] = Values(3) }).ToArray();
+                // Each round's positions hold all four box values, the won one among them at a random place.
+                var rounds = Enumerable.Range(0, 3).Select(_ => {
+                    var box = Values(3);
+                    long won = rnd.Next(1, 11);
+                    box.Insert(rnd.Next(4), won);
+                    return new JsonObject { ["got"] = won, ["positions"] = box };
+                }).ToArray();
                 units = rounds.Sum(r => Num(r["got"]));
                 return new JsonArray(One("progress", new JsonArray(rounds)));
             case "icecreamtruck": case "seaside": case "geishasgarden": case "worms":

@@ -39,22 +39,25 @@ namespace Game.Tests
             Click(Tile(slot));
             Assert.True(EngineHost.RunUntil(() => GameObject.Find("SlotMachine") != null, 20f));
             EngineHost.RunFrames(2);
-            long before = 0, payout = 0;
+            long before = 0, payout = 0, bet = 0;
+            BonusGameResponse reply;
             ServerState((u, s) => u.Slots[slot].HasBonus = true);
             ServerConnector.ServerEventHandler spun = r => { if (r is SpinResponse) ServerState((u, s) => before = u.Coins); };
             ServerConnector.instance.ServerReply += spun;
             try
             {
-                Send(() => { Spin(); CloseAll(); }, r => r is BonusGameResponse);
+                reply = (BonusGameResponse)Send(() => { Spin(); CloseAll(); }, r => r is BonusGameResponse);
             }
             finally
             {
                 ServerConnector.instance.ServerReply -= spun;
             }
-            ServerState((u, s) => payout = u.Coins - before);
+            ServerState((u, s) => { payout = u.Coins - before; bet = u.Slots[slot].LastBet; });
             GameObject game = EngineHost.ActiveObjects().Single(go => go.GetComponent<CustomBonusGameStandalone>() != null);
             Assert.Null(GameObject.Find("SlotMachine"));
             EngineHost.RunFrames(2);
+            // House of wonders: each round's four box values.
+            var rounds = reply.resultNode[0]["progress"].Childs.Select(r => string.Join(",", r["positions"].Childs.Select(v => (v.AsInt * bet).ToString()).OrderBy(v => v))).ToList();
             for (int taps = 0; Shown() == null && taps < 150; taps++)
             {
                 var picks = game.GetComponentsInChildren<Transform>().Where(t => t.GetComponent<Collider2D>()?.enabled == true
@@ -62,9 +65,16 @@ namespace Game.Tests
                 if (picks.Length > 0)
                     Assert.True(Player.Scenes.Click(Path(picks[taps % picks.Length])));
                 EngineHost.RunSeconds(1.5f);
+                // Once all four boxes show their values, they are a round's.
+                string[] boxes = game.GetComponentsInChildren<tk2dTextMesh>().Where(t => t.name == "Points").Select(t => t.text.TrimStart('+')).OrderBy(v => v).ToArray();
+                if (boxes.Length == 4)
+                    Assert.Contains(string.Join(",", boxes), rounds);
             }
             Assert.IsType<BonusGameWinPopup>(Shown());
+            // Glows that blinked for the picks blink no more.
+            float[] glows = game.GetComponentsInChildren<tk2dSprite>(true).Where(g => g.name == "Glow").Select(g => g.color.a).ToArray();
             EngineHost.RunSeconds(2f);
+            Assert.Equal(glows, game.GetComponentsInChildren<tk2dSprite>(true).Where(g => g.name == "Glow").Select(g => g.color.a));
             Assert.Equal("$ " + StringUtils.GetStringWithSeparator(payout, 3, " "), Text(InPopup("WonAmount")));
             Click(InPopup("PopupActionButton"));
             Assert.True(EngineHost.RunUntil(() => GameObject.Find("SlotMachine") != null, 10f));

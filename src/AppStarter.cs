@@ -127,6 +127,9 @@ public class AppStarter : MonoBehaviour {
 				CopyStreamingAssets();
 			} else {
 				Debug.Log ("Error loading iteration: "+loadingStream.error+" //url "+loadingStream.url);
+				loadingStream.Dispose();
+				// The start goes on with the cache as it is; not marked copied, the next start copies again.
+				StreamingAssetsCopied();
 			}
 		}
 	}

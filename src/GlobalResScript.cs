@@ -128,8 +128,11 @@ public class GlobalResScript : AdvancedMonoBehaviour {
 					FileStream versionFile = File.OpenRead(slotCacheDir + "/version");
 					BinaryReader reader = new BinaryReader(versionFile);
 					
-					slotResourceVersion = reader.ReadString();
-					reader.Close();
+					try {
+						slotResourceVersion = reader.ReadString();
+					} finally {
+						reader.Close();
+					}
 				}
 				
 				if (slotResourceVersion != slotData.mobileResourceVersion) {
@@ -190,6 +193,8 @@ public class GlobalResScript : AdvancedMonoBehaviour {
 		currentRemoteLoadingId = slotId;
 		currentRemoteLoadingWWW = new WWW("http://cdn.slotgame.example/slots240/mobile/bundles/slots/"+slotId+"/"+OS_RES_CODE+"/resources.unity3d");
 		yield return currentRemoteLoadingWWW;
+		// Already ended and followed by the next download when WatchLoadingProcess saw its error.
+		if (currentRemoteLoadingId != slotId) yield break;
 		
 		StopCoroutine("WatchLoadingProcess");
 				
@@ -235,7 +240,7 @@ public class GlobalResScript : AdvancedMonoBehaviour {
 		while (!currentRemoteLoadingWWW.isDone) {
 			if (currentRemoteLoadingWWW.error != null) {
 				RemoveCurrentLoadingAndProceed();
-				yield return true;
+				yield break;
 			}
 			yield return new WaitForSeconds(0.5f);
 		}
@@ -300,7 +305,7 @@ public class GlobalResScript : AdvancedMonoBehaviour {
 					} else {
 						Debug.Log("LOAD ERROR: " + resourceObjectLoader.url +"\n"+ resourceObjectLoader.error);
 						
-						InternalObjectExtracted();
+						LoadSlotPrefabs();
 					}
 					
 					break;
@@ -381,6 +386,12 @@ public class GlobalResScript : AdvancedMonoBehaviour {
 	private void ExtractPrefabIteration () {
 		Debug.Log("Start extract prefab: ["+extractPrefabs[0]+"], part from global: "+extractIteration);
 		
+		if (resourceObjectLoader.assetBundle == null) {
+			// The asset failed to load: each part takes its default.
+			resourceObjectExtractor = null;
+			InternalObjectExtracted();
+			return;
+		}
 		resourceObjectExtractor = resourceObjectLoader.assetBundle.LoadAsync(extractPrefabs[0], typeof(GameObject));
 		DispatchProgress(0.0f, extractIteration, totalParts);
 		

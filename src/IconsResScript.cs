@@ -123,6 +123,8 @@ public class IconsResScript :AdvancedMonoBehaviour {
 			if (saveToCache)
 			{
 				string fileName = "lobbyIcon_v2.png";
+				// A slot never added from cache has no folder yet.
+				Directory.CreateDirectory(AppInitializer.SLOTS_CACHE_PATH+"/"+slotId);
 				FileStream cacheFile = File.OpenWrite(AppInitializer.SLOTS_CACHE_PATH+"/"+slotId+"/"+fileName);
 				cacheFile.Write(request.bytes, 0, request.bytes.Length);
 				cacheFile.Close();

@@ -9,11 +9,9 @@ public class LoginRequest : ServerRequest {
 		string sn = string.Empty;
 		string userId = null;
 
-		if (MainScript.instance.activeSocialGate != null) {
-			if (MainScript.instance.activeSocialGate.IsLoggedIn()) {
-				userId = MainScript.instance.activeSocialGate.GetUserId();
-				sn = MainScript.instance.activeSocialGate.SNCode;
-			}
+		if (MainScript.instance.activeSocialGate != null && MainScript.instance.activeSocialGate.IsLoggedIn()) {
+			userId = MainScript.instance.activeSocialGate.GetUserId();
+			sn = MainScript.instance.activeSocialGate.SNCode;
 		} else {
 			// Если анонимный (loggin off) юзер - в сервер уходит пустая строка и сервер присваивает id автоматом, кроме случаев, когда
 			// id можно прочитать из файла на удалении

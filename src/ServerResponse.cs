@@ -33,7 +33,10 @@ public abstract class ServerResponse {
         ProcessStringJSON(jsonString);
 
         _rawReply = JSON.JsonDecode(jsonString) as Hashtable;
-        if(_rawReply.ContainsKey("status")) {
+        if(_rawReply == null) {
+            // Not a JSON object (an error page, say): a failed status.
+            _status = -1;
+        } else if(_rawReply.ContainsKey("status")) {
             _status = ParseInt(_rawReply["status"]);
         } else {
             Debug.LogWarning("!!!!!! Setting default status 0");

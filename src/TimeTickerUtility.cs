@@ -52,12 +52,15 @@ public class TimeTickerUtility : MonoBehaviour {
 	}	
 	
 	private void DispatchCallbacks() {
-		foreach(TimeTickHandler event_t in _tickHandlers){
+		// A copy, so a handler may add or remove handlers while they are called.
+		foreach(TimeTickHandler event_t in new List<TimeTickHandler>(_tickHandlers)){
 			event_t(_count);
 		}
 	}
 	
 	private void StartTickCoroutine() {
+		// One tick coroutine at a time: a running one is replaced.
+		StopCoroutine ("TickCoroutine");
 		StartCoroutine ("TickCoroutine");
 	}
 	
@@ -80,8 +83,8 @@ public class TimeTickerUtility : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Disabling a MonoBehaviour stops its coroutines, so the tick is started again when
-	/// re-enabled.
+	/// Deactivating the object stops its coroutines (disabling only the component does not), so the
+	/// tick is started again when re-enabled.
 	/// </summary>
 	void OnEnable () {
 		if(_autoRestartOnEnable && _running) {

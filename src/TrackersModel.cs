@@ -42,6 +42,12 @@ public class TrackersModel : MonoBehaviour
 
     private void Awake()
     {
+        // The scene loaded again brings a second copy: the first one stays for the whole run.
+        if (_instance != null && _instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
         PLATFORM_CODE = "android";
         // Defaults to 1, so the first login ever is reported as 1 before CountLogin raises it.
         _appLoginCount = PlayerPrefs.GetInt("appLoginCount", 1);

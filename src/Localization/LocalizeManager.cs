@@ -34,11 +34,14 @@ namespace Localization{
 			if (File.Exists(langFilePath)){
 				FileStream stream = File.OpenRead(langFilePath);
 				BinaryReader reader = new BinaryReader(stream);
-				// The file holds one length-prefixed BinaryWriter string. Any value other than
-				// "ru" selects English.
-				_currentDictionary = (reader.ReadString().Equals(LANG_RU) ? _ruDictionary : _enDictionary);
-				Debug.Log("Manual selected lang: " + _currentDictionary.lang);
-				reader.Close();
+				try {
+					// The file holds one length-prefixed BinaryWriter string. Any value other than
+					// "ru" selects English.
+					_currentDictionary = (reader.ReadString().Equals(LANG_RU) ? _ruDictionary : _enDictionary);
+					Debug.Log("Manual selected lang: " + _currentDictionary.lang);
+				} finally {
+					reader.Close();
+				}
 			} else {
 				//fallback
 				_currentDictionary = (Application.systemLanguage.ToString().Equals("Russian") ? _ruDictionary : _enDictionary);

@@ -126,6 +126,15 @@ namespace UserData
             {
                 return _usersCache[userId];
             }
+            // A queued or requested id keeps its instance, which the reply makes ready.
+            if (_pendingUsers.ContainsKey(userId))
+            {
+                return _pendingUsers[userId];
+            }
+            if (_usersInProgress.ContainsKey(userId))
+            {
+                return _usersInProgress[userId];
+            }
 
             UserInfo newUser = new UserInfo(userId);
 

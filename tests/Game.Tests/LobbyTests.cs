@@ -162,6 +162,7 @@ namespace Game.Tests
         [InlineData(500, "", 3)]
         [InlineData(200, "", 1)]
         [InlineData(200, "{\"status\":5}", 1)]
+        [InlineData(200, "<html>Bad gateway</html>", 1)]
         public void FailedRequestShowsNoConnectionAndItsButtonLogsInAgain(int code, string body, int attempts)
         {
             Start(NewDataDir());

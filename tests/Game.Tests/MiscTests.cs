@@ -12,7 +12,7 @@ namespace Game.Tests
     public class MiscTests
     {
         // The top panel's rating button asks a guest to log in, and shows a player the game board, asked for each time
-        // it opens: the server's best scores, the player first.
+        // it opens: the server's best scores, the player first, each row's name once the network has answered for it.
         [Fact]
         public void RatingButtonAsksAGuestToLogInAndShowsAPlayerTheBoard()
         {
@@ -39,6 +39,10 @@ namespace Game.Tests
             Assert.Equal(scores, list.Select(r => r.rateValue));
             Assert.Equal(Enumerable.Range(1, scores.Length), list.Select(r => r.place));
             Assert.Equal(FB.UserId, list[0].userInfo.userId);
+            // The user manager's batches wait for five seconds of the phone's clock without new ids.
+            EngineHost.RunRealTime(6f);
+            EngineHost.RunSeconds(10f);
+            Assert.DoesNotContain(Shown().GetComponentsInChildren<tk2dTextMesh>(), t => t.text == "loading...");
         }
 
         // The missions' leaderboard button asks a guest to log in, and shows a social player the slot's

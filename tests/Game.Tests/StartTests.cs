@@ -24,6 +24,12 @@ namespace Game.Tests
                 Assert.Equal(user.Level, game.user.level.id);
             }
             Assert.Contains(game.slotList, s => s.id == 3);
+
+            // An update whose package's assets cannot be read starts on the cached ones.
+            PlayerPrefs.SetString("STREAMING_CACHE_VERSION", "2.0.8");
+            PlayerPrefs.SetInt("DontShowConnectOnStart", 1);
+            PlayerPrefs.Save();
+            Start(data, assets: NewDataDir());
         }
     }
 }

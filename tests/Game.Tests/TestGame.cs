@@ -32,8 +32,9 @@ namespace Game.Tests
         }
 
         // Starts the game as the Player does, on dataDir, and runs it until the lobby is loaded (or until `until`); with fb,
-        // the phone's Facebook user has logged in there before (the SDK keeps that login in the data folder).
-        public static void Start(string dataDir, Func<bool> until = null, bool fb = false)
+        // the phone's Facebook user has logged in there before (the SDK keeps that login in the data folder); `assets` is
+        // another package's streaming assets folder.
+        public static void Start(string dataDir, Func<bool> until = null, bool fb = false, string assets = null)
         {
             _ = Server;
             // A fresh app process: the game's statics start over.
@@ -47,7 +48,7 @@ namespace Game.Tests
             typeof(FB).GetProperty("isInitCalled").SetValue(null, false);
             typeof(FB).GetProperty("IsLoggedIn").SetValue(null, false);
             EngineHost.Reset();
-            EngineHost.Configure(dataDir, FindStreamingAssets());
+            EngineHost.Configure(dataDir, assets ?? FindStreamingAssets());
             if (fb)
                 FB.Login("", r => { });
             Player.Scenes.Register();

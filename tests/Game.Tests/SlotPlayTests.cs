@@ -20,7 +20,7 @@ namespace Game.Tests
             Assert.Equal("SlotScene", Application.loadedLevelName);
             Assert.Equal(3, GlobalResScript.instance.currentSlotRes.slotId);
             Assert.Equal(5, GameObject.Find("SlotMachine").GetComponentsInChildren<SingleReelScript>().Length);
-            Assert.Equal((Catalog.Bets(1).Last() * 25).ToString(), Text(Panel + "BetPanel/BetText"));
+            Assert.Equal((Catalog.Bets(1).Last() * Catalog.Lines25).ToString(), Text(Panel + "BetPanel/BetText"));
             Assert.Equal("2", Text(Panel + "SlotProgress/LevelDisplay/LevelValue"));
             Assert.Equal((2, Catalog.SlotTarget(1), Catalog.SlotTarget(2)), (Slot.levelData.id, Slot.levelData.startPoints, Slot.levelData.targetPoints));
             Assert.True(Player.Scenes.Find("TopPanel/LobbyButton") != null);
@@ -204,12 +204,12 @@ namespace Game.Tests
             Click(InPopup("CloseButton"));
             Assert.IsType<Popups.Windows.UserLevelUpPopup>(Shown());
             Assert.Equal("2", Text(InPopup("UserLevelText")));
-            Assert.Equal("1 " + Catalog.UserLevelCoins(2) + " " + Catalog.Bets(2).Last() * 25, Awards());
+            Assert.Equal("1 " + Catalog.UserLevelCoins(2) + " " + Catalog.Bets(2).Last() * Catalog.Lines25, Awards());
             Assert.Equal((2, Catalog.UserTarget(1), Catalog.UserTarget(2)), (Guest.level.id, Guest.level.startPoints, Guest.level.targetPoints));
             Click(InPopup("CloseButton"));
             Assert.Null(Shown());
             Assert.Equal("2", Text(Panel + "SlotProgress/LevelDisplay/LevelValue"));
-            Assert.Equal((Catalog.Bets(2).Last() * 25).ToString(), Text(Panel + "BetPanel/BetText"));
+            Assert.Equal((Catalog.Bets(2).Last() * Catalog.Lines25).ToString(), Text(Panel + "BetPanel/BetText"));
         }
 
         static string Awards() => string.Join(" ", Enumerable.Range(0, 3).Select(i => Text(InPopup("AwardsContainer/Awards_" + i))));
@@ -226,7 +226,7 @@ namespace Game.Tests
             BetScrollItem lower = Player.Scenes.Find(scroll).GetComponentsInChildren<BetScrollItem>().First(i => !i.Locked && i.BetValue < Slot.Bets.CurrentBet);
             Assert.True(EngineHost.Tap(Player.Scenes.Find(scroll), lower.transform.position));
             EngineHost.RunSeconds(1f);
-            Assert.Equal((lower.BetValue * 25).ToString(), Text(Panel + "BetPanel/BetText"));
+            Assert.Equal((lower.BetValue * Catalog.Lines25).ToString(), Text(Panel + "BetPanel/BetText"));
             Click(Panel + "OpenBetButton");
             EngineHost.RunSeconds(0.5f);
             float bottom = Player.Scenes.Find(scroll + "/MinMaskObject").renderer.bounds.max.y;

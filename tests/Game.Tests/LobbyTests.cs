@@ -244,7 +244,7 @@ namespace Game.Tests
                 GameServer.User u = Server.Store.Users[Game.user.serverId];
                 u.Level = 2;
                 u.Slots[9].Level = 2;
-                u.Slots[9].NextBonusAt = GameServer.Server.Now() + 3600;
+                u.Slots[9].NextBonusAt = GameServer.Server.Now() + GameServer.Catalog.BonusPeriod;
             }
             PlayerPrefs.SetInt("DontShowConnectOnStart", 1);
             PlayerPrefs.Save();

@@ -32,7 +32,7 @@ namespace Player
             Scenes.Register();
             Application.LoadLevel("StartupScene");
             if (clicks.Count > 0)
-                new GameObject("Clicks").AddComponent<Clicker>().paths = clicks;
+                new GameObject("Clicks").AddComponent<Clicker>().steps = clicks;
             EngineHost.RunRealTime(seconds);
             PrintScreen();
         }
@@ -63,7 +63,7 @@ namespace Player
     // A hold keeps the pointer still for S seconds; a drag moves it by DX,DY screen units over 0.2 seconds.
     public class Clicker : MonoBehaviour
     {
-        public List<string[]> paths;
+        public List<string[]> steps;
         float waitUntil, pressedAt = -1;
         bool moved;
         Vector3 start, move;
@@ -75,9 +75,9 @@ namespace Player
 
         void Update()
         {
-            if (paths.Count == 0 || Time.realtimeSinceStartup < waitUntil)
+            if (steps.Count == 0 || Time.realtimeSinceStartup < waitUntil)
                 return;
-            string[] step = paths[0];
+            string[] step = steps[0];
             float now = Time.realtimeSinceStartup;
             if (step[0] == "--wait")
                 waitUntil = now + Program.Number(step[1]);
@@ -113,7 +113,7 @@ namespace Player
                 moved = false;
                 Console.WriteLine("Player: released " + step[1] + (step[0] == "--drag" ? " moved by " + step[2] : ""));
             }
-            paths.RemoveAt(0);
+            steps.RemoveAt(0);
         }
     }
 }

@@ -74,10 +74,8 @@ public class ServerConnector : AdvancedMonoBehaviour
         ServerRequest.INIT_SERVER_ROOT = ServerRequest.WEB_PREFIX + ServerDomainString + ServerRequest.WEB_SUFFIX;
         ServerRequest.CURRENT_SERVER_ROOT = ServerRequest.WEB_PREFIX + ServerDomainString + ServerRequest.WEB_SUFFIX;
 
-        InitRequest tempInitRequest = new InitRequest();
-
         // The init request is the first thing queued after the headers are set.
-        SendRequest(tempInitRequest);
+        SendRequest(new InitRequest());
 
 	}
 
@@ -228,25 +226,19 @@ public class ServerConnector : AdvancedMonoBehaviour
     //******************************************************************************
     public void Login()
     {
-        LoginRequest tempRequest = new LoginRequest();
-
-        SendRequest(tempRequest);
+        SendRequest(new LoginRequest());
     }
 
 
     public void GetSlotState()
     {
-        SlotStateRequest tempRequest = new SlotStateRequest();
-
-        SendRequest(tempRequest);
+        SendRequest(new SlotStateRequest());
 
     }
 
     public void CollectSlotBonus(ArrayList slotIds)
     {
-        SlotBonusRequest tempRequest = new SlotBonusRequest(slotIds);
-
-        SendRequest(tempRequest);
+        SendRequest(new SlotBonusRequest(slotIds));
     }
 
     /// <summary>
@@ -254,33 +246,29 @@ public class ServerConnector : AdvancedMonoBehaviour
     /// </summary>
     public void RequestSpin(int bet, bool asFreeSpin = false)
     {
-        ServerRequest tempRequest = null;
+        ServerRequest request = null;
 
         if (asFreeSpin)
         {
-            tempRequest = new FreeSpinRequest();
+            request = new FreeSpinRequest();
         }
         else
         {
-            tempRequest = new SpinRequest(bet);
+            request = new SpinRequest(bet);
         }
         
-        SendRequest(tempRequest);
+        SendRequest(request);
 
     }
 
     public void RequestBonusGame()
     {
-        BonusGameRequest bonusGameRequest = new BonusGameRequest();
-
-        SendRequest(bonusGameRequest);
+        SendRequest(new BonusGameRequest());
     }
 
     public void RequestWheelSpin()
     {
-        WheelSpinRequest wheelSpinRequest = new WheelSpinRequest();
-
-        SendRequest(wheelSpinRequest);
+        SendRequest(new WheelSpinRequest());
     }
 
 }

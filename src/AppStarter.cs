@@ -276,14 +276,14 @@ public class AppStarter : MonoBehaviour {
     }
 
     private void CheckVersionHandler(ServerResponse response) {
-        CheckVersionResponse cvr = response as CheckVersionResponse;
-        if (cvr != null) {
+        CheckVersionResponse versionResponse = response as CheckVersionResponse;
+        if (versionResponse != null) {
             _serverConnector.ServerReply -= CheckVersionHandler;
-            if (cvr.needUpdate) {
-                if (cvr.criticalUpdate) {
+            if (versionResponse.needUpdate) {
+                if (versionResponse.criticalUpdate) {
                     PopupManager.instance.AddPopup(new NeedUpdatePopupData());
                 } else {
-                    InitServerDoneBetterUpdate(cvr.updateToVersion, _checkVersionPlace);
+                    InitServerDoneBetterUpdate(versionResponse.updateToVersion, _checkVersionPlace);
                 }
             } else {
                 Debug.Log("CHECK VERSION: ACTUAL");
@@ -324,13 +324,13 @@ public class AppStarter : MonoBehaviour {
             BackgroundScript.instance.showPreloader = false;
             _serverConnector.ServerReply -= InitServerHandler;
 
-            InitResponse r = response as InitResponse;
-            if (r.needUpdate) {
+            InitResponse initResponse = response as InitResponse;
+            if (initResponse.needUpdate) {
                 // NEED UPDATE CURRENT VERSION
-                if (r.criticalUpdate) {
+                if (initResponse.criticalUpdate) {
                     InitServerDoneNeedUpdate();
                 } else {
-                    InitServerDoneBetterUpdate(r.updateToVersion, "startup");
+                    InitServerDoneBetterUpdate(initResponse.updateToVersion, "startup");
                 }
             } else {
                 // AND READY TO GO
@@ -352,12 +352,12 @@ public class AppStarter : MonoBehaviour {
     private void BetterUpdatePopupStatusHandler(PopupData popupData, bool statusOpen) {
         if (popupData is BetterUpdatePopupData && !statusOpen) {
             PopupManager.instance.PopupStatusEvent -= BetterUpdatePopupStatusHandler;
-            BetterUpdatePopupData bupd = popupData as BetterUpdatePopupData;
-            if (bupd.ignoreThatVersion) {
-                PlayerPrefs.SetString(IGNORE_VERSION_KEY, bupd.newVersion);
+            BetterUpdatePopupData updatePopupData = popupData as BetterUpdatePopupData;
+            if (updatePopupData.ignoreThatVersion) {
+                PlayerPrefs.SetString(IGNORE_VERSION_KEY, updatePopupData.newVersion);
                 PlayerPrefs.Save();
             }
-            if (bupd.place.Equals("startup")) {
+            if (updatePopupData.place.Equals("startup")) {
                 InitServerDoneLaunchApp();
             }
         }
@@ -414,9 +414,9 @@ public class AppStarter : MonoBehaviour {
         BackgroundScript.instance.showPreloader = true;
         if (restartEvent != null) {
             restartEvent.Invoke();
-            Delegate[] dll = restartEvent.GetInvocationList();
-            foreach (OnAppRestartDelegate dl in dll) {
-                restartEvent -= dl;
+            Delegate[] handlers = restartEvent.GetInvocationList();
+            foreach (OnAppRestartDelegate handler in handlers) {
+                restartEvent -= handler;
             }
         }
         PaymentManager.instance.DisableOffer(0);

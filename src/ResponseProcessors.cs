@@ -20,8 +20,7 @@ public class ResponseProcessors
 			int serverTime = System.Convert.ToInt32 (serverInfo ["time"]);
 			int deviceTime = (int)System.DateTime.UtcNow.Subtract (new System.DateTime (1970, 1, 1)).TotalSeconds;
 			// E.g. server 1000, device 970 gives a delta of +30.
-			int delta = serverTime - deviceTime;
-			serverDeltaTime = delta;
+			serverDeltaTime = serverTime - deviceTime;
 		}
 		
 	}
@@ -209,13 +208,13 @@ public class ResponseProcessors
 		Hashtable userObj = GetHashChild (response, "user");
 		if (userObj != null) {
 		}
-		ArrayList exampleRatingObj = GetArrayChild (response, "board");
-		if (exampleRatingObj != null) {
+		ArrayList globalRatingObj = GetArrayChild (response, "board");
+		if (globalRatingObj != null) {
 			// The board is rebuilt from scratch on each reply; a reply without "board" keeps the
 			// old list.
 			MainScript.instance.ratingManager.globalRating.Clear ();
-			for (int i=0; i<exampleRatingObj.Count; i++) {
-				MainScript.instance.ratingManager.globalRating.Add(RatingItem.CreateFromHashtable(exampleRatingObj[i] as Hashtable));
+			for (int i=0; i<globalRatingObj.Count; i++) {
+				MainScript.instance.ratingManager.globalRating.Add(RatingItem.CreateFromHashtable(globalRatingObj[i] as Hashtable));
 			}
 		}
 	}
@@ -236,23 +235,23 @@ public class ResponseProcessors
 
 	public static void ProcessGifts (Hashtable response)
 	{
-		ArrayList getList = GetArrayChild (response, "gifts");
-		if (getList != null) {
-			Debug.Log("Gifts received: "+getList.Count);
-			List<ReceivedGiftItemData> giftArray = MainScript.instance.friendsManager.receivedGifts;
-			Debug.Log("Gifts before update: "+giftArray.Count);
+		ArrayList giftList = GetArrayChild (response, "gifts");
+		if (giftList != null) {
+			Debug.Log("Gifts received: "+giftList.Count);
+			List<ReceivedGiftItemData> receivedGifts = MainScript.instance.friendsManager.receivedGifts;
+			Debug.Log("Gifts before update: "+receivedGifts.Count);
 			List<string> recievedIds = new List<string>();
 			// Gifts are matched by id, so a gift already held is not added twice; gifts absent
 			// from this reply are kept.
-			for (int i=0; i<getList.Count; i++) {
-				string giftId = System.Convert.ToString((getList[i] as Hashtable)["id"]);
+			for (int i=0; i<giftList.Count; i++) {
+				string giftId = System.Convert.ToString((giftList[i] as Hashtable)["id"]);
 				recievedIds.Add(giftId);
-				ReceivedGiftItemData gift = giftArray.Find(x => x.id == giftId);
+				ReceivedGiftItemData gift = receivedGifts.Find(x => x.id == giftId);
 				if (gift == null) {
-					giftArray.Add(ReceivedGiftItemData.CreateFromHashtable(getList[i] as Hashtable));
+					receivedGifts.Add(ReceivedGiftItemData.CreateFromHashtable(giftList[i] as Hashtable));
 				}
 			}
-			Debug.Log("Gifts after update: "+giftArray.Count);
+			Debug.Log("Gifts after update: "+receivedGifts.Count);
 		}
 	}
 
@@ -279,10 +278,10 @@ public class ResponseProcessors
 
 	public static void ProcessCollectGiftRespounce (Hashtable response)
 	{
-		ArrayList getList = GetArrayChild (response, "giftCollected");
-		if (getList != null) {
-			for (int i=0; i<getList.Count; i++) {
-				MainScript.instance.friendsManager.removeGiftDataById ((getList [i] as string));
+		ArrayList collectedIds = GetArrayChild (response, "giftCollected");
+		if (collectedIds != null) {
+			for (int i=0; i<collectedIds.Count; i++) {
+				MainScript.instance.friendsManager.removeGiftDataById ((collectedIds [i] as string));
 			}
 		}
 	}

@@ -87,9 +87,9 @@ public class GlobalResScript : AdvancedMonoBehaviour {
 		base.InitInstance();
 		
 		StaticSpritePrefab = spritePrefab;
-		Vector3 StaticSpriteSize = spritePrefab.GetComponent<tk2dSprite>().GetBounds().size;
-		float PADName = 0.15f;
-		IconSize = new Vector2(StaticSpriteSize.x + PADName, StaticSpriteSize.y + PADName);
+		Vector3 spriteSize = spritePrefab.GetComponent<tk2dSprite>().GetBounds().size;
+		float iconPadding = 0.15f;
+		IconSize = new Vector2(spriteSize.x + iconPadding, spriteSize.y + iconPadding);
 		
 		//Atlas link
 		SlotMachineAtlas 			= SlotsUIAtlas.GetComponent<tk2dSpriteCollection>().spriteCollection;

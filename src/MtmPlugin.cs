@@ -372,16 +372,16 @@ public class MtmPlugin : MonoBehaviour
 	{
 		try
 		{
-			string mtmTelefA_ID = MTMGetTelefoniaId();
+			string telefoniaId = MTMGetTelefoniaId();
 			// The native side can return the literal text "NULL", which is mapped to an empty
 			// string.
-			if (mtmTelefA_ID.Equals("NULL"))
+			if (telefoniaId.Equals("NULL"))
 			{
 				return string.Empty;
 			}
 			else
 			{
-				return mtmTelefA_ID;
+				return telefoniaId;
 			}
 		}
 		catch(Exception e)

@@ -47,11 +47,11 @@ namespace SocialNetwork{
 				System.Collections.Hashtable hashtable = Procurios.Public.JSON.JsonDecode(result.Text) as System.Collections.Hashtable;
 				if (hashtable.ContainsKey("data")){
 					list = new System.Collections.Generic.List<SimpleUserData>();
-		            var tmp = hashtable["data"] as System.Collections.ArrayList;
-					if (tmp != null){
-						UnityEngine.Debug.Log("Users Reply: " + tmp.Count);
-						for (int i = 0; i < tmp.Count; i++) {
-							System.Collections.Hashtable hash = tmp[i] as System.Collections.Hashtable;
+		            var friendsData = hashtable["data"] as System.Collections.ArrayList;
+					if (friendsData != null){
+						UnityEngine.Debug.Log("Users Reply: " + friendsData.Count);
+						for (int i = 0; i < friendsData.Count; i++) {
+							System.Collections.Hashtable hash = friendsData[i] as System.Collections.Hashtable;
 		                    SimpleUserData simpleUserData = new SimpleUserData();
 							simpleUserData.uid = System.Convert.ToString(hash["id"]);
 							simpleUserData.first_name = System.Convert.ToString(hash["first_name"]);

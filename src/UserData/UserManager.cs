@@ -182,11 +182,11 @@ namespace UserData
                     FileStream avatarLoadStream =
                         File.OpenRead(USER_AVATARS_FOLDER + "/" + userId + ".jpg");
 
-                    FileInfo f = new FileInfo(USER_AVATARS_FOLDER + "/" + userId + ".jpg");
+                    FileInfo avatarFileInfo = new FileInfo(USER_AVATARS_FOLDER + "/" + userId + ".jpg");
 
-                    byte[] rawImageData = new byte[f.Length];
+                    byte[] rawImageData = new byte[avatarFileInfo.Length];
 
-                    avatarLoadStream.Read(rawImageData, 0, Convert.ToInt32(f.Length));
+                    avatarLoadStream.Read(rawImageData, 0, Convert.ToInt32(avatarFileInfo.Length));
 
                     avatarLoadStream.Close();
 

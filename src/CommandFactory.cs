@@ -11,7 +11,6 @@ public class CommandFactory
 	public const string USER_LEVEL_UP = "user.levelUp";
 	public const string SLOT_OPEN = "slot_open";
 	public const string MINIGAME_LEVEL = "miniGameLevel";
-	private static Dictionary<string, int> dt;
 
 	public static BaseCommand CreateCommandInstance (Hashtable rawCommandData)
 	{

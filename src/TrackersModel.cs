@@ -95,14 +95,14 @@ public class TrackersModel : MonoBehaviour
         }
         if (newUserState != null)
         {
-            foreach (System.Object o in newUserState.Keys)
+            foreach (System.Object key in newUserState.Keys)
             {
-                if (_lastUserState.ContainsKey(o))
+                if (_lastUserState.ContainsKey(key))
                 {
                     // Remove before Add, because Hashtable.Add throws on a duplicate key.
-                    _lastUserState.Remove(o);
+                    _lastUserState.Remove(key);
                 }
-                _lastUserState.Add(o, newUserState[o]);
+                _lastUserState.Add(key, newUserState[key]);
             }
         }
     }
@@ -136,7 +136,6 @@ public class TrackersModel : MonoBehaviour
         {
             if (_eventsList.Count > 0)
             {
-                int removeCount = 0;
                 for (int i = 0; i < _eventsList.Count; i++)
                 {
                     if (_eventsList[i].isDone)
@@ -144,7 +143,7 @@ public class TrackersModel : MonoBehaviour
                         _eventsList.RemoveAt(i);
                         // Stepping back after RemoveAt keeps the next element, which has shifted
                         // into slot i, from being skipped.
-                        i--; removeCount++;
+                        i--;
                     }
                 }
             }

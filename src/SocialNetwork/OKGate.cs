@@ -85,7 +85,7 @@ namespace SocialNetwork{
 						data.uid = (string)user["user_id"];
 						data.first_name = (string)user["first_name"];
 						data.last_name = (string)user["last_name"];
-						data.maleGender = (System.Convert.ToString((string)user["gender"]) == "female" ? false : true);
+						data.maleGender = ((string)user["gender"] == "female" ? false : true);
 						data.pic_url = (string)user["pic_url"];
 						// Strips backslashes, so a\/b becomes a/b.
 						data.pic_url = data.pic_url.Replace("\\", string.Empty);
@@ -109,7 +109,7 @@ namespace SocialNetwork{
 					// Ids of friends who have the app, used to mark each friend below.
 					ArrayList appFriends = new ArrayList();
 					for(int i = 0; i < appFriendsNode.Count; i++){
-						appFriends.Add(System.Convert.ToString((string)appFriendsNode[i]));
+						appFriends.Add((string)appFriendsNode[i]);
 					}
 					UnityEngine.Debug.Log("AppFriends Prepared: " + appFriends);
 					
@@ -119,7 +119,7 @@ namespace SocialNetwork{
 							SimpleUserData data = new SimpleUserData();
 							// Friend entries carry only the uid and the install flag; names come
 							// from a later userInfo request.
-							data.uid = System.Convert.ToString((string)friendsNode[i]);
+							data.uid = (string)friendsNode[i];
 							data.appInstalled = (appFriends.IndexOf(data.uid) > -1);
 							UnityEngine.Debug.Log("UserData debug: " + data.uid + " installed: " + data.appInstalled);
 							friendsList.Add(data);
@@ -139,7 +139,7 @@ namespace SocialNetwork{
 							data.uid = (string)users[i]["uid"];
 							data.first_name = (string)users[i]["first_name"];
 							data.last_name = (string)users[i]["last_name"];
-							data.maleGender = (System.Convert.ToString((string)users[i]["gender"]) == "female" ? false : true);
+							data.maleGender = ((string)users[i]["gender"] == "female" ? false : true);
 							// The avatar is taken from the "pic_5" field.
 							data.pic_url = (string)users[i]["pic_5"];
 							data.pic_url = data.pic_url.Replace("\\", string.Empty);

@@ -132,9 +132,9 @@ public class PopupManager : AdvancedMonoBehaviour {
 
 		// The first two branches assume the sound manager exists; only the default branch checks
 		// for null.
-		if (popupData.type == "UserLevelUpPopup") {
+		if (popupData.type == PopupTypes.USER_LEVEL_UP) {
 			SoundManager.Instance.playSfx("popupUserLevelUpShow");
-		} else if (popupData.type == "SlotLevelUpPopup") {
+		} else if (popupData.type == PopupTypes.SLOT_LEVEL_UP) {
 			SoundManager.Instance.playSfx("popupSlotLevelUpShow");
 		} else if (SoundManager.Instance != null) {
 			SoundManager.Instance.playSfx("popupDefaultShow");

@@ -220,8 +220,8 @@ namespace Popups.Data
     }
 
     public class FreeSpinsEndPopupData : SingleValuePopupData {
-        public FreeSpinsEndPopupData(float amound) {
-            this.amount = amound;
+        public FreeSpinsEndPopupData(float amount) {
+            this.amount = amount;
             this.type = PopupTypes.FREE_SPINS_END;
         }
     }

@@ -4,8 +4,7 @@ namespace Popups.Data.Offers
 	{
 		public FlashSalePopupData()
 		{
-			// Must match OfferPopupCreator.TYPE_FLASH_SALE.
-			type = "offers/OfferFlash";
+			type = OfferPopupCreator.TYPE_FLASH_SALE;
 		}
 	}
 }

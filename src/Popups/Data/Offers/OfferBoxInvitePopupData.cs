@@ -4,8 +4,7 @@ namespace Popups.Data.Offers
 	{
 		public OfferBoxInvitePopupData()
 		{
-			// Must match OfferPopupCreator.TYPE_OFFER_RANDOM.
-			type = "offers/OfferBoxInvite";
+			type = OfferPopupCreator.TYPE_OFFER_RANDOM;
 		}
 	}
 }

@@ -9,8 +9,7 @@ namespace Popups.Data.Offers
 
 		public OfferBoxOpenedPopupData()
 		{
-			// Must match OfferPopupCreator.TYPE_OFFER_RANDOM_OPEN.
-			type = "offers/OfferBoxOpened";
+			type = OfferPopupCreator.TYPE_OFFER_RANDOM_OPEN;
 		}
 	}
 }

@@ -25,7 +25,7 @@ namespace Popups.Data.Offers
 		public const string SALE_TYPE_SINGLE = "single_position";
 
 		/// <summary>
-		/// dp is not used in the shown code.
+		/// dp is not used.
 		/// </summary>
 		private static Dictionary<string, int> dp;
 
@@ -53,16 +53,16 @@ namespace Popups.Data.Offers
 			PopupData popupData = null;
 			switch (promoInstance.saleType)
 			{
-			case "x5":
+			case SALE_TYPE_X5:
 				popupData = new OfferX5PopupData();
 				break;
-			case "random_package":
+			case SALE_TYPE_RANDOM:
 				popupData = new OfferBoxInvitePopupData();
 				break;
-			case "user_choice":
+			case SALE_TYPE_USER_CHOICE:
 				popupData = new OfferUserChoicePopupData();
 				break;
-			case "single_position":
+			case SALE_TYPE_SINGLE:
 				popupData = new OfferSinglePopupData();
 				break;
 			}

@@ -4,8 +4,7 @@ namespace Popups.Data.Offers
 	{
 		public OfferSinglePopupData()
 		{
-			// Must match OfferPopupCreator.TYPE_OFFER_SINGLE.
-			type = "offers/OfferSingle";
+			type = OfferPopupCreator.TYPE_OFFER_SINGLE;
 		}
 	}
 }

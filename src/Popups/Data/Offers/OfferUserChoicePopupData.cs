@@ -4,8 +4,7 @@ namespace Popups.Data.Offers
 	{
 		public OfferUserChoicePopupData()
 		{
-			// Must match OfferPopupCreator.TYPE_OFFER_USER_CHOICE.
-			type = "offers/OfferChoice_1_of_3";
+			type = OfferPopupCreator.TYPE_OFFER_USER_CHOICE;
 		}
 	}
 }

@@ -4,8 +4,7 @@ namespace Popups.Data.Offers
 	{
 		public OfferX5PopupData()
 		{
-			// Must match OfferPopupCreator.TYPE_OFFER_X5.
-			type = "offers/OfferX5";
+			type = OfferPopupCreator.TYPE_OFFER_X5;
 		}
 	}
 }

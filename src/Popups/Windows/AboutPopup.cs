@@ -51,29 +51,28 @@ namespace Popups.Windows
 					// The support form is opened prefilled through query parameters that carry
 					// client and user details, so it goes over https.
 					url = "https://support.ralrevo.com/anonymous_requests/new/?";
-					string fieldAlias1 = "ticket_fields_22255872";
-					string fieldAlias2 = "ticket_fields_22273981";
-					string fieldAlias3 = "ticket_fields_22273991";
-					string fieldAlias4 = "ticket_fields_22274001";
-					string fieldAlias5 = "ticket_fields_22277888";
-					string fieldAlias6 = "ticket_fields_22262773";
-					string fieldAlias7 = "ticket_fields_22278117";
-					string fieldAlias8 = "ticket_fields_22255522";
-					string fieldAlias9 = "ticket_fields_22277346";
-					string fieldAlias10 = "ticket_fields_22277336";
-					string fieldAlias11 = "ticket_fields_22278197";
+					string dateField = "ticket_fields_22255872";
+					string clientVersionField = "ticket_fields_22273981";
+					string serverIdField = "ticket_fields_22273991";
+					string languageField = "ticket_fields_22274001";
+					string deviceModelField = "ticket_fields_22277888";
+					string operatingSystemField = "ticket_fields_22262773";
+					string payCountField = "ticket_fields_22278117";
+					string moneyField = "ticket_fields_22277346";
+					string socialIdField = "ticket_fields_22277336";
+					string platformField = "ticket_fields_22278197";
 					// The date and device strings may contain spaces or symbols, so they are
 					// escaped. The numeric and enum values are appended unescaped.
-					url += fieldAlias1 + "=" + WWW.EscapeURL(DateTime.UtcNow.ToString());
-					url += "&" + fieldAlias2 + "=" + MtmPlugin.MtmBundleVersionClient();
-					url += "&" + fieldAlias3 + "=" + MainScript.gameData.user.serverId;
-					url += "&" + fieldAlias4 + "=" + Application.systemLanguage;
-					url += "&" + fieldAlias5 + "=" + WWW.EscapeURL(SystemInfo.deviceModel);
-					url += "&" + fieldAlias6 + "=" + WWW.EscapeURL(SystemInfo.operatingSystem);
-					url += "&" + fieldAlias7 + "=" + MainScript.gameData.user.pay_count;
-					url += "&" + fieldAlias9 + "=" + MainScript.gameData.user.money;
-					url += "&" + fieldAlias10 + "=" + MainScript.gameData.user.socialId;
-					url += "&" + fieldAlias11 + "=mobile";
+					url += dateField + "=" + WWW.EscapeURL(DateTime.UtcNow.ToString());
+					url += "&" + clientVersionField + "=" + MtmPlugin.MtmBundleVersionClient();
+					url += "&" + serverIdField + "=" + MainScript.gameData.user.serverId;
+					url += "&" + languageField + "=" + Application.systemLanguage;
+					url += "&" + deviceModelField + "=" + WWW.EscapeURL(SystemInfo.deviceModel);
+					url += "&" + operatingSystemField + "=" + WWW.EscapeURL(SystemInfo.operatingSystem);
+					url += "&" + payCountField + "=" + MainScript.gameData.user.pay_count;
+					url += "&" + moneyField + "=" + MainScript.gameData.user.money;
+					url += "&" + socialIdField + "=" + MainScript.gameData.user.socialId;
+					url += "&" + platformField + "=mobile";
 					// Only the page is logged, not the user details in its query.
 					Debug.Log("SUPPORT URL:\n" + url.Split('?')[0]);
 					type = "support";

@@ -51,11 +51,11 @@ namespace Popups.Windows {
                 List<System.Object> items = new List<object>();
 
                 foreach (Friends.FriendItemData item in MainScript.instance.friendsManager.notAppFriends) {
-                    Friends.InviteFriendItemData fItem = new Friends.InviteFriendItemData();
-                    fItem.userInfo = item.userInfo;
-                    fItem.inviteEvent += InviteItemHandler;
-                    _invitableFriends.Add(fItem);
-                    items.Add(fItem);
+                    Friends.InviteFriendItemData inviteItem = new Friends.InviteFriendItemData();
+                    inviteItem.userInfo = item.userInfo;
+                    inviteItem.inviteEvent += InviteItemHandler;
+                    _invitableFriends.Add(inviteItem);
+                    items.Add(inviteItem);
                 }
 
                 _itemsContainer.SetItemsData(items);

@@ -26,8 +26,8 @@ namespace Popups.Windows {
         public override void InitPopupContent(Popups.Data.PopupData popupData) {
             base.InitPopupContent(popupData);
 
-            List<Ratings.RatingItem> globalRatingItems = MainScript.instance.ratingManager.missionRating;
-            if (globalRatingItems.Count == 0) {
+            List<Ratings.RatingItem> missionRatingItems = MainScript.instance.ratingManager.missionRating;
+            if (missionRatingItems.Count == 0) {
                 ServerConnector.instance.ServerReply += MissionRatingResponseHandler;
                 ServerConnector.instance.SendRequest(new MissionsRatingRequest());
             } else {
@@ -43,21 +43,21 @@ namespace Popups.Windows {
         }
 
         private void DisplayRating() {
-            List<Ratings.RatingItem> globalRatingItems = MainScript.instance.ratingManager.missionRating;
+            List<Ratings.RatingItem> missionRatingItems = MainScript.instance.ratingManager.missionRating;
 
-            if (globalRatingItems.Count > 0) {
-                transform.Find("Place_1").gameObject.GetComponent<MissionLeaderTopRatingItem>().SetData(globalRatingItems[0]);
+            if (missionRatingItems.Count > 0) {
+                transform.Find("Place_1").gameObject.GetComponent<MissionLeaderTopRatingItem>().SetData(missionRatingItems[0]);
             }
 
-            if (globalRatingItems.Count > 1) {
-                transform.Find("Place_2").gameObject.GetComponent<MissionLeaderTopRatingItem>().SetData(globalRatingItems[1]);
+            if (missionRatingItems.Count > 1) {
+                transform.Find("Place_2").gameObject.GetComponent<MissionLeaderTopRatingItem>().SetData(missionRatingItems[1]);
             }
 
-            if (globalRatingItems.Count > 2) {
-                transform.Find("Place_3").gameObject.GetComponent<MissionLeaderTopRatingItem>().SetData(globalRatingItems[2]);
+            if (missionRatingItems.Count > 2) {
+                transform.Find("Place_3").gameObject.GetComponent<MissionLeaderTopRatingItem>().SetData(missionRatingItems[2]);
             }
 
-            if (globalRatingItems.Count > 3) {
+            if (missionRatingItems.Count > 3) {
                 // The scroller is found only when there are more than three entries. Otherwise
                 // _itemsContainer stays null.
                 _itemsContainer = GetComponentInChildren<ContainerUtils.ScrollItemsContainerH>();
@@ -66,8 +66,8 @@ namespace Popups.Windows {
                 _itemsContainer.InitiateContainer(false);
                 List<System.Object> items = new List<object>();
 
-                for (int i = 3; i < globalRatingItems.Count; i++) {
-                    items.Add(globalRatingItems[i]);
+                for (int i = 3; i < missionRatingItems.Count; i++) {
+                    items.Add(missionRatingItems[i]);
                 }
 
                 _itemsContainer.SetItemsData(items);

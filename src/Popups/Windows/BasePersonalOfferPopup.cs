@@ -100,12 +100,12 @@ namespace Popups.Windows
 			{
 				Quaternion tempRot = _rotatingRays.rotation;
 
-				Vector3 axis = tempRot.eulerAngles;
+				Vector3 eulerAngles = tempRot.eulerAngles;
 			
 				// Turns the rays 0.05 degrees per frame, so speed follows the frame rate.
-				axis.z -= 0.05f;
+				eulerAngles.z -= 0.05f;
 			
-				tempRot.eulerAngles = axis;
+				tempRot.eulerAngles = eulerAngles;
 
 				_rotatingRays.rotation = tempRot;
 			}
@@ -197,9 +197,9 @@ namespace Popups.Windows
 
 			// The line is 10% wider than the text, e.g. 200 units of text give a 220-unit line,
 			// converted into sprite texels.
-			float addingOfLine = widthOfText * 1.1f;
+			float lineWidth = widthOfText * 1.1f;
 
-			crossLineSideSize.x = (addingOfLine / crossLine.CurrentSprite.texelSize.x);
+			crossLineSideSize.x = (lineWidth / crossLine.CurrentSprite.texelSize.x);
 
 			crossLine.dimensions = crossLineSideSize;
 

@@ -14,7 +14,7 @@ namespace Popups.Windows
 			ScalingTextMesh scalingTextMesh = transform.Find("Offer1/Texts/textCoinsAmountValue").gameObject.GetComponent<ScalingTextMesh>();
 			// Thousands separator every 3 digits, e.g. 1234567 becomes "1,234,567". Cast fails if
 			// the data is not OfferBoxOpenedPopupData.
-			scalingTextMesh.SetScaledText(StringUtils.GetStringWithSeparator((double)(popupData as Popups.Data.Offers.OfferBoxOpenedPopupData).coins, 3, ","));
+			scalingTextMesh.SetScaledText(StringUtils.GetStringWithSeparator((popupData as Popups.Data.Offers.OfferBoxOpenedPopupData).coins, 3, ","));
 		}
 
 		protected override void OnDestroy()

@@ -59,39 +59,39 @@ namespace Popups.Windows
 			base.InitPopupContent(popupData);
 			GetTf("Offer1/Texts/textPrice").text = "$" + _currentPaymentItems[0].price;
 			SetPriceTextField(GetTf("Offer1/Texts/textResultAmount"), _currentPaymentItems[0].totalAmount);
-			tk2dTextMesh tf = GetTf("Offer1/Texts/textBaseAmount");
-			tk2dSlicedSprite component = base.transform.Find("Offer1/Static/CrossTextLine").GetComponent<tk2dSlicedSprite>();
-			SetPriceTextField(tf, _currentPaymentItems[0].baseAmount);
-			CrossOutText(tf, component);
+			tk2dTextMesh baseAmountText = GetTf("Offer1/Texts/textBaseAmount");
+			tk2dSlicedSprite crossLine = base.transform.Find("Offer1/Static/CrossTextLine").GetComponent<tk2dSlicedSprite>();
+			SetPriceTextField(baseAmountText, _currentPaymentItems[0].baseAmount);
+			CrossOutText(baseAmountText, crossLine);
 			GetTf("Offer1/PromoLabel/PromoDiscount/discountValue").text = _currentPaymentItems[0].giftString;
 			buyBtn = base.transform.Find("Offer1/BuyButton").GetComponent<tk2dUIItem>();
 			buyBtn.OnClick += BuyButtonClick;
 			_timerSectors = new List<Transform>();
 			// Sector0 is the template; the other 15 are clones of it placed under the same parent.
-			Transform transform = base.transform.Find("Offer1/Static/TimerBackUp/TimerSectors/Sector0");
-			tk2dSprite[] componentsInChildren = transform.GetComponentsInChildren<tk2dSprite>();
-			foreach (tk2dSprite tk2dSprite in componentsInChildren)
+			Transform templateSector = base.transform.Find("Offer1/Static/TimerBackUp/TimerSectors/Sector0");
+			tk2dSprite[] sectorSprites = templateSector.GetComponentsInChildren<tk2dSprite>();
+			foreach (tk2dSprite sprite in sectorSprites)
 			{
-				tk2dSprite.color = _sectorsColor[0];
+				sprite.color = _sectorsColor[0];
 			}
-			_timerSectors.Add(transform);
+			_timerSectors.Add(templateSector);
 			for (int j = 1; j < 16; j++)
 			{
-				Transform transform2 = GOUtils.CloneGameObject(transform.gameObject, transform.position.x, transform.position.y, transform.position.z, false).transform;
-				transform2.parent = transform.parent;
-				Quaternion rotation = transform2.rotation;
+				Transform sector = GOUtils.CloneGameObject(templateSector.gameObject, templateSector.position.x, templateSector.position.y, templateSector.position.z, false).transform;
+				sector.parent = templateSector.parent;
+				Quaternion rotation = sector.rotation;
 				Vector3 eulerAngles = rotation.eulerAngles;
 				// 360 / 16 = 22.5 degrees per sector, stepping clockwise; sector 3 sits at
 				// template angle minus 67.5.
-				eulerAngles.z = transform.rotation.eulerAngles.z - 22.5f * (float)j;
+				eulerAngles.z = templateSector.rotation.eulerAngles.z - 22.5f * j;
 				rotation.eulerAngles = eulerAngles;
-				transform2.rotation = rotation;
-				componentsInChildren = transform2.GetComponentsInChildren<tk2dSprite>();
-				foreach (tk2dSprite tk2dSprite2 in componentsInChildren)
+				sector.rotation = rotation;
+				sectorSprites = sector.GetComponentsInChildren<tk2dSprite>();
+				foreach (tk2dSprite sprite in sectorSprites)
 				{
-					tk2dSprite2.color = _sectorsColor[j];
+					sprite.color = _sectorsColor[j];
 				}
-				_timerSectors.Add(transform2);
+				_timerSectors.Add(sector);
 			}
 			_timeLeftText = GetTf("Offer1/Texts/textTimer");
 			_timeLeftText.color = _sectorsColor[0];
@@ -119,17 +119,17 @@ namespace Popups.Windows
 			if (_timerSectors.Count > 0 && Time.realtimeSinceStartup > _disableSectorTime)
 			{
 				_timerSectors[0].Find("SectorGlow").gameObject.SetActive(false);
-				tk2dSprite component = _timerSectors[0].Find("SectorSprite").GetComponent<tk2dSprite>();
-				Color color = component.color;
-				Color color2 = _timeLeftText.color;
-				color2.r = color.r;
-				color2.g = color.g;
-				color2.b = color.b;
+				tk2dSprite sectorSprite = _timerSectors[0].Find("SectorSprite").GetComponent<tk2dSprite>();
+				Color sectorColor = sectorSprite.color;
+				Color textColor = _timeLeftText.color;
+				textColor.r = sectorColor.r;
+				textColor.g = sectorColor.g;
+				textColor.b = sectorColor.b;
 				// Countdown text takes the colour of the sector just dimmed, keeping its own
 				// alpha.
-				_timeLeftText.color = color2;
-				color.a = 0.4f;
-				component.color = color;
+				_timeLeftText.color = textColor;
+				sectorColor.a = 0.4f;
+				sectorSprite.color = sectorColor;
 				// The front of the list is always the next sector to dim.
 				_timerSectors.RemoveAt(0);
 				_disableSectorTime += _timePerSector;

@@ -15,28 +15,28 @@ namespace Popups.Windows
 			base.InitPopupContent(popupData);
 			_buyButtons = new List<tk2dUIItem>();
 			// Coin sprites for the first three offers; later offers keep their default sprite.
-			string[] array = new string[3] { "gold-1", "gold-2", "gold-3" };
+			string[] coinSpriteNames = new string[3] { "gold-1", "gold-2", "gold-3" };
 			for (int i = 0; i < _currentPaymentItems.Count; i++)
 			{
 				// Offer objects are named from index 0; a missing child is skipped, and a null in its
 				// place keeps each button at its item's index.
-				Transform transform = base.transform.Find("Offer" + i);
-				if (transform != null)
+				Transform offer = base.transform.Find("Offer" + i);
+				if (offer != null)
 				{
-					if (i < array.Length)
+					if (i < coinSpriteNames.Length)
 					{
-						transform.Find("Static/coins").GetComponent<tk2dSprite>().SetSprite(array[i]);
+						offer.Find("Static/coins").GetComponent<tk2dSprite>().SetSprite(coinSpriteNames[i]);
 					}
-					tk2dTextMesh tf = GetTf("Offer" + i + "/Texts/textBaseAmount");
-					SetPriceTextField(tf, _currentPaymentItems[i].baseAmount);
-					CrossOutText(tf, transform.Find("Texts/CrossTextLine").GetComponent<tk2dSlicedSprite>());
+					tk2dTextMesh baseAmountText = GetTf("Offer" + i + "/Texts/textBaseAmount");
+					SetPriceTextField(baseAmountText, _currentPaymentItems[i].baseAmount);
+					CrossOutText(baseAmountText, offer.Find("Texts/CrossTextLine").GetComponent<tk2dSlicedSprite>());
 					SetPriceTextField(GetTf("Offer" + i + "/Texts/textResultAmount"), _currentPaymentItems[i].totalAmount);
 					GetTf("Offer" + i + "/Texts/textPrice").text = "$" + _currentPaymentItems[i].price;
 					GetTf("Offer" + i + "/PromoLabel/PromoDiscount/discountValue").text = _currentPaymentItems[i].giftString;
-					tk2dUIItem component = transform.Find("BuyButton").GetComponent<tk2dUIItem>();
+					tk2dUIItem buyButton = offer.Find("BuyButton").GetComponent<tk2dUIItem>();
 					// OnClickUIItem passes the clicked item so one handler serves all buttons.
-					component.OnClickUIItem += BuyButtonClick;
-					_buyButtons.Add(component);
+					buyButton.OnClickUIItem += BuyButtonClick;
+					_buyButtons.Add(buyButton);
 				}
 				else
 				{

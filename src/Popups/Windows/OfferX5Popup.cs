@@ -14,11 +14,11 @@ namespace Popups.Windows
 			// The price is written into the buy button's title, not a separate text field.
 			GetTf("Offer1/BuyButton/_0_title").text = "$" + _currentPaymentItems[0].price;
 			SetPriceTextField(GetTf("Offer1/Texts/textResultAmount"), _currentPaymentItems[0].totalAmount);
-			tk2dTextMesh tf = GetTf("Offer1/Texts/textBaseAmount");
-			tk2dSlicedSprite component = transform.Find("Offer1/Static/CrossTextLine").GetComponent<tk2dSlicedSprite>();
-			SetPriceTextField(tf, _currentPaymentItems[0].baseAmount);
+			tk2dTextMesh baseAmountText = GetTf("Offer1/Texts/textBaseAmount");
+			tk2dSlicedSprite crossLine = transform.Find("Offer1/Static/CrossTextLine").GetComponent<tk2dSlicedSprite>();
+			SetPriceTextField(baseAmountText, _currentPaymentItems[0].baseAmount);
 			// Base amount is struck through to show the old value next to the total.
-			CrossOutText(tf, component);
+			CrossOutText(baseAmountText, crossLine);
 			buyBtn = transform.Find("Offer1/BuyButton").GetComponent<tk2dUIItem>();
 			buyBtn.OnClick += BuyButtonClick;
 		}

@@ -26,7 +26,7 @@ namespace Popups.Windows {
             base.InitPopupContent(popupData);
 
             trackerParams = new Hashtable();
-            // Filled in but not passed to any of the tracking calls shown.
+            // Filled in but not passed to any tracking call.
             trackerParams.Add("version", MtmPlugin.MtmBundleVersionClient());
 
             transform.Find("UpdateButton").GetComponent<tk2dUIItem>().OnClick += UpdateButtonClick;

@@ -78,22 +78,22 @@ namespace Popups.Windows
 				// The scene's template becomes the first row, and only rows after it are cloned.
 				_items[0] = _buyItemTemplate;
 
-				int _paymentCounter = 0;
+				int paymentIndex = 0;
 				foreach( Payments.PaymentItem paymentItem in activeMenu.noMoneyItems ) {
-					if ( _items[_paymentCounter] == null ) {
+					if ( _items[paymentIndex] == null ) {
 						// Each clone sits 0.9 units below the template per index, so row 2 is 1.8
 						// units lower; the clone keeps the template's parent.
-						_items[_paymentCounter] = GOUtils.CloneGameObject( _buyItemTemplate.gameObject, _buyItemTemplate.transform.position.x, _buyItemTemplate.transform.position.y - _paymentCounter * 0.9f, _buyItemTemplate.transform.position.z, false ).GetComponent<Popups.Items.QuickBuyItem>();
-						_items[_paymentCounter].gameObject.SetActive( true );
-						_items[_paymentCounter].transform.parent = _buyItemTemplate.transform.parent;
+						_items[paymentIndex] = GOUtils.CloneGameObject( _buyItemTemplate.gameObject, _buyItemTemplate.transform.position.x, _buyItemTemplate.transform.position.y - paymentIndex * 0.9f, _buyItemTemplate.transform.position.z, false ).GetComponent<Popups.Items.QuickBuyItem>();
+						_items[paymentIndex].gameObject.SetActive( true );
+						_items[paymentIndex].transform.parent = _buyItemTemplate.transform.parent;
 					}
 
-					_items[_paymentCounter].SetItemData( paymentItem );
+					_items[paymentIndex].SetItemData( paymentItem );
 					// Subscribed once per window; the row objects are never reused across windows,
 					// so handlers do not pile up.
-					_items[_paymentCounter].buyAction += BuyItemHandler;
+					_items[paymentIndex].buyAction += BuyItemHandler;
 					
-					_paymentCounter++;
+					paymentIndex++;
 				}
 			}
 
@@ -114,15 +114,15 @@ namespace Popups.Windows
 				if ( activePromo.timed ) {
 					_timerPromo.SetActive (true);
 					
-					tk2dSlicedSprite _timerPromoBg = _timerPromo.transform.Find ("Bg").GetComponent<tk2dSlicedSprite>();
+					tk2dSlicedSprite timerPromoBg = _timerPromo.transform.Find ("Bg").GetComponent<tk2dSlicedSprite>();
 					Vector2 dimensions = _popupBg.dimensions;
 					// The background grows by the timer strip's height in sprite units, while rows
 					// move by that height in world units (dimensions times texel size) plus a 0.1
 					// gap, which keeps both layouts in step.
-					dimensions.y += _timerPromoBg.dimensions.y;
+					dimensions.y += timerPromoBg.dimensions.y;
 					_popupBg.dimensions = dimensions;
 					
-					float height = _timerPromoBg.dimensions.y * _timerPromoBg.CurrentSprite.texelSize.y + 0.1f;
+					float height = timerPromoBg.dimensions.y * timerPromoBg.CurrentSprite.texelSize.y + 0.1f;
 					foreach( Popups.Items.QuickBuyItem item in _items ) {
 						GOUtils.AddObjectPosition( item.transform, 0, -height, 0 );
 					}

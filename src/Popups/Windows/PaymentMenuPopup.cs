@@ -55,24 +55,24 @@ namespace Popups.Windows
 				
 				float topOffsetY = 0.9f;
 				
-				int _paymentCounter = 0;
+				int paymentIndex = 0;
 				foreach (Payments.PaymentItem paymentItem in paymentItems) {
-					if (_buyItems [_paymentCounter] == null) {
-						_buyItems [_paymentCounter] = GOUtils.CloneGameObject (_buyItemTemplate.gameObject, _buyItemTemplate.transform.position.x, _buyItemTemplate.transform.position.y - topOffsetY * _paymentCounter, _buyItemTemplate.transform.position.z, false).GetComponent<Popups.Items.QuickBuyItem> ();
-						_buyItems [_paymentCounter].transform.parent = _buyItemTemplate.transform.parent;
+					if (_buyItems [paymentIndex] == null) {
+						_buyItems [paymentIndex] = GOUtils.CloneGameObject (_buyItemTemplate.gameObject, _buyItemTemplate.transform.position.x, _buyItemTemplate.transform.position.y - topOffsetY * paymentIndex, _buyItemTemplate.transform.position.z, false).GetComponent<Popups.Items.QuickBuyItem> ();
+						_buyItems [paymentIndex].transform.parent = _buyItemTemplate.transform.parent;
 					}
-					if ( _paymentCounter == 0 ) {
+					if ( paymentIndex == 0 ) {
 						// The first row is tagged best price and the fourth most popular; the tag
 						// is written onto the shared PaymentItem, so it stays on it after the
 						// window closes.
 						paymentItem.bestPrice = true;
-					} else if ( _paymentCounter == 3 ) {
+					} else if ( paymentIndex == 3 ) {
 						paymentItem.mostPopular = true;
 					}
-					_buyItems [_paymentCounter].SetItemData (paymentItem);
-					_buyItems [_paymentCounter].buyAction += BuyItemHandler;
+					_buyItems [paymentIndex].SetItemData (paymentItem);
+					_buyItems [paymentIndex].buyAction += BuyItemHandler;
 					
-					_paymentCounter++;
+					paymentIndex++;
 				}
 			}
 			

@@ -66,21 +66,21 @@ namespace Popups.Windows {
 				MainScript.instance.friendsManager.ListReadyEvent -= FriendsListReadyHandler;
 				if(MainScript.instance.friendsManager.appFriends.Count > 0){
 					_appFriends = MainScript.instance.friendsManager.appFriends;
-					List<object> sendsArr = new List<object>();
+					List<object> sendableFriends = new List<object>();
 					int currSec = MainScript.GetCurrentSeconds();
 					// A friend is listed only when more than 86400 seconds, one day, have passed
 					// since the last gift. Reset runs before subscribing so old selections do not
 					// fire here.
-					int secs = 86400;
+					int giftIntervalSeconds = 86400;
 					for(int i = 0; i < _appFriends.Count; ++i){
-						if(_appFriends[i].sentGiftTime +  secs < currSec){
+						if(_appFriends[i].sentGiftTime +  giftIntervalSeconds < currSec){
 							_appFriends[i].Reset();
 							_appFriends[i].statusChangedEvent += ItemChangedStatusHandler;
-							sendsArr.Add(_appFriends[i]);
+							sendableFriends.Add(_appFriends[i]);
 						}
 					}
-					if(sendsArr.Count > 0){
-						_fullFriendList.SetItemsData(sendsArr);
+					if(sendableFriends.Count > 0){
+						_fullFriendList.SetItemsData(sendableFriends);
 					}else{
 						_noMoreFriends.SetActive(true);
 						_selectAllButton.gameObject.SetActive(false);

@@ -84,7 +84,7 @@ namespace Popups.Windows
 			_soundSwitcher.CurrentStatusChangeAction =  muteAllSounds;
 			
 			_rateUsButton = transform.FindChild ("RateUs").GetComponent<tk2dUIItem>();
-			_rateUsButton.OnClick += rateAsClickHandler;
+			_rateUsButton.OnClick += rateUsClickHandler;
 			SNGateBase currentGate = MainScript.instance.activeSocialGate;
 			if (currentGate != null)
 			{
@@ -236,7 +236,7 @@ namespace Popups.Windows
 			if (_fbLoginButton != null)
 			{
 				_fbLoginButton.OnClick -= LoginFacebookClick;
-			    _rateUsButton.OnClick -= rateAsClickHandler;
+			    _rateUsButton.OnClick -= rateUsClickHandler;
 			}
 			if (_okLoginButton != null)
 			{
@@ -294,7 +294,7 @@ namespace Popups.Windows
 
 
 
-		private void rateAsClickHandler()
+		private void rateUsClickHandler()
         {
             TrackersModel.Instance.DoSimpleTrack("settings:rate_us",null,"settings");
             SoundManager.Instance.playSfx("click");

@@ -68,8 +68,8 @@ namespace Popups.Windows
 
         private void SetCustomTexture ()
         {
-            SpriteRenderer sr = transform.Find ("Circles/SlotIconMaskedSprite").GetComponent<SpriteRenderer> ();
-            sr.material.SetTexture("_MainTex",_customTextureForIcon);
+            SpriteRenderer iconRenderer = transform.Find ("Circles/SlotIconMaskedSprite").GetComponent<SpriteRenderer> ();
+            iconRenderer.material.SetTexture("_MainTex",_customTextureForIcon);
         }
 
         protected override void OnDestroy()

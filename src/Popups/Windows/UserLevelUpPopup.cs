@@ -20,7 +20,7 @@ namespace Popups.Windows
             transform.FindChild("AwardsContainer/Awards_0").GetComponent<tk2dTextMesh>().text = levelUpData.command.wheelSpins.ToString();
             transform.FindChild("AwardsContainer/Awards_1").GetComponent<tk2dTextMesh>().text = levelUpData.command.award.ToString();
             // Shown value is maxBet times 25, e.g. maxBet 40 shows 1000.
-            transform.FindChild("AwardsContainer/Awards_2").GetComponent<tk2dTextMesh>().text = (levelUpData.command.maxBet*25).ToString();
+            transform.FindChild("AwardsContainer/Awards_2").GetComponent<tk2dTextMesh>().text = (levelUpData.command.maxBet*MainScript.DEFAULT_LINES_AMOUNT).ToString();
 
             tk2dSprite award = transform.FindChild("AwardsContainer/award").GetComponent<tk2dSprite>();
             tk2dSprite fs = transform.FindChild("AwardsContainer/fs").GetComponent<tk2dSprite>();
@@ -34,21 +34,21 @@ namespace Popups.Windows
                 
 
                 //Если максбет не доступен то перемешяем элементы для того что бы картина была ровной
-                Vector3 temp = award.transform.position;
+                Vector3 awardPosition = award.transform.position;
 
                 float difference = award.GetBounds().size.x * .75f;
 
-                fs.transform.position = new Vector3(temp.x - difference, temp.y, temp.z);
-                award.transform.position = new Vector3(temp.x + difference, temp.y, temp.z);
+                fs.transform.position = new Vector3(awardPosition.x - difference, awardPosition.y, awardPosition.z);
+                award.transform.position = new Vector3(awardPosition.x + difference, awardPosition.y, awardPosition.z);
 
-                Vector3 tmp = transform.FindChild("AwardsContainer/Awards_1").transform.position;
-                tmp.x -= difference;
+                Vector3 textPosition = transform.FindChild("AwardsContainer/Awards_1").transform.position;
+                textPosition.x -= difference;
                 // Awards_0 takes Awards_1's old X minus the offset, matching where fs moved.
-                transform.FindChild("AwardsContainer/Awards_0").transform.position = tmp;
+                transform.FindChild("AwardsContainer/Awards_0").transform.position = textPosition;
 
-                tmp = transform.FindChild("AwardsContainer/Awards_1").transform.position;
-                tmp.x += difference;
-                transform.FindChild("AwardsContainer/Awards_1").transform.position = tmp;
+                textPosition = transform.FindChild("AwardsContainer/Awards_1").transform.position;
+                textPosition.x += difference;
+                transform.FindChild("AwardsContainer/Awards_1").transform.position = textPosition;
             }
             InitCustomCloseItem (transform.Find ("CloseButton").GetComponent<tk2dUIItem> ());
             Hashtable parameters = new Hashtable();

@@ -168,7 +168,7 @@ public class BetPanel : AdvancedMonoBehaviour, Localization.ILocalized
         Debug.Log("Change bet event handler: " +  betValue);
 
 		// The bet is shown multiplied by 25, e.g. a bet of 40 displays as "1 000".
-		_betTextMesh.text = StringUtils.GetStringWithSeparator (string.Empty + (betValue * 25), 3, " "); 
+		_betTextMesh.text = StringUtils.GetStringWithSeparator (string.Empty + (betValue * MainScript.DEFAULT_LINES_AMOUNT), 3, " "); 
     }
 
     private void ChangeBetClick(bool increase = false)

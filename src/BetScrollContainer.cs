@@ -24,7 +24,7 @@ public class BetScrollContainer : ContainerUtils.ScrollItemsContainerV {
 						//analytics call - bet selected
 						if( instance.BetValue != MainScript.gameData.slotData.Bets.CurrentBet){
 							// Bets are shown times 25, so analytics report the displayed values.
-							TrackersModel.Instance.DoSimpleTrack("bet:change", new Hashtable(){{"old", (MainScript.gameData.slotData.Bets.CurrentBet*25)}, {"new", (instance.BetValue*25)}}, "slot");
+							TrackersModel.Instance.DoSimpleTrack("bet:change", new Hashtable(){{"old", (MainScript.gameData.slotData.Bets.CurrentBet*MainScript.DEFAULT_LINES_AMOUNT)}, {"new", (instance.BetValue*MainScript.DEFAULT_LINES_AMOUNT)}}, "slot");
 						}
 						MainScript.gameData.slotData.Bets.SetBet(instance.BetValue);
 						UpdateActiveBetOnAllItems();

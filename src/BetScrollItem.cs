@@ -39,7 +39,7 @@ public class BetScrollItem : ContainerUtils.ScrollItemV {
 		base.SetData (data);
 		_betData = data as BetScrollData;
 		// The stored bet is shown times 25, for example bet 4 shows 100.
-		_betText.text = (_betData.bet*25).ToString();
+		_betText.text = (_betData.bet*MainScript.DEFAULT_LINES_AMOUNT).ToString();
 		_betText.ForceBuild();
 		_betText.color = _betData.locked ? _DISABLED_COLOR : _ENABLED_COLOR;
 		_lockObject.SetActive (_betData.locked);

@@ -82,12 +82,12 @@ public class Bets
     {
         // The shown value is the bet times 25, grouped by threes with spaces: bet 40 gives "1
         // 000".
-        return StringUtils.GetStringWithSeparator((string.Empty + (_currentBetsList[_currentBetIndex] * 25)), 3, " ");
+        return StringUtils.GetStringWithSeparator((string.Empty + (_currentBetsList[_currentBetIndex] * MainScript.DEFAULT_LINES_AMOUNT)), 3, " ");
     }
 
     public int TotalBet
     {
-        get { return _currentBetsList[_currentBetIndex] * 25; }
+        get { return _currentBetsList[_currentBetIndex] * MainScript.DEFAULT_LINES_AMOUNT; }
     }
 
     public int SetMaxBet()
@@ -137,7 +137,7 @@ public class Bets
 	
 	public bool CanReduceBet(double targetCoins)
 	{
-		return targetCoins >= (_currentBetsList [0] * 25);
+		return targetCoins >= (_currentBetsList [0] * MainScript.DEFAULT_LINES_AMOUNT);
 	}
 	
 	/// <summary>
@@ -148,7 +148,7 @@ public class Bets
 	{
 		for(int i=_currentBetsList.Count-1; i>=0 ;i--)
 		{
-			if (_currentBetsList[i] * 25 <= targetCoins)
+			if (_currentBetsList[i] * MainScript.DEFAULT_LINES_AMOUNT <= targetCoins)
 			{
 				_currentBetIndex = i;
 				OnBetChanged();

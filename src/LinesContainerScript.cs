@@ -73,7 +73,7 @@ public class LinesContainerScript : AdvancedMonoBehaviour {
 		if(modifiedReelScript.State == ReelState.IDLE && _reelsScript.AllReelsInState(ReelState.IDLE)) {
 			// Total bet is the previous bet times 25, so a 100 payout on a bet of 1 gives
 			// winFactor 100 / 25 = 4, below the popup threshold of 5.
-			float curTotalBet = MainScript.gameData.slotData.Bets.PrevBet * 25f;
+			float curTotalBet = MainScript.gameData.slotData.Bets.PrevBet * MainScript.DEFAULT_LINES_AMOUNT;
 			float winFactor = MainScript.gameData.slotData.Result.totalPayout / curTotalBet;
 			
 			if(winFactor >= 5f) {

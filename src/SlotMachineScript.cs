@@ -521,7 +521,7 @@ public class SlotMachineScript : GameScreenScript
 						parameters.Add("is_auto_spin", _autoSpinsActive);						
 						// A free spin is tracked as bet 0. Otherwise the current bet is multiplied
 						// by 25, so a current bet of 4 is tracked as 100.
-						parameters.Add("bet", MainScript.gameData.slotData.freeSpins > 0 ? 0 : (MainScript.gameData.slotData.Bets.CurrentBet * 25));
+						parameters.Add("bet", MainScript.gameData.slotData.freeSpins > 0 ? 0 : (MainScript.gameData.slotData.Bets.CurrentBet * MainScript.DEFAULT_LINES_AMOUNT));
 						parameters.Add("max_bet", MainScript.gameData.slotData.Bets.CurrentBet == MainScript.gameData.slotData.Bets.GetMaxBet());
 
 						TrackersModel.Instance.DoTrack( new TrackParamsVO("slot:spin:start", "slot", parameters));

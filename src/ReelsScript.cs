@@ -50,22 +50,22 @@ public class ReelsScript : AdvancedMonoBehaviour
         Vector2 posMatrix = new Vector2(0.1f, 0f);
         for (int i = 0; i < reelsCount; i++)
         {
-            var cntainer = new GameObject("reel" + i);
+            var reelObject = new GameObject("reel" + i);
             // The container gets its SingleReelScript before InitiateReel runs, so each reel
             // builds its icon sprites as children of its own GameObject.
-            cntainer.AddComponent<SingleReelScript>();
-            cntainer.transform.parent = this.transform;
+            reelObject.AddComponent<SingleReelScript>();
+            reelObject.transform.parent = this.transform;
 
             // Init reel
-            _reelsArray[i] = cntainer.GetComponent<SingleReelScript>();
+            _reelsArray[i] = reelObject.GetComponent<SingleReelScript>();
             _reelsArray[i].InitiateReel(4.3f);
             _reelsArray[i].ReelStateChange += this.SingleReelStateChanged;
             _reelsArray[i].ReelId = i;
 
             // Reels sit side by side, each one icon width plus 0.10 apart, starting at x = 0.1;
             // with a 1.0 wide icon the third reel (i = 2) lands at 0.1 + 2 * 1.1 = 2.3.
-            GOUtils.SetLocalPosTo(cntainer, posMatrix.x + i * reelMaxBorder, posMatrix.y, 0f, (int)DisplayLayers.MainSlotIcons);
-            this.pContainer.AddChildUnsafe(cntainer.transform);
+            GOUtils.SetLocalPosTo(reelObject, posMatrix.x + i * reelMaxBorder, posMatrix.y, 0f, ModifyConstants.ALL);
+            this.pContainer.AddChildUnsafe(reelObject.transform);
             
         }
 
@@ -207,7 +207,7 @@ public class ReelsScript : AdvancedMonoBehaviour
             _reelsArray[i].SpinDuration = 0;
             // Zero duration plus top speed lets each reel's spin loop end as soon as its result
             // icons have arrived.
-            _reelsArray[i]._spinSpeed = -0.5f;
+            _reelsArray[i]._spinSpeed = SingleReelScript.SPIN_MAX_SPEED;
         }
     }
 
@@ -266,19 +266,19 @@ public class ReelsScript : AdvancedMonoBehaviour
     {
         // Icon types 100 and 110 are counted separately, each over the first three, four and five
         // reels; these counts choose which reels get suspense and for how long.
-        int res = checkIcons(icons, 100, 9);
-        int success1 = checkIcons(icons, 100, 12);
-        int success2 = checkIcons(icons, 100, 15);
+        int bonusIn3Reels = checkIcons(icons, 100, 9);
+        int bonusIn4Reels = checkIcons(icons, 100, 12);
+        int bonusIn5Reels = checkIcons(icons, 100, 15);
 
-        int success11 = checkIcons(icons, 110, 9);
-        int success12 = checkIcons(icons, 110, 12);
-        int success13 = checkIcons(icons, 110, 15);
+        int freeSpinsIn3Reels = checkIcons(icons, 110, 9);
+        int freeSpinsIn4Reels = checkIcons(icons, 110, 12);
+        int freeSpinsIn5Reels = checkIcons(icons, 110, 15);
 
-        if ((success1 >= 2 && res < 3) || (success12 >= 2 && res < 5))
+        if ((bonusIn4Reels >= 2 && bonusIn3Reels < 3) || (freeSpinsIn4Reels >= 2 && bonusIn3Reels < 5))
         {
-            _onlyLast = (res < 2 && success11 < 2) ? true : false;
-            _oneShotIntrigue = (success1 >= 3 && success12 < 2) || (success1 < 2 && success12 >= 5) ? true : false;
-            _failIntrigue = (success2 < 3 && success13 < 3) ? true : false;
+            _onlyLast = (bonusIn3Reels < 2 && freeSpinsIn3Reels < 2) ? true : false;
+            _oneShotIntrigue = (bonusIn4Reels >= 3 && freeSpinsIn4Reels < 2) || (bonusIn4Reels < 2 && freeSpinsIn4Reels >= 5) ? true : false;
+            _failIntrigue = (bonusIn5Reels < 3 && freeSpinsIn5Reels < 3) ? true : false;
             // Suspense is skipped only when both the last-reel-only case and the one-shot case
             // hold.
             if(!_onlyLast || !_oneShotIntrigue)

@@ -27,7 +27,7 @@ public class SingleReelScript : AdvancedMonoBehaviour
     private float _iconReelHeight;
     private int[] _currentIcons;
 
-    private float _timeRamaining;
+    private float _spinTime;
 
     int _spritesAmount;
     tk2dSprite[] _currentSprites;
@@ -101,22 +101,22 @@ public class SingleReelScript : AdvancedMonoBehaviour
         this._spritesInReel = new tk2dSprite[_spritesAmount];
         
 
-        GameObject cntr;
+        GameObject iconObject;
         // Sprites start one icon below the visible area so a spare is ready to wrap in.
-        float iconMatrixY = -this._iconHeightUnits;
+        float iconY = -this._iconHeightUnits;
         int i;
 
         for (i = 0; i < this._spritesAmount; i++)
         {
-            cntr = GOUtils.CloneGameObject(GlobalResScript.instance.StaticSpritePrefab, 0f, iconMatrixY, 0f, true);
-            cntr.name = "icon_" + i;
-            cntr.transform.parent = gameObject.transform;
-            cntr.renderer.sortingLayerName = "NormalSlotIcons";
-            iconMatrixY += this._iconHeightUnits;
+            iconObject = GOUtils.CloneGameObject(GlobalResScript.instance.StaticSpritePrefab, 0f, iconY, 0f, true);
+            iconObject.name = "icon_" + i;
+            iconObject.transform.parent = gameObject.transform;
+            iconObject.renderer.sortingLayerName = "NormalSlotIcons";
+            iconY += this._iconHeightUnits;
 
             this._currentSprites[i] =
                 this._spritesInReel[i] =  
-                cntr.GetComponent<tk2dSprite>();
+                iconObject.GetComponent<tk2dSprite>();
         }
 
         
@@ -125,9 +125,9 @@ public class SingleReelScript : AdvancedMonoBehaviour
     public void DisplayIcons()
     {
         int i;
-        int currentIndex = -1;
-        int addedIndex;
-        float iconMatrixY = -this._iconHeightUnits;
+        int iconId = -1;
+        int pickedIndex;
+        float iconY = -this._iconHeightUnits;
         this._currentIcons = new int[_spritesAmount];
         List<int> shuffledIcons = new List<int>();
         for (i = 0; i < GlobalResScript.instance.currentSlotRes.fullIconsArray.Length; i++)
@@ -139,25 +139,24 @@ public class SingleReelScript : AdvancedMonoBehaviour
         {
             GOUtils.SetLocalPosTo(this._spritesInReel[i].gameObject, 
                 this._spritesInReel[i].transform.localPosition.x, 
-                iconMatrixY, this._spritesInReel[i].transform.localPosition.z, (int)DisplayLayers.MainSlotIcons);
+                iconY, this._spritesInReel[i].transform.localPosition.z, ModifyConstants.ALL);
 
             // The upper bound of the int Random.Range is exclusive, so any entry of the list can be
             // picked.
-            addedIndex = Random.Range(0, shuffledIcons.Count);
-            currentIndex = shuffledIcons[addedIndex];
+            pickedIndex = Random.Range(0, shuffledIcons.Count);
+            iconId = shuffledIcons[pickedIndex];
             // Removing the chosen value keeps icons in one reel distinct when fullIconsArray holds
             // no repeats, so it needs at least as many entries as the reel has sprites.
-            shuffledIcons.Remove(currentIndex);
+            shuffledIcons.Remove(iconId);
 
-            iconMatrixY += this._iconHeightUnits;
-            this._currentIcons[i] = currentIndex;
-            GlobalResScript.instance.currentSlotRes.SetIconSprite(this._spritesInReel[i], currentIndex);
+            iconY += this._iconHeightUnits;
+            this._currentIcons[i] = iconId;
+            GlobalResScript.instance.currentSlotRes.SetIconSprite(this._spritesInReel[i], iconId);
         }
     }
 
     public void DestroyResources()
     {
-        tk2dSpriteCollectionData outData;
         for(int i = 0; i < this._currentSprites.Length; i++)
         {
         }
@@ -180,7 +179,7 @@ public class SingleReelScript : AdvancedMonoBehaviour
         this._resultIcons = null;
         this._state = ReelState.STARTING_ROTATE;
         this._resultIndex = -1;
-        this._timeRamaining = 0;
+        this._spinTime = 0;
         StartCoroutine(this.DelayedStartSpin(startDelay));
     }
 
@@ -198,9 +197,9 @@ public class SingleReelScript : AdvancedMonoBehaviour
         this._spinSpeed = SPIN_START_SPEED;
         this._currentReelUpdateHandler = new UpdateHandler(this.PermanentMovingDownHandler);
         // The reel keeps spinning past SpinDuration until StopSpinReel has supplied results.
-        while (this.SpinDuration > this._timeRamaining || this._resultIcons == null)
+        while (this.SpinDuration > this._spinTime || this._resultIcons == null)
         {
-            this._timeRamaining += Time.deltaTime;
+            this._spinTime += Time.deltaTime;
             // Speed is negative, so the acceleration makes it more negative each frame until it is
             // clamped at SPIN_MAX_SPEED (-0.5 units per frame).
             this._spinSpeed += SPIN_ACCELERATION;

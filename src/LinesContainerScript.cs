@@ -58,12 +58,12 @@ public class LinesContainerScript : AdvancedMonoBehaviour {
 		base.InitInstance();
 	}
 	
-	public void SetReels(ReelsScript _reelsScript, SingleReelScript[] reels) {
+	public void SetReels(ReelsScript reelsScript, SingleReelScript[] reels) {
 		// Makes sure InitInstance has run before reels are stored, since later steps use the pools
 		// and displays it builds.
 		RequestInitialization();
 		
-		this._reelsScript = _reelsScript;
+		this._reelsScript = reelsScript;
 		this.reels = reels;
 	}
 	
@@ -290,8 +290,6 @@ public class LinesContainerScript : AdvancedMonoBehaviour {
 				
 				iconSprite.renderer.sortingLayerName = "WinSlotIcons";
 				modifiedSprites.Add(iconSprite);
-				
-				tk2dSpriteDefinition spriteDef = iconSprite.GetCurrentSpriteDef();
 				
 				tk2dSpriteAnimationClip iconAnimationClip = GlobalResScript.instance.currentSlotRes.GetIconAnimation(icon);
 				if(iconAnimationClip != null) {

@@ -50,7 +50,7 @@ public class SlotMachineScript : GameScreenScript
 	
 	private bool _customGameRunning;
 	
-	private int _AUTO_SPINS_AMOUNT;
+	private int _autoSpinsLeft;
 	
 	private float _autoSpinsWin;
 	
@@ -80,7 +80,7 @@ public class SlotMachineScript : GameScreenScript
 	{
 		base.InitInstance();
 
-		_AUTO_SPINS_AMOUNT = 0;
+		_autoSpinsLeft = 0;
 		_highlightIconsAfterSpin = new List<int>();
 		_skipInsteadOfSpin = false;
 		_customGameRunning = false;
@@ -104,31 +104,31 @@ public class SlotMachineScript : GameScreenScript
 		
 		_activeResponse = null;
 
-		Component[] buttons = gameObject.GetComponentsInChildren<tk2dUIUpDownButton>();
+		tk2dUIUpDownButton[] buttons = gameObject.GetComponentsInChildren<tk2dUIUpDownButton>();
 		for(int i = 0; i < buttons.Length; i ++)
 		{
-			(buttons[i] as tk2dUIUpDownButton).uiItem.OnClickUIItem += SlotMachineButtonClick;
+			buttons[i].uiItem.OnClickUIItem += SlotMachineButtonClick;
 			// The risk button stays hidden until a win allows risk.
 			if(buttons[i].name == "RiskButton")
 			{
-				_riskButton = buttons[i] as tk2dUIUpDownButton;
+				_riskButton = buttons[i];
 				_riskButton.gameObject.SetActive(false);
 			}
 			else if(buttons[i].name == "SpinButton")
 			{
 				_spinButton = buttons[i].gameObject;
-				(buttons[i] as tk2dUIUpDownButton).uiItem.OnDown += PlayButtonDownHandler;
+				buttons[i].uiItem.OnDown += PlayButtonDownHandler;
 			}
 		}
 		_autoSpinButton = transform.Find("SlotMachineComposedUI/SlotControlPanel/AutoSpinButton").gameObject;
 		_autoSpinButton.GetComponent<tk2dUIItem>().OnClickUIItem += SlotMachineButtonClick;
 		
-		Component[] textContainers = gameObject.GetComponentsInChildren<tk2dTextMesh>();
+		tk2dTextMesh[] textContainers = gameObject.GetComponentsInChildren<tk2dTextMesh>();
 		for(int i = 0; i < textContainers.Length; i ++)
 		{
 			if(textContainers[i].gameObject.name == "WinText")
 			{
-				_payoutTextMesh = textContainers[i] as tk2dTextMesh;
+				_payoutTextMesh = textContainers[i];
 				_payoutTextCounter = gameObject.AddComponent<BaseCounter>();
 				_payoutTextMesh.text = string.Empty;
 				_payoutTextCounterController = gameObject.AddComponent<BaseCounterTextFieldController>();
@@ -142,8 +142,8 @@ public class SlotMachineScript : GameScreenScript
 		_reels.linesContainer.DisplayStateChange += LinesContainerStateChangedHandler;
 		_mode = SlotMachineMode.NORMAL_SPINS;
 		
-		Transform machin = transform.FindChild("SlotMachineComposedUI");
-		AdvancedMonoBehaviour amb = machin.gameObject.AddComponent<AdvancedMonoBehaviour>();
+		Transform composedUI = transform.FindChild("SlotMachineComposedUI");
+		AdvancedMonoBehaviour amb = composedUI.gameObject.AddComponent<AdvancedMonoBehaviour>();
 		amb.InitContainer(false);
 
 		ServerConnector.instance.ServerReply += ServerEventHandler;
@@ -433,7 +433,7 @@ public class SlotMachineScript : GameScreenScript
 	private void StartAutoSpin()
 	{
 		_autoSpinsActive = true;
-		_AUTO_SPINS_AMOUNT = MAX_AUTO_SPINS;
+		_autoSpinsLeft = MAX_AUTO_SPINS;
 		_autoSpinsWin = 0;
 		
 		_autoSpinButton.SetActive(true);
@@ -454,14 +454,14 @@ public class SlotMachineScript : GameScreenScript
 				// Reports how many auto spins ran. The first spin comes from AutoSpinDelayEnable
 				// without a decrement, and each later one decrements first. After that first spin
 				// plus three more, the amount is MAX_AUTO_SPINS - 3, so this reports 4.
-				parameters.Add("spins_amount", MAX_AUTO_SPINS - _AUTO_SPINS_AMOUNT+ 1);
+				parameters.Add("spins_amount", MAX_AUTO_SPINS - _autoSpinsLeft+ 1);
 				parameters.Add("way", byUser?1:0);
 				parameters.Add("win_amount", _autoSpinsWin);
 			TrackersModel.Instance.DoSimpleTrack("slot:auto_spin:off", parameters, "slot");
 		}
 
 		_autoSpinsActive = false;
-		_AUTO_SPINS_AMOUNT = 0;
+		_autoSpinsLeft = 0;
 		
 		_autoSpinButton.SetActive(false);
 		
@@ -592,7 +592,7 @@ public class SlotMachineScript : GameScreenScript
 		_skipInsteadOfSpin = (_highlightIconsAfterSpin.Count > 0) || _activeResponse.blockerCommands.Count > 0 || MainScript.gameData.slotData.freeSpins > 0;
 		
 		// Lines are shown quickly in free spins and during auto spins.
-		_reels.linesContainer.quickDisplayMode = _mode == SlotMachineMode.FREE_SPINS || _AUTO_SPINS_AMOUNT > 0;
+		_reels.linesContainer.quickDisplayMode = _mode == SlotMachineMode.FREE_SPINS || _autoSpinsLeft > 0;
 		ObjectPool<ResultStep> reelResults = MainScript.gameData.slotData.Result.resultsPool;
 		// The reels are stopped only when the result pool holds a step.
 		if(reelResults.BusySize > 0)
@@ -683,7 +683,7 @@ public class SlotMachineScript : GameScreenScript
 				}
 				if(!_customGameRunning)
 				{
-					if(_AUTO_SPINS_AMOUNT > 0)
+					if(_autoSpinsLeft > 0)
 					{
 						// An open popup ends auto spin instead of spinning under it.
 						if(PopupManager.instance.currentlyOpened)
@@ -694,11 +694,11 @@ public class SlotMachineScript : GameScreenScript
 						{
 							// The count drops before each auto spin. When it reaches zero, auto
 							// spin stops after that last spin has been sent.
-							_AUTO_SPINS_AMOUNT --;
+							_autoSpinsLeft --;
 							UpdateAutoSpins();
 							SpinOutside();
 							
-							if(_AUTO_SPINS_AMOUNT == 0)
+							if(_autoSpinsLeft == 0)
 							{
 								SoundManager.Instance.playSfx("click");
 								StopAutoSpin(false);

@@ -90,12 +90,12 @@ public class SlotLevelUpCommand : BaseCommand
 	public override void ReadCommandData (Hashtable rawCommand)
 	{
 		base.ReadCommandData (rawCommand);
-		Hashtable newObj = rawData ["level"] as Hashtable;
-		newLevelId = System.Convert.ToInt32 (newObj ["level"]);
-		newLevelPoints = System.Convert.ToInt64 (newObj ["exp"]);
+		Hashtable levelData = rawData ["level"] as Hashtable;
+		newLevelId = System.Convert.ToInt32 (levelData ["level"]);
+		newLevelPoints = System.Convert.ToInt64 (levelData ["exp"]);
 		
-		hourlyBonus = System.Convert.ToInt64 (newObj ["bonusCoins"]);
-		ArrayList bonusRewards = newObj ["levelUpBonus"] as ArrayList;
+		hourlyBonus = System.Convert.ToInt64 (levelData ["bonusCoins"]);
+		ArrayList bonusRewards = levelData ["levelUpBonus"] as ArrayList;
 		// Each reward is a pair of a kind and an amount; a later coins or spin entry overwrites an
 		// earlier one.
 		for (int i=0; i<bonusRewards.Count; i++) {

@@ -48,9 +48,9 @@ public class SlotResourcesScript
 		iconAnimationClips = new Dictionary<int, tk2dSpriteAnimationClip>();
 		for (int i = 0, count = prefabTransform.childCount; i < count; i++)
 		{
-			tk2dSpriteAnimator sound = prefabTransform.transform.GetChild(i).gameObject.GetComponent<tk2dSpriteAnimator>();
-			int iconId = Convert.ToInt32(sound.name.Split(separator, StringSplitOptions.None)[1]);
-			iconAnimationClips.Add(iconId, sound.DefaultClip);
+			tk2dSpriteAnimator animator = prefabTransform.transform.GetChild(i).gameObject.GetComponent<tk2dSpriteAnimator>();
+			int iconId = Convert.ToInt32(animator.name.Split(separator, StringSplitOptions.None)[1]);
+			iconAnimationClips.Add(iconId, animator.DefaultClip);
 		}
 	}
 
@@ -62,10 +62,10 @@ public class SlotResourcesScript
 		fullIconsArray = new int[childCount];
 		for (int i = 0; i < childCount; i++) {
 			tk2dBaseSprite baseSprite = iconsContainer.transform.GetChild(i).gameObject.GetComponent<tk2dBaseSprite>();
-			int val = Convert.ToInt32(baseSprite.name.Split(separator, StringSplitOptions.None)[1]);
-			iconSpriteCollections.Add(val, baseSprite.Collection);
-			iconSpriteIds.Add(val, baseSprite.spriteId);
-			fullIconsArray[i] = val;
+			int iconId = Convert.ToInt32(baseSprite.name.Split(separator, StringSplitOptions.None)[1]);
+			iconSpriteCollections.Add(iconId, baseSprite.Collection);
+			iconSpriteIds.Add(iconId, baseSprite.spriteId);
+			fullIconsArray[i] = iconId;
 		}
 	}
 

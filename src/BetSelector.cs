@@ -95,12 +95,10 @@ public class BetSelector : TweenedValueComponent {
 	}
 
 	private void PanelSwitchHandler(bool status, HoverPanel panel){
-		int directionSign = 1;
 		// Collider is enabled only in SelectorOpened, after the open tween; closing disables it
 		// first.
 		if(status){
 			Holoville.HOTween.HOTween.To(this, 0.4f, new Holoville.HOTween.TweenParms().NewProp(TWEEN_VAL_NAME, _openYCoord).OnComplete(SelectorOpened));
-			directionSign = -1;
 		} else {
 			_betScrollContainer.collider.enabled = false;
 			Holoville.HOTween.HOTween.To(this, 0.4f, new Holoville.HOTween.TweenParms().NewProp(TWEEN_VAL_NAME, _closeYCoord).OnComplete(panel.UnblockInteractive));

@@ -58,12 +58,12 @@ public class LinesContainerScript : AdvancedMonoBehaviour {
 		base.InitInstance();
 	}
 	
-	public void SetReels(ReelsScript _reelsScript, SingleReelScript[] reels) {
+	public void SetReels(ReelsScript reelsScript, SingleReelScript[] reels) {
 		// Makes sure InitInstance has run before reels are stored, since later steps use the pools
 		// and displays it builds.
 		RequestInitialization();
 		
-		this._reelsScript = _reelsScript;
+		this._reelsScript = reelsScript;
 		this.reels = reels;
 	}
 	
@@ -73,7 +73,7 @@ public class LinesContainerScript : AdvancedMonoBehaviour {
 		if(modifiedReelScript.State == ReelState.IDLE && _reelsScript.AllReelsInState(ReelState.IDLE)) {
 			// Total bet is the previous bet times 25, so a 100 payout on a bet of 1 gives
 			// winFactor 100 / 25 = 4, below the popup threshold of 5.
-			float curTotalBet = MainScript.gameData.slotData.Bets.PrevBet * 25f;
+			float curTotalBet = MainScript.gameData.slotData.Bets.PrevBet * MainScript.DEFAULT_LINES_AMOUNT;
 			float winFactor = MainScript.gameData.slotData.Result.totalPayout / curTotalBet;
 			
 			if(winFactor >= 5f) {
@@ -290,8 +290,6 @@ public class LinesContainerScript : AdvancedMonoBehaviour {
 				
 				iconSprite.renderer.sortingLayerName = "WinSlotIcons";
 				modifiedSprites.Add(iconSprite);
-				
-				tk2dSpriteDefinition spriteDef = iconSprite.GetCurrentSpriteDef();
 				
 				tk2dSpriteAnimationClip iconAnimationClip = GlobalResScript.instance.currentSlotRes.GetIconAnimation(icon);
 				if(iconAnimationClip != null) {

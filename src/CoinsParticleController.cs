@@ -78,9 +78,9 @@ public class CoinsParticleController : MonoBehaviour
 
             // The control point is offset from the midpoint of the from-to line by a random
             // distance between 0.5 and 3. This gives each coin a different arc.
-            Vector3 perelivaet = GeometryUtils.BuildNormalFromLineCenter(from.x, from.y, to.x, to.y, -UnityEngine.Random.Range(0.5f, 3));
+            Vector3 controlPoint = GeometryUtils.BuildNormalFromLineCenter(from.x, from.y, to.x, to.y, -UnityEngine.Random.Range(0.5f, 3));
             // Both path points keep the coin's own z, so only x and y are animated.
-            Vector3[] points = new Vector3[] { new Vector3(perelivaet.x, perelivaet.y, particle.transform.position.z), new Vector3(to.x, to.y, particle.transform.position.z) };
+            Vector3[] points = new Vector3[] { new Vector3(controlPoint.x, controlPoint.y, particle.transform.position.z), new Vector3(to.x, to.y, particle.transform.position.z) };
             
             _particles.Add(particle);
             // Плавно в цель
@@ -119,16 +119,16 @@ public class CoinsParticleController : MonoBehaviour
         }
     }
 
-    private void coinsAnimStart(TweenEvent date)
+    private void coinsAnimStart(TweenEvent tweenEvent)
     {
-        ((date.parms as object[])[0] as GameObject).SetActive(true);
+        (tweenEvent.parms[0] as GameObject).SetActive(true);
     }
 
-    private void coinsAnimComplete(TweenEvent date)
+    private void coinsAnimComplete(TweenEvent tweenEvent)
     {
         // The event fires once per coin, so 40 coins raise it 40 times.
-        _particles.Remove((date.parms as object[])[0] as GameObject);
-        Destroy((date.parms as object[])[0] as GameObject);
+        _particles.Remove(tweenEvent.parms[0] as GameObject);
+        Destroy(tweenEvent.parms[0] as GameObject);
 
         if (TargetAchievedEvent != null)
         {

@@ -100,11 +100,11 @@ public class LobbyScript : GameScreenScript {
 		
 		WheelScript 							wheel							= gameObject.GetComponentInChildren<WheelScript>();
 		wheel.ReadWheelData(MainScript.gameData.user.level.wheelData);
-		float 									_originWheelPosition			= wheel.transform.position.x;
+		float 									originWheelX					= wheel.transform.position.x;
 		// The wheel is pinned to the left screen edge, and the left icon mask is moved by the same
 		// shift so the slot grid starts just right of the wheel.
 		GOUtils.SetGlobalX(wheel.transform, MainScript.WorldScreenRectangle.xMin);
-		GOUtils.AddObjectPosition(transform.Find("IconsMaskLeft"), wheel.transform.position.x - _originWheelPosition + padding + 0.1f, 0, 0);
+		GOUtils.AddObjectPosition(transform.Find("IconsMaskLeft"), wheel.transform.position.x - originWheelX + padding + 0.1f, 0, 0);
 		
 		tk2dUIMask 								rightMask						=	transform.Find("IconsMaskRight").GetComponent<tk2dUIMask>();
 		// The right mask's inner edge is placed at padding from the right screen edge.
@@ -419,10 +419,10 @@ public class LobbyScript : GameScreenScript {
 		}
 		
 		if (swiper.swipeValue == 0) {
-			LobbyElementNormalScript		catcher	=	swiper.GetComponent<LobbyElementNormalScript>();
+			LobbyElementNormalScript		slotButton	=	swiper.GetComponent<LobbyElementNormalScript>();
 			
-			if (catcher != null) {
-				catcher.ProcessButtonClick(swiper.HoldSeconds);
+			if (slotButton != null) {
+				slotButton.ProcessButtonClick(swiper.HoldSeconds);
 			}
 		} else {
 			if (swiper.swipeValue < 0) {
@@ -723,8 +723,6 @@ public class LobbyScript : GameScreenScript {
 		script.transform.parent	= originalObject.transform.parent;
 		
 		script.SetSortingLayer("LobbyLayer");
-		
-		tk2dUIItem item = script.gameObject.GetComponent<tk2dUIItem>();
 		
 		return script;
 	}

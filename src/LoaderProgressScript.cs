@@ -86,7 +86,6 @@ public class LoaderProgressScript : AdvancedMonoBehaviour, Localization.ILocaliz
 				if (!_slotLoaderData.inQuery)
 				{
 					WWW currentLoader  = GlobalResScript.instance.currentLoadingWWW;
-					bool resetLoaderProgress = false;
 					if (currentLoader != null)
 					{
 						_digitProgress.text = Mathf.RoundToInt(currentLoader.progress * 100.0f) + "%";

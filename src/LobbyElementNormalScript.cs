@@ -84,9 +84,9 @@ public class LobbyElementNormalScript : AdvancedMonoBehaviour, Localization.ILoc
 		if (slotData.opened && slotData.hasMobileResources && !slotData.availableAfterUpdate) {
 			if (hasSlot) {
 				if (slotData.BonusReady(0))	{
-                    ArrayList tmpArray = new ArrayList();
-                    tmpArray.Add(slotData.id);
-					ServerConnector.instance.CollectSlotBonus (tmpArray);
+                    ArrayList slotIds = new ArrayList();
+                    slotIds.Add(slotData.id);
+					ServerConnector.instance.CollectSlotBonus (slotIds);
 					SoundManager.Instance.playSfx ("slotsBonusCollect");
 				} else	{
 					MainScript.instance.StartPlaySlot(slotData);

@@ -188,16 +188,16 @@ public class SingleWheel : AdvancedMonoBehaviour {
 				// The angle is accumulated rather than read from the transform, so it can pass 360
 				// degrees without wrapping. A stop fires when the target is crossed in the spin
 				// direction.
-				float currentRotation = _currentRotation;
+				float previousRotation = _currentRotation;
 				
 				_currentRotation += _currentSpinSpeed.z;
 				
 				if (rotationSpeed > 0) {
-					if (currentRotation < _targetRotation && _currentRotation >= _targetRotation) {
+					if (previousRotation < _targetRotation && _currentRotation >= _targetRotation) {
 						WheelStopped();
 					}
 				} else if (rotationSpeed < 0) {
-					if (currentRotation > _targetRotation && _currentRotation <= _targetRotation) {
+					if (previousRotation > _targetRotation && _currentRotation <= _targetRotation) {
 						WheelStopped();
 					}
 				}

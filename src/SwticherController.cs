@@ -80,12 +80,12 @@ public class SwticherController : TweenedValueComponent
 		// later sets the status to true.
 		_direction = _tochPosX - touchPos;
 
-		float _tochDeltaValue = Math.Abs(_tochPosX - touchPos);
+		float touchDelta = Math.Abs(_tochPosX - touchPos);
 		
 		if(this._direction > 0f) {
-			GOUtils.SetGlobalPosTo(_clickButton, _currentPos - _tochDeltaValue);
+			GOUtils.SetGlobalPosTo(_clickButton, _currentPos - touchDelta);
 		} else {
-			GOUtils.SetGlobalPosTo(_clickButton, _currentPos + _tochDeltaValue);
+			GOUtils.SetGlobalPosTo(_clickButton, _currentPos + touchDelta);
 		}			
 		
 		// Past either limit the dragger is clamped and the state is applied at once with no tween.

@@ -148,10 +148,10 @@ public class TopPanelScript : GameScreenScript
 
 			Vector3 origin = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 			Vector3 start = new Vector3(origin.x, origin.y, transform.position.z - 3f);
-			RaycastHit[] ein = Physics.RaycastAll(start, transform.forward, 5f);
-			if (ein.Length > 0)
+			RaycastHit[] hits = Physics.RaycastAll(start, transform.forward, 5f);
+			if (hits.Length > 0)
 			{
-				foreach (RaycastHit hit in ein)
+				foreach (RaycastHit hit in hits)
 				{
 					string hitName = hit.collider.gameObject.name;
 					if (hitName == "AboutButton" || hitName == "SettingsButton" || hitName == "SettingsMenu")
@@ -195,13 +195,13 @@ public class TopPanelScript : GameScreenScript
 		CoinsParticleController.Instance.registerTargets(ParticleTargetsConstant.TOP_PANEL_BALANCE_TEXT, _ballanceValue.transform.position);
 		CoinsParticleController.Instance.TargetAchievedEvent += new CoinsParticleController.TargetAchievedEventHandler(ParticleTargetAchievedBalanceTextHandler);
 		
-		Component[] comp = gameObject.GetComponentsInChildren<tk2dUIItem>();
+		tk2dUIItem[] uiItems = gameObject.GetComponentsInChildren<tk2dUIItem>();
 		
 		// Every tk2dUIItem under the panel is routed through TopPanelButtonClick by GameObject
 		// name. Renaming a child in the scene silently breaks its button.
-		for (int i = 0; i < comp.Length; i++)
+		for (int i = 0; i < uiItems.Length; i++)
 		{
-			(comp[i] as tk2dUIItem).OnClickUIItem += (delegate(tk2dUIItem uiItem)
+			uiItems[i].OnClickUIItem += (delegate(tk2dUIItem uiItem)
 			{
 				TopPanelButtonClick(uiItem);
 			});
@@ -598,9 +598,9 @@ public class TopPanelScript : GameScreenScript
 		
 		// This transform is the settings toggle button, not the dropdown. It is pinned flush to
 		// the right edge, and the dropdown is then placed one spacing step left of it.
-		Transform tmpObj = transform.Find("SettingsMenu");
-		GOUtils.SetGlobalX(tmpObj, rightDownPos - tmpObj.gameObject.collider.bounds.size.x * 0.5f);
-		GOUtils.SetGlobalX(settingsMenu, tmpObj.position.x - modifier);
+		Transform settingsToggle = transform.Find("SettingsMenu");
+		GOUtils.SetGlobalX(settingsToggle, rightDownPos - settingsToggle.gameObject.collider.bounds.size.x * 0.5f);
+		GOUtils.SetGlobalX(settingsMenu, settingsToggle.position.x - modifier);
 
 		GOUtils.SetGlobalX(ratingButton, leftDownPos + ratingButton.gameObject.collider.bounds.size.x * 0.5f);
 		GOUtils.SetGlobalX(lobbyButton, leftDownPos + lobbyButton.gameObject.collider.bounds.size.x * 0.5f);
@@ -611,7 +611,7 @@ public class TopPanelScript : GameScreenScript
 		GOUtils.SetGlobalX(_xpBar.transform, xpBarPos);
 		
 		//LINE BAR
-		float lineBarLeftPos = tmpObj.gameObject.collider.bounds.center.x - tmpObj.gameObject.collider.bounds.size.x * 0.5f - 1.5f * modifier;
+		float lineBarLeftPos = settingsToggle.gameObject.collider.bounds.center.x - settingsToggle.gameObject.collider.bounds.size.x * 0.5f - 1.5f * modifier;
 		
 		//CALC BAR WIDTH AND SCALE
 		float lineBarWidth = lineBarLeftPos - xpBarPos - 0.38f;

@@ -28,21 +28,21 @@ public class HorizontalSwipeCatcher : AdvancedMonoBehaviour {
 	}
 	//------------------------------------------------------------------
 	public void OnMouseDown() {
-		Vector3 temp = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-		_downMousePosition.x = temp.x;
-		_downMousePosition.y = temp.y;
+		Vector3 mouseWorldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+		_downMousePosition.x = mouseWorldPos.x;
+		_downMousePosition.y = mouseWorldPos.y;
 		_downMouseTime = Time.realtimeSinceStartup;
 		HoldSeconds = 0; 
 	}
 	//------------------------------------------------------------------
 	public void OnMouseUp() {
-		Vector3 temp = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+		Vector3 mouseWorldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 		// Speed in world units per second; a 0.2 unit drag over 0.5 s gives 0.4, which is below
 		// the 0.5 threshold.
-		float tempSpeed = Mathf.Abs(_downMousePosition.x - temp.x)/(Time.realtimeSinceStartup-_downMouseTime);
-		swipeValue = Mathf.RoundToInt(temp.x - _downMousePosition.x);
+		float swipeSpeed = Mathf.Abs(_downMousePosition.x - mouseWorldPos.x)/(Time.realtimeSinceStartup-_downMouseTime);
+		swipeValue = Mathf.RoundToInt(mouseWorldPos.x - _downMousePosition.x);
 		HoldSeconds = Time.realtimeSinceStartup - _downMouseTime;
-		if (tempSpeed > _detectSpeed) {
+		if (swipeSpeed > _detectSpeed) {
 			if (swipeEvent != null) {
 				swipeEvent(this);
 			}

@@ -53,8 +53,8 @@ public class TimeTickerUtility : MonoBehaviour {
 	
 	private void DispatchCallbacks() {
 		// A copy, so a handler may add or remove handlers while they are called.
-		foreach(TimeTickHandler event_t in new List<TimeTickHandler>(_tickHandlers)){
-			event_t(_count);
+		foreach(TimeTickHandler handler in new List<TimeTickHandler>(_tickHandlers)){
+			handler(_count);
 		}
 	}
 	

@@ -21,7 +21,7 @@ namespace UnityEngine
         string failure;
         AssetBundle bundle;
 
-        public WWW(string url) : this(url, (byte[])null, null)
+        public WWW(string url) : this(url, null, null)
         {
         }
 

@@ -23,18 +23,18 @@ public class CardView : MonoBehaviour
 		SpriteName = spriteName;
 		// Big sprites come from the card's current collection; small ones from
 		// SmallCardSpriteCollection.
-		card.SetSprite("big-" + spriteName);
+		card.SetSprite(CARD_BIG_PREFIX + spriteName);
 	}
 
 	public void SetSmallViewByName(string spriteName)
 	{
 		SpriteName = spriteName;
-		card.SetSprite(SmallCardSpriteCollection.spriteCollection, "small_" + SpriteName);
+		card.SetSprite(SmallCardSpriteCollection.spriteCollection, CARD_SMALL_PREFIX + SpriteName);
 	}
 
 	public void SwapToSmallCard()
 	{
-		card.SetSprite(SmallCardSpriteCollection.spriteCollection, "small_" + SpriteName);
+		card.SetSprite(SmallCardSpriteCollection.spriteCollection, CARD_SMALL_PREFIX + SpriteName);
 		// Back child is destroyed, so this can run only once per card.
 		UnityEngine.Object.Destroy(transform.FindChild("back").gameObject);
 	}

@@ -9,21 +9,21 @@ public class RiskGameRequest : SignedServerRequest {
         initResponse = requestData == null;
 
         if(requestData != null) {
-            if(requestData.ContainsKey("collect")) {
+            if(requestData.ContainsKey(RiskRequestKeys.COLLECT)) {
 				_url = "Slot/" + GetterSlotName + "/riskCollect";
             } else {
-				_url = "Slot/" + GetterSlotName + "/guess" + System.Convert.ToString(requestData["requestSuffix"]);
+				_url = "Slot/" + GetterSlotName + "/guess" + System.Convert.ToString(requestData[RiskRequestKeys.REQUEST_SUFFIX]);
             }
         } else {
 			_url = "Slot/" + GetterSlotName + "/getState";
         }
         InitializeParams();
         if(requestData != null) {
-            if(requestData.ContainsKey("collect")) {
+            if(requestData.ContainsKey(RiskRequestKeys.COLLECT)) {
                 collectResponse = true;
             } else {
-                string guessType = System.Convert.ToString(requestData["guessType"]);
-                int guessId = System.Convert.ToInt32(requestData["guessId"]);
+                string guessType = System.Convert.ToString(requestData[RiskRequestKeys.GUESS_TYPE]);
+                int guessId = System.Convert.ToInt32(requestData[RiskRequestKeys.GUESS_ID]);
                 _parameters.Add(guessType,guessId);
                 Debug.Log("risk request: " + _url + "\n param: " + guessType + " = " + guessId);
             }

@@ -265,7 +265,7 @@ public class RiskGameView : BaseStandaloneGame
         if(_lastReply != null && _lastReply.HasRisk)
         {
             var eventParams = new Hashtable();                
-            eventParams.Add("collect", true);
+            eventParams.Add(RiskRequestKeys.COLLECT, true);
             DispatchOutgoingEvent(eventParams);
         }
         
@@ -360,9 +360,9 @@ public class RiskGameView : BaseStandaloneGame
             string requestSuffix = (_gambleState == RiskGame.RiskGameGambleState.COLOR_BLACK) || (_gambleState == RiskGame.RiskGameGambleState.COLOR_RED) ? "Color" : "Suit";
             string gambleType = requestSuffix.ToLower();
 
-            eventParams.Add("requestSuffix", requestSuffix);
-            eventParams.Add("guessType", gambleType);
-            eventParams.Add("guessId", _gambleId);
+            eventParams.Add(RiskRequestKeys.REQUEST_SUFFIX, requestSuffix);
+            eventParams.Add(RiskRequestKeys.GUESS_TYPE, gambleType);
+            eventParams.Add(RiskRequestKeys.GUESS_ID, _gambleId);
             
             DispatchOutgoingEvent(eventParams);
         }

@@ -23,7 +23,7 @@ namespace RiskGame
 		/// </summary>
 		public void SetSmallCard(GameObject cardView)
 		{
-			if (!IsEmpty && Id == 4 && CardViewObject != null)
+			if (!IsEmpty && Id == LAST_HOLDER_INDEX && CardViewObject != null)
 			{
 				HideSmallCard();
 			}

@@ -379,10 +379,10 @@ public class RiskGameView : BaseStandaloneGame
 
         // Every sprite of a new card goes to the top sorting layer so it draws above the slot
         // screens that init() also moves there.
-        Component[] sprites = newCard.gameObject.GetComponentsInChildren<tk2dBaseSprite>();
+        tk2dBaseSprite[] sprites = newCard.gameObject.GetComponentsInChildren<tk2dBaseSprite>();
         for(int i = 0; i < sprites.Length; i++)
         {
-            (sprites[i] as tk2dBaseSprite).renderer.sortingLayerName = "MostTop";
+            sprites[i].renderer.sortingLayerName = "MostTop";
         }
 
         return newCard;
@@ -533,11 +533,11 @@ public class RiskGameView : BaseStandaloneGame
 
     private Hashtable getGambleTrackPayload(string cardValue)
     {
-        Hashtable eventGambleStart = new Hashtable();
-        eventGambleStart.Add("bet", Balance);
-        eventGambleStart.Add("step", Step + 1);
-        eventGambleStart.Add("card", cardValue);
+        Hashtable gambleBetPayload = new Hashtable();
+        gambleBetPayload.Add("bet", Balance);
+        gambleBetPayload.Add("step", Step + 1);
+        gambleBetPayload.Add("card", cardValue);
 
-        return eventGambleStart;
+        return gambleBetPayload;
     }
 }

@@ -13,9 +13,9 @@ namespace RiskGame
 		/// </summary>
 		public static int GetRandomCardId()
 		{
-			int num = Random.Range(1, 5);
-			num *= 100;
-			return num + Random.Range(2, 15);
+			int suitPart = Random.Range(1, 5);
+			suitPart *= 100;
+			return suitPart + Random.Range(2, 15);
 		}
 	}
 }

@@ -38,15 +38,15 @@ public class BugScript : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
-		Transform _body = transform.FindChild ("body");
+		Transform body = transform.FindChild ("body");
 
-		Vector3 _pos = transform.position;
+		Vector3 pos = transform.position;
 
 		// Puts the body's left edge at the screen's left edge, shifted right by IndentStart; half
 		// the sprite width is added because position is the centre.
-		float posX = MainScript.WorldScreenRectangle.xMin + _body.GetComponent<tk2dSprite> ().GetBounds ().size.x / 2 + IndentStart;
+		float posX = MainScript.WorldScreenRectangle.xMin + body.GetComponent<tk2dSprite> ().GetBounds ().size.x / 2 + IndentStart;
 
-		transform.position = new Vector3 (posX, _pos.y, _pos.z);
+		transform.position = new Vector3 (posX, pos.y, pos.z);
 		
 		_anim = GetComponent<Animator> ();
 
@@ -89,7 +89,7 @@ public class BugScript : MonoBehaviour {
         _rewardText = transform.FindChild("reward").GetComponent<AutoScaleTextMesh>();
 
         _rewardText.gameObject.SetActive(true);
-        _rewardText.Text = '+' + StringUtils.GetStringWithSeparator((double)Reward, 3, " ");
+        _rewardText.Text = '+' + StringUtils.GetStringWithSeparator(Reward, 3, " ");
 
 		// Only the player's bug raises its reward text by one unit; others tween to their current
 		// position, which just waits one second before the same callback.

@@ -120,27 +120,27 @@ public class BugsBonusGameController : BaseBonusGameView, IDynamicTextContainer 
 	/// Reads _result rather than the parameter. Entry 0 holds the chosen "mult" plus "positions";
 	/// entry 1 holds "got" and the other racers' rewards.
 	/// </summary>
-	private void parseResult(JSONNode resul)
+	private void parseResult(JSONNode result)
 	{
 
 		_mults = new List<int> ();
 
 		_mults.Add (_result [0] ["mult"].AsInt);
 
-		JSONArray _multsArr = _result [0] ["positions"].AsArray;
+		JSONArray multsArr = _result [0] ["positions"].AsArray;
 
-		for (int i = 0; i < _multsArr.Count; i++) {
-			_mults.Add(_multsArr[i].AsInt);
+		for (int i = 0; i < multsArr.Count; i++) {
+			_mults.Add(multsArr[i].AsInt);
 		}
 
 		_got = _result [1] ["got"] [0].AsInt;
 
 		_positions = new List<int> ();
 
-		JSONArray _positionsArr = _result [1] ["positions"].AsArray;
+		JSONArray positionsArr = _result [1] ["positions"].AsArray;
 		
-		for (int i = 0; i < _positionsArr.Count; i++) {
-			_positions.Add(_positionsArr[i].AsInt);
+		for (int i = 0; i < positionsArr.Count; i++) {
+			_positions.Add(positionsArr[i].AsInt);
 		}
 
 		// Sorting the player's win together with the others gives the player's finishing index,

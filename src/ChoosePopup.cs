@@ -41,12 +41,12 @@ public class ChoosePopup : MonoBehaviour {
 
 		_choosedId = id;
 		
-		enabledItems ();
+		disableItems ();
 
 		showCurrentMult ();
 	}
 
-	private void enabledItems()
+	private void disableItems()
 	{
 		for (int i = 0; i < _bugs.Count; i++) {
 

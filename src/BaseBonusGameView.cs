@@ -128,7 +128,7 @@ public class BaseBonusGameView : MonoBehaviour {
 	}
 
 	virtual protected void UpdateTotalWin() {
-		_totalWinHint.SetText (_winText + ": " + StringUtils.GetStringWithSeparator((double)_totalWin, 3, " "));
+		_totalWinHint.SetText (_winText + ": " + StringUtils.GetStringWithSeparator(_totalWin, 3, " "));
 	}
 
     /// <summary>

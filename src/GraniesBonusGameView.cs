@@ -29,13 +29,13 @@ public class GraniesBonusGameView : BaseBonusGameView, IDynamicTextContainer
 	
 	public Dictionary<string, string> GetDynamicTextsDictionary()
 	{
-		Dictionary<string, string> _dictionary = new Dictionary<string, string> ();
+		Dictionary<string, string> dictionary = new Dictionary<string, string> ();
 		
-		_dictionary.Add(CHOOSE_GRANDMA, "Choose a grandma, which you want to help!");
+		dictionary.Add(CHOOSE_GRANDMA, "Choose a grandma, which you want to help!");
 		
-		_dictionary.Add(FIND_ITEM, "Find the hidden item in the room!");
+		dictionary.Add(FIND_ITEM, "Find the hidden item in the room!");
 		
-		return _dictionary;
+		return dictionary;
 	}
 	
 	public string GetDictionaryName()
@@ -60,11 +60,11 @@ public class GraniesBonusGameView : BaseBonusGameView, IDynamicTextContainer
 		
 		_hint.AddedTexts (new List<string> (new string[]{GetText(CHOOSE_GRANDMA), GetText(FIND_ITEM)}));
 		
-		tk2dSprite _bgSprite = transform.FindChild ("bg").gameObject.GetComponent<tk2dSprite> ();
+		tk2dSprite bgSprite = transform.FindChild ("bg").gameObject.GetComponent<tk2dSprite> ();
 		
 		// Puts the hint just inside the bottom edge of the background, raised by the hint's
 		// largest size.
-		_hint.transform.localPosition = new Vector3 (0, _bgSprite.transform.position.y - _bgSprite.GetBounds ().size.y / 2 + _hint.MaxSize.y, 0);
+		_hint.transform.localPosition = new Vector3 (0, bgSprite.transform.position.y - bgSprite.GetBounds ().size.y / 2 + _hint.MaxSize.y, 0);
 	}
 	
 	/// <summary>
@@ -79,22 +79,22 @@ public class GraniesBonusGameView : BaseBonusGameView, IDynamicTextContainer
 		
 		_got = _result [1] ["got"] [0].AsFloat;
 		
-		JSONArray _multsPosArr = _result [0] ["positions"].AsArray;
+		JSONArray positionsArr = _result [0] ["positions"].AsArray;
 		
-		_multsPositions = new float[_multsPosArr.Count];
+		_multsPositions = new float[positionsArr.Count];
 		
-		for (int i = 0; i < _multsPosArr.Count; i++) {
+		for (int i = 0; i < positionsArr.Count; i++) {
 			
-			_multsPositions [i] = _multsPosArr [i].AsFloat;
+			_multsPositions [i] = positionsArr [i].AsFloat;
 		}
 		
-		_multsPosArr = _result [1] ["positions"].AsArray;
+		positionsArr = _result [1] ["positions"].AsArray;
 		
-		_gotsPositions = new float[_multsPosArr.Count];
+		_gotsPositions = new float[positionsArr.Count];
 		
-		for (int i = 0; i < _multsPosArr.Count; i++) {
+		for (int i = 0; i < positionsArr.Count; i++) {
 			
-			_gotsPositions [i] = _multsPosArr [i].AsFloat;
+			_gotsPositions [i] = positionsArr [i].AsFloat;
 		}
 	}
 	
@@ -179,12 +179,12 @@ public class GraniesBonusGameView : BaseBonusGameView, IDynamicTextContainer
 
         tk2dSprite bg = transform.FindChild("bg").GetComponent<tk2dSprite>();
 
-        float f = MainScript.WorldScreenRectangle.xMax - MainScript.WorldScreenRectangle.xMin;
+        float screenWidth = MainScript.WorldScreenRectangle.xMax - MainScript.WorldScreenRectangle.xMin;
 
-        if (bg.GetBounds().size.x > f)
+        if (bg.GetBounds().size.x > screenWidth)
         {
             float x = MainScript.WorldScreenRectangle.xMax - bg.GetBounds().size.x / 2 
-                + (bg.GetBounds().size.x - f) / 8;
+                + (bg.GetBounds().size.x - screenWidth) / 8;
              
             transform.position = new Vector3(x, pos.y, pos.z);
         }

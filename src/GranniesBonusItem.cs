@@ -22,11 +22,11 @@ public class GranniesBonusItem : BaseBonusItem
             _item.gameObject.SetActive(false);
         }
 
-        Transform _back_ch = transform.FindChild("back");
+        Transform backTransform = transform.FindChild("back");
 
-        if (_back_ch != null)
+        if (backTransform != null)
         {
-            _back = _back_ch.GetComponent<tk2dSprite>();
+            _back = backTransform.GetComponent<tk2dSprite>();
 
             _back.gameObject.SetActive(false);
         }

@@ -62,10 +62,10 @@ public class PippiesBonusGameView : BaseBonusGameView, IDynamicTextContainer
 
         _keysText = GetText(KEYS_TEXT);
 
-        tk2dSprite a = transform.FindChild("Part1/bg").gameObject.GetComponent<tk2dSprite>();
+        tk2dSprite bg = transform.FindChild("Part1/bg").gameObject.GetComponent<tk2dSprite>();
         // Places the hint at the top inside Part1's background.
         _hint.transform.localPosition = new Vector3(0,
-                                                    a.transform.position.y + a.GetBounds().size.y / 2 - _hint.MaxSize.y,
+                                                    bg.transform.position.y + bg.GetBounds().size.y / 2 - _hint.MaxSize.y,
                                                     0);
         // Hidden during the key step and shown once keys are counted in Part2.
         _totalWinHint.gameObject.SetActive(false);
@@ -81,25 +81,25 @@ public class PippiesBonusGameView : BaseBonusGameView, IDynamicTextContainer
         base.parseResult();
         _keyCount = _result[0]["win"].AsInt;
 
-        var a = _result[0]["positions"].AsArray;
-        _keyPositions = new float[a.Count];
-        for (int k = 0; k < a.Count; k++)
+        var values = _result[0]["positions"].AsArray;
+        _keyPositions = new float[values.Count];
+        for (int k = 0; k < values.Count; k++)
         {
-            _keyPositions[k] = a[k].AsFloat;
+            _keyPositions[k] = values[k].AsFloat;
         }
 
-        a = _result[1]["got"].AsArray;
-        _cheast = new float[a.Count];
-        for (int k = 0; k < a.Count; k++)
+        values = _result[1]["got"].AsArray;
+        _cheast = new float[values.Count];
+        for (int k = 0; k < values.Count; k++)
         {
-            _cheast[k] = a[k].AsFloat;
+            _cheast[k] = values[k].AsFloat;
         }
 
-        a = _result[1]["positions"].AsArray;
-        _chestPositions = new float[a.Count];
-        for (int k = 0; k < a.Count; k++)
+        values = _result[1]["positions"].AsArray;
+        _chestPositions = new float[values.Count];
+        for (int k = 0; k < values.Count; k++)
         {
-            _chestPositions[k] = a[k].AsFloat;
+            _chestPositions[k] = values[k].AsFloat;
         }
 
 
@@ -190,10 +190,10 @@ public class PippiesBonusGameView : BaseBonusGameView, IDynamicTextContainer
             _totalWinHint.gameObject.SetActive(true);
             UpdateTotalWin();
 
-            tk2dSprite a = transform.FindChild("Part1/bg").gameObject.GetComponent<tk2dSprite>();
+            tk2dSprite bg = transform.FindChild("Part1/bg").gameObject.GetComponent<tk2dSprite>();
             // Moves the hint to the bottom of the same background for the second stage.
             _hint.transform.localPosition = new Vector3(0,
-                                                    a.transform.position.y - a.GetBounds().size.y / 2 + _hint.MaxSize.y,
+                                                    bg.transform.position.y - bg.GetBounds().size.y / 2 + _hint.MaxSize.y,
                                                     0);
 
             initItems("Part2/item_", 4, "items");

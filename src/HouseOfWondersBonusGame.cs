@@ -53,7 +53,7 @@ public class HouseOfWondersBonusGame : BaseBonusGameView, IDynamicTextContainer
 	private float[] _boxesHintsYPositions;
 	
 	private bool _gameInProgress;
-	private int _targetRotation;
+	private int _targetBoxIndex;
 
 	/// <summary>
 	/// Response object, containing results after user interaction
@@ -129,10 +129,10 @@ public class HouseOfWondersBonusGame : BaseBonusGameView, IDynamicTextContainer
 		// Each "progress" entry is one spin, consumed front first; read before base.Init so spins
 		// are ready.
 		reply = new List<JSONClass>();
-		JSONArray rawRes = result.AsArray[0].AsObject["progress"].AsArray;
+		JSONArray progress = result.AsArray[0].AsObject["progress"].AsArray;
 
-		for (int i = 0; i < rawRes.Count; i++)
-			reply.Add(rawRes[i].AsObject);
+		for (int i = 0; i < progress.Count; i++)
+			reply.Add(progress[i].AsObject);
 
 		base.Init(result, bet);
         Debug.Log("Init bonus game on request\n" + result);
@@ -181,11 +181,11 @@ public class HouseOfWondersBonusGame : BaseBonusGameView, IDynamicTextContainer
 			// rotation.z is a quaternion component, not degrees, so startAngle lies between -1 and
 			// 1.
 			float startAngle = _arrowObject.transform.rotation.z;
-			_targetRotation = _RANDOMIZE[UnityEngine.Random.Range(0, _RANDOMIZE.Length)];
+			_targetBoxIndex = _RANDOMIZE[UnityEngine.Random.Range(0, _RANDOMIZE.Length)];
 
-            Debug.Log("Selected rotation: " + _targetRotation);
+            Debug.Log("Selected rotation: " + _targetBoxIndex);
 			
-			float targetRotation = clockRotations[_targetRotation];
+			float targetRotation = clockRotations[_targetBoxIndex];
 			// Brings the target below the start angle, then adds three extra turns, so the arrow
 			// always spins backwards for several full circles.
 			while(targetRotation > startAngle) {
@@ -205,7 +205,7 @@ public class HouseOfWondersBonusGame : BaseBonusGameView, IDynamicTextContainer
     /// <remarks>Zero dependencies point!</remarks>
 	private void EndRotationHandler() {
 		// Box_0..Box_3 match the clockRotations indices picked above.
-		Transform boxTransform = _boxesContainer.Find("Box_" + _targetRotation);
+		Transform boxTransform = _boxesContainer.Find("Box_" + _targetBoxIndex);
 		
         // Open a box, under the manipulator
 		GOUtils.SetGlobalPosTo(_openedBox, boxTransform.position.x, 0, 0, ModifyConstants.X);
@@ -213,9 +213,9 @@ public class HouseOfWondersBonusGame : BaseBonusGameView, IDynamicTextContainer
 		_manInit.SetActive(false);
 		
 		// Process selected box
-		_boxesHints[_targetRotation].gameObject.SetActive(true);
-		GameObject breaker = _boxesHints[_targetRotation].Find("Breaker").gameObject;
-		ScalingTextMesh selectedResult = _boxesHints[_targetRotation].Find("Points").GetComponent<ScalingTextMesh>();
+		_boxesHints[_targetBoxIndex].gameObject.SetActive(true);
+		GameObject breaker = _boxesHints[_targetBoxIndex].Find("Breaker").gameObject;
+		ScalingTextMesh selectedResult = _boxesHints[_targetBoxIndex].Find("Points").GetComponent<ScalingTextMesh>();
 		// The result shown comes from the server "got" of the current round, not from the arrow,
 		// which only picks where to display it.
 		float selectedPoints = _bet * reply[0].AsObject["got"].AsInt;
@@ -244,7 +244,7 @@ public class HouseOfWondersBonusGame : BaseBonusGameView, IDynamicTextContainer
 		}
 		
 		// Displaing result under the box
-		FlyUpObject(_boxesHints[_targetRotation].gameObject, _boxesHints[_targetRotation].position, DisplayOtherResults);
+		FlyUpObject(_boxesHints[_targetBoxIndex].gameObject, _boxesHints[_targetBoxIndex].position, DisplayOtherResults);
 		
 		_hint.gameObject.SetActive(false);
 	}
@@ -263,7 +263,7 @@ public class HouseOfWondersBonusGame : BaseBonusGameView, IDynamicTextContainer
 		int resultIndex = 0;
 		
 		for(int i = 0; i < 4; i++) {
-			if(i == _targetRotation) {
+			if(i == _targetBoxIndex) {
 				continue;
 			}
 			

@@ -49,13 +49,13 @@ public class IceCreamBonusGame : BaseBonusGameView, IDynamicTextContainer
     public override void Init(SimpleJSON.JSONNode result, int bet)
     {
         Debug.Log("Got Result for bonus game: " + result.ToString());
-        SimpleJSON.JSONArray arr = result.AsArray[0].AsObject["got"].AsArray;
+        SimpleJSON.JSONArray rounds = result.AsArray[0].AsObject["got"].AsArray;
 
         reply = new List<SimpleJSON.JSONClass>();
 
-        for (int k = 0; k < arr.Count; k++ )
+        for (int k = 0; k < rounds.Count; k++ )
         {
-            reply.Add(arr[k].AsObject);
+            reply.Add(rounds[k].AsObject);
         }
 
         // The base Init runs only after reply is filled; reply is this class's own copy of the
@@ -100,24 +100,24 @@ public class IceCreamBonusGame : BaseBonusGameView, IDynamicTextContainer
         _iceCreamGlows = new List<tk2dBaseSprite>();
         _kidsGlow = new List<tk2dBaseSprite>();
 
-        Transform t = transform.Find("ForeGround/IceCreams");
+        Transform iceCreams = transform.Find("ForeGround/IceCreams");
 
         // The scene must hold IceCream_0..IceCream_4 and Kid_0..Kid_6; a missing child throws
         // here.
         for (int j = 0; j < 5; j++)
         {
-            tk2dUIItem ice = t.Find("IceCream_" + j).GetComponent<tk2dUIItem>();
+            tk2dUIItem ice = iceCreams.Find("IceCream_" + j).GetComponent<tk2dUIItem>();
             ice.OnClickUIItem += new System.Action<tk2dUIItem>(IceCreamClick);
             _iceCreamGlows.Add(ice.transform.Find("Glow").GetComponent<tk2dBaseSprite>());
             ice.transform.Find("IceCreamTemplate").gameObject.SetActive(false);
             _iceCreamGlows[_iceCreamGlows.Count - 1].color = _activeGlowColor;
         }
 
-        Transform t1 = transform.Find("ForeGround/Kids");
+        Transform kids = transform.Find("ForeGround/Kids");
 
         for (int i = 0; i < 7; i++)
         {
-            tk2dUIItem kid = t1.Find("Kid_" + i).GetComponent<tk2dUIItem>();
+            tk2dUIItem kid = kids.Find("Kid_" + i).GetComponent<tk2dUIItem>();
             kid.OnClickUIItem += new System.Action<tk2dUIItem>(KidClick);
             kid.transform.Find("IceCream").gameObject.SetActive(false);
 
@@ -150,10 +150,10 @@ public class IceCreamBonusGame : BaseBonusGameView, IDynamicTextContainer
 
         // The template is briefly activated so its sprite component can be read, then hidden
         // again.
-        GameObject gm = iceCreamItem.transform.Find("IceCreamTemplate").gameObject;
-        gm.SetActive(true);
-        _selectedIceCream = gm.GetComponent<tk2dBaseSprite>();
-        gm.SetActive(false);
+        GameObject template = iceCreamItem.transform.Find("IceCreamTemplate").gameObject;
+        template.SetActive(true);
+        _selectedIceCream = template.GetComponent<tk2dBaseSprite>();
+        template.SetActive(false);
 
         _flyingText.gameObject.SetActive(true);
         // A zero multiplier shows a random x1 or x2 (Range's int upper bound is exclusive). This
@@ -192,9 +192,9 @@ public class IceCreamBonusGame : BaseBonusGameView, IDynamicTextContainer
             }
         }
 
-        GameObject kid = kidItem.transform.Find("IceCream").gameObject;
-        kid.SetActive(true);
-        kid.GetComponent<tk2dSprite>().SetSprite(_selectedIceCream.spriteId);
+        GameObject kidIceCream = kidItem.transform.Find("IceCream").gameObject;
+        kidIceCream.SetActive(true);
+        kidIceCream.GetComponent<tk2dSprite>().SetSprite(_selectedIceCream.spriteId);
 
         // Payout is win * bet * mult. For example, win 2, bet 10, mult 3 gives +60. A zero mult
         // makes the round a loss.
@@ -213,10 +213,10 @@ public class IceCreamBonusGame : BaseBonusGameView, IDynamicTextContainer
             _totalWin += value;
             UpdateTotalWin();
 
-            BoxCollider b = kidItem.gameObject.GetComponent<BoxCollider>();
+            BoxCollider kidCollider = kidItem.gameObject.GetComponent<BoxCollider>();
 
             FlyUpObject(_flyingText.gameObject,
-                        b.bounds.center,
+                        kidCollider.bounds.center,
                         EndIteration);
 
             _hint.SetTextByIndex(2);

@@ -540,12 +540,12 @@ public class SantaBonusGame : BaseBonusGameView, IDynamicTextContainer
                 // Only the chosen slot's text is added to _totalWin; the payout is read from step
                 // _currentStep of the result array and scaled by the bet, e.g. a payout of 2.5
                 // with a bet of 40 shows "+100".
-                float winRate = _result.AsArray[_currentStep].AsObject["payout"].AsFloat * _bet;
-                _winTexts[i].text = "+" + winRate;
+                float stepWin = _result.AsArray[_currentStep].AsObject["payout"].AsFloat * _bet;
+                _winTexts[i].text = "+" + stepWin;
 
-                _totalWin += winRate;
+                _totalWin += stepWin;
 
-                Debug.Log("Step win: " + winRate + ", total updated: " + _totalWin);
+                Debug.Log("Step win: " + stepWin + ", total updated: " + _totalWin);
 
                 UpdateTotalWin();
 

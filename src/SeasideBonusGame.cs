@@ -121,12 +121,12 @@ public class SeasideBonusGame : BaseBonusGameView,IDynamicTextContainer
 	public override void Init (JSONNode result, int bet)
 	{
 		base.Init (result, bet);
-		var temp = result.AsArray[0]["got"].AsArray;
+		var gotArray = result.AsArray[0]["got"].AsArray;
 		_crabs = new List<int>();
-		for (var i=0; i<temp.Count; i++)
+		for (var i=0; i<gotArray.Count; i++)
 		{
-			int got = temp[i]["win"].AsInt;
-			int mult = temp[i]["mult"].AsInt;
+			int got = gotArray[i]["win"].AsInt;
+			int mult = gotArray[i]["mult"].AsInt;
 			// A zero win or zero multiplier is skipped, so only paying prizes make up the crab
 			// list. With win 3 and mult 2, the stored value is 6.
 			if (got * mult > 0)

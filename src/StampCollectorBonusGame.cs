@@ -176,11 +176,11 @@ public class StampCollectorBonusGame : BaseBonusGameView, IDynamicTextContainer 
             // Reparenting moves it out of 3DStamps, so the next iteration picks among the
             // remaining ones.
             int randomStampIndex = UnityEngine.Random.Range (0, _stampInstances.transform.childCount);
-            Transform rStamp = _stampInstances.transform.GetChild(randomStampIndex);
-            rStamp.parent = stamp;
-            rStamp.name = "RotateStamp";
-            rStamp.gameObject.SetLocalPosTo (0f, 0f);
-            _rotateStamps.Add (rStamp);
+            Transform randomStamp = _stampInstances.transform.GetChild(randomStampIndex);
+            randomStamp.parent = stamp;
+            randomStamp.name = "RotateStamp";
+            randomStamp.gameObject.SetLocalPosTo (0f, 0f);
+            _rotateStamps.Add (randomStamp);
         }
         StartBlinkItems();
     }

@@ -92,8 +92,8 @@ public class WormBonusGame : BaseBonusGameView, Localization.IDynamicTextContain
 		_apples = new List<int>();
 		// Only the first result entry is read; each pick's value is win times mult, e.g. win 5 and
 		// mult 2 give 10, later multiplied by the bet.
-		JSONArray par = result.AsArray[0]["got"].AsArray;
-		for (int i = 0; i < par.Count; i++) _apples.Add(par[i]["win"].AsInt * par[i]["mult"].AsInt);
+		JSONArray gotArray = result.AsArray[0]["got"].AsArray;
+		for (int i = 0; i < gotArray.Count; i++) _apples.Add(gotArray[i]["win"].AsInt * gotArray[i]["mult"].AsInt);
 		InitInteractive();
 	}
 

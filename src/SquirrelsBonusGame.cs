@@ -168,12 +168,12 @@ public class SquirrelsBonusGame : BaseBonusGameView, IDynamicTextContainer{
 			HighlightOtherItems(clickedItem.transform);
 			while (_nuts.Count>0) {
 				// A jackpot left later in the queue holds -1 here and adds nothing.
-				remindedWin += Math.Max(0, Convert.ToInt32(_nuts[0]));
+				remindedWin += Math.Max(0, _nuts[0]);
 				_nuts.RemoveAt(0);
 			}
 			_totalWin += remindedWin*_bet;
 		}else {
-			int winMult = Convert.ToInt32(nutValue);
+			int winMult = nutValue;
 			if (winMult>0) {
 				_totalWin += winMult*_bet;
 				_winTextMesh.SetScaledText("+" + winMult*_bet);

@@ -209,7 +209,7 @@ public class SubmarinaBonusGame : BaseBonusGameView, IDynamicTextContainer{
 				.OnComplete(CheckTorpedoDamage);
 		HOTween.To(_torpedo, 2f, torpedoParams);
 		// The torpedo shrinks to 0.1 scale while travelling, which reads as distance.
-		HOTween.To(_torpedo, 2f, new TweenParms().NewProp("localScale", new Vector3(CLOUDS_SCROLL_SPEED, CLOUDS_SCROLL_SPEED, 1f)));
+		HOTween.To(_torpedo, 2f, new TweenParms().NewProp("localScale", new Vector3(0.1f, 0.1f, 1f)));
 	}
 
 	void CheckTorpedoDamage() {

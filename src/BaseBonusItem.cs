@@ -100,7 +100,6 @@ public class BaseBonusItem : MonoBehaviour {
 		SetReward (prefix, reward);
 
 		_rewardText.gameObject.SetActive (true);
-		Vector3 textPosition = _rewardText.transform.localPosition;
 		
 		StartCoroutine (showRewardCorutine ());
 	}

@@ -88,12 +88,11 @@ namespace Popups.Data
         public UserLevelUpCommand command;
 
         /// <summary>
-        /// oldLevel is assigned from itself here, so it keeps its default of 0 unless set later.
+        /// oldLevel keeps its default of 0 unless set later.
         /// </summary>
         public UserLevelUpPopupData(int newLevel) {
             useAutoClose = true;
             this.newLevel = newLevel;
-            this.oldLevel = oldLevel;
             type = PopupTypes.USER_LEVEL_UP;
         }
     }
@@ -110,7 +109,6 @@ namespace Popups.Data
         {
             useAutoClose = true;
             this.newLevel = newLevel;
-            this.oldLevel = oldLevel;
             type = PopupTypes.SLOT_LEVEL_UP;
         }
     }
